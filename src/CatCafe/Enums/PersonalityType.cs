@@ -1,0 +1,20 @@
+namespace CatCafe.Enums {
+	public enum PersonalityType {
+		ISTJ,
+		ISTP,
+		ISFJ,
+		ISFP,
+		INFJ,
+		INFP,
+		INTJ,
+		INTP,
+		ESTP,
+		ESTJ,
+		ESFP,
+		ESFJ,
+		ENFJ,
+		ENFP,
+		ENTJ,
+		ENTP
+	}
+}

@@ -1,0 +1,17 @@
+namespace CatCafe.Enums {
+	/// <summary>
+	/// FCM is last, at 9. StarterPack is the default.
+	/// </summary>
+	public enum ShopPackType {
+		StarterPack,
+		Item,
+		Customisation,
+		Delivery,
+		KittyKash,
+		Fish,
+		Tokens,
+		Other,
+		TieredIAP,
+		FCM,
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace CatCafe.Instances {
+
+    [Serializable]
+    public class TimedEventInstanceProvider : ItemInstanceProvider<TimedEventInstance> {
+
+    }
+
+}

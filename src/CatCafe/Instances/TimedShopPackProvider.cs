@@ -1,0 +1,9 @@
+using System;
+
+namespace CatCafe.Instances
+{
+    [Serializable]
+    public class TimedShopPackProvider : ItemInstanceProvider<TimedShopPackInstance> {
+        
+    }
+}

@@ -1,0 +1,12 @@
+namespace CatCafe.Managers
+{
+	/// <summary>
+	/// Has no fields or methods; constructing it does nothing.
+	/// </summary>
+	public class oldDeliveryManager
+	{
+		public oldDeliveryManager ()
+		{
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityStandardAssets._2D;
+using UnityEngine.UI;
+
+namespace CatCafe.UI {
+	/// <summary>
+	/// Panel type with no members of its own.
+	/// </summary>
+	public class CatSelectionPanel : UIBehaviour {
+
+        
+	}
+
+}

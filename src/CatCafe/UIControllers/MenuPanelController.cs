@@ -1,0 +1,12 @@
+using CatCafe.UI;
+using Zenject;
+
+namespace CatCafe.UIControllers
+{
+	public class MenuPanelController : UIMenuController
+	{
+		public MenuPanelController()
+		{
+		}
+	}
+}
