@@ -1,0 +1,37 @@
+// Stand-in for UnityEngine.EventSystems (uGUI): BaseEventData and PointerEventData, filled in by whoever sends the event.
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        public Vector2 position { get; set; }
+
+        public Vector2 delta { get; set; }
+
+        public GameObject pointerPress { get; set; }
+
+        public GameObject pointerDrag { get; set; }
+
+        public bool dragging { get; set; }
+
+        /// <summary>The camera of the pressed object's canvas (none for an overlay canvas).</summary>
+        public Camera pressEventCamera
+        {
+            get
+            {
+                Canvas canvas = pointerPress != null ? pointerPress.GetComponentInParent<Canvas>() : null;
+                return canvas != null ? canvas.worldCamera : null;
+            }
+        }
+    }
+}
