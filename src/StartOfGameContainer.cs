@@ -3,7 +3,6 @@ using CatCafe.Enums;
 using CatCafe.Instances;
 using CatCafe.Managers;
 using CatCafe.Interfaces;
-using Fyber;
 using UnityEngine;
 using Zenject;
 

@@ -1,5 +1,4 @@
 using CatCafe.Enums;
-using CatCafe.Instances.Player;
 using CatCafe.Managers;
 using UnityEngine;
 using Zenject;

@@ -380,7 +380,7 @@ namespace CatCafe
                 if (_worldManager.GetInventory().KittenCurrency < _dataManager.MiscConfigDB.Items[0].KittenModeTarget)
                 {
                     int resourceAmount = _dataManager.MiscConfigDB.Items[0].KittenCurrencyRewardBasic;
-                    Currency resourceType = _dataManager.MiscConfigDB.Items[0].KittenModeEnabled == 1 ? Currency.Kibble : Currency.Hearts;
+                    Currency resourceType = _dataManager.MiscConfigDB.Items[0].KittenModeEnabled == 1 ? Currency.KittenCurrency : Currency.Hearts;
 
                     _collectibleManager.CreateCollectible(resourceType, resourceAmount, randomInteraction.GetInteractionLocation(), false);
                 }

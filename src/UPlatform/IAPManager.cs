@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Newtonsoft.Json;
-using UnityEngine.Purchasing.Extension;
 
 using IAPSku = System.String;
 

@@ -1,4 +1,3 @@
-using RunawayExtensions;
 using CI.HttpClient;
 using System.Text;
 using UnityEngine;

@@ -262,7 +262,7 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
+        private Vector2 _pivot;
         public float pixelsPerUnit { get; private set; }
 
         // pivot is given relative to the rect (0..1) and kept in pixels, as Unity does.
@@ -271,7 +271,7 @@ namespace UnityEngine
             Sprite sprite = new Sprite();
             sprite.texture = texture;
             sprite.rect = rect;
-            sprite.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
+            sprite._pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
             sprite.pixelsPerUnit = pixelsPerUnit;
             return sprite;
         }
@@ -281,7 +281,7 @@ namespace UnityEngine
             get
             {
                 Vector2 size = rect.size / pixelsPerUnit;
-                Vector2 center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
+                Vector2 center = (rect.size * 0.5f - _pivot) / pixelsPerUnit;
                 return new Bounds(center, size);
             }
         }
@@ -395,7 +395,7 @@ namespace UnityEngine
             {
                 made = Sprite.Create(BlankTexture(name), new Rect(0f, 0f, 100f, 100f), new Vector2(0.5f, 0.5f));
             }
-            else if (type == typeof(Texture2D) || type == typeof(Texture))
+            else if (type == typeof(Texture2D))
             {
                 made = BlankTexture(name);
             }
@@ -406,14 +406,6 @@ namespace UnityEngine
             else if (type == typeof(SpriteAtlas))
             {
                 made = new SpriteAtlas();
-            }
-            else if (type == typeof(Material))
-            {
-                made = new Material(name);
-            }
-            else if (type == typeof(AudioClip))
-            {
-                made = new AudioClip();
             }
             else
             {

@@ -39,6 +39,7 @@ namespace UnityEngine
             {
                 writer.Formatting = prettyPrint ? Formatting.Indented : Formatting.None;
                 writer.Indentation = 4;
+                _depth = 0;
                 JsonSerializer.Create(Settings).Serialize(writer, obj);
             }
             return text.ToString();
@@ -94,6 +95,8 @@ namespace UnityEngine
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 JsonObjectContract contract = base.CreateObjectContract(objectType);
+                contract.OnSerializingCallbacks.Add((o, context) => _depth++);
+                contract.OnSerializedCallbacks.Add((o, context) => _depth--);
                 if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
                 {
                     contract.OnSerializingCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
@@ -127,7 +130,12 @@ namespace UnityEngine
             }
         }
 
-        // Unity writes a null string as "" and a null array or list as [].
+        // How deep the object being written sits; Unity stops at 10 levels.
+        [ThreadStatic]
+        private static int _depth;
+
+        // Unity writes a null string as "", a null array or list as [] and a null class as its
+        // default instance (down to its depth limit).
         private class NullToEmpty : IValueProvider
         {
             private readonly IValueProvider _inner;
@@ -154,7 +162,11 @@ namespace UnityEngine
                 {
                     return Array.CreateInstance(_type.GetElementType(), 0);
                 }
-                return _type.IsGenericType && _type.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(_type) : null;
+                if (_type.IsGenericType && _type.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    return Activator.CreateInstance(_type);
+                }
+                return _depth < 10 && _type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(_type) : null;
             }
 
             public void SetValue(object target, object value)

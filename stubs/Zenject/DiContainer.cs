@@ -1,4 +1,4 @@
-// Stand-in for Zenject 5 (DiContainer, the binding chain, ZenjectException): a small container that builds and injects by reflection.
+// Stand-in for Zenject 5 (DiContainer, its binding chain, [Inject], ZenjectException): a small container that builds and injects by reflection.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -202,7 +202,7 @@ namespace Zenject
 
         internal List<T> ResolveAllLocal<T>()
         {
-            return _bindings.Where(b => b.Contract == typeof(T)).ToList().Select(b => (T)Provide(b)).ToList();
+            return _bindings.Where(b => b.Contract == typeof(T)).Select(b => (T)Provide(b)).ToList();
         }
 
         static string Describe(Type type, object id)
@@ -226,11 +226,15 @@ namespace Zenject
             }
             if (!_building.Add(concrete))
             {
-                throw new ZenjectException("Circular dependency: the constructor of '" + concrete + "' needs itself");
+                throw new ZenjectException("Circular dependency: '" + concrete + "' is needed by a constructor while it is being built");
             }
             try
             {
-                if (binder.NewGameObject)
+                if (binder.FactoryProduct != null)
+                {
+                    result = Construct(concrete);
+                }
+                else if (binder.NewGameObject)
                 {
                     result = NewComponentOnNewGameObject(binder, concrete, cached);
                 }

@@ -9,7 +9,6 @@ using CatCafe.Behaviours;
 using CatCafe.Behaviours.EntityGroups;
 using CatCafe.Data;
 using CatCafe.Enums;
-using CatCafe.Helpers;
 using CatCafe.Instances;
 using CatCafe.Managers;
 using Spine;
@@ -21,7 +20,6 @@ using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 using CatCafe.UI;
-using CatCafe.Extensions;
 
 namespace CatCafe.AI
 {

@@ -2,19 +2,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using CatCafe.Analytics;
-using CatCafe.Analytics.Templates;
 using CatCafe.Animators;
 using CatCafe.Behaviours;
 using CatCafe.Data;
 using CatCafe.Enums;
-using CatCafe.FeedbackProviders;
-using CatCafe.GridSystem;
 using CatCafe.Instances;
 using CatCafe.Interfaces;
 using CatCafe.Managers;
 using CatCafe.UI.Canvases;
-using CatCafe.UI.Delivery.CustomerNote;
 using DG.Tweening;
 using Firebase.Analytics;
 using UnityEngine;
@@ -238,7 +233,7 @@ namespace CatCafe.AI
 			// The collectible is removed from the world and its colliders are disabled before the
 			// effects run, so it cannot be collected twice.
 			_worldManager.RemoveCollectibleFromWorld(behaviour.CollectibleInstance);
-			behaviour.SetCollidersActive(isActive: false);
+			behaviour.SetCollidersActive(active: false);
 			if (_collectibleInstance.Currency == Currency.Hearts)
 			{
 				if (behaviour.CollectibleInstance.CustomerComponents == null)

@@ -295,7 +295,7 @@ namespace CatCafe.AI
                 case CustomerAction.Enter:
                     // Door opening starts with the walk so the guest does not appear to pass
                     // through a closed door.
-                    _doorAnimator.StartOpenDoor(0.8f);
+                    _doorAnimator.StartOpenDoor(0.8f, true);
                     Behaviour.StartCoroutine(RunEnter());
                     break;
                 case CustomerAction.WaitForService:

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Spine.Unity;
 using Zenject;
-using Runaway.Extensions.Utilities;
 
 using CatCafe.Data;
 using CatCafe.Enums;

@@ -1,22 +1,15 @@
 using CatCafe.Behaviours;
 using CatCafe.Enums;
 using CatCafe.Instances;
-using CatCafe.Logger;
 using CatCafe.Managers;
-using CatCafe.MonoBehaviours.Effects;
-using CatCafe.Utilities;
 using UnityEngine;
 using CatCafe.Data;
 using CatCafe.Events;
-using CatCafe.Extensions;
 using Runaway.Extensions;
 using Spine.Unity;
 using System.Collections;
 using System.Collections.Generic;
 using CatCafe.AI;
-using CatCafe.CatVisuals;
-using CatCafe.Customisation;
-using CatCafe.UI.Mood;
 using Spine;
 using DG.Tweening;
 

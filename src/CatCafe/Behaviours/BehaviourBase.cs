@@ -2,7 +2,6 @@ namespace CatCafe.Behaviours {
     using CatCafe.AI;
     using CatCafe.CameraControl;
     using CatCafe.Enums;
-    using CatCafe.InputModules;
     using CatCafe.Interfaces;
     using CatCafe.Managers;
     using CatCafe.Navigation;

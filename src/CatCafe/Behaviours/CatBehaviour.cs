@@ -9,7 +9,6 @@ using Spine.Unity;
 using Spine;
 using UnityEngine.EventSystems;
 using Runaway.Extensions;
-using Runaway.LoggerTool;
 using CatCafe.AI;
 using CatCafe.Enums;
 using CatCafe.Animators;
@@ -58,7 +57,7 @@ namespace CatCafe.Behaviours
         public float maxSwingRotation = 30;
 
         private bool _overlappedWithScrollView;
-        private CustomScrollRect.CatCard _card;
+        private UI.CustomScrollRect.CatCard _card;
 
         protected WorldBounds _worldBounds;
         private WorldManager _worldManager;
@@ -394,7 +393,7 @@ namespace CatCafe.Behaviours
             transform.position = point;
         }
 
-        public void PickUp(PointerEventData data, CustomScrollRect.CatCard card)
+        public void PickUp(PointerEventData data, UI.CustomScrollRect.CatCard card)
         {
             IsDragging = true;
             var animator = (AI.Animator as CatAnimator);

@@ -146,7 +146,7 @@ namespace CatCafe.Behaviours
 
             switch(ethnicity)
             {
-                case Ethnicity.American_White:
+                case Ethnicity.America:
                     displayString = "United States";
                     break;
             }

@@ -1,4 +1,3 @@
-using CatCafe.Components;
 using CatCafe.Data;
 using CatCafe.Enums;
 using CatCafe.Instances;

@@ -3,7 +3,6 @@ using CatCafe.Animators;
 using CatCafe.Data;
 using CatCafe.Enums;
 using CatCafe.Events;
-using CatCafe.Extensions;
 using CatCafe.Instances;
 using CatCafe.Managers;
 using CatCafe.Navigation;
@@ -539,7 +538,7 @@ namespace CatCafe.Behaviours
 		/**
 		 * Pretend we are dragging from a menu, but anchors the furniture under fingers
 		 */
-		public void PickUp(PointerEventData data, CustomScrollRect.FurnitureCard card)
+		public void PickUp(PointerEventData data, UI.CustomScrollRect.FurnitureCard card)
 		{
 			// Selecting before anything else makes OnDrag and OnEndDrag treat the continuing drag
 			// as owned by this piece.

@@ -1,7 +1,6 @@
 using CatCafe.Animators;
 using CatCafe.AI;
 using CatCafe.Data;
-using CatCafe.Extensions;
 using CatCafe.Instances;
 using CatCafe.Managers;
 using UnityEngine;

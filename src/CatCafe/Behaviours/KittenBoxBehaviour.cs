@@ -9,7 +9,6 @@ using CatCafe.AI;
 using CatCafe.Managers;
 using CatCafe.Data;
 using CatCafe.Animators;
-using UnityEngine.Assertions;
 
 namespace CatCafe.Behaviours
 {

@@ -1,8 +1,6 @@
 using CatCafe.Instances;
 using CatCafe.Enums;
-using CatCafe.Blackboard;
 using CatCafe.Managers;
-using CatCafe.Services;
 using Zenject;
 using UnityEngine.EventSystems;
 using Runaway.Extensions;

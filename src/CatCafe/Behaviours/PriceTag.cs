@@ -3,7 +3,6 @@ using System.Collections;
 using CatCafe.Animators;
 using UnityEngine;
 using UnityEngine.UI;
-using CatCafe.Utilities;
 using Runaway.Extensions;
 using Zenject;
 

@@ -1,5 +1,4 @@
 using CatCafe.Animators;
-using CatCafe.Utilities;
 using UnityEngine;
 using Zenject;
 

@@ -1,7 +1,6 @@
 namespace CatCafe.Behaviours {
     using CatCafe.Animators;
     using CatCafe.Enums;
-    using CatCafe.InputModules;
     using CatCafe.Interfaces;
     using CatCafe.Managers;
     using Runaway.Extensions;

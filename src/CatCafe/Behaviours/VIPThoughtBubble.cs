@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using CatCafe.Enums;
-using CatCafe.Extensions;
 using CatCafe.Managers;
 using Runaway.Extensions;
 using UnityEngine;

@@ -6,9 +6,7 @@ using CatCafe.Interfaces;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Zenject;
-using Runaway.Inventory;
 using Runaway.Extensions;
-using SimpleJSON;
 
 namespace CatCafe.Behaviours
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using CatCafe.Common;
 using CatCafe.Enums;
 
 namespace CatCafe.Data

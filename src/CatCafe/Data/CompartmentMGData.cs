@@ -1,5 +1,4 @@
 using CatCafe.Enums;
-using CatCafe.Managers.Data;
 using System;
 
 namespace CatCafe.Data

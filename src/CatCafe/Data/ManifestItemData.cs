@@ -1,4 +1,3 @@
-using CatCafe.Managers.Data;
 using System;
 
 namespace CatCafe.Data

@@ -1,5 +1,4 @@
 using CatCafe.Instances;
-using CatCafe.Managers.Data;
 using System;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using CatCafe.Managers;
-using CatCafe.Managers.Data;
 
 namespace CatCafe.Data
 {

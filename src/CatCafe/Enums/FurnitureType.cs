@@ -15,6 +15,8 @@ namespace CatCafe.Enums {
 		WorldDoor,
 		WorldWindow,
 		Undefined,
-		FloorChair
+		FloorChair,
+		Base,
+		None
 	}
 }

@@ -1,12 +1,12 @@
 namespace CatCafe.Enums {
 	/// <summary>
-	/// IGEventState has the same count. Both put their tokens member at 2 and their fish member at
-	/// 3.
+	/// Like IGEventState, this puts its tokens member at 2 and its fish member at 3.
 	/// </summary>
 	public enum IGEventType {
 		RegularEvent,
 		DoubleCurrencyEvent,
 		DoubleTokensEvent,
-		DoubleFishEvent
+		DoubleFishEvent,
+		CAT_EVENT
 	}
 }

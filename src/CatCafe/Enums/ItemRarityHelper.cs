@@ -2,12 +2,12 @@ using System;
 
 namespace CatCafe.Enums
 {
-    public class ItemRarityHelper
+    public static class ItemRarityHelper
     {
         /// <summary>
         /// Assumes the enum values run 0, 1, 2 and so on, in order of rarity.
         /// </summary>
-        public static ItemRarity Downgrade(ItemRarity rarity)
+        public static ItemRarity Downgrade(this ItemRarity rarity)
         {
             int rarityNumber = (int)rarity;
             rarityNumber--;

@@ -1,6 +1,6 @@
 namespace CatCafe.Enums {
 	/// <summary>
-	/// Ten members, numbered 0 to 9. GiveCatTreat is 9.
+	/// Numbered from 0 in the listed order. GiveCatTreat is 9.
 	/// </summary>
 	public enum MinigameType {
 		Brush,
@@ -12,6 +12,9 @@ namespace CatCafe.Enums {
 		MakeSundae,
 		MakeSmoothie,
 		MakeWaffles,
-		GiveCatTreat
+		GiveCatTreat,
+		Dropper,
+		Monorail,
+		Snatcher
 	}
 }

@@ -1,6 +1,6 @@
 namespace CatCafe.Enums {
 	/// <summary>
-	/// FCM is last, at 9. StarterPack is the default.
+	/// FCM is at 9. StarterPack is the default.
 	/// </summary>
 	public enum ShopPackType {
 		StarterPack,
@@ -13,5 +13,8 @@ namespace CatCafe.Enums {
 		Other,
 		TieredIAP,
 		FCM,
+		Bundle,
+		Timed,
+		None,
 	}
 }

@@ -10,7 +10,7 @@ namespace CatCafe.Events
   {
     public FurnitureEventArgs(
       FurnitureInstance furnitureInstance,
-      bool placed,
+      bool placed = false,
       TransactionReceiptInstance receipt = null)
     {
       this.FurnitureInstance = furnitureInstance;

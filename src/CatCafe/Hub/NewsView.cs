@@ -7,7 +7,6 @@ using UnityEngine;
 using CatCafe.Instances;
 using CatCafe.Managers;
 using CatCafe.UI.InGameEvent;
-using CatCafe.UI.Popups;
 using Zenject;
 
 namespace CatCafe.Hub

@@ -9,9 +9,7 @@ using Zenject;
 using CatCafe.Managers;
 using CatCafe.Navigation;
 using CatCafe.AI;
-using CatCafe.Games;
-using CatCafe.Security;
-using Talbefen.Extensions;
+using Runaway.Extensions;
 using CatCafe.UI.Panel;
 using CatCafe.UI.Dev;
 using CatCafe.UIControllers;
@@ -32,14 +30,11 @@ using CatCafe.Animators;
 using CatCafe.UI;
 using CatCafe.UI.Canvases;
 using CatCafe.UI.Shelf;
-using CatCafe.Extensions;
 using CatCafe.Goal;
-using CatCafe.Statistics;
 using CatCafe.Hub;
 using CatCafe.SnapshotSharing;
-using CatCafe.UI.Mailbox;
 
-using Talbefen.Extensions.Managers;
+using Runaway.Extensions.Managers;
 
 namespace CatCafe.Injection
 {

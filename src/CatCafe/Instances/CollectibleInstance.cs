@@ -5,11 +5,8 @@ using CatCafe.Data;
 using System;
 using CatCafe.Animators;
 using CatCafe.Managers;
-using CatCafe.Tables;
 using CatCafe.Behaviours;
-using CatCafe.DependencyInjection;
 using CatCafe.UI;
-using CatCafe.Controller;
 
 namespace CatCafe.Instances
 {

@@ -1,8 +1,6 @@
 using System;
-using CatCafe.Components;
 using CatCafe.Data;
 using CatCafe.Enums;
-using CatCafe.Extensions;
 using CatCafe.Interfaces;
 using CatCafe.Managers;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using System;
 using CatCafe.AI;
 using CatCafe.Animators;
 using CatCafe.Behaviours;
-using CatCafe.Interactions;
 using CatCafe.Managers;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using CatCafe.Enums;
 using CatCafe.Data;
-using CatCafe.Extensions;
 
 namespace CatCafe.Instances
 {

@@ -38,7 +38,7 @@ namespace CatCafe.Instances {
                 CatAI catAI = catBehaviour.AI as CatAI;
                 // A cat counts as interacting only while its AI holds an interaction instance. The
                 // cast chain expects a CatBehaviour whose AI is a CatAI.
-                InteractionState = catAI.InteractionInstance != null ? SnapshotInteractionState.Interacting : SnapshotInteractionState.Relaxing;
+                InteractionState = catAI.InteractionInstance != null ? SnapshotInteractionState.Interacting : SnapshotInteractionState.NotInteracting;
             } else if (itemInstance is CustomerInstance) {
                 SnapshotObjectiveType = SnapshotObjectiveType.Customer;
             }

@@ -1,10 +1,8 @@
-using SmartLocalization;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenject;
 using UnityEngine.UI;
-using TMPro;
 using System.Linq;
 using CatCafe.Enums;
 

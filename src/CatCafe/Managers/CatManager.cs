@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Runaway.Extensions;
-using Runaway.Extensions.Unity;
 using UnityEngine;
 using Zenject;
 using CatCafe.UI.CatInfo;

@@ -5,7 +5,6 @@ using CatCafe.Enums;
 using CatCafe.Instances;
 using CatCafe.UI;
 using CatCafe.UI.Delivery;
-using Fingers;
 using UnityEngine;
 using Zenject;
 

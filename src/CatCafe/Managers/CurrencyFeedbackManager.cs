@@ -1,4 +1,3 @@
-using CatCafe.Animations;
 using CatCafe.Enums;
 using CatCafe.Instances;
 using UnityEngine;

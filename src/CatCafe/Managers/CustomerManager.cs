@@ -152,7 +152,7 @@ namespace CatCafe.Managers
 
                             if (customer.HasPaired)
                             {
-                                ((CustomerBehaviour)customer.Behaviour).CustomerTimer.PeekAtWidget();
+                                ((CustomerBehaviour)customer.Behaviour).CustomerTimer.PeekAtWidget(4f);
                             }
                         }
                     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CatCafe.Control.Configs;
 using CatCafe.Data;
 using CatCafe.Enums;
 using CatCafe.Events;
@@ -444,7 +443,7 @@ namespace CatCafe.Managers
             // The event currency bonus applies only during an active IGEvent, never to event
             // baskets, and only when the basket held SC.
             if (_igEventManager.EventIsActive &&
-                _igEventManager.ActiveIGEvent.EventType == EventType.IGEvent &&
+                _igEventManager.ActiveIGEvent.EventType == IGEventType.RegularEvent &&
                 !delivery.IsEventBasket && amountOfSC > 0)
             {
                 int eventCurrencyAmount = GetEventCurrencyAmountForBasketRarity(amountOfSC);
@@ -515,7 +514,7 @@ namespace CatCafe.Managers
 
         public void HandleIGEventFinished(IGEventData eventData)
         {
-            if (eventData.EventType == EventType.IGEvent)
+            if (eventData.EventType == IGEventType.RegularEvent)
             {
                 // Loops over the ActiveIGEvent's tiers, not over eventData. This relies on the
                 // finished event still being active when this handler runs.

@@ -7,7 +7,6 @@ using CatCafe.Data;
 using CatCafe.UI;
 using CatCafe.UIControllers;
 using CatCafe.Behaviours.Environment;
-using CatCafe.Utils;
 using CatCafe.Instances;
 using CatCafe.Enums;
 

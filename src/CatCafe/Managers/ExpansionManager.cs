@@ -5,7 +5,6 @@ using Zenject;
 
 using CatCafe.Behaviours;
 using CatCafe.Data;
-using CatCafe.Models;
 using CatCafe.Instances;
 using CatCafe.CameraControl;
 

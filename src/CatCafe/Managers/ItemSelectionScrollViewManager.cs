@@ -6,7 +6,6 @@ using CatCafe.AI;
 using CatCafe.Enums;
 using CatCafe.Instances;
 using CatCafe.Interfaces;
-using CatCafe.Utils;
 using CatCafe.CustomerGenerator;
 using CatCafe.Animators;
 using CatCafe.Behaviours;

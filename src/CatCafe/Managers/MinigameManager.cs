@@ -224,7 +224,7 @@ namespace CatCafe.Managers
 		public void StartOpenCompartmentsMinigame()
 		{
 			UnityEngine.Debug.Log("TryToMakeCompartmentMinigame");
-			_minigameInitiatorManager.CreateMinigameInitiator();
+			_minigameInitiatorManager.CreateMinigameInitiator(null);
 		}
 
 		public void StartMinigame(CatInstance cat)

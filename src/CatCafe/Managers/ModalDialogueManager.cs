@@ -118,7 +118,7 @@ namespace CatCafe.Managers
             CreateModalDialogueWithTitleAndDescriptionAndDeniability(title, description, false, ModalDialogueType.Error, onDialogueDismissedHandler);
         }
 
-        public void CreateNotificationDialogue(string title, string description, bool canDeny, OnDialogueDismissedHandler onDialogueDismissedHandler, string description2 = "")
+        public void CreateNotificationDialogue(string title, string description, bool canDeny = false, OnDialogueDismissedHandler onDialogueDismissedHandler = null, string description2 = "")
         {
             CreateModalDialogueWithTitleAndDescriptionAndDeniability(title, description, canDeny, ModalDialogueType.Notification, onDialogueDismissedHandler, description2);
         }

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Collections.Generic;
 using CatCafe.Data;
 using CatCafe.Injection;
-using Runaway.Managers;
 using UnityEngine;
 using Zenject;
 using CatCafe.Enums;

@@ -10,7 +10,6 @@ using DG.Tweening;
 using Runaway.Extensions.Managers;
 using Spine.Unity;
 using UnityEngine;
-using UnityEngine.Sprites;
 using UnityEngine.U2D;
 using Zenject;
 using Sprite =UnityEngine.Sprite;
@@ -152,7 +151,7 @@ namespace CatCafe.Managers
             {
                 // Assumes the cat exists in CatsDB. A null result throws when reading ResourceTag.
                 case ItemType.Cats:
-                    Cat cat = _dataManager.CatsDB.GetByID(itemID);
+                    CatItemData cat = _dataManager.CatsDB.GetByID(itemID);
                     GetCatPortraitAsync(cat.ResourceTag, onLoadAction);
                     break;
                 case ItemType.Furniture:
@@ -203,7 +202,7 @@ namespace CatCafe.Managers
             switch(giftItemInstance.ItemType)
             {
                 case ItemType.Cats:
-                    Cat cat = _dataManager.CatsDB.GetByID(giftItemInstance.ItemID);
+                    CatItemData cat = _dataManager.CatsDB.GetByID(giftItemInstance.ItemID);
                     GetCatPortraitAsync(cat.ResourceTag, onLoadAction);
                     break;
                 case ItemType.CatUpgradeItem:
@@ -238,7 +237,7 @@ namespace CatCafe.Managers
             switch(giftItemInstance.ItemType)
             {
                 case ItemType.Cats:
-                    Cat cat = _dataManager.CatsDB.GetByID(giftItemInstance.ItemID);
+                    CatItemData cat = _dataManager.CatsDB.GetByID(giftItemInstance.ItemID);
                     return GetSpriteFromCatPortrait(cat.ResourceTag);
                 case ItemType.CatUpgradeItem:
                     return GetSpriteFromUpgradeItemID(giftItemInstance.ItemID);
@@ -337,7 +336,7 @@ namespace CatCafe.Managers
         /// </summary>
         public Sprite GetDeliveryPreviewSprite(string deliveryID)
         {
-            DeliveryItem deliveryItem = _dataManager.DeliveryItemsDB.GetByID(deliveryID);
+            DeliveryItemData deliveryItem = _dataManager.DeliveryItemsDB.GetByID(deliveryID);
             switch (deliveryItem.Rarity)
             {
                 case 1:

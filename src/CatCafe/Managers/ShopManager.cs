@@ -10,7 +10,6 @@ using CatCafe.Events;
 using CatCafe.Injection;
 using UPlatform;
 using CatCafe.Enums;
-using CatCafe.Models;
 using CatCafe.Instances;
 using CatCafe.Interfaces;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using CatCafe.Data;
 using CatCafe.Enums;
-using RunawayResources;
 using CatCafe.UI;
 using UnityEngine;
 

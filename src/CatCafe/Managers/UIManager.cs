@@ -1,12 +1,9 @@
-using SmartLocalization;
 using UnityEngine;
 using Zenject;
 using UnityEngine.UI;
-using TMPro;
 using CatCafe.UIControllers;
 using CatCafe.UI;
 using CatCafe.Data;
-using Runaway.Managers;
 
 namespace CatCafe.Managers {
 	public class UIManager

@@ -3,13 +3,11 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
 using Zenject;
-using Runaway.Extensions.SimpleGestures;
 using Runaway.Extensions;
 
 using CatCafe.Behaviours;
 using CatCafe.Enums;
 using CatCafe.Managers;
-using CatCafe.Utilities;
 
 
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CatCafe.Cache;
 using CatCafe.Data;
 using CatCafe.Enums;
 using CatCafe.Instances;

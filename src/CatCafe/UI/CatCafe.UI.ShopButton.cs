@@ -5,7 +5,6 @@ using CatCafe.UIControllers;
 using Runaway.Extensions;
 using UnityEngine;
 using DG.Tweening;
-using Runaway.Utils;
 using Zenject;
 
 namespace CatCafe.UI

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityStandardAssets._2D;
 using UnityEngine.UI;
 
 namespace CatCafe.UI {

@@ -1,6 +1,5 @@
 using CatCafe.Enums;
 using CatCafe.Events;
-using CatCafe.Instances.Player;
 using CatCafe.Localization;
 using CatCafe.Managers;
 using CatCafe.UIControllers;

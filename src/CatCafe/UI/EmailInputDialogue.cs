@@ -8,10 +8,6 @@ using System;
 
 using CatCafe.Behaviours;
 using CatCafe.Managers;
-using CatCafe.UI.StateMachines;
-using CatCafe.Utilities;
-using CatCafe.Exceptions;
-using CatCafe.Managers.MetaProgression;
 using CatCafe.Enums;
 using Runaway.Extensions;
 

@@ -4,7 +4,6 @@ using Zenject;
 using UPlatform;
 using CatCafe.Managers;
 using CatCafe.Events;
-using CatCafe.Modules;
 using CatCafe.Enums;
 
 namespace CatCafe.UI

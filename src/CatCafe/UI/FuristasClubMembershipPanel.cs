@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using CatCafe.Infrastructure;
 using CatCafe.Enums;
 using CatCafe.Managers;
 using CatCafe.UIControllers;

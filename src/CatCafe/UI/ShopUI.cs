@@ -11,7 +11,6 @@ using DG.Tweening;
 using Runaway.Extensions;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Zenject;
 
@@ -356,7 +355,7 @@ namespace CatCafe.UI
 
 		private void OnFCMStatusChangedHandler(FCMState fCMState)
 		{
-			if (fCMState == FCMState.Inactive)
+			if (fCMState == FCMState.NonMember)
 			{
 				Build();
 			}

@@ -6,8 +6,6 @@ using Runaway.Extensions;
 
 using CatCafe.Behaviours;
 using CatCafe.Managers;
-using CatCafe.Managers.Gamification.InGameEvent;
-using CatCafe.DependencyInjection;
 
 namespace CatCafe.UI {
     /// <summary>

@@ -11,8 +11,6 @@ namespace CatCafe.UI
     using DG.Tweening;
     using UnityEngine;
     using UnityEngine.UI;
-    using RunawayResources;
-    using RunawayExtensions;
     using UnityEngine.U2D;
 
     /// <summary>

@@ -83,7 +83,7 @@ namespace CatCafe.UI
                     // The thank-you dialog appears only for real-money packs, and at the same time
                     // as the purchase animation.
                     _modalDialogueManager.CreateModalDialogueWithTitleAndDescriptionAndDeniability(title, description, false,
-                        ModalDialogueType.Notification, null, string.Empty, modalFreezeDuration: .2f);
+                        ModalDialogueType.Notification, null, string.Empty, animationDuration: .2f);
                 }
             }
             else
@@ -100,7 +100,7 @@ namespace CatCafe.UI
 
                     _audioManager.PlaySFX(ThanksModalSpawnSFX);
                     _modalDialogueManager.CreateModalDialogueWithTitleAndDescriptionAndDeniability(title, description, false,
-                        ModalDialogueType.Notification, null, string.Empty, modalFreezeDuration: .2f);
+                        ModalDialogueType.Notification, null, string.Empty, animationDuration: .2f);
                 }
             }
         }

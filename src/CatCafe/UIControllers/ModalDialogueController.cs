@@ -129,7 +129,7 @@ namespace CatCafe.UIControllers
                 {
                     // Assumes every RatePrompt dialog is a RatePromptDialogBase.
                     var ratePromptDialog = (_currentModalBase as CatCafe.UI.RatePrompt.RatePromptDialogBase);
-                    if (ratePromptDialog.Stage == CatCafe.UI.RatePrompt.RatePromptDialogBase.RatePromptStage.Stage1)
+                    if (ratePromptDialog.Stage == RatePromptDialogStage.Start)
                     {
                         _currentModalPanel = _modalDialogueContainer.RatePromptDialoguePanel;
                     }

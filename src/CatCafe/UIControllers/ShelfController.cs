@@ -5,7 +5,6 @@ using CatCafe.UI;
 using CatCafe.UI.InputBlocking;
 using CatCafe.UI.Shelf;
 using CatCafe.UIControllers;
-using CatCafe.UserManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

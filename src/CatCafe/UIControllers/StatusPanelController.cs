@@ -1,5 +1,4 @@
 using CatCafe.UI;
-using CatCafe.UI.MenuStats;
 
 namespace CatCafe.UIControllers
 {

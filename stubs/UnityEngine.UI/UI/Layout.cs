@@ -36,28 +36,30 @@ namespace UnityEngine.UI
         void LateUpdate()
         {
             List<RectTransform> children = new List<RectTransform>();
-            int key = SettingsKey();
             foreach (Transform child in transform)
             {
                 RectTransform rect = child as RectTransform;
                 if (rect != null && child.gameObject.activeInHierarchy)
                 {
                     children.Add(rect);
-                    key = key * 31 + rect.GetInstanceID();
-                    key = key * 31 + rect.rect.size.GetHashCode();
                 }
             }
-            if (key != m_LayoutKey)
+            if (LayoutKey(children) != m_LayoutKey)
             {
                 Arrange(children, ((RectTransform)transform).rect);
-                key = SettingsKey();
-                foreach (RectTransform rect in children)
-                {
-                    key = key * 31 + rect.GetInstanceID();
-                    key = key * 31 + rect.rect.size.GetHashCode();
-                }
-                m_LayoutKey = key;
+                m_LayoutKey = LayoutKey(children);
             }
+        }
+
+        int LayoutKey(List<RectTransform> children)
+        {
+            int key = SettingsKey();
+            foreach (RectTransform rect in children)
+            {
+                key = key * 31 + rect.GetInstanceID();
+                key = key * 31 + rect.rect.size.GetHashCode();
+            }
+            return key;
         }
 
         /// <summary>Puts a child's top-left corner at (left, top) of this rect's local space.</summary>

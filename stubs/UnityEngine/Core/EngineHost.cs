@@ -221,6 +221,18 @@ namespace UnityEngine
             return method;
         }
 
+        /// <summary>
+        /// Turns a root GameObject into an asset, like a prefab in a Unity project: outside every scene,
+        /// never active itself, copied by Instantiate.
+        /// </summary>
+        public static void MakeAsset(GameObject go)
+        {
+            bool was = go.activeInHierarchy;
+            go._asset = true;
+            _roots.Remove(go);
+            ActivationChanged(go, was);
+        }
+
         internal static void AddRoot(GameObject go)
         {
             _roots.Add(go);

@@ -10,6 +10,7 @@ namespace UnityEngine
         internal readonly List<Component> _components = new List<Component>();
         internal bool _activeSelf = true;
         internal bool _dontDestroyOnLoad;
+        internal bool _asset;
 
         public GameObject() : this("New Game Object")
         {
@@ -66,7 +67,7 @@ namespace UnityEngine
             {
                 for (Transform t = _transform; t != null; t = t._parent)
                 {
-                    if (!t._gameObject._activeSelf)
+                    if (!t._gameObject._activeSelf || t._gameObject._asset)
                     {
                         return false;
                     }

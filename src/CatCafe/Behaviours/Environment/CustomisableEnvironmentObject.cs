@@ -1,7 +1,5 @@
 using CatCafe.Enums;
-using CatCafe.Extensions;
 using CatCafe.Managers;
-using DarkTonic.MasterAudio;
 using UnityEngine;
 using Zenject;
 

@@ -167,7 +167,7 @@ namespace CatCafe.Behaviours.Environment
         /// Hands the current pointer drag to this object so the drag carries on moving the preview
         /// instead of the card.
         /// </summary>
-        public void PickUp(PointerEventData data, CustomScrollRect.FurnitureCard card)
+        public void PickUp(PointerEventData data, UI.CustomScrollRect.FurnitureCard card)
         {
             Vector3 mousePos = Camera.main.ScreenToWorldPoint(data.position);
             transform.position = mousePos;

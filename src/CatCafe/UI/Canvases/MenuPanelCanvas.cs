@@ -1,9 +1,6 @@
 using UnityEngine;
-using CatCafe.Signals;
 using Zenject;
 using DG.Tweening;
-using CatCafe.UI.Base;
-using DG.Tweening.Core.Easing;
 
 
 namespace CatCafe.UI.Canvases

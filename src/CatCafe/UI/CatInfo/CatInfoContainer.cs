@@ -7,7 +7,6 @@ using CatCafe.Enums;
 using CatCafe.Instances;
 using CatCafe.Localization;
 using CatCafe.Managers;
-using CatCafe.UI.ListItems;
 using CatCafe.UI.ToolTip;
 using CatCafe.UIControllers;
 using DG.Tweening;

@@ -6,7 +6,6 @@ using CatCafe.UIControllers;
 using Runaway.Extensions;
 using UnityEngine;
 using DG.Tweening;
-using Runaway.Utils;
 using Zenject;
 
 namespace CatCafe.UI.CatInventory

@@ -140,7 +140,7 @@ namespace CatCafe.UI.CatInventory
             var cats = _catManager.SortCatsForDisplay(_dataManager.CatsDB.Items.ToList());
             foreach (var item in cats) {
                 // Inactive catalogue entries never get a card, whether owned or not.
-                if (item.IsActiveStatus == CatCafe.Enums.IsActive.No) {
+                if (item.IsActiveStatus == CatIsActiveStatus.Disabled) {
                     continue;
                 }
                 

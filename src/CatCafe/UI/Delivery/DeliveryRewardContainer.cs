@@ -12,7 +12,6 @@ using CatCafe.Managers;
 using DG.Tweening;
 using Runaway.Extensions;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using Zenject;
 using ItemType = CatCafe.Enums.ItemType;

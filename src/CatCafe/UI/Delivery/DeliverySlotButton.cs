@@ -3,7 +3,6 @@ using Zenject;
 
 using CatCafe.UI.Delivery;
 using CatCafe.Events;
-using CatCafe.Instances.Player;
 
 namespace CatCafe.UI.Delivery
 {

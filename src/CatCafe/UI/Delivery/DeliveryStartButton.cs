@@ -3,7 +3,6 @@ using Zenject;
 
 using CatCafe.UI.Delivery;
 using CatCafe.Events;
-using CatCafe.Instances.Player;
 using CatCafe.Managers;
 using CatCafe.UI.UIButton;
 using CatCafe.Enums;

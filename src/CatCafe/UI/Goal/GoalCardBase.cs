@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Zenject;
-using Runaway.AssetPipeline;
 
 namespace CatCafe.UI.Goal
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using CatCafe.UIControllers;
-using CatCafe.Extensions;
 using CatCafe.Instances;
 using CatCafe.Localization;
 using DG.Tweening;

@@ -88,7 +88,7 @@ namespace CatCafe.UI.InGameEvent
                 _tappedThisSession = true;
         }
 
-        void OnEventStartedHandler(IGEventData igEventData)
+        void OnEventStartedHandler(Data.IGEventData igEventData)
         {
             gameObject.SetActive(true);
             // Below level 6, or while another menu is open, the button only shows a badge;
@@ -104,7 +104,7 @@ namespace CatCafe.UI.InGameEvent
             }
         }
 
-        void OnEventFinishedHandler(IGEventData igEventData)
+        void OnEventFinishedHandler(Data.IGEventData igEventData)
         {
             gameObject.SetActive(false);
         }

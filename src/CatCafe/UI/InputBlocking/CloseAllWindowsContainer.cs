@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 using DG.Tweening;
 
 using CatCafe.Managers;
-using CatCafe.Scriptable;
 
 namespace CatCafe.UI.InputBlocking {
     /// <summary>

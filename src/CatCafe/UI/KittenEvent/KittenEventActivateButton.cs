@@ -2,8 +2,6 @@ using CatCafe.Enums;
 using CatCafe.Instances;
 using CatCafe.Interfaces;
 using CatCafe.Managers;
-using CatCafe.Saving;
-using CatCafe.Saving.Enums;
 using CatCafe.UI.Effects;
 using DG.Tweening;
 using Runaway.Extensions;

@@ -1,6 +1,5 @@
 using CatCafe.AI;
 using CatCafe.Behaviours;
-using CatCafe.Constants;
 using CatCafe.Managers;
 using Runaway.Extensions;
 using System;

@@ -6,7 +6,6 @@ namespace CatCafe.UI.Minigame
 	using CatCafe.Enums;
 	using CatCafe.Events;
 	using CatCafe.Instances;
-	using CatCafe.LM;
 	using CatCafe.Localization;
 	using CatCafe.Managers;
 	using CatCafe.UI.Effects;
@@ -605,10 +604,10 @@ namespace CatCafe.UI.Minigame
 						// _collectibleOffset.
 						Vector3 pos = cam.transform.position + _collectibleOffset;
 
-						// The first MiscConfigDB row decides the reward currency: JH when
+						// The first MiscConfigDB row decides the reward currency: KittenCurrency when
 						// KittenModeEnabled is 1, HC otherwise.
 						Currency currencyToUse = (Currency)(_dataManager.MiscConfigDB.Items[0].KittenModeEnabled == 1
-							? Currency.JH
+							? Currency.KittenCurrency
 							: Currency.HC);
 
 						CollectibleBehaviour collectible = _collectibleManager.CreateCollectible(currencyToUse,

@@ -10,7 +10,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using CatCafe.UI.Intro;
 
 namespace CatCafe.UI.Minigame
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CatCafe.Enums;
 using CatCafe.Instances;
-using CatCafe.UI.Localization;
 using Firebase.Analytics;
 using Runaway.Extensions;
 using Spine.Unity;

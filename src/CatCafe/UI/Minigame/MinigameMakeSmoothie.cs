@@ -1,8 +1,5 @@
 using CatCafe.Enums;
-using CatCafe.Inputs;
 using CatCafe.Instances;
-using CatCafe.Services;
-using CatCafe.UI.Localization;
 using Firebase.Analytics;
 using Runaway.Extensions;
 using Spine.Unity;

@@ -5,7 +5,6 @@ using CatCafe.Enums;
 using UnityEngine.EventSystems;
 using DG.Tweening;
 using Runaway.Extensions;
-using CatCafe.Utilities;
 
 namespace CatCafe.UI.Minigame
 {

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
-using CatCafe.Utilities;
 using CatCafe.UIControllers;
 using CatCafe.Localization;
 using Runaway.Extensions;

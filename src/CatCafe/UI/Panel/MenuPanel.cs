@@ -3,7 +3,6 @@ using CatCafe.Events;
 using CatCafe.Interfaces;
 using CatCafe.Managers;
 using CatCafe.Instances;
-using CatCafe.UI.Test;
 using DG.Tweening;
 using Runaway.Extensions;
 using System.Linq;

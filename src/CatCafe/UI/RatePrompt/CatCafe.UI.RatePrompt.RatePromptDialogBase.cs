@@ -20,7 +20,7 @@ namespace CatCafe.UI.RatePrompt
 
         private void SetFieldsForStage(RatePromptDialogStage stage)
         {
-            if (stage == RatePromptDialogStage.Initial)
+            if (stage == RatePromptDialogStage.Start)
             {
                 Title = "RATE_PROMPT_INITIAL_TITLE";
                 Description = "RATE_PROMPT_INITIAL_BODY";
@@ -35,7 +35,7 @@ namespace CatCafe.UI.RatePrompt
             }
             else
             {
-                // Any stage other than Initial or Like gets the dislike texts.
+                // Any stage other than Start or Like gets the dislike texts.
                 Title = "RATE_PROMPT_DISLIKE_TITLE";
                 Description = "RATE_PROMPT_DISLIKE_BODY";
                 Description2 = string.Empty;

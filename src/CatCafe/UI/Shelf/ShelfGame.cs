@@ -8,7 +8,6 @@ using CatCafe.Managers;
 using CatCafe.Data;
 using CatCafe.Instances;
 using CatCafe.UIControllers;
-using CatCafe.Managers.MetaProgression;
 
 using System;
 using System.Linq;

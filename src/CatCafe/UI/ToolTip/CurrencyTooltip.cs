@@ -11,7 +11,6 @@ using CatCafe.Data;
 using CatCafe.Enums;
 using CatCafe.Localization;
 using CatCafe.Managers;
-using CatCafe.Scriptable;
 
 
 namespace CatCafe.UI.ToolTip {

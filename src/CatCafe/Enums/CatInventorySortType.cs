@@ -1,0 +1,8 @@
+namespace CatCafe.Enums {
+	public enum CatInventorySortType {
+		Number,
+		Level,
+		Discovered,
+		Trait
+	}
+}

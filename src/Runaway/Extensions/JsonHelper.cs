@@ -1,0 +1,30 @@
+using System;
+using UnityEngine;
+
+namespace Runaway.Extensions
+{
+    /// <summary>
+    /// Reads and writes a table as a JSON object holding its rows in an "Items" array, e.g.
+    /// {"Items":[{"ID":"1"},{"ID":"2"}]}, with JsonUtility's rules for the row type.
+    /// </summary>
+    public static class JsonHelper
+    {
+        public static T[] FromJson<T>(string json)
+        {
+            return JsonUtility.FromJson<Wrapper<T>>(json).Items;
+        }
+
+        public static string ToJson<T>(T[] items)
+        {
+            Wrapper<T> wrapper = new Wrapper<T>();
+            wrapper.Items = items;
+            return JsonUtility.ToJson(wrapper);
+        }
+
+        [Serializable]
+        private class Wrapper<T>
+        {
+            public T[] Items;
+        }
+    }
+}
