@@ -228,7 +228,7 @@ namespace CatCafe.Managers
         {
             var cats = _dataManager.CatsDB.Items;
 
-            for (int i = 0; i < cats.Length; i++)
+            for (int i = 0; i < cats.Count; i++)
             {
                 var catInfo = cats[i];
                 if (catInfo.IsActiveStatus != CatIsActiveStatus.Active)

@@ -1,10 +1,9 @@
-// Stand-in for CI.HttpClient.Core's HttpBase: runs an HttpWebRequest on a worker thread and
+// Stand-in for CI.HttpClient.Core's HttpBase: runs an HttpWebRequest in the engine's background and
 // hands the response to the dispatcher.
 using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 
 namespace CI.HttpClient.Core
 {
@@ -34,13 +33,13 @@ namespace CI.HttpClient.Core
 
         protected void HandleStringResponseRead(Action<HttpResponseMessage<string>> responseCallback)
         {
-            Task.Run(() => Raise(responseCallback, Send(bytes => Encoding.UTF8.GetString(bytes), 8192)));
+            UnityEngine.EngineHost.RunInBackground(() => Raise(responseCallback, Send(bytes => Encoding.UTF8.GetString(bytes), 8192)));
         }
 
         // The whole body is read (blockSize bytes at a time) before the callback runs.
         protected void HandleByteArrayResponseRead(Action<HttpResponseMessage<byte[]>> responseCallback, HttpCompletionOption completionOption, int blockSize)
         {
-            Task.Run(() => Raise(responseCallback, Send(bytes => bytes, blockSize)));
+            UnityEngine.EngineHost.RunInBackground(() => Raise(responseCallback, Send(bytes => bytes, blockSize)));
         }
 
         protected void RaiseErrorResponse<T>(Action<HttpResponseMessage<T>> action, Exception exception)

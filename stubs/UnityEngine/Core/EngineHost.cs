@@ -31,6 +31,7 @@ namespace UnityEngine
         static readonly ConcurrentQueue<Action> _posted = new ConcurrentQueue<Action>();
         static readonly Dictionary<string, SceneEntry> _scenes = new Dictionary<string, SceneEntry>();
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+        static int _inBackground;
         static List<MonoBehaviour> _deferred;
         static SceneEntry _pendingScene;
         static AsyncOperation _pendingOperation;
@@ -78,6 +79,26 @@ namespace UnityEngine
             _posted.Enqueue(action);
         }
 
+        /// <summary>
+        /// Runs blocking work (a network request) on a worker thread. The next frame waits for it, so a
+        /// reply that it posts arrives on the following frame however fast frames run.
+        /// </summary>
+        public static void RunInBackground(Action work)
+        {
+            Interlocked.Increment(ref _inBackground);
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                try
+                {
+                    work();
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref _inBackground);
+                }
+            });
+        }
+
         internal static AsyncOperation RequestScene(string name, int buildIndex)
         {
             SceneEntry entry = name != null
@@ -104,6 +125,11 @@ namespace UnityEngine
         /// <summary>Runs one frame: posted actions, Start, Update, coroutines, LateUpdate, end of frame, destruction, scene load.</summary>
         public static void Frame()
         {
+            DateTime giveUp = DateTime.UtcNow.AddSeconds(30);
+            while (Volatile.Read(ref _inBackground) > 0 && DateTime.UtcNow < giveUp)
+            {
+                Thread.Sleep(1);
+            }
             Time.Advance(FrameStep);
             Input.BeginFrame();
             Action action;

@@ -225,6 +225,11 @@ namespace UnityEngine
             return _parent != null ? _parent.TransformPoint(local) : local;
         }
 
+        public Vector3 TransformPoint(float x, float y, float z)
+        {
+            return TransformPoint(new Vector3(x, y, z));
+        }
+
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 local = _parent != null ? _parent.InverseTransformPoint(point) : point;
@@ -240,6 +245,14 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers)
         {
             _localRotation = _localRotation * Quaternion.Euler(eulers);
+        }
+
+        /// <summary>Turns by angle degrees about a local axis.</summary>
+        public void Rotate(Vector3 axis, float angle)
+        {
+            Vector3 n = axis / axis.magnitude;
+            float half = angle * Mathf.Deg2Rad * 0.5f, sin = (float)System.Math.Sin(half);
+            _localRotation = _localRotation * new Quaternion(n.x * sin, n.y * sin, n.z * sin, (float)System.Math.Cos(half));
         }
 
         public void Rotate(float x, float y, float z)
