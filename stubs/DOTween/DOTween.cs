@@ -41,14 +41,19 @@ namespace DG.Tweening
         {
             get
             {
-                if (_runner == null)
-                {
-                    GameObject go = new GameObject("[DOTween]");
-                    UnityEngine.Object.DontDestroyOnLoad(go);
-                    _runner = go.AddComponent<DOTweenComponent>();
-                    _tweens.Clear();
-                }
+                EnsureRunner();
                 return _runner;
+            }
+        }
+
+        static void EnsureRunner()
+        {
+            if (_runner == null)
+            {
+                GameObject go = new GameObject("[DOTween]");
+                UnityEngine.Object.DontDestroyOnLoad(go);
+                _runner = go.AddComponent<DOTweenComponent>();
+                _tweens.Clear();
             }
         }
 
@@ -83,7 +88,7 @@ namespace DG.Tweening
             int killed = 0;
             foreach (Tween t in _tweens.ToArray())
             {
-                if (t.active && t.sequenceParent == null && Equals(t.target, targetOrId))
+                if (t.active && t.sequenceParent == null && ReferenceEquals(t.target, targetOrId))
                 {
                     t.Kill(complete);
                     killed++;
@@ -101,10 +106,8 @@ namespace DG.Tweening
 
         static void Add(Tween t)
         {
-            if (Runner != null)
-            {
-                _tweens.Add(t);
-            }
+            EnsureRunner();
+            _tweens.Add(t);
         }
 
         /// <summary>A tween placed in a sequence is played by the sequence from then on.</summary>

@@ -180,9 +180,15 @@ namespace GameServer
 
             if (path.StartsWith("/dlc/"))
             {
-                // DLC files (the manifest first) are AES-encrypted by the game's own key, which
-                // this server does not have: no DLC is served, so the client keeps its own data.
-                Reply(context, 404, new JObject { ["errors"] = new JArray(0) });
+                // The DLC manifest lists no files, so the client keeps the data it ships with.
+                if (path.EndsWith("/_manifest.json"))
+                {
+                    ReplyText(context, 200, DlcFile(new JObject { ["Items"] = new JArray() }.ToString(Formatting.None)));
+                }
+                else
+                {
+                    Reply(context, 404, new JObject { ["errors"] = new JArray(0) });
+                }
                 return;
             }
             int api = path.IndexOf("/api/", StringComparison.Ordinal);
@@ -599,9 +605,30 @@ namespace GameServer
             return (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         }
 
+        /// <summary>
+        /// A DLC file in the form the client's DataManager reads: a quote, a 16-character IV, a quote, then the
+        /// Base64 of the JSON encrypted with AES-CFB128 (PKCS7) under the client build's placeholder key.
+        /// </summary>
+        static string DlcFile(string json)
+        {
+            string iv = Guid.NewGuid().ToString("N").Substring(0, 16);
+            using (var aes = System.Security.Cryptography.Aes.Create())
+            {
+                aes.Key = Encoding.UTF8.GetBytes("YOUR_16_BYTE_KEY");
+                byte[] plain = Encoding.UTF8.GetBytes(json);
+                byte[] cipher = aes.EncryptCfb(plain, Encoding.UTF8.GetBytes(iv), System.Security.Cryptography.PaddingMode.PKCS7, 128);
+                return "\"" + iv + "\"" + Convert.ToBase64String(cipher);
+            }
+        }
+
         static void Reply(HttpListenerContext context, int status, JObject body)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
+            ReplyText(context, status, body.ToString(Formatting.None));
+        }
+
+        static void ReplyText(HttpListenerContext context, int status, string text)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json; charset=utf-8";
             context.Response.ContentLength64 = bytes.Length;

@@ -74,6 +74,8 @@ namespace Spine
 
         readonly AnimationStateData _data;
         readonly List<TrackEntry> _tracks = new List<TrackEntry>();
+        readonly List<KeyValuePair<TrackEntry, bool>> _events = new List<KeyValuePair<TrackEntry, bool>>();
+        bool _draining;
 
         public AnimationState(AnimationStateData data)
         {
@@ -106,7 +108,8 @@ namespace Spine
             if (current != null)
             {
                 current.next = null;
-                FireEnd(current);
+                _events.Add(new KeyValuePair<TrackEntry, bool>(current, false));
+                Drain();
             }
             return entry;
         }
@@ -171,6 +174,7 @@ namespace Spine
                 }
                 Advance(i, current, step);
             }
+            Drain();
         }
 
         void Advance(int trackIndex, TrackEntry entry, float step)
@@ -186,25 +190,17 @@ namespace Spine
                 if (complete)
                 {
                     entry.completeFired = true;
-                    entry.OnComplete();
-                    if (Complete != null)
-                    {
-                        Complete(entry);
-                    }
+                    _events.Add(new KeyValuePair<TrackEntry, bool>(entry, true));
                 }
                 TrackEntry next = entry.next;
-                if (GetCurrent(trackIndex) != entry || next == null || entry.TrackTime < next.delay)
+                if (next == null || entry.TrackTime < next.delay)
                 {
                     return;
                 }
                 step = entry.TrackTime - next.delay;
                 next.delay = 0f;
                 SetCurrent(trackIndex, next);
-                FireEnd(entry);
-                if (GetCurrent(trackIndex) != next)
-                {
-                    return;
-                }
+                _events.Add(new KeyValuePair<TrackEntry, bool>(entry, false));
                 entry = next;
             }
         }
@@ -218,12 +214,44 @@ namespace Spine
             _tracks[trackIndex] = entry;
         }
 
-        void FireEnd(TrackEntry entry)
+        /// <summary>
+        /// Fires the queued Complete/End events in order, each to the entry's listeners and then the state's, as Spine
+        /// does after an update; events that listeners cause (by setting animations) are fired after them.
+        /// </summary>
+        void Drain()
         {
-            entry.OnEnd();
-            if (End != null)
+            if (_draining)
             {
-                End(entry);
+                return;
+            }
+            _draining = true;
+            try
+            {
+                for (int i = 0; i < _events.Count; i++)
+                {
+                    TrackEntry entry = _events[i].Key;
+                    if (_events[i].Value)
+                    {
+                        entry.OnComplete();
+                        if (Complete != null)
+                        {
+                            Complete(entry);
+                        }
+                    }
+                    else
+                    {
+                        entry.OnEnd();
+                        if (End != null)
+                        {
+                            End(entry);
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                _events.Clear();
+                _draining = false;
             }
         }
     }

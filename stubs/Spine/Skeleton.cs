@@ -205,6 +205,18 @@ namespace Spine
             get { return _bones; }
         }
 
+        /// <summary>Horizontal scale (-1 mirrors the skeleton); held only.</summary>
+        public float ScaleX { get; set; } = 1f;
+
+        // The tint colour; held only.
+        public float R { get; set; } = 1f;
+
+        public float G { get; set; } = 1f;
+
+        public float B { get; set; } = 1f;
+
+        public float A { get; set; } = 1f;
+
         public void SetSkin(string skinName)
         {
             SetSkin(_data.FindSkin(skinName));

@@ -117,6 +117,13 @@ namespace CatCafe.Animators {
 			}
 		}
 		
+		/// <summary>
+		/// Hook for furniture whose cat takes up extra cells; the cat's own agent already reserves
+		/// the spot it walked to, so the base reserves nothing more.
+		/// </summary>
+		protected virtual void ReserveCellsForCat() {
+		}
+
 		public int CalculateSortingOrderFromCoordinate(Vector2 position)
 		{
 			// Y is weighted ten times x so depth comes mainly from the vertical position;

@@ -115,7 +115,7 @@ namespace CatCafe.Behaviours
 			// of (3, 2) it starts at (-7, 2).
 			Vector2 startLocation = KittenBoxTargetLocation + SlideOffset;
 			transform.position = startLocation;
-			BeginMoveToPoint(KittenBoxTargetLocation, MovementType.Run, allowCancel:true, resetNavStep:1);
+			BeginMoveToPoint(KittenBoxTargetLocation, MovementType.Run, forceMove:true, moveSpeedModifier:1);
 		}
 
 		public void PlayStartKittenEventSequence()
@@ -149,7 +149,7 @@ namespace CatCafe.Behaviours
 			((KittenBoxAI)AI).PlayCloseBoxAnimation();
 			// Exits by the same offset it entered with: 10 units left of where it now stands.
 			Vector2 endLocation = (Vector2)transform.position + SlideOffset;
-			BeginMoveToPoint(endLocation, MovementType.Run, allowCancel:true, resetNavStep:1);
+			BeginMoveToPoint(endLocation, MovementType.Run, forceMove:true, moveSpeedModifier:1);
 		}
 
 		public void DestroySelf()

@@ -146,7 +146,7 @@ namespace CatCafe.Managers
 		private void ActivateMinigame()
 		{
 			IsMinigameActive = true;
-			_inputBlockerManager.CreateBlockingLayer(BlockerLayer.HUDandWorld, blockInput: true);
+			_inputBlockerManager.CreateBlockingLayer(BlockerLayer.HUDandWorld, blocksInput: true);
 		}
 
 		public void CreateMinigame(CustomerInstance customerInstance, MinigameType type)

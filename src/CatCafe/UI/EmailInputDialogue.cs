@@ -124,7 +124,7 @@ namespace CatCafe.UI {
 				errorDescription,
 				false,
 				CatCafe.Enums.ModalDialogueType.Notification, (bool accetped) => {
-				}, dismissDelay: 0.2f);
+				}, animationDuration: 0.2f);
 		}
 
 		private void OnEmailRegisterSuccessHandler() {
@@ -146,7 +146,7 @@ namespace CatCafe.UI {
                     // The currency is granted only when the notice is dismissed, not when
                     // registration succeeds.
                     _inventoryManager.ModifyCurrency(Currency.HC, 10);
-				}, dismissDelay: 0.2f);
+				}, animationDuration: 0.2f);
 		}
 
         #endregion

@@ -163,29 +163,29 @@ namespace UnityEngine
             {
                 return false;
             }
-            if (_waitingOn == null)
-            {
-                return Time.frameCount > _frameYielded;
-            }
             if (_waitingOn is WaitForEndOfFrame)
             {
                 return endOfFrame;
-            }
-            if (_waitingOn is WaitForSeconds)
-            {
-                return Time.time >= _resumeAt;
             }
             Coroutine other = _waitingOn as Coroutine;
             if (other != null)
             {
                 return other._done;
             }
+            if (Time.frameCount == _frameYielded)
+            {
+                return false;
+            }
+            if (_waitingOn is WaitForSeconds)
+            {
+                return Time.time >= _resumeAt;
+            }
             AsyncOperation op = _waitingOn as AsyncOperation;
             if (op != null)
             {
                 return op.isDone;
             }
-            return Time.frameCount > _frameYielded;
+            return true;
         }
 
         /// <summary>Runs the coroutine until its next yield.</summary>

@@ -173,17 +173,29 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Resumes the coroutines whose wait is over, each at most once; one that waits on another coroutine
+        /// resumes in the same frame that the other ends, as in Unity.
+        /// </summary>
         static void StepCoroutines(bool endOfFrame)
         {
-            foreach (Coroutine c in _coroutines.ToArray())
+            HashSet<Coroutine> stepped = new HashSet<Coroutine>();
+            bool again = true;
+            while (again)
             {
-                if (c._done || c._owner._destroyed)
+                again = false;
+                foreach (Coroutine c in _coroutines.ToArray())
                 {
-                    continue;
-                }
-                if (endOfFrame ? c.WaitsForEndOfFrame : (!c.WaitsForEndOfFrame && c.Ready(false)))
-                {
-                    c.Step();
+                    if (c._done || c._owner._destroyed || stepped.Contains(c))
+                    {
+                        continue;
+                    }
+                    if (endOfFrame ? c.WaitsForEndOfFrame : (!c.WaitsForEndOfFrame && c.Ready(false)))
+                    {
+                        stepped.Add(c);
+                        c.Step();
+                        again = true;
+                    }
                 }
             }
             _coroutines.RemoveAll(c => c._done || c._owner._destroyed);

@@ -441,8 +441,8 @@ namespace CatCafe.UI.CatInfo
                 _heartMeter.SetupHeartMeterWithCatInstance(catInstance);
                 
                 _xpRewardForLevelUp.text = $"+{_catManager.GetXPRewardForUpgradeForRarityToLevel(catData.Rarity, (_catInstance.Level + 1)).ToString()}";
-                int a = _catManager.GetMaxHeartsEarnedForCatLevelAndRarity(_catInstance.Level + 1, catData.Rarity);
-                int b = _catManager.GetMaxHeartsEarnedForCatLevelAndRarity(catInstance.Level, catData.Rarity);
+                long a = _catManager.GetMaxHeartsEarnedForCatLevelAndRarity(_catInstance.Level + 1, catData.Rarity);
+                long b = _catManager.GetMaxHeartsEarnedForCatLevelAndRarity(catInstance.Level, catData.Rarity);
                 _heartIncreaseForLevelUp.text = (a - b).ToString();
             }
             

@@ -265,7 +265,7 @@ namespace CatCafe.UI.Delivery
                 // throw KeyNotFoundException.
                 string description = _localizationManager.GetString(VIDEO_ERROR_DESCRIPTIONS_LOCALISATION_KEYS[e.Result]);
                 
-                _modalDialogueManager.CreateAlertDialogue(title, description);
+                _modalDialogueManager.CreateAlertDialogue(title, description, null);
             }
         }
 
@@ -710,7 +710,7 @@ namespace CatCafe.UI.Delivery
                     if (applicableList.Count > i)
                     {
                         CatInstance cat = applicableList[i];
-                        string catTag = cat.Data.ResourceTag;
+                        string catTag = (cat.Data as CatItemData).ResourceTag;
                         _resourceManager.GetCatPortraitIntoImage(catTag, _applicableCatsImages[i]);
                     }
                 }

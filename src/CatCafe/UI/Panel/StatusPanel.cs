@@ -554,7 +554,7 @@ namespace CatCafe.UI.Panel
                 yield return 0;
             }
 
-            _modalDialogueManager.CreateLevelUpDialogue(titleString, descriptionString, reward1.itemSprite, rewardDescriptions[0], reward2.itemSprite, rewardDescriptions[1], reward3.itemSprite, rewardDescriptions[2], ModalDialogueType.LevelUp);
+            _modalDialogueManager.CreateLevelUpDialogue(titleString, descriptionString, reward1.itemSprite, rewardDescriptions[0], reward2.itemSprite, rewardDescriptions[1], reward3.itemSprite, rewardDescriptions[2], ModalDialogueType.LevelUp, null);
 
         }
 
