@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's web requests (WWW and UnityEngine.Networking.UnityWebRequest) on System.Net.Http, run in the background.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -95,7 +96,7 @@ namespace UnityEngine.Networking
         public const string kHttpVerbPOST = "POST";
 
         private readonly Uri _uri;
-        private readonly HttpRequestMessage _message = new HttpRequestMessage();
+        private readonly List<KeyValuePair<string, string>> _headers = new List<KeyValuePair<string, string>>();
 
         public UnityWebRequest(Uri uri)
         {
@@ -129,19 +130,26 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value)
         {
-            _message.Headers.TryAddWithoutValidation(name, value);
+            _headers.Add(new KeyValuePair<string, string>(name, value));
         }
 
         // Runs the request in the background; the results and isDone arrive on the main thread.
         public AsyncOperation SendWebRequest()
         {
             AsyncOperation op = new AsyncOperation();
-            _message.Method = new HttpMethod(method);
-            _message.RequestUri = _uri;
+            HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), _uri);
             if (uploadHandler != null)
             {
-                _message.Content = new ByteArrayContent(uploadHandler.data);
-                _message.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType ?? "application/octet-stream");
+                message.Content = new ByteArrayContent(uploadHandler.data);
+                message.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType ?? "application/octet-stream");
+            }
+            foreach (KeyValuePair<string, string> header in _headers)
+            {
+                if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value) && message.Content != null)
+                {
+                    message.Content.Headers.Remove(header.Key);
+                    message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                }
             }
             Task.Run(async () =>
             {
@@ -150,7 +158,7 @@ namespace UnityEngine.Networking
                 string failure = null;
                 try
                 {
-                    using (HttpResponseMessage response = await WWW.Http.SendAsync(_message))
+                    using (HttpResponseMessage response = await WWW.Http.SendAsync(message))
                     {
                         code = (long)response.StatusCode;
                         body = await response.Content.ReadAsByteArrayAsync();

@@ -138,8 +138,17 @@ namespace UnityEngine
 
     public class TextMesh : Component
     {
+        private Font _font;
+
         public string text { get; set; } = "";
-        public Font font { get; set; }
+
+        // Arial until another font is set, as for a text mesh made in the editor.
+        public Font font
+        {
+            get { return _font ?? (_font = Resources.GetBuiltinResource<Font>("Arial.ttf")); }
+            set { _font = value; }
+        }
+
         public Color color { get; set; } = Color.white;
         public int fontSize { get; set; }
         public FontStyle fontStyle { get; set; }
