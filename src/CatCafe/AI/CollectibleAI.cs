@@ -10,6 +10,7 @@ using CatCafe.Instances;
 using CatCafe.Interfaces;
 using CatCafe.Managers;
 using CatCafe.UI.Canvases;
+using CatCafe.UI.Delivery;
 using DG.Tweening;
 using Firebase.Analytics;
 using UnityEngine;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using CatCafe.Enums;
+using CatCafe.Managers;
 using Runaway.Extensions;
 using UnityEngine;
 
@@ -13,7 +14,7 @@ namespace CatCafe.Navigation
     /// </summary>
     public class NavigationGrid : MonoBehaviour
     {
-        public float CellSize = 0.5f;
+        public float CellSize = NavigationManager.PathfinderSize;
         public Vector2 GridWorldSize = new Vector2(24f, 12f);
         public HeuristicMethod HeuristicMethod = HeuristicMethod.Diagonal;
 

@@ -74,7 +74,8 @@ namespace CatCafe.UI.ModalDialogue
                 bool hasText = bio.VIPDescriptions != null && i < bio.VIPDescriptions.Length;
                 SetText(_paragraphs[i], hasText ? bio.VIPDescriptions[i] : string.Empty);
                 _paragraphs[i].gameObject.SetActive(hasText && i < revealed);
-                _paragraphs[i].DOFade(1f, 0f);
+                _paragraphs[i].DOKill();
+                _paragraphs[i].SetAlpha(1f);
             }
         }
 
@@ -95,7 +96,7 @@ namespace CatCafe.UI.ModalDialogue
                 if (!paragraph.gameObject.activeSelf && !string.IsNullOrEmpty(paragraph.text))
                 {
                     paragraph.gameObject.SetActive(true);
-                    paragraph.DOFade(0f, 0f);
+                    paragraph.SetAlpha(0f);
                     paragraph.DOFade(1f, ParagraphFadeDuration);
                 }
             }
