@@ -176,7 +176,7 @@ namespace CatCafe.UI.CustomScrollRect
         public void AnimateScrollViewIn()
         {
             RectTransform.DOKill();
-            AnchoredPosition = _onScreenPosition + Vector2.down * RectTransform.rect.height;
+            AnchoredPosition = OffScreenPosition();
             RectTransform.DOAnchorPos(_onScreenPosition, AnimationDuration).SetEase(Ease.OutQuad).OnComplete(FinishedAnimatingIn);
         }
 
@@ -186,8 +186,13 @@ namespace CatCafe.UI.CustomScrollRect
         public void AnimateScrollViewOut(UIMenuController controller)
         {
             RectTransform.DOKill();
-            RectTransform.DOAnchorPos(_onScreenPosition + Vector2.down * RectTransform.rect.height, AnimationDuration)
+            RectTransform.DOAnchorPos(OffScreenPosition(), AnimationDuration)
                 .SetEase(Ease.InQuad).OnComplete(controller.Hide);
+        }
+
+        private Vector2 OffScreenPosition()
+        {
+            return _onScreenPosition - new Vector2(0f, RectTransform.rect.height);
         }
 
         public virtual void FinishedAnimatingIn()

@@ -27,7 +27,7 @@ namespace CatCafe.UI.Effects
         }
 
         /// <summary>
-        /// Eases the fill from start to end over duration seconds; runs in the caller's coroutine.
+        /// Runs the fill evenly from start to end over duration seconds; runs in the caller's coroutine.
         /// </summary>
         public IEnumerator AnimateProgressBarOverTime(float start, float end, float duration)
         {
@@ -39,7 +39,7 @@ namespace CatCafe.UI.Effects
                 {
                     yield break;
                 }
-                StaticBar.fillAmount = Mathf.Clamp01(Mathf.Lerp(start, end, Mathf.SmoothStep(0f, 1f, time / duration)));
+                StaticBar.fillAmount = Mathf.Clamp01(Mathf.Lerp(start, end, time / duration));
                 time += Time.deltaTime;
                 yield return null;
             }
