@@ -1,11 +1,181 @@
-// The start: plays the engine's part (see README).
+// The start: plays the engine's part. Chooses the save folder, starts the backend stand-in, registers the
+// scene builders, loads "LoginScene" and runs frames, reading commands (see README).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
 namespace Host
 {
     public static class Program
     {
+        static GameServer.Server _server;
+
         public static int Main(string[] args)
         {
+            TextReader commands = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+            Start();
+            try
+            {
+                string line;
+                while (!EngineHost.QuitRequested && (line = commands.ReadLine()) != null)
+                {
+                    Run(line, Console.Out);
+                }
+                while (!EngineHost.QuitRequested)
+                {
+                    EngineHost.Frame();
+                }
+            }
+            finally
+            {
+                Stop();
+            }
             return 0;
+        }
+
+        /// <summary>Sets up the engine, the backend and the scenes, and loads the first scene.</summary>
+        public static void Start()
+        {
+            EngineHost.Reset();
+            EngineHost.PersistentDataPath = Path.GetFullPath(Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? "save");
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+            {
+                _server = new GameServer.Server();
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", _server.Start().TrimEnd('/'));
+            }
+            Scenes.Register();
+            EngineHost.LoadSceneNow(Scenes.LoginScene);
+        }
+
+        /// <summary>Stops the backend stand-in if this start began it.</summary>
+        public static void Stop()
+        {
+            if (_server != null)
+            {
+                _server.Stop();
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+                _server = null;
+            }
+        }
+
+        /// <summary>Runs one command: frames N, seconds S, tap PATH, key NAME, dump [PATH], quit.</summary>
+        public static void Run(string line, TextWriter output)
+        {
+            string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#"))
+            {
+                return;
+            }
+            string argument = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0])
+            {
+                case "frames":
+                    Frames(int.Parse(argument));
+                    break;
+                case "seconds":
+                    Frames((int)Math.Ceiling(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture) / EngineHost.FrameStep));
+                    break;
+                case "tap":
+                    Tap(argument, output);
+                    break;
+                case "key":
+                    KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), argument, true);
+                    Input.Queue(key, true);
+                    Input.Queue(key, false);
+                    break;
+                case "dump":
+                    output.Write(Dump(argument));
+                    break;
+                case "quit":
+                    Application.Quit();
+                    break;
+                default:
+                    output.WriteLine("unknown command: " + line);
+                    break;
+            }
+        }
+
+        static void Frames(int count)
+        {
+            for (int i = 0; i < count && !EngineHost.QuitRequested; i++)
+            {
+                EngineHost.Frame();
+            }
+        }
+
+        /// <summary>Pointer down, up and click on the object at the path, as a finger would give them.</summary>
+        public static bool Tap(string path, TextWriter output)
+        {
+            GameObject target = EngineHost.FindPath(path);
+            if (target == null || !target.activeInHierarchy)
+            {
+                output.WriteLine("tap: no active object at " + path);
+                return false;
+            }
+            Vector3 screen = target.transform is RectTransform || Camera.main == null
+                ? target.transform.position
+                : Camera.main.WorldToScreenPoint(target.transform.position);
+            Input.mousePosition = screen;
+            Input.Queue(KeyCode.Mouse0, true);
+            Input.Queue(KeyCode.Mouse0, false);
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = screen };
+            data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
+            return true;
+        }
+
+        /// <summary>The active hierarchy below a path (or every root), one object a line, with each Text's string.</summary>
+        public static string Dump(string path)
+        {
+            StringBuilder text = new StringBuilder();
+            List<GameObject> roots = new List<GameObject>();
+            if (path.Length > 0)
+            {
+                GameObject found = EngineHost.FindPath(path);
+                if (found != null)
+                {
+                    roots.Add(found);
+                }
+            }
+            else
+            {
+                foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>())
+                {
+                    if (root.transform.parent == null)
+                    {
+                        roots.Add(root);
+                    }
+                }
+            }
+            foreach (GameObject root in roots)
+            {
+                Dump(root.transform, 0, text);
+            }
+            return text.ToString();
+        }
+
+        static void Dump(Transform t, int depth, StringBuilder text)
+        {
+            if (!t.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+            text.Append(' ', depth * 2).Append(t.name);
+            Text label = t.GetComponent<Text>();
+            if (label != null && !string.IsNullOrEmpty(label.text))
+            {
+                text.Append("  \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+            }
+            text.AppendLine();
+            foreach (Transform child in t)
+            {
+                Dump(child, depth + 1, text);
+            }
         }
     }
 }

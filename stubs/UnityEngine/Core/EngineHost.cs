@@ -122,7 +122,7 @@ namespace UnityEngine
             LoadPendingScene();
         }
 
-        /// <summary>Runs one frame: posted actions, Start, Update, coroutines, LateUpdate, end of frame, destruction, scene load.</summary>
+        /// <summary>Runs one frame: posted actions, Start, trigger messages, Update, coroutines, LateUpdate, end of frame, destruction, scene load.</summary>
         public static void Frame()
         {
             DateTime giveUp = DateTime.UtcNow.AddSeconds(30);
@@ -150,6 +150,7 @@ namespace UnityEngine
                     }
                 }
             }
+            Physics2D.StepTriggers();
             SendToStarted("Update");
             StepCoroutines(false);
             SendToStarted("LateUpdate");

@@ -101,7 +101,7 @@ namespace CatCafe.UI.CustomScrollRect
             for (int i = 0; i < ContentHolder.childCount; i++)
             {
                 RectTransform card = ContentHolder.GetChild(i) as RectTransform;
-                if (!_builtCards.Contains(card))
+                if (card != null && !_builtCards.Contains(card))
                 {
                     _cardRectTransformList.Add(card);
                 }

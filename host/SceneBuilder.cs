@@ -1,0 +1,151 @@
+// The start's scene building: GameObjects made in code from short specs, in place of Unity's scene files.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// Builds hierarchies from specs, one object a line: "Path/Of/Child: Type Type". Intermediate objects are
+    /// made as needed; a type is named by its short name, or its full name where the short one is shared.
+    /// </summary>
+    public static class SceneBuilder
+    {
+        static Dictionary<string, Type> _types;
+
+        public static Type TypeNamed(string name)
+        {
+            if (_types == null)
+            {
+                _types = new Dictionary<string, Type>();
+                HashSet<string> shared = new HashSet<string>();
+                foreach (Type t in typeof(SceneBuilder).Assembly.GetTypes().Where(t => typeof(Component).IsAssignableFrom(t)))
+                {
+                    _types[t.FullName.Replace('+', '.')] = t;
+                    if (_types.ContainsKey(t.Name) || shared.Contains(t.Name))
+                    {
+                        shared.Add(t.Name);
+                        _types.Remove(t.Name);
+                    }
+                    else
+                    {
+                        _types[t.Name] = t;
+                    }
+                }
+            }
+            Type type;
+            if (!_types.TryGetValue(name, out type))
+            {
+                throw new ArgumentException("No single component type named " + name);
+            }
+            return type;
+        }
+
+        /// <summary>A new GameObject under parent (or a root) carrying the components, RectTransform first if asked.</summary>
+        public static GameObject Object(Transform parent, string name, params Type[] components)
+        {
+            GameObject go = parent is RectTransform || IsUI(components) ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            foreach (Type type in components)
+            {
+                if (type != typeof(RectTransform) && go.GetComponent(type) == null)
+                {
+                    go.AddComponent(type);
+                }
+            }
+            return go;
+        }
+
+        static bool IsUI(Type[] components)
+        {
+            return components.Any(c => c == typeof(RectTransform) || c.GetCustomAttributes(typeof(RequireComponent), true)
+                .Cast<RequireComponent>().Any(r => r.m_Type0 == typeof(RectTransform)));
+        }
+
+        /// <summary>An asset GameObject, like a prefab in a Unity project: never active itself, copied by Instantiate.</summary>
+        public static GameObject Prefab(string name, params Type[] components)
+        {
+            GameObject go = IsUI(components) ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            go.SetActive(false);
+            EngineHost.MakeAsset(go);
+            go.SetActive(true);
+            foreach (Type type in components)
+            {
+                if (go.GetComponent(type) == null)
+                {
+                    go.AddComponent(type);
+                }
+            }
+            return go;
+        }
+
+        public static T Object<T>(Transform parent, string name, params Type[] more) where T : Component
+        {
+            return Object(parent, name, new[] { typeof(T) }.Concat(more).ToArray()).GetComponent<T>();
+        }
+
+        /// <summary>Finds or makes the object at a path below root.</summary>
+        public static GameObject Path(Transform root, string path)
+        {
+            Transform current = root;
+            foreach (string part in path.Split('/'))
+            {
+                Transform next = current.Find(part);
+                current = next != null ? next : Object(current, part).transform;
+            }
+            return current.gameObject;
+        }
+
+        /// <summary>Adds the objects and components of a spec below root.</summary>
+        public static void Children(Transform root, string spec)
+        {
+            foreach (string raw in spec.Split('\n'))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                string[] parts = line.Split(new[] { ':' }, 2);
+                GameObject go = Path(root, parts[0].Trim());
+                string types = parts.Length > 1 ? parts[1] : "";
+                foreach (string typeName in types.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    Type type = TypeNamed(typeName);
+                    if (go.GetComponent(type) == null)
+                    {
+                        go.AddComponent(type);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gives each public field of an installer whose type is a component a new object named like the field
+        /// carrying that component, under parent; the names in prefabs become assets instead (never active).
+        /// </summary>
+        public static void Fill(MonoBehaviour installer, Transform parent, ICollection<string> prefabs)
+        {
+            foreach (FieldInfo field in installer.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                if (field.GetValue(installer) as UnityEngine.Object)
+                {
+                    continue;
+                }
+                bool prefab = prefabs.Contains(field.Name);
+                Type[] components = field.FieldType == typeof(GameObject) ? new Type[0] : new[] { field.FieldType };
+                if (field.FieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(field.FieldType))
+                {
+                    continue;
+                }
+                GameObject go = prefab ? Prefab(field.Name, components) : Object(parent, field.Name, components);
+                field.SetValue(installer, components.Length == 0 ? (object)go : go.GetComponent(components[0]));
+            }
+        }
+    }
+}
