@@ -15,21 +15,17 @@ namespace Host
     {
         static Dictionary<string, Type> _types;
 
+        /// <summary>A component type by short or full name; where a short name is shared, the game's own type wins.</summary>
         public static Type TypeNamed(string name)
         {
             if (_types == null)
             {
                 _types = new Dictionary<string, Type>();
-                HashSet<string> shared = new HashSet<string>();
                 foreach (Type t in typeof(SceneBuilder).Assembly.GetTypes().Where(t => typeof(Component).IsAssignableFrom(t)))
                 {
                     _types[t.FullName.Replace('+', '.')] = t;
-                    if (_types.ContainsKey(t.Name) || shared.Contains(t.Name))
-                    {
-                        shared.Add(t.Name);
-                        _types.Remove(t.Name);
-                    }
-                    else
+                    Type other;
+                    if (!_types.TryGetValue(t.Name, out other) || (other.Namespace ?? "").StartsWith("UnityEngine"))
                     {
                         _types[t.Name] = t;
                     }
@@ -38,7 +34,7 @@ namespace Host
             Type type;
             if (!_types.TryGetValue(name, out type))
             {
-                throw new ArgumentException("No single component type named " + name);
+                throw new ArgumentException("No component type named " + name);
             }
             return type;
         }
@@ -89,11 +85,11 @@ namespace Host
             return Object(parent, name, new[] { typeof(T) }.Concat(more).ToArray()).GetComponent<T>();
         }
 
-        /// <summary>Finds or makes the object at a path below root.</summary>
+        /// <summary>Finds or makes the object at a path below root ("." is root itself).</summary>
         public static GameObject Path(Transform root, string path)
         {
             Transform current = root;
-            foreach (string part in path.Split('/'))
+            foreach (string part in path.Split('/').Where(p => p != "."))
             {
                 Transform next = current.Find(part);
                 current = next != null ? next : Object(current, part).transform;
@@ -117,7 +113,11 @@ namespace Host
                 foreach (string typeName in types.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     Type type = TypeNamed(typeName);
-                    if (go.GetComponent(type) == null)
+                    if (type == typeof(RectTransform) || type.IsAbstract)
+                    {
+                        go.AddComponent<RectTransform>();
+                    }
+                    else if (go.GetComponent(type) == null)
                     {
                         go.AddComponent(type);
                     }
@@ -126,10 +126,48 @@ namespace Host
         }
 
         /// <summary>
+        /// Gives an object, and every object below it, the children and components that the code of its components
+        /// looks up (SceneSpecs), for each component class and its base classes.
+        /// </summary>
+        public static void Dress(GameObject go)
+        {
+            Dress(go, new HashSet<KeyValuePair<GameObject, string>>(), 0);
+        }
+
+        static void Dress(GameObject go, HashSet<KeyValuePair<GameObject, string>> done, int depth)
+        {
+            if (depth > 16)
+            {
+                return;
+            }
+            bool added = true;
+            while (added)
+            {
+                added = false;
+                foreach (Component component in go.GetComponents<Component>())
+                {
+                    for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    {
+                        string spec;
+                        if (SceneSpecs.Children.TryGetValue(t.Name, out spec) && done.Add(new KeyValuePair<GameObject, string>(go, t.Name)))
+                        {
+                            Children(go.transform, spec);
+                            added = true;
+                        }
+                    }
+                }
+            }
+            foreach (Transform child in go.transform)
+            {
+                Dress(child.gameObject, done, depth + 1);
+            }
+        }
+
+        /// <summary>
         /// Gives each public field of an installer whose type is a component a new object named like the field
         /// carrying that component, under parent; the names in prefabs become assets instead (never active).
         /// </summary>
-        public static void Fill(MonoBehaviour installer, Transform parent, ICollection<string> prefabs)
+        public static void Fill(MonoBehaviour installer, Transform parent, ICollection<string> prefabs, Transform uiParent = null)
         {
             foreach (FieldInfo field in installer.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
@@ -143,7 +181,7 @@ namespace Host
                 {
                     continue;
                 }
-                GameObject go = prefab ? Prefab(field.Name, components) : Object(parent, field.Name, components);
+                GameObject go = prefab ? Prefab(field.Name, components) : Object(IsUI(components) && uiParent != null ? uiParent : parent, field.Name, components);
                 field.SetValue(installer, components.Length == 0 ? (object)go : go.GetComponent(components[0]));
             }
         }

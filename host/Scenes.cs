@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using CatCafe.Injection;
 using CatCafe.Managers;
+using CatCafe;
 using CatCafe.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -22,6 +23,7 @@ namespace Host
         {
             ProjectContext.PrefabFactory = BuildProjectContext;
             EngineHost.RegisterScene(LoginScene, 0, BuildLoginScene);
+            EngineHost.RegisterScene(MainScene, 1, BuildMainScene);
         }
 
         /// <summary>The project context, with the settings of a release build: saves on the server, data from the backend.</summary>
@@ -103,6 +105,58 @@ namespace Host
                 DeviceAccounts/ScrollView/Viewport/Content");
             ui.Find("DeviceAccounts/ScrollView").GetComponent<ScrollRect>().content = (RectTransform)ui.Find("DeviceAccounts/ScrollView/Viewport/Content");
 
+            Object<SceneContext>(null, "SceneContext").Installers = new List<MonoInstaller> { installer };
+        }
+
+        /// <summary>The installer's fields that FromComponentInNewPrefab copies: assets, not scene objects.</summary>
+        static readonly string[] MainPrefabs =
+        {
+            "AudioChannelPrefab", "CatInventoryCardPrefab", "CatPrefab", "CellPrefab", "CollectableUIPrefab", "CollectiblePrefab",
+            "CustomerNotePrefab", "CustomerPrefab", "CustomisablePreviewPrefab", "DeliveryContentsInfoPrefab", "DeliveryRewardCard",
+            "DeliverySlot", "DeliverySlotPlaceHolder", "EventRewardItem", "FloatyTextBehaviourPrefab", "FurniturePrefab",
+            "GhostCollectiblePrefab", "GoalCardBase", "HighlightedEventReward", "InputBlockerPanelPrefab", "InteractiveFurnitureBehaviour",
+            "LevelUpRequirementPrefab", "MinigameBrushCatPrefab", "MinigameCleanCoffeePrefab", "MinigameCleanHairballPrefab",
+            "MinigameCleanPawPrintsPrefab", "MinigameGiveCatTreatPrefab", "MinigameInitiatorPrefab", "MinigameMakeCoffeePrefab",
+            "MinigameMakeSaladPrefab", "MinigameMakeSmoothiePrefab", "MinigameMakeSundaePrefab", "MinigameMakeWafflesPrefab",
+            "MinigameOpenCompartmentsPrefab", "NewsItemPrefab", "PriceTagPrefab", "PurchaseItemPrefab", "PurchasedShopPackPrefab",
+            "ScrollRectCardPrefab", "ScrollRectCatCardPrefab", "ScrollRectFurnitureCard", "ShadowPrefab", "ShelfGamePrefab",
+            "ShopCardComplexPrefab", "ShopCardPrefab", "ShopPackContentsItem", "ShopRowPrefab", "ThoughtBubblePrefab",
+            "VIPThoughtBubblePrefab", "furnitureInteractionPrefab"
+        };
+
+        static void BuildMainScene()
+        {
+            Common();
+            Transform canvas = Object(null, "Canvas", typeof(Canvas), typeof(RectTransform)).transform;
+            MainInstaller installer = Object<MainInstaller>(null, "MainInstaller");
+            Fill(installer, null, MainPrefabs, canvas);
+            GameObject manager = installer.GameManagerInstance.gameObject;
+            manager.AddComponent<StartableManager>();
+            manager.AddComponent<DebugCommands>();
+            manager.AddComponent<SupportManager>();
+            Children(installer.GameEntitiesRoot.transform, @"
+                HintsRoot: HintsRoot
+                HintsRoot/TapHint: TapHint
+                HintsRoot/DragHint: DragHint
+                FurnitureRoot: FurnitureRoot");
+            Children(installer.StatusViewCanvasInstance.transform, "ResizableCanvas/StatusPanelRoot/StatusPanel: StatusPanel");
+            Children(installer.MenuPanelCanvasInstance.transform, "ResizableCanvas/MenuPanelRoot/MenuPanel: MenuPanel");
+            Children(installer.FurnitureScrollRectContainer.transform, "RecycleArea: RecycleArea");
+            Object(canvas, "SnapshotCanvas", typeof(Canvas));
+            Object(canvas, "SideButtonsCanvas", typeof(Canvas));
+            Object<Camera>(null, "ScreenshotCamera").enabled = false;
+            foreach (GameObject root in EngineHost.Roots())
+            {
+                Dress(root);
+            }
+            foreach (System.Reflection.FieldInfo field in typeof(MainInstaller).GetFields())
+            {
+                Component prefab = field.GetValue(installer) as Component;
+                if (prefab != null && System.Array.IndexOf(MainPrefabs, field.Name) >= 0)
+                {
+                    Dress(prefab.gameObject);
+                }
+            }
             Object<SceneContext>(null, "SceneContext").Installers = new List<MonoInstaller> { installer };
         }
     }

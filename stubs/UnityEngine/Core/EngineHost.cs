@@ -499,7 +499,7 @@ namespace UnityEngine
                 }
                 if (go._transform._parent != null)
                 {
-                    go._transform._parent._children.Remove(go._transform);
+                    go._transform._parent._children.RemoveAll(t => ReferenceEquals(t, go._transform));
                 }
                 else
                 {
@@ -520,7 +520,7 @@ namespace UnityEngine
                     return;
                 }
                 DestroyComponent(component);
-                component.gameObject._components.Remove(component);
+                component.gameObject._components.RemoveAll(c => ReferenceEquals(c, component));
                 return;
             }
             obj._destroyed = true;
@@ -541,7 +541,7 @@ namespace UnityEngine
                 {
                     Send(mb, "OnDestroy");
                 }
-                _behaviours.Remove(mb);
+                _behaviours.RemoveAll(b => ReferenceEquals(b, mb));
             }
             c._destroyed = true;
         }

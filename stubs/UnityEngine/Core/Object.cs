@@ -31,8 +31,12 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
+            if (ReferenceEquals(this, other))
+            {
+                return true;
+            }
             Object o = other as Object;
-            if (other != null && o == null)
+            if (!ReferenceEquals(other, null) && ReferenceEquals(o, null))
             {
                 return false;
             }

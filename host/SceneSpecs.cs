@@ -1,0 +1,833 @@
+// The start's scenes: for each component class, the named children its code looks up (path: components) and the
+// components it takes from its own object (".: components"), as a Unity scene or prefab would have held them.
+using System.Collections.Generic;
+
+namespace Host
+{
+    static class SceneSpecs
+    {
+        public static readonly Dictionary<string, string> Children = new Dictionary<string, string>
+        {
+            ["AnalyticInfo"] = @"
+                Text: Text",
+            ["AnimatedProgressBar"] = @"
+                StaticBar: Image",
+            ["BehaviourBase"] = @"
+                .: BoxCollider2D",
+            ["Blender"] = @"
+                Blender
+                Blender/Liquid: Image
+                Blender/Shine: Image
+                Glass
+                Glass/Liquid: Image",
+            ["BuildInfo"] = @"
+                Text: Text",
+            ["CatInfoContainer"] = @"
+                Window
+                Window/InfoBG
+                Window/InfoBG/Mask/Container/Content
+                Window/InfoBG/Mask/Container/Content/LevelUpReqs
+                Window/InfoBG/Mask/Container/Content/LevelUpReqs/Content
+                Window/Portrait
+                Window/TraitAndLevelPanel
+                Window/TraitAndLevelPanel/Traits
+                Window/TraitAndLevelPanel/LevelStar
+                Window/NamePanel
+                Window/InfoBG/Mask/Container/Content/CatInfoArea
+                Window/InfoBG/Mask/Container/Content/LevelUpSection
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/TopUpItemsButton
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/LevelUpBenefits
+                Window/TraitAndLevelPanel/BadgeHolder
+                Spine GameObject (Cat): SkeletonAnimation
+                Camera: Camera
+                Window/Portrait/RawImage: RawImage
+                Window/NamePanel/Name: Text
+                Window/TraitAndLevelPanel/LevelStar/Text: Text
+                Window/TraitAndLevelPanel/Traits/Trait1: Image
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/TopUpItemsButton/Cost/CostValue: Text
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/TopUpItemsButton/Cover: Image
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/TopUpItemsButton/TopUpText: Text
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/Cost/CostValue: Text
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/Cover: Image
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/LevelUpText: Text
+                Window/Curtains: SkeletonGraphic
+                Window/InfoBG/Mask/Container/Content/CatInfoArea/Breed/ColourText: Text
+                Window/InfoBG/Mask/Container/Content/CatInfoArea/Coat/CoatText: Text
+                Window/InfoBG/Mask/Container/Content/CatInfoArea/RarityHolder/RarityText: Text
+                Window/InfoBG/Mask/Container/Content/LargeDescription: Text
+                Window/InfoBG/Mask/Container/Content/AdoptDescription: Text
+                Window/Portrait/PortraitBGOutline: Image
+                Window/InfoBG/Mask/Container/Content/LevelUpReqs/Content/HeartMeter: HeartMeter
+                Window/InfoBG/Mask/Container/Content/CatPromotion: Text
+                Window/InfoBG/Mask/Container/Content/MaterialsRequired: Text
+                PersonalityTooltip: PersonalityTooltip
+                RequirementTooltip: RequirementTooltip
+                Window/InfoBG/LevelUpParticles1: ParticleSystem
+                Window/InfoBG/Mask/Container/Content/UpgradeConfirmationText
+                Window/InfoBG/Mask/Container/Content/UpgradeConfirmationText/Text: Text
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/LevelUpBenefits/XPReward
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/LevelUpBenefits/HeartIncrease
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/LevelUpBenefits/XPReward/Text: Text
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/LevelUpBenefits/HeartIncrease/Text: Text",
+            ["CatInventoryButton"] = @"
+                CatInventoryIcon: Image
+                CatPaw
+                Particle System: ParticleSystem",
+            ["CatInventoryContainer"] = @"
+                BG/Viewport/Content
+                BG/AmountOfCatsHolder
+                BG/AmountOfCatsHolder/AmountOfCatsTotal: Text
+                BG/TopOfIphoneX",
+            ["CatNameRenderer"] = @"
+                FrontText: ShadowedTextMesh",
+            ["CatPinButton"] = @"
+                .: SpriteRenderer",
+            ["CurrencyTooltip"] = @"
+                BG: Image
+                Body
+                Body/DefaultFormat
+                Body/XPFormat
+                Body/DefaultFormat/Title: Text
+                Body/DefaultFormat/CurrencyIcon: Image
+                Body/DefaultFormat/DescriptionRoot
+                Body/DefaultFormat/DescriptionRoot/Point1/Text: Text
+                Body/DefaultFormat/DescriptionRoot/Point1/BulletPoint: Text
+                Body/DefaultFormat/DescriptionRoot/Point2/Text: Text
+                Body/DefaultFormat/DescriptionRoot/Point2/BulletPoint: Text
+                Body/DefaultFormat/DescriptionRoot/Point3/Text: Text
+                Body/DefaultFormat/DescriptionRoot/Point3/BulletPoint: Text
+                Body/XPFormat/LevelText: Text
+                Body/XPFormat/XPText: Text
+                Body/XPFormat/NextLevel: Text
+                Body/XPFormat/RewardIcon1
+                Body/XPFormat/RewardIcon2
+                Body/XPFormat/RewardIcon3
+                Body/XPFormat/RewardIcon1/Image: Image
+                Body/XPFormat/RewardIcon2/Image: Image
+                Body/XPFormat/RewardIcon3/Image: Image
+                Body/XPFormat/RewardIcon1/Text: Text
+                Body/XPFormat/RewardIcon2/Text: Text
+                Body/XPFormat/RewardIcon3/Text: Text",
+            ["CustomButton"] = @"
+                .: Image",
+            ["CustomFitter"] = @"
+                .: GridLayoutGroup",
+            ["CustomerBehaviour"] = @"
+                LevelRenderer: LevelRenderer
+                NameRenderer: CustomerNameRenderer
+                CustomerSpotlight
+                InteractionRadius: CircleCollider2D
+                InteractionTimer: CustomerTimer
+                NameRenderer/InfoIcon: CustomerBioButton",
+            ["CustomerBioPanel"] = @"
+                Name: Text
+                Ethnicity: Text
+                Age: Text
+                Occupation: Text
+                Paragraph: Text",
+            ["CustomerNameRenderer"] = @"
+                .: TextMesh",
+            ["CustomerTimer"] = @"
+                TimerText: TextMesh",
+            ["CustomisableEnvironmentObject"] = @"
+                .: SpriteRenderer",
+            ["DeliveryButton"] = @"
+                DeliveryImage: Image
+                CatPaw
+                Particle System: ParticleSystem",
+            ["DeliveryContainer"] = @"
+                BGandFraming/Title/TitleText: Text
+                HappyHint: HappyHint
+                BGandFraming/RackMiddleBar: RectTransform
+                BGandFraming/RackBottomBar: Image
+                DeliverySlots/SlotHolder: GridLayoutGroup
+                DeliverySlots/SlotHolder",
+            ["DeliveryFeedback"] = @"
+                Heart: Image
+                BasketCard: Image
+                BasketCard/Basket: Image
+                BasketCard/RarityText: Text
+                DustParticles: ParticleSystem
+                TitleText: Text",
+            ["DeliveryInfoButton"] = @"
+                .: CustomButton",
+            ["DeliveryRewardCard"] = @"
+                RewardIcon: Image
+                NumberOfRewardsImage: Image
+                NumberOfRewardsImage/NumberOfRewardsInner: Image
+                NumberOfRewardsImage/NumberOfRewardsText: Text
+                CatLevelImageBG: Image
+                CatLevelImageBG/CatLevelImage: Image
+                CatLevelImageBG/CatLevelImage/CatLevelText: Text
+                CatTraitImageBG
+                CatTraitImageBG/CatTraitImage: Image
+                BG/Border: Image
+                NameImage/NameText: Text
+                CardsNeededBGImage: Image
+                CardsNeededBarImage: Image
+                CardsNeededText: Text
+                MultiplierText: Text",
+            ["DeliverySlot"] = @"
+                DeliveryAvailable
+                DeliveryAvailable/DeliveryTimer
+                DeliveryAvailable/DeliveryTimer/DeliveryTimer: Text
+                DeliveryAvailable/DeliveryRoot
+                DeliveryAvailable/DeliveryRoot/DeliveryImage: Image
+                DeliveryAvailable/DeliveryRoot/RopeForCard
+                DeliveryAvailable/DeliveryRoot/DeliveryInfo
+                DeliveryAvailable/DeliveryRoot/DeliveryInfo/BasketDescription: Text
+                DeliveryAvailable/DeliveryRoot/DeliveryInfo/Basket: Image
+                DeliveryAvailable/DeliveryRoot/DeliveryInfo/OnItsWayText: Text
+                DeliveryAvailable/DeliveryRoot/DeliveryInfo/HurryButton
+                DeliveryAvailable/DeliveryRoot/DeliveryInfo/HurryButton/Button
+                DeliveryAvailable/DeliveryRoot/DeliveryInfo/HurryButton/CostHC: Text
+                DeliveryAvailable/DeliveryRoot/MoreInfo
+                DeliveryAvailable/DeliveryRoot/MoreInfo/StartDeliveryButton
+                DeliveryAvailable/DeliveryRoot/MoreInfo/StartDeliveryButton/Button: DeliveryStartButton
+                DeliveryAvailable/BasketArrived: Image
+                DeliveryAvailable/BasketArrived/BasketShakeParticles: ParticleSystem
+                DeliveryAvailable/TapToCollect: Text
+                DeliveryAvailable/ArrivesIn: Text
+                DeliveryAvailable/DeliveryCountingTimer: Text
+                DeliveryAvailable/BasketArrived1
+                DeliveryAvailable/BasketArrived2
+                DeliveryAvailable/TapToConfirm: Text
+                DeliveryAvailable/DeliveryRoot/MoreInfo/OpenEarlyDeliveryButton
+                DeliveryAvailable/DeliveryRoot/MoreInfo/OpenEarlyDeliveryButton/LayoutHolder/CostHolder/Cost: Text",
+            ["DeliveryStartButton"] = @"
+                .: CustomButton",
+            ["DoorAnimator"] = @"
+                Door: SpriteRenderer",
+            ["DoubleRewardEventPanel"] = @"
+                Container
+                FakeCloseButton: CustomButton
+                Container/Title: Text
+                Container/Subtitle: Text
+                Container/Description: Text
+                Container/ImageHolder/CurrencyImage1: Image
+                Container/ImageHolder/CurrencyImage2: Image",
+            ["Drink"] = @"
+                .: Image",
+            ["EmailInputDialogue"] = @"
+                Container/InputField: InputField",
+            ["EventRewardsTooltip"] = @"
+                BasketView
+                ItemView
+                BasketView/BasketImage: Image
+                BasketView/Contains: Text
+                BasketView/Fish/FishValue: Text
+                BasketView/Items/ItemsValue: Text
+                ItemView/ItemImage: Image
+                ItemView/Description: Text",
+            ["ExpansionLockBehaviour"] = @"
+                LockRenderer: ExpansionLockRenderer",
+            ["ExpansionLockRenderer"] = @"
+                Canvas: Canvas
+                Canvas/LevelText: Text",
+            ["FCMShopArea"] = @"
+                MemberYES
+                MemberNOPE",
+            ["Factory"] = @"
+                .: LayoutElement NavigationAgent CircleCollider2D
+                Icon: Image
+                Amount: Text
+                Name: Text
+                Card/Timer/CountdownText: Text
+                Card/LimitedOffer: RectTransform
+                Card/Timer/ExpiresIn: Text
+                Level: Text
+                CreatedOn: Text
+                UpdatedOn: Text
+                Title: RectTransform
+                Countdown: RectTransform
+                MainContainer
+                MainContainer/CatContainer
+                MainContainer/TreatContainer: RectTransform
+                MainContainer/CatContainer/Cat1: RawImage
+                MainContainer/CatContainer/Cat2: RawImage
+                MainContainer/CatContainer/Cat3: RawImage
+                MainContainer/DraggableTreat: Image
+                Window/Table/Plate: Image
+                Window/MakeWafflesMGArrow/Image: Image
+                Window/Table/WrongFeedback: Image
+                DummyCustomer: SkeletonAnimation
+                RawImage: RawImage
+                Cam: Camera
+                Window/Table/Sundae: Image
+                Window/MakeSundaeMGArrow/Image: Image
+                Window/Table/SaladBowl: Image
+                Window/MakeSaladMGArrow/Image: Image
+                Window/Table/Blender: Image
+                Window/MakeSmoothieMGArrow/Image: Image
+                Panel
+                Fade: Image
+                CustomerName: Text
+                BonusRibbon
+                ContainsText: Text
+                Padding
+                SCReward
+                EventCurrencyReward
+                ItemsReward
+                RarityReward
+                SCReward/SCText: Text
+                EventCurrencyReward/EventCurrencyText: Text
+                ItemsReward/ItemsText: Text
+                RarityReward/RarityText: Text
+                BackgroundOutline: Image
+                ReqRoot
+                ReqRoot/Content
+                ReqRoot/BGArtHolder
+                CatPreviewSprite: Image
+                Spine GameObject (Cat): SkeletonAnimation
+                TraitAndLevelHolder
+                TraitAndLevelHolder/TraitBacking: Image
+                TraitAndLevelHolder/TraitBacking/Traits/Trait1: Image
+                TraitAndLevelHolder/LevelBacking: Image
+                TraitAndLevelHolder/LevelBacking/LevelStar/Value: Text
+                Curtain: SkeletonGraphic
+                LockedHolder
+                LockedHolder/Contents/UnlockedAtText: Text
+                Camera: Camera
+                SoftGuidance
+                PromotionGuidance: Image
+                AdoptionGuidance: Image
+                AdoptText: Text
+                BadgeHolder
+                ReqRoot/MatchHolder
+                ReqRoot/MatchHolder/Match1: Image
+                ReqRoot/MatchHolder/Match2: Image
+                ReqRoot/MatchHolder/Match3: Image
+                RewardIcon: Image
+                RewardNumberText: Text
+                DescriptionText: Text
+                GoalCollectButtonHolder
+                GoalCollectButtonHolder/CollectButton: GoalCollectButton
+                GoalBarHolder
+                GoalBarHolder/AmountCompletedText: Text
+                GoalBarHolder/BarFill: Image
+                GoalBarHolder/BarFull: Image
+                GoalBarHolder/BarGlow: Image
+                HelpIcon: GoalHelpButton
+                CardHolder/Portrait: Image
+                CardHolder/TraitAndLevelHolder/Trait/Trait1: Image
+                CardHolder/BGOutline: Image
+                CardHolder/TraitAndLevelHolder/LevelHolder/Level/LevelText: Text
+                CardHolder/Name/NameText: Text
+                DetailBarHolder
+                DetailBarHolder/Match1: Image
+                DetailBarHolder/Match2: Image
+                DetailBarHolder/Match3: Image
+                RewardImage: Image
+                Overlay
+                RewardDescription: Text
+                BG: Image
+                ClaimButton
+                ClaimButton/ButtonBacking: CustomButton
+                ClaimButton/ButtonText: Text
+                HeartRewards: RewardHeartsRenderer
+                CatNameRenderer: CatNameRenderer
+                CatRenderer: CatAnimator
+                MinigameInitiatorRenderer: SpriteRenderer
+                StoryTitle: Text
+                StoryDate: Text
+                StoryImage: Image
+                StoryBody: Text
+                Button: CustomButton
+                Button/Text: Text",
+            ["FirstTimePlayingDialogue"] = @"
+                Container/TopDescription: Text
+                Container/BottomDescription: Text",
+            ["FuristasClubMembershipPanel"] = @"
+                Container
+                Container/Buttons
+                Container/Buttons/BuySubscription: CustomButton
+                Container/Buttons/Renew: CustomButton
+                Container/InstantCurrencyRoot
+                Container/DailyCurrencyRoot
+                Container/CatPreview
+                Container/OtherPerks
+                Container/MembershipPrice
+                Container/DaysLeft
+                Container/FCMLabel
+                Container/Title: Text
+                Container/Description: Text
+                Container/CatPreview/CatPortrait: Image
+                Container/CatPreview/CatNamePlate/Text: Text
+                Container/MembershipPrice/Words: Text
+                Container/MembershipPrice/Price: Text
+                Container/DaysLeft/Words: Text
+                Container/DaysLeft/Days: Text
+                Container/InstantCurrencyRoot/Icons
+                Container/DailyCurrencyRoot/Icons
+                Container/InstantCurrencyRoot/Icons/Perk1/Icon: Image
+                Container/InstantCurrencyRoot/Icons/Perk1/Value: Text
+                Container/InstantCurrencyRoot/Icons/Perk2/Icon: Image
+                Container/InstantCurrencyRoot/Icons/Perk2/Value: Text
+                Container/InstantCurrencyRoot/Icons/Perk3/Icon: Image
+                Container/InstantCurrencyRoot/Icons/Perk3/Value: Text
+                Container/DailyCurrencyRoot/Icons/Perk1/Icon: Image
+                Container/DailyCurrencyRoot/Icons/Perk1/Value: Text
+                Container/DailyCurrencyRoot/Icons/Perk2/Icon: Image
+                Container/DailyCurrencyRoot/Icons/Perk2/Value: Text
+                Container/DailyCurrencyRoot/Icons/Perk3/Icon: Image
+                Container/DailyCurrencyRoot/Icons/Perk3/Value: Text",
+            ["FurnitureAnimator"] = @"
+                ForegroundRenderer: SpriteRenderer",
+            ["FurnitureBehaviour"] = @"
+                .: NavigationObstacle SnapToGrid BoxCollider2D
+                SelectionSprite: SpriteRenderer
+                RemoveSprite: SpriteRenderer",
+            ["FurnitureCard"] = @"
+                ImageRoot",
+            ["FurnitureInventoryButton"] = @"
+                FurnitureIcon: Image",
+            ["FurnitureRuleArea"] = @"
+                .: DebugRectangle",
+            ["FurnitureScrollContainer"] = @"
+                ShiftButtonRoot: RectTransform
+                RectBody
+                RectBody/Tabs
+                ShiftButtonRoot/ShiftDownButton: Image
+                ShiftButtonRoot/ShiftUpButton: Image
+                ShiftButtonRoot/RemoveHintText: Text
+                RecycleArea: RecycleArea",
+            ["GamePortal"] = @"
+                Banner: Image
+                Description/Text: Text
+                GameTitle: Text
+                PlayButton/Button: Button
+                PlayButton/Button/Text: LocalizedText
+                CloseButton: CustomButton",
+            ["GlobalInstaller"] = @"
+                .: GlobalSettings",
+            ["GoalNotificationContainer"] = @"
+                BarHolder
+                BarHolder/Fill: Image
+                BarHolder/Full: Image",
+            ["GoalView"] = @"
+                AllGoalsCompleteHolder
+                AllGoalsCompleteHolder/RewardIcon: Image
+                AllGoalsCompleteHolder/DescriptionText: Text
+                AllGoalsCompleteHolder/RewardNumberText: Text
+                AllGoalsCompleteHolder/GoalBarHolder/BarFill: Image
+                AllGoalsCompleteHolder/GoalBarHolder/BarFull: Image
+                AllGoalsCompleteHolder/GoalBarHolder/AmountCompletedText: Text
+                AllGoalsCompleteHolder/GoalCollectButtonHolder/CollectButton
+                AllGoalsCompleteHolder/GoalCollectButtonHolder
+                CardHolder
+                ResetHolder
+                ResetHolder/ResetTextTimer: Text
+                TutorialNote: Text",
+            ["HairballMGHairball"] = @"
+                .: BoxCollider2D Image",
+            ["HappyHint"] = @"
+                Description: Text",
+            ["HeartMeter"] = @"
+                Bar/Image: Image
+                Bar/Border: Image
+                Bar/BarGlow: Image
+                HeartValue: Text",
+            ["HintBase"] = @"
+                .: MeshRenderer",
+            ["HubContainer"] = @"
+                TaskView: GoalView
+                NewsView: NewsView
+                Tabs/NewsTab: Image
+                Tabs/NewsTab/AttentionBadge: Image
+                Tabs/GoalTab: Image
+                Tabs",
+            ["IGEventButton"] = @"
+                Badge
+                EventTimerLabel: Text
+                EventIcon: Image",
+            ["IGEventPanel"] = @"
+                Content
+                Content/Title: Text
+                Content/Subtitle: Text
+                Content/DescriptionRoot
+                Content/DescriptionRoot/DescriptionText: Text
+                Content/HighlightedRewards
+                Content/ScoreSection
+                Content/ScoreSection/Rewards/RewardsTitle: Text
+                Content/ScoreSection/Rewards/TimeLeftLabel/TimeLeftValue: Text
+                Content/ScoreSection/Rewards/TimeLeft/TimeLeftValue: Text
+                Content/ScoreSection/Rewards/TimeLeft/TimerIcon: Image
+                Content/ScoreSection/CurrencyCounter/TotalText: Text
+                Content/ScoreSection/CurrencyCounter/CurrencyValue: Text
+                Content/ScoreSection/GoalProgress/GoalText: Text
+                Content/ScoreSection/GoalProgress/CurrencyValue: Text
+                Content/RewardsSection
+                Content/RewardsSection/RewardList
+                Content/RewardsSection/ProgressBar: IGEventProgressBar
+                FakeCloseButton: CustomButton
+                Content/EventRewardsTooltip: EventRewardsTooltip",
+            ["IGEventProgressBar"] = @"
+                .: VerticalLayoutGroup",
+            ["IcecreamGlass"] = @"
+                Toppings
+                Toppings/ChocTopping: Image
+                Toppings/WaferTopping: Image
+                Toppings/CherryTopping: Image
+                Toppings/CandyTopping: Image",
+            ["ImageEbbing"] = @"
+                .: Image",
+            ["InstantLocalizedText"] = @"
+                .: Text TextMesh ShadowedTextMesh",
+            ["InteractableBehaviour"] = @"
+                .: EventTrigger",
+            ["InteractiveFurnitureAnimatorBase"] = @"
+                FurnitureRenderer/FurnitureSkeleton: SkeletonAnimation",
+            ["InteractiveFurnitureBehaviour"] = @"
+                .: BoxCollider2D",
+            ["KittenBehaviour"] = @"
+                .: NavigationAgent
+                KittenRenderer: KittenAnimator",
+            ["KittenEventActivateButton"] = @"
+                SparkleStars",
+            ["KittenEventContainer"] = @"
+                KittenEventHUD
+                KittenEventHUD/KittenEventBarHolder: AnimatedProgressBar
+                KittenEventHUD/KittenEventButton",
+            ["LevelUpModalPanel"] = @"
+                Container
+                Container/Level: Text
+                Container/Boxes/Box/ItemName: Text
+                Container/Boxes/Box/ItemImage: Image
+                Container/Boxes/Box2/ItemName: Text
+                Container/Boxes/Box2/ItemImage: Image
+                Container/Boxes/Box3/ItemName: Text
+                Container/Boxes/Box3/ItemImage: Image
+                Pole
+                Container/Glow: Image",
+            ["LoadingBar"] = @"
+                FillBar: Image
+                FileStatus: Text",
+            ["LoadingScreenUI"] = @"
+                FadableParent
+                LoadingPaws: LoadingPaws
+                FadableParent/UserID: Text
+                FadableParent/Title: Image",
+            ["LocalizedText"] = @"
+                .: Text TextMesh ShadowedTextMesh",
+            ["LoginUI"] = @"
+                NewGameButton: Button
+                LoginButton: Button
+                FacebookButton: Button
+                RecoverButton: Button
+                BackButton: Button
+                HelpButton: Button
+                IDText: Text
+                LoadingBar: LoadingBar
+                TroubleText: LocalizedText
+                HelpButton/HelpText: LocalizedText
+                LoadingGameText: LocalizedText
+                NewGameButton/Text: LocalizedText
+                LoginButton/Text: LocalizedText
+                RecoverButton/Text: LocalizedText
+                FacebookButton/Text: LocalizedText
+                BackButton/Text: LocalizedText
+                ModalLoginErrorDialoguePanel: ModalDialogueLoginScreen
+                GDPRPrivacyPanel: ModalDialogueGDPR
+                DeviceAccounts
+                Logo: Image",
+            ["MGCompartment"] = @"
+                Lid: Image
+                WinningsIcon: Image",
+            ["MGOrder"] = @"
+                Contents2x2
+                Contents2x1
+                Contents2x2/Ingredient: Image",
+            ["MenuPanel"] = @"
+                DeliveryButton: DeliveryButton
+                ShopButton: ShopButton",
+            ["Milestone"] = @"
+                .: LayoutElement
+                Sliver: RectTransform
+                Sliver/Fill: Image
+                Sliver/Backing: Image
+                RewardImage: RectTransform
+                RewardImage/ImageFront: Image
+                RewardImage/ImageBacking: Image
+                RewardImage/Highlight: Image",
+            ["MinigameBase"] = @"
+                Window",
+            ["MinigameBrushCat"] = @"
+                DummyCat: SkeletonAnimation",
+            ["MinigameBrushCatMGCat"] = @"
+                .: BoxCollider2D",
+            ["MinigameContainer"] = @"
+                Mask
+                SuccessText
+                ParticleEffect1
+                ParticleEffect2
+                SoftGuidanceText
+                TitleText
+                Mask/Image: Image
+                ProgressCircleFillBacking: Image
+                ProgressCircleFill: Image
+                ProgressCircleFillGlowEdges: Image
+                ProgressCircleFillGlow: Image
+                InputBlocker: Image
+                VideoMinigameExtraUI
+                VideoMinigameExtraUI/VideoButtonHolder
+                VideoMinigameExtraUI/VideoButtonHolder/VideoButtonText: Text
+                VideoMinigameExtraUI/VideoButtonHolder/VideoAndPlayImage/Image: Image
+                VideoMinigameExtraUI/VideoButtonHolder/VideoAndPlayImage/Text: Text
+                VideoMinigameExtraUI/ContinueButtonHolder
+                VideoMinigameExtraUI/Rewards
+                VideoMinigameExtraUI/Rewards/Reward: Image
+                VideoMinigameExtraUI/Rewards/Reward: Text",
+            ["MinigameMakeCoffee"] = @"
+                Window/Table/Drink: Image
+                Window/MakeCoffeeMGArrow/Image: Image
+                Window/Table/WrongFeedback: Image
+                DummyCustomer: SkeletonAnimation
+                RawImage: RawImage
+                Cam: Camera",
+            ["MinigameOpenCompartments"] = @"
+                ChestHolder/Lid
+                ChestHolder/DustParticles: ParticleSystem",
+            ["ModalDialogueGDPR"] = @"
+                Submit: Button
+                Submit/Text: Text
+                Privacy: Button
+                Privacy/Text: Text
+                Title: Text
+                Description: Text
+                Toggle/Label: Text",
+            ["ModalDialogueLoginScreen"] = @"
+                ErrorBackground: Image
+                ModalBackground: Image
+                Title: Text
+                Description: Text
+                AcceptButton: Button
+                CancelButton: Button",
+            ["ModalDialoguePanel"] = @"
+                Title: Text
+                Description: Text
+                Description2: Text
+                DismissButton: CustomButton
+                DenyButton: CustomButton",
+            ["ModalGoalHelpPanel"] = @"
+                Container",
+            ["NewsView"] = @"
+                NewsViewport
+                NewsViewport/ScrollableContent
+                NewsViewport/ScrollableContent/Content
+                NewsViewport/StoryTracker: StoryTracker",
+            ["PackContentItemUI"] = @"
+                QuantityText: Text
+                Image: Image",
+            ["PartController"] = @"
+                L_Arrow: ChangePartButton
+                R_Arrow: ChangePartButton
+                HideButton: Button
+                PartValue: Text",
+            ["PersonalityTooltip"] = @"
+                Content
+                Content/Title: Text
+                Content/Description: Text",
+            ["PriceTag"] = @"
+                TagStringRenderer: StringRenderer
+                PriceTagRenderer: PriceTagRenderer",
+            ["PriceTagRenderer"] = @"
+                Canvas/PriceText: Text",
+            ["PurchaseItem"] = @"
+                Image: Image
+                Quantity: Text
+                CloudPuffParticleSystem: ParticleSystem",
+            ["PurchasedShopPack"] = @"
+                Image: Image",
+            ["RatePromptDialog"] = @"
+                Container/Image: Image",
+            ["RecycleArea"] = @"
+                .: BoxCollider2D
+                RecycleIcon: Image",
+            ["RequirementTooltip"] = @"
+                Content
+                Content/Title: Text
+                Content/Description: Text",
+            ["RewardHeartsRenderer"] = @"
+                PinkHeart: SpriteRenderer
+                OrangeHeart: SpriteRenderer
+                PinkHeart/BaseHeartQuantity: TextMesh
+                OrangeHeart/BonusHeartQuantity: TextMesh
+                InteractionTimeText: TextMesh",
+            ["SaladBowl"] = @"
+                Toppings
+                Toppings/SaladCapsicum: Image
+                Toppings/SaladEggs: Image
+                Toppings/SaladTomatoes: Image
+                Toppings/SaladDressing: Image",
+            ["ScrollRectContainer"] = @"
+                StatusText: Text",
+            ["ServeCustomerMGDraggable"] = @"
+                .: BoxCollider2D",
+            ["SettingsContainer"] = @"
+                Window/ScrollView/Viewport/Content
+                Window
+                Window/ScrollView/Viewport/Content/AccountDataSettings
+                Window/ScrollView/Viewport/Content/CommunityAndSoundSettings
+                Window/ScrollView/Viewport/Content/NotificationSettings
+                Window/ScrollView/Viewport/Content/TermsOfService
+                Window/ScrollView/Viewport/Content/AccountDataSettings/UserIDText: Text
+                Window/ScrollView/Viewport/Content/AccountDataSettings/NameText: Text
+                Window/ScrollView/Viewport/Content/AccountDataSettings/LevelText: Text
+                Window/ScrollView/Viewport/Content/AccountDataSettings/StartedText: Text
+                Window/ScrollView/Viewport/Content/AccountDataSettings/UpdatedText: Text
+                Window/ScrollView/Viewport/Content/AccountDataSettings/LogoutButton/LogoutImage: CustomButton
+                Window/ScrollView/Viewport/Content/CommunityAndSoundSettings/Community/Help: Button
+                Window/ScrollView/Viewport/Content/CommunityAndSoundSettings/Community/Facebook: CustomButton
+                Window/ScrollView/Viewport/Content/CommunityAndSoundSettings/Community/Twitter: CustomButton
+                Window/ScrollView/Viewport/Content/AccountDataSettings/RegisterButton
+                Window/ScrollView/Viewport/Content/TermsOfService/ButtonHolder/TermsOfService: CustomButton
+                Window/ScrollView/Viewport/Content/TermsOfService/ButtonHolder/PrivacyPolicy: CustomButton
+                Window/ScrollView/Viewport/Content/CommunityAndSoundSettings/Sound/MusicSlider: Slider
+                Window/ScrollView/Viewport/Content/CommunityAndSoundSettings/Sound/SFXSlider: Slider
+                Window/ScrollView/Viewport/Content/NotificationSettings/CustomersDoneToggle: Toggle
+                Window/ScrollView/Viewport/Content/NotificationSettings/DeliveryReadyToggle: Toggle
+                Window/ScrollView/Viewport/Content/NotificationSettings/BonusChestReadyToggle: Toggle
+                Window/ScrollView/Viewport/Content/TermsOfService/HighGraphicsModeToggle: Toggle
+                Window/FakeCloseButton: CustomButton
+                Window/ScrollView/Viewport/Content/DevMenuArea1
+                Window/ScrollView/Viewport/Content/DevMenuArea2
+                Window/ScrollView/Viewport/Content/DevMenuArea3",
+            ["ShadowedTextMesh"] = @"
+                .: TextMesh MeshRenderer",
+            ["Shelf"] = @"
+                Content",
+            ["ShelfGame"] = @"
+                Image: Image
+                Tag
+                Tag/TextOnly/Text: Text
+                Tag/CurrencyAndText
+                Tag/CurrencyAndText/Layout: ManualContentFitter
+                Tag/CurrencyAndText/Layout/Image: Image
+                Tag/CurrencyAndText/Layout/AmountText: Text
+                Tag/TextOnly",
+            ["ShopButton"] = @"
+                ShopIcon: Image
+                CatPaw
+                DustCloud: ParticleSystem",
+            ["ShopUI"] = @"
+                .: ScrollRect
+                Viewport/Content
+                ResetTextTimer: Text",
+            ["SideButtonsPanel"] = @"
+                SettingsButtonRoot/Button
+                SnapshotModeButtonRoot/Button
+                InGameEventButtonRoot/Button
+                SmallCameraButtonRoot/Button
+                SmallCameraButtonRoot/Button/Icon: Image
+                MediumCameraButtonRoot/Button
+                MediumCameraButtonRoot/Button/Icon: Image
+                LargeCameraButtonRoot/Button
+                LargeCameraButtonRoot/Button/Icon: Image",
+            ["SnapshotModeButton"] = @"
+                Badge: RectTransform
+                SnapshotIcon: Image",
+            ["SnapshotShareDialogue"] = @"
+                Container/Photo
+                Container/ShareTo: Text
+                Container/ButtonGroup",
+            ["SnapshotWidget"] = @"
+                Mask
+                Corners
+                Guidance",
+            ["SoftGuidanceHint"] = @"
+                .: Image",
+            ["StatusPanel"] = @"
+                HC
+                SC
+                Hearts
+                Tokens
+                XP
+                HC/HCText: Text
+                SC/SCText: Text
+                Hearts/HeartsText: Text
+                Tokens/TokensText: Text
+                LevelIcon/LevelText: Text
+                XP: AnimatedProgressBar
+                XP/XPText: Text",
+            ["StringRenderer"] = @"
+                Line: LineRenderer",
+            ["ThoughtBubbleBase"] = @"
+                ThoughtBubbleRenderer: SpriteRenderer
+                ThoughtBubbleRenderer/Trails
+                ThoughtBubbleRenderer/Trails/Trail1: SpriteRenderer
+                ThoughtBubbleRenderer/Trails/Trail2: SpriteRenderer",
+            ["ToDoButton"] = @"
+                ToDoIcon: Image
+                CatPaw
+                Particle System: ParticleSystem",
+            ["TraitMatchEffect"] = @"
+                .: MeshRenderer",
+            ["TreatMGDraggableTreat"] = @"
+                .: Image",
+            ["TutorialUIContainer"] = @"
+                Card
+                Card/Description: Text
+                Card/BarHolder
+                Card/BarHolder/Fill: Image
+                Card/BarHolder/Full: Image
+                Card/BarHolder/BarText: Text
+                Card/RewardHolder/RewardNumber: Text
+                Card/RewardHolder/RewardIcon: Image
+                Card/HelpIcon: GoalHelpButton
+                Card/HelpIcon/TutorialHint: SoftGuidanceHint",
+            ["UIUncoverMask"] = @"
+                .: Mask",
+            ["VIPThoughtBubble"] = @"
+                ThoughtBubbleRenderer: SpriteRenderer
+                ThoughtBubbleRenderer/VIPView
+                ThoughtBubbleRenderer/AttentionIcon: SpriteRenderer",
+            ["VIPTraitUnlockFeedback"] = @"
+                SuccessText: Text",
+            ["WafflePlate"] = @"
+                Toppings
+                Toppings/WaffleSyrup: Image
+                Toppings/WaffleBanana: Image
+                Toppings/WaffleBerries: Image
+                Toppings/WaffleCream: Image",
+            ["WorldBoundaryBehaviour"] = @"
+                LockBehaviour: ExpansionLockBehaviour",
+            ["is"] = @"
+                SizeAndScale: RectTransform
+                Title: Text
+                Description: Text
+                Background: Image
+                PriceText: Text
+                QuantityText: Text
+                CurrencyImage: Image
+                CurrentPossession
+                CurrentPossessionText: Text
+                CurrentPossessionQuantityBackground: Image
+                CurrentPossessionQuantity: Text
+                BuyButton: Button
+                BuyButton: Image
+                BuyText: Text
+                FloatyTextSpawnPosition: RectTransform
+                ItemImage: Image
+                ImageAndQuantity: RectTransform
+                ItemImageMiddle: RectTransform
+                PopParticleSystem: ParticleSystem
+                SizeAndScale/FauxCloseButton: CustomButton",
+            ["reads"] = @"
+                Title: Text
+                Image: Image
+                ImageAndQuantity: RectTransform
+                PriceText: Text
+                PriceCurrencyImage: Image
+                QuantityText: Text
+                NormalBackground: Image
+                WideBackground: Image
+                SpecialBackground: Image
+                Price: ManualContentFitter
+                PriceText: ManualContentFitter
+                DiscountBadge
+                DiscountBadge/DiscountBacking: Image
+                DiscountBadge/FCMLabel: Text",
+        };
+    }
+}
