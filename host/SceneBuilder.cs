@@ -164,24 +164,89 @@ namespace Host
         }
 
         /// <summary>
-        /// Gives each public field of an installer whose type is a component a new object named like the field
-        /// carrying that component, under parent; the names in prefabs become assets instead (never active).
+        /// What loading a scene or prefab file gives the game's serialized fields that the file leaves empty: an
+        /// empty string, list or array, or a new instance of a serializable class (a UnityEvent among them).
         /// </summary>
-        public static void Fill(MonoBehaviour installer, Transform parent, ICollection<string> prefabs, Transform uiParent = null)
+        public static void Deserialize(GameObject go)
         {
-            foreach (FieldInfo field in installer.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            foreach (Component component in go.GetComponents<Component>())
             {
-                if (field.GetValue(installer) as UnityEngine.Object)
+                Defaults(component, 0);
+            }
+            foreach (Transform child in go.transform)
+            {
+                Deserialize(child.gameObject);
+            }
+        }
+
+        static void Defaults(object target, int depth)
+        {
+            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object) && !(t.Namespace ?? "").StartsWith("UnityEngine"); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) || f.GetValue(target) != null)
+                    {
+                        continue;
+                    }
+                    Type type = f.FieldType;
+                    if (type == typeof(string))
+                    {
+                        f.SetValue(target, "");
+                    }
+                    else if (type.IsArray)
+                    {
+                        f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+                    }
+                    else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        f.SetValue(target, Activator.CreateInstance(type));
+                    }
+                    else if (depth < 7 && type.IsClass && type.IsSerializable && !type.IsAbstract && !type.IsGenericType
+                        && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type))
+                    {
+                        object value = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                            ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+                        Defaults(value, depth + 1);
+                        f.SetValue(target, value);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gives each public field of an installer whose type is a component a new object named like the field
+        /// carrying that component; the names in prefabs become assets instead (never active). Where the
+        /// installer's [Header] says so, the object is a canvas of its own ("UI Canvases") or goes under uiParent
+        /// (the other "UI ..." and "Minigame ..." groups); the rest are root objects.
+        /// </summary>
+        public static void Fill(MonoBehaviour installer, ICollection<string> prefabs, Transform uiParent = null)
+        {
+            string header = "";
+            foreach (FieldInfo field in installer.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly).OrderBy(f => f.MetadataToken))
+            {
+                HeaderAttribute attribute = (HeaderAttribute)field.GetCustomAttribute(typeof(HeaderAttribute));
+                header = attribute != null ? attribute.header : header;
+                if (field.GetValue(installer) as UnityEngine.Object
+                    || (field.FieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(field.FieldType)))
                 {
                     continue;
                 }
-                bool prefab = prefabs.Contains(field.Name);
                 Type[] components = field.FieldType == typeof(GameObject) ? new Type[0] : new[] { field.FieldType };
-                if (field.FieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(field.FieldType))
+                GameObject go;
+                if (prefabs.Contains(field.Name))
                 {
-                    continue;
+                    go = Prefab(field.Name, components);
                 }
-                GameObject go = prefab ? Prefab(field.Name, components) : Object(IsUI(components) && uiParent != null ? uiParent : parent, field.Name, components);
+                else if (header == "UI Canvases")
+                {
+                    go = Object(null, field.Name, components.Concat(new[] { typeof(Canvas), typeof(RectTransform) }).ToArray());
+                }
+                else
+                {
+                    bool ui = header.StartsWith("UI") || header.StartsWith("Minigame") || IsUI(components);
+                    go = Object(ui ? uiParent : null, field.Name, components);
+                }
                 field.SetValue(installer, components.Length == 0 ? (object)go : go.GetComponent(components[0]));
             }
         }

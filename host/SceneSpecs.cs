@@ -22,6 +22,21 @@ namespace Host
                 Glass/Liquid: Image",
             ["BuildInfo"] = @"
                 Text: Text",
+            ["CatBehaviour"] = @"
+                .: NavigationAgent CircleCollider2D
+                HeartRewards: RewardHeartsRenderer
+                CatNameRenderer: CatNameRenderer
+                CatRenderer: CatAnimator",
+            ["CatCard"] = @"
+                CardHolder/Portrait: Image
+                CardHolder/TraitAndLevelHolder/Trait/Trait1: Image
+                CardHolder/BGOutline: Image
+                CardHolder/TraitAndLevelHolder/LevelHolder/Level/LevelText: Text
+                CardHolder/Name/NameText: Text
+                DetailBarHolder
+                DetailBarHolder/Match1: Image
+                DetailBarHolder/Match2: Image
+                DetailBarHolder/Match3: Image",
             ["CatInfoContainer"] = @"
                 Window
                 Window/InfoBG
@@ -74,11 +89,42 @@ namespace Host
                 CatInventoryIcon: Image
                 CatPaw
                 Particle System: ParticleSystem",
+            ["CatInventoryCards"] = @"
+                BackgroundOutline: Image
+                ReqRoot
+                ReqRoot/Content
+                ReqRoot/BGArtHolder
+                CatPreviewSprite: Image
+                Spine GameObject (Cat): SkeletonAnimation
+                TraitAndLevelHolder
+                TraitAndLevelHolder/TraitBacking: Image
+                TraitAndLevelHolder/TraitBacking/Traits/Trait1: Image
+                TraitAndLevelHolder/LevelBacking: Image
+                TraitAndLevelHolder/LevelBacking/LevelStar/Value: Text
+                Name: Text
+                Curtain: SkeletonGraphic
+                LockedHolder
+                LockedHolder/Contents/UnlockedAtText: Text
+                Camera: Camera
+                RawImage: RawImage
+                SoftGuidance
+                PromotionGuidance: Image
+                AdoptionGuidance: Image
+                AdoptText: Text
+                BadgeHolder
+                ReqRoot/MatchHolder
+                ReqRoot/MatchHolder/Match1: Image
+                ReqRoot/MatchHolder/Match2: Image
+                ReqRoot/MatchHolder/Match3: Image",
             ["CatInventoryContainer"] = @"
                 BG/Viewport/Content
                 BG/AmountOfCatsHolder
                 BG/AmountOfCatsHolder/AmountOfCatsTotal: Text
                 BG/TopOfIphoneX",
+            ["CatLevelUpRequirement"] = @"
+                Icon: Image
+                Amount: Text
+                Name: Text",
             ["CatNameRenderer"] = @"
                 FrontText: ShadowedTextMesh",
             ["CatPinButton"] = @"
@@ -128,6 +174,10 @@ namespace Host
                 Paragraph: Text",
             ["CustomerNameRenderer"] = @"
                 .: TextMesh",
+            ["CustomerNote"] = @"
+                CustomerName: Text
+                Amount: Text
+                BonusRibbon",
             ["CustomerTimer"] = @"
                 TimerText: TextMesh",
             ["CustomisableEnvironmentObject"] = @"
@@ -143,6 +193,17 @@ namespace Host
                 BGandFraming/RackBottomBar: Image
                 DeliverySlots/SlotHolder: GridLayoutGroup
                 DeliverySlots/SlotHolder",
+            ["DeliveryContentsInfo"] = @"
+                ContainsText: Text
+                Padding
+                SCReward
+                EventCurrencyReward
+                ItemsReward
+                RarityReward
+                SCReward/SCText: Text
+                EventCurrencyReward/EventCurrencyText: Text
+                ItemsReward/ItemsText: Text
+                RarityReward/RarityText: Text",
             ["DeliveryFeedback"] = @"
                 Heart: Image
                 BasketCard: Image
@@ -197,6 +258,11 @@ namespace Host
                 DeliveryAvailable/DeliveryRoot/MoreInfo/OpenEarlyDeliveryButton/LayoutHolder/CostHolder/Cost: Text",
             ["DeliveryStartButton"] = @"
                 .: CustomButton",
+            ["DeviceAccountCard"] = @"
+                Name: Text
+                Level: Text
+                CreatedOn: Text
+                UpdatedOn: Text",
             ["DoorAnimator"] = @"
                 Door: SpriteRenderer",
             ["DoubleRewardEventPanel"] = @"
@@ -228,113 +294,6 @@ namespace Host
             ["FCMShopArea"] = @"
                 MemberYES
                 MemberNOPE",
-            ["Factory"] = @"
-                .: LayoutElement NavigationAgent CircleCollider2D
-                Icon: Image
-                Amount: Text
-                Name: Text
-                Card/Timer/CountdownText: Text
-                Card/LimitedOffer: RectTransform
-                Card/Timer/ExpiresIn: Text
-                Level: Text
-                CreatedOn: Text
-                UpdatedOn: Text
-                Title: RectTransform
-                Countdown: RectTransform
-                MainContainer
-                MainContainer/CatContainer
-                MainContainer/TreatContainer: RectTransform
-                MainContainer/CatContainer/Cat1: RawImage
-                MainContainer/CatContainer/Cat2: RawImage
-                MainContainer/CatContainer/Cat3: RawImage
-                MainContainer/DraggableTreat: Image
-                Window/Table/Plate: Image
-                Window/MakeWafflesMGArrow/Image: Image
-                Window/Table/WrongFeedback: Image
-                DummyCustomer: SkeletonAnimation
-                RawImage: RawImage
-                Cam: Camera
-                Window/Table/Sundae: Image
-                Window/MakeSundaeMGArrow/Image: Image
-                Window/Table/SaladBowl: Image
-                Window/MakeSaladMGArrow/Image: Image
-                Window/Table/Blender: Image
-                Window/MakeSmoothieMGArrow/Image: Image
-                Panel
-                Fade: Image
-                CustomerName: Text
-                BonusRibbon
-                ContainsText: Text
-                Padding
-                SCReward
-                EventCurrencyReward
-                ItemsReward
-                RarityReward
-                SCReward/SCText: Text
-                EventCurrencyReward/EventCurrencyText: Text
-                ItemsReward/ItemsText: Text
-                RarityReward/RarityText: Text
-                BackgroundOutline: Image
-                ReqRoot
-                ReqRoot/Content
-                ReqRoot/BGArtHolder
-                CatPreviewSprite: Image
-                Spine GameObject (Cat): SkeletonAnimation
-                TraitAndLevelHolder
-                TraitAndLevelHolder/TraitBacking: Image
-                TraitAndLevelHolder/TraitBacking/Traits/Trait1: Image
-                TraitAndLevelHolder/LevelBacking: Image
-                TraitAndLevelHolder/LevelBacking/LevelStar/Value: Text
-                Curtain: SkeletonGraphic
-                LockedHolder
-                LockedHolder/Contents/UnlockedAtText: Text
-                Camera: Camera
-                SoftGuidance
-                PromotionGuidance: Image
-                AdoptionGuidance: Image
-                AdoptText: Text
-                BadgeHolder
-                ReqRoot/MatchHolder
-                ReqRoot/MatchHolder/Match1: Image
-                ReqRoot/MatchHolder/Match2: Image
-                ReqRoot/MatchHolder/Match3: Image
-                RewardIcon: Image
-                RewardNumberText: Text
-                DescriptionText: Text
-                GoalCollectButtonHolder
-                GoalCollectButtonHolder/CollectButton: GoalCollectButton
-                GoalBarHolder
-                GoalBarHolder/AmountCompletedText: Text
-                GoalBarHolder/BarFill: Image
-                GoalBarHolder/BarFull: Image
-                GoalBarHolder/BarGlow: Image
-                HelpIcon: GoalHelpButton
-                CardHolder/Portrait: Image
-                CardHolder/TraitAndLevelHolder/Trait/Trait1: Image
-                CardHolder/BGOutline: Image
-                CardHolder/TraitAndLevelHolder/LevelHolder/Level/LevelText: Text
-                CardHolder/Name/NameText: Text
-                DetailBarHolder
-                DetailBarHolder/Match1: Image
-                DetailBarHolder/Match2: Image
-                DetailBarHolder/Match3: Image
-                RewardImage: Image
-                Overlay
-                RewardDescription: Text
-                BG: Image
-                ClaimButton
-                ClaimButton/ButtonBacking: CustomButton
-                ClaimButton/ButtonText: Text
-                HeartRewards: RewardHeartsRenderer
-                CatNameRenderer: CatNameRenderer
-                CatRenderer: CatAnimator
-                MinigameInitiatorRenderer: SpriteRenderer
-                StoryTitle: Text
-                StoryDate: Text
-                StoryImage: Image
-                StoryBody: Text
-                Button: CustomButton
-                Button/Text: Text",
             ["FirstTimePlayingDialogue"] = @"
                 Container/TopDescription: Text
                 Container/BottomDescription: Text",
@@ -401,6 +360,18 @@ namespace Host
                 CloseButton: CustomButton",
             ["GlobalInstaller"] = @"
                 .: GlobalSettings",
+            ["GoalCardBase"] = @"
+                RewardIcon: Image
+                RewardNumberText: Text
+                DescriptionText: Text
+                GoalCollectButtonHolder
+                GoalCollectButtonHolder/CollectButton: GoalCollectButton
+                GoalBarHolder
+                GoalBarHolder/AmountCompletedText: Text
+                GoalBarHolder/BarFill: Image
+                GoalBarHolder/BarFull: Image
+                GoalBarHolder/BarGlow: Image
+                HelpIcon: GoalHelpButton",
             ["GoalNotificationContainer"] = @"
                 BarHolder
                 BarHolder/Fill: Image
@@ -428,6 +399,9 @@ namespace Host
                 Bar/Border: Image
                 Bar/BarGlow: Image
                 HeartValue: Text",
+            ["HighlightedReward"] = @"
+                RewardImage: Image
+                Overlay",
             ["HintBase"] = @"
                 .: MeshRenderer",
             ["HubContainer"] = @"
@@ -472,6 +446,9 @@ namespace Host
                 Toppings/CandyTopping: Image",
             ["ImageEbbing"] = @"
                 .: Image",
+            ["InputBlocker"] = @"
+                Panel
+                Fade: Image",
             ["InstantLocalizedText"] = @"
                 .: Text TextMesh ShadowedTextMesh",
             ["InteractableBehaviour"] = @"
@@ -481,7 +458,7 @@ namespace Host
             ["InteractiveFurnitureBehaviour"] = @"
                 .: BoxCollider2D",
             ["KittenBehaviour"] = @"
-                .: NavigationAgent
+                .: NavigationAgent CircleCollider2D
                 KittenRenderer: KittenAnimator",
             ["KittenEventActivateButton"] = @"
                 SparkleStars",
@@ -578,9 +555,47 @@ namespace Host
                 VideoMinigameExtraUI/Rewards
                 VideoMinigameExtraUI/Rewards/Reward: Image
                 VideoMinigameExtraUI/Rewards/Reward: Text",
+            ["MinigameGiveCatTreat"] = @"
+                MainContainer
+                MainContainer/CatContainer
+                MainContainer/TreatContainer: RectTransform
+                MainContainer/CatContainer/Cat1: RawImage
+                MainContainer/CatContainer/Cat2: RawImage
+                MainContainer/CatContainer/Cat3: RawImage
+                MainContainer/DraggableTreat: Image",
+            ["MinigameInitiator"] = @"
+                MinigameInitiatorRenderer: SpriteRenderer",
             ["MinigameMakeCoffee"] = @"
                 Window/Table/Drink: Image
                 Window/MakeCoffeeMGArrow/Image: Image
+                Window/Table/WrongFeedback: Image
+                DummyCustomer: SkeletonAnimation
+                RawImage: RawImage
+                Cam: Camera",
+            ["MinigameMakeSalad"] = @"
+                Window/Table/SaladBowl: Image
+                Window/MakeSaladMGArrow/Image: Image
+                Window/Table/WrongFeedback: Image
+                DummyCustomer: SkeletonAnimation
+                RawImage: RawImage
+                Cam: Camera",
+            ["MinigameMakeSmoothie"] = @"
+                Window/Table/Blender: Image
+                Window/MakeSmoothieMGArrow/Image: Image
+                Window/Table/WrongFeedback: Image
+                DummyCustomer: SkeletonAnimation
+                RawImage: RawImage
+                Cam: Camera",
+            ["MinigameMakeSundae"] = @"
+                Window/Table/Sundae: Image
+                Window/MakeSundaeMGArrow/Image: Image
+                Window/Table/WrongFeedback: Image
+                DummyCustomer: SkeletonAnimation
+                RawImage: RawImage
+                Cam: Camera",
+            ["MinigameMakeWaffles"] = @"
+                Window/Table/Plate: Image
+                Window/MakeWafflesMGArrow/Image: Image
                 Window/Table/WrongFeedback: Image
                 DummyCustomer: SkeletonAnimation
                 RawImage: RawImage
@@ -611,6 +626,13 @@ namespace Host
                 DenyButton: CustomButton",
             ["ModalGoalHelpPanel"] = @"
                 Container",
+            ["NewsItem"] = @"
+                StoryTitle: Text
+                StoryDate: Text
+                StoryImage: Image
+                StoryBody: Text
+                Button: CustomButton
+                Button/Text: Text",
             ["NewsView"] = @"
                 NewsViewport
                 NewsViewport/ScrollableContent
@@ -654,6 +676,13 @@ namespace Host
                 PinkHeart/BaseHeartQuantity: TextMesh
                 OrangeHeart/BonusHeartQuantity: TextMesh
                 InteractionTimeText: TextMesh",
+            ["RewardItem"] = @"
+                .: LayoutElement
+                RewardDescription: Text
+                BG: Image
+                ClaimButton
+                ClaimButton/ButtonBacking: CustomButton
+                ClaimButton/ButtonText: Text",
             ["SaladBowl"] = @"
                 Toppings
                 Toppings/SaladCapsicum: Image
@@ -710,6 +739,49 @@ namespace Host
                 ShopIcon: Image
                 CatPaw
                 DustCloud: ParticleSystem",
+            ["ShopCard"] = @"
+                Title: Text
+                Image: Image
+                ImageAndQuantity: RectTransform
+                PriceText: Text
+                PriceCurrencyImage: Image
+                QuantityText: Text
+                NormalBackground: Image
+                WideBackground: Image
+                SpecialBackground: Image
+                Price: ManualContentFitter
+                PriceText: ManualContentFitter
+                DiscountBadge
+                DiscountBadge/DiscountBacking: Image
+                DiscountBadge/FCMLabel: Text",
+            ["ShopCardComplex"] = @"
+                Card/Timer/CountdownText: Text
+                Card/LimitedOffer: RectTransform
+                Card/Timer/ExpiresIn: Text",
+            ["ShopCardInformationCard"] = @"
+                SizeAndScale: RectTransform
+                Title: Text
+                Description: Text
+                Background: Image
+                PriceText: Text
+                QuantityText: Text
+                CurrencyImage: Image
+                CurrentPossession
+                CurrentPossessionText: Text
+                CurrentPossessionQuantityBackground: Image
+                CurrentPossessionQuantity: Text
+                BuyButton: Button
+                BuyButton: Image
+                BuyText: Text
+                FloatyTextSpawnPosition: RectTransform
+                ItemImage: Image
+                ImageAndQuantity: RectTransform
+                ItemImageMiddle: RectTransform
+                PopParticleSystem: ParticleSystem
+                SizeAndScale/FauxCloseButton: CustomButton",
+            ["ShopRow"] = @"
+                Title: RectTransform
+                Countdown: RectTransform",
             ["ShopUI"] = @"
                 .: ScrollRect
                 Viewport/Content
@@ -792,42 +864,6 @@ namespace Host
                 Toppings/WaffleCream: Image",
             ["WorldBoundaryBehaviour"] = @"
                 LockBehaviour: ExpansionLockBehaviour",
-            ["is"] = @"
-                SizeAndScale: RectTransform
-                Title: Text
-                Description: Text
-                Background: Image
-                PriceText: Text
-                QuantityText: Text
-                CurrencyImage: Image
-                CurrentPossession
-                CurrentPossessionText: Text
-                CurrentPossessionQuantityBackground: Image
-                CurrentPossessionQuantity: Text
-                BuyButton: Button
-                BuyButton: Image
-                BuyText: Text
-                FloatyTextSpawnPosition: RectTransform
-                ItemImage: Image
-                ImageAndQuantity: RectTransform
-                ItemImageMiddle: RectTransform
-                PopParticleSystem: ParticleSystem
-                SizeAndScale/FauxCloseButton: CustomButton",
-            ["reads"] = @"
-                Title: Text
-                Image: Image
-                ImageAndQuantity: RectTransform
-                PriceText: Text
-                PriceCurrencyImage: Image
-                QuantityText: Text
-                NormalBackground: Image
-                WideBackground: Image
-                SpecialBackground: Image
-                Price: ManualContentFitter
-                PriceText: ManualContentFitter
-                DiscountBadge
-                DiscountBadge/DiscountBacking: Image
-                DiscountBadge/FCMLabel: Text",
         };
     }
 }

@@ -52,7 +52,7 @@ namespace Host
         {
             Common();
             LoginInstaller installer = Object<LoginInstaller>(null, "LoginInstaller");
-            Fill(installer, null, new[] { "DeviceAccountCardPrefab", "InputBlockerPanelPrefab" });
+            Fill(installer, new[] { "DeviceAccountCardPrefab", "InputBlockerPanelPrefab" });
             installer.LoginSceneManager.gameObject.AddComponent<StartableManager>();
             Children(installer.DeviceAccountCardPrefab.transform, @"
                 Button: Button Image
@@ -129,7 +129,7 @@ namespace Host
             Common();
             Transform canvas = Object(null, "Canvas", typeof(Canvas), typeof(RectTransform)).transform;
             MainInstaller installer = Object<MainInstaller>(null, "MainInstaller");
-            Fill(installer, null, MainPrefabs, canvas);
+            Fill(installer, MainPrefabs, canvas);
             GameObject manager = installer.GameManagerInstance.gameObject;
             manager.AddComponent<StartableManager>();
             manager.AddComponent<DebugCommands>();
@@ -145,17 +145,19 @@ namespace Host
             Object(canvas, "SnapshotCanvas", typeof(Canvas));
             Object(canvas, "SideButtonsCanvas", typeof(Canvas));
             Object<Camera>(null, "ScreenshotCamera").enabled = false;
-            foreach (GameObject root in EngineHost.Roots())
-            {
-                Dress(root);
-            }
+            List<GameObject> all = new List<GameObject>(EngineHost.Roots());
             foreach (System.Reflection.FieldInfo field in typeof(MainInstaller).GetFields())
             {
                 Component prefab = field.GetValue(installer) as Component;
                 if (prefab != null && System.Array.IndexOf(MainPrefabs, field.Name) >= 0)
                 {
-                    Dress(prefab.gameObject);
+                    all.Add(prefab.gameObject);
                 }
+            }
+            foreach (GameObject go in all)
+            {
+                Dress(go);
+                Deserialize(go);
             }
             Object<SceneContext>(null, "SceneContext").Installers = new List<MonoInstaller> { installer };
         }

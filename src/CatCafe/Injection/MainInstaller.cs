@@ -44,6 +44,8 @@ namespace CatCafe.Injection
 
 		[Header("Entities")]
 		public CatBehaviour CatPrefab;
+		public KittenBehaviour KittenPrefab;
+		public KittenBoxBehaviour KittenBoxPrefab;
 		public CustomerBehaviour CustomerPrefab;
 		public FurnitureBehaviour FurniturePrefab;
 		public ThoughtBubble ThoughtBubblePrefab;
@@ -75,6 +77,7 @@ namespace CatCafe.Injection
 
 		[Header("Entity Groups")]
 		public CatsRoot CatsRoot;
+		public KittensRoot KittensRoot;
 		public CustomersRoot CustomersRoot;
 		public EffectsRoot EffectsRoot;
 		public MiscInteractiblesRoot MiscInteractiblesRoot;
@@ -262,6 +265,7 @@ namespace CatCafe.Injection
 			Container.Bind<LogHandlerManager>().FromNew().AsSingle();
 			Container.Bind<MailboxManager>().FromNew().AsSingle();
 			Container.Bind<RatePromptManager>().FromNew().AsSingle();
+			Container.Bind<KittenEventManager>().FromNew().AsSingle();
 			// NonLazy makes the container create these four at install time instead of on first
 			// injection, so their constructors run even if nothing asks for them. Dropping NonLazy
 			// means they are only built once some other object depends on them.
@@ -290,6 +294,7 @@ namespace CatCafe.Injection
 			Container.Bind<TutorialUIController>().FromNew().AsSingle();
 			Container.Bind<IGEventController>().FromNew().AsSingle();
 			Container.Bind<FuristasClubMemberController>().FromNew().AsSingle();
+			Container.Bind<KittenEventController>().FromNew().AsSingle();
 
 			Container.Bind<VideoPlayer>().FromNew().AsSingle();
 			// Unlike the FromNew bindings above, this instance is built here with new, before the
@@ -388,6 +393,7 @@ namespace CatCafe.Injection
 			Container.Bind<ITickable>().To<MiniInteractionManager>().AsSingle();
 			Container.Bind<ITickable>().To<VIPManager>().AsSingle();
 			Container.Bind<ITickable>().To<IGEventManager>().AsSingle();
+			Container.Bind<ITickable>().To<KittenEventManager>().AsSingle();
 
 			InstallFactories();
 		}
@@ -407,6 +413,15 @@ namespace CatCafe.Injection
 				.FromComponentInNewPrefab(CatPrefab)
 				.WithGameObjectName("Cat")
 				.UnderTransform(CatsRoot.transform);
+
+			Container.BindFactory<KittenBehaviour, KittenBehaviour.Factory>()
+				.FromComponentInNewPrefab(KittenPrefab)
+				.WithGameObjectName("Kitten")
+				.UnderTransform(KittensRoot.transform);
+
+			Container.BindFactory<KittenBoxBehaviour, KittenBoxBehaviour.Factory>()
+				.FromComponentInNewPrefab(KittenBoxPrefab)
+				.WithGameObjectName("KittenBox");
 
 			Container.BindFactory<CustomerBehaviour, CustomerBehaviour.Factory>()
 				.FromComponentInNewPrefab(CustomerPrefab)
@@ -595,6 +610,7 @@ namespace CatCafe.Injection
 			// These AI factories have no prefab, so each Create builds a plain object through the
 			// container rather than a scene GameObject.
 			Container.BindFactory<CatAI, CatAI.Factory>();
+			Container.BindFactory<KittenAI, KittenAI.Factory>();
 			Container.BindFactory<CustomerAI, CustomerAI.Factory>();
 			Container.BindFactory<CollectibleAI, CollectibleAI.Factory>();
 

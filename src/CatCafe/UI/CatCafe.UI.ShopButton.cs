@@ -17,6 +17,7 @@ namespace CatCafe.UI
     {
         private MenuManager _menuManager;
         private ResourceManager _resourceManager;
+        private DeliveryManager _deliveryManager;
 
         private UnityEngine.UI.Image _buttonImage;
         
@@ -29,9 +30,10 @@ namespace CatCafe.UI
         private IconSpriteType _currentIcon;
 
         [Inject]
-        private void Initialize(MenuManager menuManager, ShopController shopController, ResourceManager resourceManager){
+        private void Initialize(MenuManager menuManager, ShopController shopController, ResourceManager resourceManager, DeliveryManager deliveryManager){
             _menuManager = menuManager;
             _resourceManager = resourceManager;
+            _deliveryManager = deliveryManager;
             // Registered during injection, so the menu manager knows this button before Awake
             // runs.
             _menuManager.AddButtonToManagedMenuButtons(this);
@@ -50,6 +52,12 @@ namespace CatCafe.UI
         public void OnTap()
         {
             _menuManager.MenuButtonClicked(this);
+            // A waiting free delivery lights this button's delivery attention icon (MenuPanel),
+            // so the tap that follows the icon opens it.
+            if (_deliveryManager.IsPlayerEligibleForFreeDeliveries)
+            {
+                _deliveryManager.AttemptToClaimNextFreeDelivery();
+            }
         }
 
         public override void SetButtonHighlightStatus(bool highlighted)

@@ -8,6 +8,7 @@ using CatCafe.Instances;
 using CatCafe.Localization;
 using CatCafe.Managers;
 using CatCafe.UI.ToolTip;
+using CatCafe.UI.UIButton;
 using CatCafe.UIControllers;
 using DG.Tweening;
 using Runaway.Extensions;
@@ -77,6 +78,8 @@ namespace CatCafe.UI.CatInfo
         private Text _heartIncreaseForLevelUp;
         
         private Text _topUpCostValue;
+        private long _topUpCost;
+        private List<UpgradeItemProxy> _topUpItems;
         private Image _topUpButtonCover;
         private Text _topUpButtonText;
         private Text _levelUpCostValue;
@@ -115,6 +118,9 @@ namespace CatCafe.UI.CatInfo
         private SoftGuidance _softGuidance;
         private InputBlockerManager _inputBlockerManager;
         private ShopManager _shopManager;
+        private ModalDialogueManager _modalDialogueManager;
+        private StatisticsManager _statisticsManager;
+        private CollectibleManager _collectibleManager;
         
         /// <summary>
         /// The level-up action is allowed only while the level-up button is shown and its cover
@@ -141,7 +147,10 @@ namespace CatCafe.UI.CatInfo
             InventoryManager inventoryManager,
             SoftGuidance softGuidance,
             InputBlockerManager inputBlockerManager,
-            ShopManager shopManager)
+            ShopManager shopManager,
+            ModalDialogueManager modalDialogueManager,
+            StatisticsManager statisticsManager,
+            CollectibleManager collectibleManager)
         {
             _worldManager = worldManager;
             _dataManager = dataManager;
@@ -155,6 +164,9 @@ namespace CatCafe.UI.CatInfo
             _softGuidance = softGuidance;
             _inputBlockerManager = inputBlockerManager;
             _shopManager = shopManager;
+            _modalDialogueManager = modalDialogueManager;
+            _statisticsManager = statisticsManager;
+            _collectibleManager = collectibleManager;
 
             Setup();
         }
@@ -162,6 +174,8 @@ namespace CatCafe.UI.CatInfo
         void Start()
         {
             SetTextColours();
+            _levelUpButtonRoot.GetComponent<CustomButton>().RegisterEvent(LevelUpCat);
+            _topUpButtonRoot.GetComponent<CustomButton>().RegisterEvent(TopUpItems);
         }
 
         private void SetTextColours()
@@ -796,6 +810,8 @@ namespace CatCafe.UI.CatInfo
                 // With shortfalls of 3 and 0 and a price of 40 each, the cost is 3 * 40 + 0 * 40 =
                 // 120, shown as "120" with thousands separators from the "n0" format.
                 long cost = item1Cost + item2Cost;
+                _topUpCost = cost;
+                _topUpItems = new List<UpgradeItemProxy> { new UpgradeItemProxy(data1.ID, amount1), new UpgradeItemProxy(data2.ID, amount2) };
                 
                 _topUpCostValue.text = cost.ToString("n0");
                 _topUpCostValue.color = ColourReference.GetColour(ColourEnum.BrownColourText);
@@ -822,6 +838,69 @@ namespace CatCafe.UI.CatInfo
                     SetDisplayTopUpButton(false);
                 }
             }
+        }
+
+        /// <summary>
+        /// Adopts a level-0 cat or levels up an owned one: spends the SC, items and hearts that
+        /// CatManager requires, raises the level, and spawns the XP reward that the upgrade
+        /// feedback waits for.
+        /// </summary>
+        private void LevelUpCat()
+        {
+            if (!CanLevelUp)
+            {
+                return;
+            }
+
+            CatItemData catData = _catInstance.Data as CatItemData;
+            long scCost = _catManager.GetSCRequiredToUpgradeForRarityToLevel(catData.Rarity, _catInstance.Level + 1);
+            if (!_inventoryManager.CanAfford(Currency.SC, scCost))
+            {
+                _modalDialogueManager.CreatePurchaseMoreCurrencyPrompt(Currency.SC);
+                return;
+            }
+            if (!_catManager.CatCanBeUpgraded(_catInstance))
+            {
+                return;
+            }
+
+            bool isAdoption = _catInstance.Level == 0;
+            List<UpgradeItemProxy> items = _catManager.GetItemRequirementsToUpgradeForCatInstance(_catInstance);
+            long heartsRequired = _catManager.GetHeartRequirementsToUpgradeForRarityAndLevel(catData.Rarity, _catInstance.Level);
+
+            _inventoryManager.ModifyCurrency(Currency.SC, -scCost);
+            _inventoryManager.ModifyItems(items.ConvertAll(i => new UpgradeItemProxy(i.id, -i.amount)));
+            _catInstance.UpdateHeartsForLevel(_catInstance.HeartsForLevel - heartsRequired);
+            _catInstance.Level++;
+
+            long xpReward = _catManager.GetXPRewardForUpgradeForRarityToLevel(catData.Rarity, _catInstance.Level);
+            CollectibleBehaviour xpChunk = _collectibleManager.CreateCollectible(Currency.XP, xpReward, _levelUpButtonRoot.position, true);
+
+            _statisticsManager.SendEvent(isAdoption ? TrackedEvent.AdoptCat : TrackedEvent.CatLevelUp);
+            if (isAdoption)
+            {
+                _catManager.OnNewCatAdoptedHandler();
+            }
+
+            RefreshPanel(_catInstance);
+            StartCoroutine(RunCatUpgradeFeedback(xpChunk));
+        }
+
+        /// <summary>
+        /// Buys the missing upgrade items at the price shown on the top-up button.
+        /// </summary>
+        private void TopUpItems()
+        {
+            if (!_inventoryManager.CanAfford(Currency.SC, _topUpCost))
+            {
+                _modalDialogueManager.CreatePurchaseMoreCurrencyPrompt(Currency.SC);
+                return;
+            }
+
+            _inventoryManager.ModifyCurrency(Currency.SC, -_topUpCost);
+            _inventoryManager.ModifyItems(_topUpItems);
+            _statisticsManager.SendEvent(TrackedEvent.TopupCatItems);
+            CreateLevelUpRequirements();
         }
 
         public void GoToNextCat()

@@ -11,6 +11,7 @@ using DG.Tweening;
 using Zenject;
 using Spine;
 using Runaway.Extensions;
+using CatCafe.UI.UIButton;
 
 namespace CatCafe.UI.CatInventory
 {
@@ -58,6 +59,7 @@ namespace CatCafe.UI.CatInventory
         private ResourceManager _resourceManager;
         private WorldManager _worldManager;
         private StartOfGameManager _startOfGameManager;
+        private MenuManager _menuManager;
 
         private RenderTexture rt;
 
@@ -90,13 +92,14 @@ namespace CatCafe.UI.CatInventory
 
         [Inject]
         public void Initialise(DataManager dataManager, CatManager catManager, ResourceManager resourceManager, WorldManager worldManager,
-            StartOfGameManager startOfGameManager)
+            StartOfGameManager startOfGameManager, MenuManager menuManager)
         {
             this._dataManager = dataManager;
             this._catManager = catManager;
             this._resourceManager = resourceManager;
             this._worldManager = worldManager;
             this._startOfGameManager = startOfGameManager;
+            this._menuManager = menuManager;
         }
 
         /// <summary>
@@ -109,6 +112,19 @@ namespace CatCafe.UI.CatInventory
 
             // The event is unsubscribed in OnDestroy, so a destroyed card never gets refreshed.
             _catManager.OnCatUpgradeStatusChanged += RefreshCard;
+            GetComponent<CustomButton>().RegisterEvent(OpenCatDetail);
+        }
+
+        /// <summary>
+        /// A locked card has no instance, so only owned cats (adopted or waiting at level 0) open
+        /// their details.
+        /// </summary>
+        private void OpenCatDetail()
+        {
+            if (ItemInstance != null)
+            {
+                _menuManager.OpenCatDetail(ItemInstance as CatInstance);
+            }
         }
 
         /// <summary>

@@ -28,17 +28,19 @@ namespace CatCafe.UI.KittenEvent
         public float RotationalSpeed = 10f;
         private GameObject _sparkle;
         private StartableManager _startableManager;
+        private KittenEventManager _kittenEventManager;
 
         private void Awake() {
             _sparkle = transform.SearchForNamedChild("SparkleStars").gameObject;
         }
 
         [Inject]
-        private void Initialise(ItemSelectionScrollViewManager itemSelectionScrollViewManager, InventoryManager inventoryManager, DataManager dataManager, StartableManager startableManager) {
+        private void Initialise(ItemSelectionScrollViewManager itemSelectionScrollViewManager, InventoryManager inventoryManager, DataManager dataManager, StartableManager startableManager, KittenEventManager kittenEventManager) {
             _itemSelectionScrollViewManager = itemSelectionScrollViewManager;
             _inventoryManager = inventoryManager;
             _dataManager = dataManager;
             _startableManager = startableManager;
+            _kittenEventManager = kittenEventManager;
             // Ticks come from the startable manager rather than Update, so the matching unregister
             // in OnDestroy must stay.
             _startableManager.RegisterForTickUpdates(this);
@@ -48,6 +50,7 @@ namespace CatCafe.UI.KittenEvent
         public void ActivateKittenEvent() {
             if (_inventoryManager.CanAfford(Currency.KittenCurrency, _dataManager.MiscConfigDB.Items[0].KittenModeTarget)) {
                 _itemSelectionScrollViewManager.HideAllWindows();
+                _kittenEventManager.StartKittenEvent();
             }
         }
 

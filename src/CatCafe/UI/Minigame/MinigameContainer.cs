@@ -24,6 +24,7 @@ namespace CatCafe.UI.Minigame
 		private MinigameMakeCoffee.Factory _minigameMakeCoffeeFactory;
 		private MinigameCleanPawPrints.Factory _minigamePawPrints;
 		private MinigameCleanCoffee.Factory _minigameCleanCoffee;
+		private MinigameCleanHairball.Factory _minigameCleanHairball;
 		private MinigameOpenCompartments.Factory _minigameOpenCompartments;
 		private MinigameMakeSalad.Factory _minigameMakeSaladFactory;
 		private MinigameMakeSundae.Factory _minigameMakeSundaeFactory;
@@ -97,6 +98,7 @@ namespace CatCafe.UI.Minigame
 			MinigameMakeCoffee.Factory minigameMakeCoffee,
 			MinigameCleanPawPrints.Factory minigamePawPrints,
 			MinigameCleanCoffee.Factory minigameCleanCoffee,
+			MinigameCleanHairball.Factory minigameCleanHairball,
 			AudioManager audioManager,
 			DataManager dataManager,
 			CollectibleManager collectibleManager,
@@ -121,6 +123,7 @@ namespace CatCafe.UI.Minigame
             _minigameMakeCoffeeFactory = minigameMakeCoffee;
 			_minigamePawPrints = minigamePawPrints;
 			_minigameCleanCoffee = minigameCleanCoffee;
+			_minigameCleanHairball = minigameCleanHairball;
 			_minigameOpenCompartments = minigameOpenCompartments;
 			_minigameMakeSaladFactory = minigameMakeSaladFactory;
 			_minigameMakeSundaeFactory = minigameMakeSundaeFactory;
@@ -732,6 +735,9 @@ namespace CatCafe.UI.Minigame
 							break;
 					}
 
+					break;
+				case MinigameType.ScrubHairball:
+					_activeMinigame = _minigameCleanHairball.Create();
 					break;
 				case MinigameType.OpenCompartments:
 					_activeMinigame = _minigameOpenCompartments.Create();
