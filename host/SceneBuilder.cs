@@ -244,7 +244,7 @@ namespace Host
                 }
                 else
                 {
-                    bool ui = header.StartsWith("UI") || header.StartsWith("Minigame") || IsUI(components);
+                    bool ui = header.StartsWith("UI") || header.StartsWith("Minigame");
                     go = Object(ui ? uiParent : null, field.Name, components);
                 }
                 field.SetValue(installer, components.Length == 0 ? (object)go : go.GetComponent(components[0]));

@@ -22,6 +22,8 @@ namespace Host
                 Glass/Liquid: Image",
             ["BuildInfo"] = @"
                 Text: Text",
+            ["CatAnimator"] = @"
+                Spine: SkeletonAnimation",
             ["CatBehaviour"] = @"
                 .: NavigationAgent CircleCollider2D
                 HeartRewards: RewardHeartsRenderer
@@ -32,14 +34,14 @@ namespace Host
                 CardHolder/TraitAndLevelHolder/Trait/Trait1: Image
                 CardHolder/BGOutline: Image
                 CardHolder/TraitAndLevelHolder/LevelHolder/Level/LevelText: Text
-                CardHolder/Name/NameText: Text
+                CardHolder/Name/NameText: Text LocalizedText
                 DetailBarHolder
                 DetailBarHolder/Match1: Image
                 DetailBarHolder/Match2: Image
                 DetailBarHolder/Match3: Image",
             ["CatInfoContainer"] = @"
                 Window
-                Window/InfoBG
+                Window/InfoBG: ScrollRect
                 Window/InfoBG/Mask/Container/Content
                 Window/InfoBG/Mask/Container/Content/LevelUpReqs
                 Window/InfoBG/Mask/Container/Content/LevelUpReqs/Content
@@ -50,14 +52,14 @@ namespace Host
                 Window/NamePanel
                 Window/InfoBG/Mask/Container/Content/CatInfoArea
                 Window/InfoBG/Mask/Container/Content/LevelUpSection
-                Window/InfoBG/Mask/Container/Content/LevelUpSection/TopUpItemsButton
-                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/TopUpItemsButton: CustomButton
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton: CustomButton
                 Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/LevelUpBenefits
                 Window/TraitAndLevelPanel/BadgeHolder
                 Spine GameObject (Cat): SkeletonAnimation
                 Camera: Camera
                 Window/Portrait/RawImage: RawImage
-                Window/NamePanel/Name: Text
+                Window/NamePanel/Name: Text LocalizedText
                 Window/TraitAndLevelPanel/LevelStar/Text: Text
                 Window/TraitAndLevelPanel/Traits/Trait1: Image
                 Window/InfoBG/Mask/Container/Content/LevelUpSection/TopUpItemsButton/Cost/CostValue: Text
@@ -65,16 +67,16 @@ namespace Host
                 Window/InfoBG/Mask/Container/Content/LevelUpSection/TopUpItemsButton/TopUpText: Text
                 Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/Cost/CostValue: Text
                 Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/Cover: Image
-                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/LevelUpText: Text
+                Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton/LevelUpText: Text LocalizedText
                 Window/Curtains: SkeletonGraphic
-                Window/InfoBG/Mask/Container/Content/CatInfoArea/Breed/ColourText: Text
-                Window/InfoBG/Mask/Container/Content/CatInfoArea/Coat/CoatText: Text
-                Window/InfoBG/Mask/Container/Content/CatInfoArea/RarityHolder/RarityText: Text
-                Window/InfoBG/Mask/Container/Content/LargeDescription: Text
+                Window/InfoBG/Mask/Container/Content/CatInfoArea/Breed/ColourText: Text LocalizedText
+                Window/InfoBG/Mask/Container/Content/CatInfoArea/Coat/CoatText: Text LocalizedText
+                Window/InfoBG/Mask/Container/Content/CatInfoArea/RarityHolder/RarityText: Text LocalizedText
+                Window/InfoBG/Mask/Container/Content/LargeDescription: Text LocalizedText
                 Window/InfoBG/Mask/Container/Content/AdoptDescription: Text
                 Window/Portrait/PortraitBGOutline: Image
                 Window/InfoBG/Mask/Container/Content/LevelUpReqs/Content/HeartMeter: HeartMeter
-                Window/InfoBG/Mask/Container/Content/CatPromotion: Text
+                Window/InfoBG/Mask/Container/Content/CatPromotion: Text LocalizedText
                 Window/InfoBG/Mask/Container/Content/MaterialsRequired: Text
                 PersonalityTooltip: PersonalityTooltip
                 RequirementTooltip: RequirementTooltip
@@ -101,10 +103,10 @@ namespace Host
                 TraitAndLevelHolder/TraitBacking/Traits/Trait1: Image
                 TraitAndLevelHolder/LevelBacking: Image
                 TraitAndLevelHolder/LevelBacking/LevelStar/Value: Text
-                Name: Text
+                Name: Text LocalizedText
                 Curtain: SkeletonGraphic
                 LockedHolder
-                LockedHolder/Contents/UnlockedAtText: Text
+                LockedHolder/Contents/UnlockedAtText: Text LocalizedText
                 Camera: Camera
                 RawImage: RawImage
                 SoftGuidance
@@ -115,48 +117,56 @@ namespace Host
                 ReqRoot/MatchHolder
                 ReqRoot/MatchHolder/Match1: Image
                 ReqRoot/MatchHolder/Match2: Image
-                ReqRoot/MatchHolder/Match3: Image",
+                ReqRoot/MatchHolder/Match3: Image
+                .: CustomButton",
             ["CatInventoryContainer"] = @"
-                BG/Viewport/Content
+                BG/Viewport/Content: GridLayoutGroup
                 BG/AmountOfCatsHolder
                 BG/AmountOfCatsHolder/AmountOfCatsTotal: Text
-                BG/TopOfIphoneX",
+                BG/TopOfIphoneX
+                BG/Viewport/Content: GridLayoutGroup",
             ["CatLevelUpRequirement"] = @"
                 Icon: Image
                 Amount: Text
-                Name: Text",
+                Name: Text LocalizedText",
             ["CatNameRenderer"] = @"
-                FrontText: ShadowedTextMesh",
+                FrontText: ShadowedTextMesh MeshRenderer",
             ["CatPinButton"] = @"
+                .: SpriteRenderer",
+            ["CellBehaviour"] = @"
+                CellRenderer: CellRenderer",
+            ["CellRenderer"] = @"
                 .: SpriteRenderer",
             ["CurrencyTooltip"] = @"
                 BG: Image
                 Body
                 Body/DefaultFormat
                 Body/XPFormat
-                Body/DefaultFormat/Title: Text
+                Body/DefaultFormat/Title: Text LocalizedText
                 Body/DefaultFormat/CurrencyIcon: Image
                 Body/DefaultFormat/DescriptionRoot
-                Body/DefaultFormat/DescriptionRoot/Point1/Text: Text
+                Body/DefaultFormat/DescriptionRoot/Point1/Text: Text LocalizedText
                 Body/DefaultFormat/DescriptionRoot/Point1/BulletPoint: Text
-                Body/DefaultFormat/DescriptionRoot/Point2/Text: Text
+                Body/DefaultFormat/DescriptionRoot/Point2/Text: Text LocalizedText
                 Body/DefaultFormat/DescriptionRoot/Point2/BulletPoint: Text
-                Body/DefaultFormat/DescriptionRoot/Point3/Text: Text
+                Body/DefaultFormat/DescriptionRoot/Point3/Text: Text LocalizedText
                 Body/DefaultFormat/DescriptionRoot/Point3/BulletPoint: Text
-                Body/XPFormat/LevelText: Text
-                Body/XPFormat/XPText: Text
-                Body/XPFormat/NextLevel: Text
+                Body/XPFormat/LevelText: Text LocalizedText
+                Body/XPFormat/XPText: Text LocalizedText
+                Body/XPFormat/NextLevel: Text LocalizedText
                 Body/XPFormat/RewardIcon1
                 Body/XPFormat/RewardIcon2
                 Body/XPFormat/RewardIcon3
                 Body/XPFormat/RewardIcon1/Image: Image
                 Body/XPFormat/RewardIcon2/Image: Image
                 Body/XPFormat/RewardIcon3/Image: Image
-                Body/XPFormat/RewardIcon1/Text: Text
-                Body/XPFormat/RewardIcon2/Text: Text
-                Body/XPFormat/RewardIcon3/Text: Text",
+                Body/XPFormat/RewardIcon1/Text: Text LocalizedText
+                Body/XPFormat/RewardIcon2/Text: Text LocalizedText
+                Body/XPFormat/RewardIcon3/Text: Text LocalizedText",
             ["CustomButton"] = @"
                 .: Image",
+            ["CustomerAnimator"] = @"
+                Spine: SkeletonAnimation",
             ["CustomFitter"] = @"
                 .: GridLayoutGroup",
             ["CustomerBehaviour"] = @"
@@ -165,7 +175,8 @@ namespace Host
                 CustomerSpotlight
                 InteractionRadius: CircleCollider2D
                 InteractionTimer: CustomerTimer
-                NameRenderer/InfoIcon: CustomerBioButton",
+                NameRenderer/InfoIcon: CustomerBioButton
+                CustomerRenderer: CustomerAnimator",
             ["CustomerBioPanel"] = @"
                 Name: Text
                 Ethnicity: Text
@@ -179,7 +190,7 @@ namespace Host
                 Amount: Text
                 BonusRibbon",
             ["CustomerTimer"] = @"
-                TimerText: TextMesh",
+                TimerText: TextMesh MeshRenderer",
             ["CustomisableEnvironmentObject"] = @"
                 .: SpriteRenderer",
             ["DeliveryButton"] = @"
@@ -200,15 +211,15 @@ namespace Host
                 EventCurrencyReward
                 ItemsReward
                 RarityReward
-                SCReward/SCText: Text
-                EventCurrencyReward/EventCurrencyText: Text
-                ItemsReward/ItemsText: Text
-                RarityReward/RarityText: Text",
+                SCReward/SCText: Text LocalizedText
+                EventCurrencyReward/EventCurrencyText: Text LocalizedText
+                ItemsReward/ItemsText: Text LocalizedText
+                RarityReward/RarityText: Text LocalizedText",
             ["DeliveryFeedback"] = @"
                 Heart: Image
                 BasketCard: Image
                 BasketCard/Basket: Image
-                BasketCard/RarityText: Text
+                BasketCard/RarityText: Text LocalizedText
                 DustParticles: ParticleSystem
                 TitleText: Text",
             ["DeliveryInfoButton"] = @"
@@ -224,24 +235,24 @@ namespace Host
                 CatTraitImageBG
                 CatTraitImageBG/CatTraitImage: Image
                 BG/Border: Image
-                NameImage/NameText: Text
+                NameImage/NameText: Text LocalizedText
                 CardsNeededBGImage: Image
                 CardsNeededBarImage: Image
                 CardsNeededText: Text
-                MultiplierText: Text",
+                MultiplierText: Text Outline",
             ["DeliverySlot"] = @"
                 DeliveryAvailable
                 DeliveryAvailable/DeliveryTimer
-                DeliveryAvailable/DeliveryTimer/DeliveryTimer: Text
+                DeliveryAvailable/DeliveryTimer/DeliveryTimer: Text LocalizedText
                 DeliveryAvailable/DeliveryRoot
                 DeliveryAvailable/DeliveryRoot/DeliveryImage: Image
                 DeliveryAvailable/DeliveryRoot/RopeForCard
                 DeliveryAvailable/DeliveryRoot/DeliveryInfo
-                DeliveryAvailable/DeliveryRoot/DeliveryInfo/BasketDescription: Text
+                DeliveryAvailable/DeliveryRoot/DeliveryInfo/BasketDescription: Text LocalizedText
                 DeliveryAvailable/DeliveryRoot/DeliveryInfo/Basket: Image
                 DeliveryAvailable/DeliveryRoot/DeliveryInfo/OnItsWayText: Text
                 DeliveryAvailable/DeliveryRoot/DeliveryInfo/HurryButton
-                DeliveryAvailable/DeliveryRoot/DeliveryInfo/HurryButton/Button
+                DeliveryAvailable/DeliveryRoot/DeliveryInfo/HurryButton/Button: DeliverySlotButton
                 DeliveryAvailable/DeliveryRoot/DeliveryInfo/HurryButton/CostHC: Text
                 DeliveryAvailable/DeliveryRoot/MoreInfo
                 DeliveryAvailable/DeliveryRoot/MoreInfo/StartDeliveryButton
@@ -253,26 +264,31 @@ namespace Host
                 DeliveryAvailable/DeliveryCountingTimer: Text
                 DeliveryAvailable/BasketArrived1
                 DeliveryAvailable/BasketArrived2
-                DeliveryAvailable/TapToConfirm: Text
+                DeliveryAvailable/TapToConfirm: Text LocalizedText
                 DeliveryAvailable/DeliveryRoot/MoreInfo/OpenEarlyDeliveryButton
                 DeliveryAvailable/DeliveryRoot/MoreInfo/OpenEarlyDeliveryButton/LayoutHolder/CostHolder/Cost: Text",
             ["DeliveryStartButton"] = @"
                 .: CustomButton",
             ["DeviceAccountCard"] = @"
-                Name: Text
+                Name: Text LocalizedText
                 Level: Text
                 CreatedOn: Text
                 UpdatedOn: Text",
             ["DoorAnimator"] = @"
                 Door: SpriteRenderer",
+            ["DoorBehaviour"] = @"
+                DoorRenderer: DoorAnimator",
             ["DoubleRewardEventPanel"] = @"
                 Container
                 FakeCloseButton: CustomButton
-                Container/Title: Text
-                Container/Subtitle: Text
-                Container/Description: Text
+                Container/Title: Text LocalizedText
+                Container/Subtitle: Text LocalizedText
+                Container/Description: Text LocalizedText
                 Container/ImageHolder/CurrencyImage1: Image
                 Container/ImageHolder/CurrencyImage2: Image",
+            ["DragHint"] = @"
+                Hand: SpriteRenderer
+                Text: TextMesh",
             ["Drink"] = @"
                 .: Image",
             ["EmailInputDialogue"] = @"
@@ -295,8 +311,8 @@ namespace Host
                 MemberYES
                 MemberNOPE",
             ["FirstTimePlayingDialogue"] = @"
-                Container/TopDescription: Text
-                Container/BottomDescription: Text",
+                Container/TopDescription: Text LocalizedText
+                Container/BottomDescription: Text LocalizedText",
             ["FuristasClubMembershipPanel"] = @"
                 Container
                 Container/Buttons
@@ -309,13 +325,13 @@ namespace Host
                 Container/MembershipPrice
                 Container/DaysLeft
                 Container/FCMLabel
-                Container/Title: Text
-                Container/Description: Text
+                Container/Title: Text LocalizedText
+                Container/Description: Text LocalizedText
                 Container/CatPreview/CatPortrait: Image
-                Container/CatPreview/CatNamePlate/Text: Text
-                Container/MembershipPrice/Words: Text
+                Container/CatPreview/CatNamePlate/Text: Text LocalizedText
+                Container/MembershipPrice/Words: Text LocalizedText
                 Container/MembershipPrice/Price: Text
-                Container/DaysLeft/Words: Text
+                Container/DaysLeft/Words: Text LocalizedText
                 Container/DaysLeft/Days: Text
                 Container/InstantCurrencyRoot/Icons
                 Container/DailyCurrencyRoot/Icons
@@ -336,7 +352,8 @@ namespace Host
             ["FurnitureBehaviour"] = @"
                 .: NavigationObstacle SnapToGrid BoxCollider2D
                 SelectionSprite: SpriteRenderer
-                RemoveSprite: SpriteRenderer",
+                RemoveSprite: SpriteRenderer
+                FurnitureRenderer: FurnitureAnimator",
             ["FurnitureCard"] = @"
                 ImageRoot",
             ["FurnitureInventoryButton"] = @"
@@ -346,7 +363,7 @@ namespace Host
             ["FurnitureScrollContainer"] = @"
                 ShiftButtonRoot: RectTransform
                 RectBody
-                RectBody/Tabs
+                RectBody/Tabs: RectTransform
                 ShiftButtonRoot/ShiftDownButton: Image
                 ShiftButtonRoot/ShiftUpButton: Image
                 ShiftButtonRoot/RemoveHintText: Text
@@ -354,7 +371,7 @@ namespace Host
             ["GamePortal"] = @"
                 Banner: Image
                 Description/Text: Text
-                GameTitle: Text
+                GameTitle: Text LocalizedText
                 PlayButton/Button: Button
                 PlayButton/Button/Text: LocalizedText
                 CloseButton: CustomButton",
@@ -393,7 +410,7 @@ namespace Host
             ["HairballMGHairball"] = @"
                 .: BoxCollider2D Image",
             ["HappyHint"] = @"
-                Description: Text",
+                Description: Text LocalizedText",
             ["HeartMeter"] = @"
                 Bar/Image: Image
                 Bar/Border: Image
@@ -437,7 +454,8 @@ namespace Host
                 FakeCloseButton: CustomButton
                 Content/EventRewardsTooltip: EventRewardsTooltip",
             ["IGEventProgressBar"] = @"
-                .: VerticalLayoutGroup",
+                .: VerticalLayoutGroup
+                Milestone: Milestone",
             ["IcecreamGlass"] = @"
                 Toppings
                 Toppings/ChocTopping: Image
@@ -448,9 +466,8 @@ namespace Host
                 .: Image",
             ["InputBlocker"] = @"
                 Panel
-                Fade: Image",
-            ["InstantLocalizedText"] = @"
-                .: Text TextMesh ShadowedTextMesh",
+                Fade: Image
+                .: Canvas",
             ["InteractableBehaviour"] = @"
                 .: EventTrigger",
             ["InteractiveFurnitureAnimatorBase"] = @"
@@ -465,10 +482,10 @@ namespace Host
             ["KittenEventContainer"] = @"
                 KittenEventHUD
                 KittenEventHUD/KittenEventBarHolder: AnimatedProgressBar
-                KittenEventHUD/KittenEventButton",
+                KittenEventHUD/KittenEventButton: Image",
             ["LevelUpModalPanel"] = @"
                 Container
-                Container/Level: Text
+                Container/Level: Text LocalizedText
                 Container/Boxes/Box/ItemName: Text
                 Container/Boxes/Box/ItemImage: Image
                 Container/Boxes/Box2/ItemName: Text
@@ -485,15 +502,13 @@ namespace Host
                 LoadingPaws: LoadingPaws
                 FadableParent/UserID: Text
                 FadableParent/Title: Image",
-            ["LocalizedText"] = @"
-                .: Text TextMesh ShadowedTextMesh",
             ["LoginUI"] = @"
                 NewGameButton: Button
                 LoginButton: Button
                 FacebookButton: Button
                 RecoverButton: Button
                 BackButton: Button
-                HelpButton: Button
+                HelpButton: Button StandaloneHelpButton
                 IDText: Text
                 LoadingBar: LoadingBar
                 TroubleText: LocalizedText
@@ -525,7 +540,7 @@ namespace Host
                 Sliver/Backing: Image
                 RewardImage: RectTransform
                 RewardImage/ImageFront: Image
-                RewardImage/ImageBacking: Image
+                RewardImage/ImageBacking: Image CustomButton
                 RewardImage/Highlight: Image",
             ["MinigameBase"] = @"
                 Window",
@@ -534,27 +549,27 @@ namespace Host
             ["MinigameBrushCatMGCat"] = @"
                 .: BoxCollider2D",
             ["MinigameContainer"] = @"
-                Mask
-                SuccessText
-                ParticleEffect1
-                ParticleEffect2
-                SoftGuidanceText
-                TitleText
                 Mask/Image: Image
+                SuccessText: Text LocalizedText
+                ParticleEffect1: ParticleSystem
+                ParticleEffect2: ParticleSystem
+                SoftGuidanceText: Text LocalizedText
+                TitleText/Text: Text
                 ProgressCircleFillBacking: Image
                 ProgressCircleFill: Image
                 ProgressCircleFillGlowEdges: Image
                 ProgressCircleFillGlow: Image
                 InputBlocker: Image
-                VideoMinigameExtraUI
-                VideoMinigameExtraUI/VideoButtonHolder
                 VideoMinigameExtraUI/VideoButtonHolder/VideoButtonText: Text
                 VideoMinigameExtraUI/VideoButtonHolder/VideoAndPlayImage/Image: Image
                 VideoMinigameExtraUI/VideoButtonHolder/VideoAndPlayImage/Text: Text
                 VideoMinigameExtraUI/ContinueButtonHolder
                 VideoMinigameExtraUI/Rewards
-                VideoMinigameExtraUI/Rewards/Reward: Image
-                VideoMinigameExtraUI/Rewards/Reward: Text",
+                Mask
+                TitleText
+                VideoMinigameExtraUI
+                VideoMinigameExtraUI/VideoButtonHolder
+                VideoMinigameExtraUI/Rewards/Reward: Image Text",
             ["MinigameGiveCatTreat"] = @"
                 MainContainer
                 MainContainer/CatContainer
@@ -620,7 +635,7 @@ namespace Host
                 CancelButton: Button",
             ["ModalDialoguePanel"] = @"
                 Title: Text
-                Description: Text
+                Description: Text LocalizedText
                 Description2: Text
                 DismissButton: CustomButton
                 DenyButton: CustomButton",
@@ -639,17 +654,17 @@ namespace Host
                 NewsViewport/ScrollableContent/Content
                 NewsViewport/StoryTracker: StoryTracker",
             ["PackContentItemUI"] = @"
-                QuantityText: Text
+                QuantityText: Text LocalizedText
                 Image: Image",
             ["PartController"] = @"
                 L_Arrow: ChangePartButton
                 R_Arrow: ChangePartButton
-                HideButton: Button
+                HideButton: Button Image
                 PartValue: Text",
             ["PersonalityTooltip"] = @"
                 Content
                 Content/Title: Text
-                Content/Description: Text",
+                Content/Description: Text LocalizedText",
             ["PriceTag"] = @"
                 TagStringRenderer: StringRenderer
                 PriceTagRenderer: PriceTagRenderer",
@@ -666,15 +681,17 @@ namespace Host
             ["RecycleArea"] = @"
                 .: BoxCollider2D
                 RecycleIcon: Image",
+            ["RendererBase"] = @"
+                .: SpriteRenderer",
             ["RequirementTooltip"] = @"
                 Content
-                Content/Title: Text
-                Content/Description: Text",
+                Content/Title: Text LocalizedText
+                Content/Description: Text LocalizedText",
             ["RewardHeartsRenderer"] = @"
                 PinkHeart: SpriteRenderer
                 OrangeHeart: SpriteRenderer
-                PinkHeart/BaseHeartQuantity: TextMesh
-                OrangeHeart/BonusHeartQuantity: TextMesh
+                PinkHeart/BaseHeartQuantity: TextMesh MeshRenderer
+                OrangeHeart/BonusHeartQuantity: TextMesh MeshRenderer
                 InteractionTimeText: TextMesh",
             ["RewardItem"] = @"
                 .: LayoutElement
@@ -690,7 +707,8 @@ namespace Host
                 Toppings/SaladTomatoes: Image
                 Toppings/SaladDressing: Image",
             ["ScrollRectContainer"] = @"
-                StatusText: Text",
+                StatusText: Text
+                View/Contents: ScrollRectContents",
             ["ServeCustomerMGDraggable"] = @"
                 .: BoxCollider2D",
             ["SettingsContainer"] = @"
@@ -701,11 +719,11 @@ namespace Host
                 Window/ScrollView/Viewport/Content/NotificationSettings
                 Window/ScrollView/Viewport/Content/TermsOfService
                 Window/ScrollView/Viewport/Content/AccountDataSettings/UserIDText: Text
-                Window/ScrollView/Viewport/Content/AccountDataSettings/NameText: Text
+                Window/ScrollView/Viewport/Content/AccountDataSettings/NameText: Text LocalizedText
                 Window/ScrollView/Viewport/Content/AccountDataSettings/LevelText: Text
                 Window/ScrollView/Viewport/Content/AccountDataSettings/StartedText: Text
                 Window/ScrollView/Viewport/Content/AccountDataSettings/UpdatedText: Text
-                Window/ScrollView/Viewport/Content/AccountDataSettings/LogoutButton/LogoutImage: CustomButton
+                Window/ScrollView/Viewport/Content/AccountDataSettings/LogoutButton/LogoutImage: CustomButton LogoutButton
                 Window/ScrollView/Viewport/Content/CommunityAndSoundSettings/Community/Help: Button
                 Window/ScrollView/Viewport/Content/CommunityAndSoundSettings/Community/Facebook: CustomButton
                 Window/ScrollView/Viewport/Content/CommunityAndSoundSettings/Community/Twitter: CustomButton
@@ -722,8 +740,12 @@ namespace Host
                 Window/ScrollView/Viewport/Content/DevMenuArea1
                 Window/ScrollView/Viewport/Content/DevMenuArea2
                 Window/ScrollView/Viewport/Content/DevMenuArea3",
+            ["ShadowBehaviour"] = @"
+                ShadowRenderer: ShadowRenderer",
             ["ShadowedTextMesh"] = @"
                 .: TextMesh MeshRenderer",
+            ["ShadowRenderer"] = @"
+                .: SpriteRenderer",
             ["Shelf"] = @"
                 Content",
             ["ShelfGame"] = @"
@@ -740,15 +762,15 @@ namespace Host
                 CatPaw
                 DustCloud: ParticleSystem",
             ["ShopCard"] = @"
-                Title: Text
+                Title: Text LocalizedText
                 Image: Image
                 ImageAndQuantity: RectTransform
-                PriceText: Text
+                PriceText: Text ManualContentFitter LocalizedText
                 PriceCurrencyImage: Image
                 QuantityText: Text
-                NormalBackground: Image
+                NormalBackground: Image CustomButton
                 WideBackground: Image
-                SpecialBackground: Image
+                SpecialBackground: Image CustomButton
                 Price: ManualContentFitter
                 PriceText: ManualContentFitter
                 DiscountBadge
@@ -760,17 +782,17 @@ namespace Host
                 Card/Timer/ExpiresIn: Text",
             ["ShopCardInformationCard"] = @"
                 SizeAndScale: RectTransform
-                Title: Text
-                Description: Text
+                Title: Text LocalizedText
+                Description: Text LocalizedText
                 Background: Image
-                PriceText: Text
+                PriceText: Text LocalizedText
                 QuantityText: Text
                 CurrencyImage: Image
                 CurrentPossession
                 CurrentPossessionText: Text
                 CurrentPossessionQuantityBackground: Image
                 CurrentPossessionQuantity: Text
-                BuyButton: Button
+                BuyButton: Button Image
                 BuyButton: Image
                 BuyText: Text
                 FloatyTextSpawnPosition: RectTransform
@@ -814,16 +836,27 @@ namespace Host
                 SC
                 Hearts
                 Tokens
-                XP
+                XP: AnimatedProgressBar
                 HC/HCText: Text
                 SC/SCText: Text
                 Hearts/HeartsText: Text
                 Tokens/TokensText: Text
                 LevelIcon/LevelText: Text
-                XP: AnimatedProgressBar
-                XP/XPText: Text",
+                XP/XPText: Text
+                HC/HCImage: Image
+                HC/HCCurrencyBacking: Image
+                SC/SCImage: Image
+                SC/SCCurrencyBacking: Image
+                Hearts/HeartsImage: Image
+                Hearts/HeartsCurrencyBacking: Image
+                Tokens/TokensImage: Image
+                Tokens/TokensBacking: Image",
+            ["StoryTracker"] = @"
+                Dot: Image",
             ["StringRenderer"] = @"
                 Line: LineRenderer",
+            ["ThoughtBubbleAnimator"] = @"
+                Spine: SkeletonAnimation",
             ["ThoughtBubbleBase"] = @"
                 ThoughtBubbleRenderer: SpriteRenderer
                 ThoughtBubbleRenderer/Trails
@@ -839,7 +872,7 @@ namespace Host
                 .: Image",
             ["TutorialUIContainer"] = @"
                 Card
-                Card/Description: Text
+                Card/Description: Text LocalizedText
                 Card/BarHolder
                 Card/BarHolder/Fill: Image
                 Card/BarHolder/Full: Image
@@ -855,7 +888,7 @@ namespace Host
                 ThoughtBubbleRenderer/VIPView
                 ThoughtBubbleRenderer/AttentionIcon: SpriteRenderer",
             ["VIPTraitUnlockFeedback"] = @"
-                SuccessText: Text",
+                SuccessText: Text Outline",
             ["WafflePlate"] = @"
                 Toppings
                 Toppings/WaffleSyrup: Image

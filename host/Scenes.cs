@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using CatCafe.Injection;
 using CatCafe.Managers;
 using CatCafe;
+using CatCafe.Behaviours;
 using CatCafe.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -121,12 +122,23 @@ namespace Host
             "MinigameOpenCompartmentsPrefab", "NewsItemPrefab", "PriceTagPrefab", "PurchaseItemPrefab", "PurchasedShopPackPrefab",
             "ScrollRectCardPrefab", "ScrollRectCatCardPrefab", "ScrollRectFurnitureCard", "ShadowPrefab", "ShelfGamePrefab",
             "ShopCardComplexPrefab", "ShopCardPrefab", "ShopPackContentsItem", "ShopRowPrefab", "ThoughtBubblePrefab",
-            "VIPThoughtBubblePrefab", "furnitureInteractionPrefab"
+            "VIPThoughtBubblePrefab", "furnitureInteractionPrefab", "KittenPrefab", "KittenBoxPrefab"
+        };
+
+        /// <summary>The installer's panels that the scene holds switched off until the code shows them.</summary>
+        static readonly string[] MainHidden =
+        {
+            "CatInfoContainer", "CatInventory", "DeliveryContainer", "DoubleRewardEventPanel", "EmailInputDialogue",
+            "FuristasClubMembershipPanel", "GamePortalPrefab", "GoalNotification", "HubContainer", "InGameEventPanel",
+            "MinigameContainer", "PurchaseMoreCurrencyPanel", "SettingsContainer", "ShelfPrefab", "ShopCardInformationUI",
+            "ShopUI", "SuccessfulPurchaseUI", "TutorialContainer", "VIPTraitUnlockFeedback"
         };
 
         static void BuildMainScene()
         {
             Common();
+            Camera.main.gameObject.AddComponent<CatCafe.CameraControl.CameraController>();
+            Object<BoxCollider2D>(Camera.main.transform, "CameraPanner", typeof(CatCafe.CameraControl.CameraPanner)).size = new Vector2(40f, 30f);
             Transform canvas = Object(null, "Canvas", typeof(Canvas), typeof(RectTransform)).transform;
             MainInstaller installer = Object<MainInstaller>(null, "MainInstaller");
             Fill(installer, MainPrefabs, canvas);
@@ -142,9 +154,43 @@ namespace Host
             Children(installer.StatusViewCanvasInstance.transform, "ResizableCanvas/StatusPanelRoot/StatusPanel: StatusPanel");
             Children(installer.MenuPanelCanvasInstance.transform, "ResizableCanvas/MenuPanelRoot/MenuPanel: MenuPanel");
             Children(installer.FurnitureScrollRectContainer.transform, "RecycleArea: RecycleArea");
-            Object(canvas, "SnapshotCanvas", typeof(Canvas));
-            Object(canvas, "SideButtonsCanvas", typeof(Canvas));
+            Move(installer.SnapshotWidget, Object(null, "SnapshotCanvas", typeof(Canvas), typeof(RectTransform)).transform, "ResizableCanvas: Canvas");
+            Move(installer.SideButtonsPanel, Object(null, "SideButtonsCanvas", typeof(Canvas), typeof(RectTransform)).transform, "");
+            // The reward screen's parts sit beside the container, below the root three levels up that it shows and hides.
+            Transform rewards = Object(canvas, "DeliveryRewards").transform;
+            Move(installer.DeliveryRewardContainer, rewards, "Summary/Cards");
+            Children(rewards, @"
+                Light
+                Basket/BasketFront/BasketLid
+                Basket/BasketFull
+                Basket/CardCanvas/AnimationCardHolder/CatImage: Image
+                Basket/CardCanvas/AnimationCardHolder/TraitBG/TraitImage: Image
+                Basket/CardCanvas/AnimationCardHolder/LevelImage/Image: Image
+                Basket/CardCanvas/AnimationCardHolder/AmountOfCardsImage: Image
+                Basket/CardCanvas/AnimationCardHolder/AmountOfCardsImage/AmountRarity: Image
+                Basket/CardCanvas/AnimationCardHolder/AmountOfCardsImage/AmountOfCardsText: Text
+                Basket/CardCanvas/AnimationCardHolder/BG/Border: Image
+                Basket/CardCanvas/AnimationCardHolder/DescriptionText: Text LocalizedText
+                Basket/CardCanvas/AnimationCardHolder/CatName/CatName: Text LocalizedText
+                Basket/CardCanvas/AnimationCardHolder/CurrencyHolder/ImageAndTextHolder/CurrencyText: Text
+                Basket/CardCanvas/AnimationCardHolder/CurrencyHolder/ImageAndTextHolder/CurrencyImage: Image
+                Basket/CardCanvas/AnimationCardHolder/ApplicableCatsHolder/CatBox/PlusText
+                Basket/CardCanvas/AnimationCardHolder/ApplicableCatsHolder/CatBox/Cats/Cat1: Image
+                Basket/CardCanvas/AnimationCardHolder/ApplicableCatsHolder/CatBox/Cats/Cat2: Image
+                Basket/CardCanvas/AnimationCardHolder/ApplicableCatsHolder/CatBox/Cats/Cat3: Image
+                Basket/CardCanvas/AnimationCardHolder/MultiplierText: Text
+                Close
+                TapToContinue: Text
+                SwipeUpToOpen: Text
+                Fade
+                SpecialEffect/SpecialText: Text LocalizedText
+                SpecialEffect/NewCatParticles: ParticleSystem
+                SpecialEffect/EpicCatParticles: ParticleSystem
+                SpecialEffect/LegendaryCatParticles: ParticleSystem
+                RewardMultiplierButtons/MultiplyRewardsButton/TextParent/MultiplyRewardsText: Text LocalizedText");
+            rewards.gameObject.SetActive(false);
             Object<Camera>(null, "ScreenshotCamera").enabled = false;
+            Object<StartOfGameContainer>(null, "StartOfGameContainer");
             List<GameObject> all = new List<GameObject>(EngineHost.Roots());
             foreach (System.Reflection.FieldInfo field in typeof(MainInstaller).GetFields())
             {
@@ -159,7 +205,55 @@ namespace Host
                 Dress(go);
                 Deserialize(go);
             }
+            World(installer);
+            installer.CatInventory.transform.Find("BG/Viewport/Content").GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+            foreach (string name in MainHidden)
+            {
+                ((Component)typeof(MainInstaller).GetField(name).GetValue(installer)).gameObject.SetActive(false);
+            }
             Object<SceneContext>(null, "SceneContext").Installers = new List<MonoInstaller> { installer };
+        }
+
+        /// <summary>
+        /// The café's world, in world units (the camera shows 10 high): the first area 12 x 8 round the origin with
+        /// a wall strip along its top and the later areas to each side; the waiting area and the door below it; a
+        /// navigation grid over all of them.
+        /// </summary>
+        static void World(MainInstaller installer)
+        {
+            Place(installer.WorldBounds, 0f, 0f, 12f, 8f);
+            Place(installer.CameraBounds, 0f, 0f, 12.8f, 10f);
+            Place(installer.WaitingAreaBounds, 0f, -5f, 8f, 2f);
+            installer.CafeDoor.transform.position = new Vector3(0f, -6.5f, 0f);
+            installer.NavigationGrid.transform.position = new Vector3(0f, -1f, 0f);
+            installer.NavigationGrid.GridWorldSize = new Vector2(24f, 14f);
+            Transform areas = installer.ExpansionDefinitions.transform;
+            Place(Object<ExpansionArea>(areas, "Expansion1"), 0f, 0f, 12f, 8f).ID = "EXPANSION_1";
+            Place(Object<ExpansionArea>(areas, "Expansion2"), 9f, 0f, 6f, 8f).ID = "EXPANSION_2";
+            Place(Object<ExpansionArea>(areas, "Expansion3"), -9f, 0f, 6f, 8f).ID = "EXPANSION_3";
+            FurnitureRuleArea floor = Place(Object<FurnitureRuleArea>(installer.FurnitureBoundsGroup.transform, "Floor"), 0f, -0.5f, 24f, 7f);
+            floor.Normal = floor.Rug = floor.FloorObject = true;
+            Place(Object<FurnitureRuleArea>(installer.FurnitureBoundsGroup.transform, "Wall"), 0f, 3.5f, 24f, 1f).Wall = true;
+        }
+
+        /// <summary>A world rectangle: centre and size in world units.</summary>
+        static T Place<T>(T bounds, float x, float y, float width, float height) where T : Component
+        {
+            RectTransform rect = bounds.transform as RectTransform ?? bounds.gameObject.AddComponent<RectTransform>();
+            rect.position = new Vector3(x, y, 0f);
+            rect.sizeDelta = new Vector2(width, height);
+            return bounds;
+        }
+
+        /// <summary>Puts a component's object below parent, at the end of a path of new objects ("A/B: Types" or "").</summary>
+        static void Move(Component component, Transform parent, string path)
+        {
+            if (path.Length > 0)
+            {
+                Children(parent, path);
+                parent = SceneBuilder.Path(parent, path.Split(':')[0].Trim()).transform;
+            }
+            component.transform.SetParent(parent, false);
         }
     }
 }

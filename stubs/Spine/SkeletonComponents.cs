@@ -48,6 +48,7 @@ namespace Spine.Unity
         }
     }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public class SkeletonRenderer : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;

@@ -136,6 +136,7 @@ namespace UnityEngine
         }
     }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component
     {
         private Font _font;
