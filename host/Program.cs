@@ -77,7 +77,7 @@ namespace Host
                     Frames(int.Parse(argument));
                     break;
                 case "seconds":
-                    Frames((int)Math.Ceiling(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture) / EngineHost.FrameStep));
+                    Seconds(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
                     break;
                 case "tap":
                     Tap(argument, output);
@@ -107,6 +107,25 @@ namespace Host
             }
         }
 
+        /// <summary>
+        /// Runs the frames of that many seconds at the pace of a device, one each frame step of real time, so that
+        /// the game's clock (the system clock) and the engine's time go on together.
+        /// </summary>
+        static void Seconds(float seconds)
+        {
+            int count = (int)Math.Ceiling(seconds / EngineHost.FrameStep);
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; i < count && !EngineHost.QuitRequested; i++)
+            {
+                int wait = (int)(i * EngineHost.FrameStep * 1000f - clock.ElapsedMilliseconds);
+                if (wait > 0)
+                {
+                    System.Threading.Thread.Sleep(wait);
+                }
+                EngineHost.Frame();
+            }
+        }
+
         /// <summary>Pointer down, up and click on the object at the path, as a finger would give them.</summary>
         public static bool Tap(string path, TextWriter output)
         {
@@ -129,7 +148,7 @@ namespace Host
             return true;
         }
 
-        /// <summary>The active hierarchy below a path (or every root), one object a line, with each Text's string.</summary>
+        /// <summary>The active hierarchy below a path (or every root), one object a line, with each Text's or TextMesh's string.</summary>
         public static string Dump(string path)
         {
             StringBuilder text = new StringBuilder();
@@ -167,9 +186,11 @@ namespace Host
             }
             text.Append(' ', depth * 2).Append(t.name);
             Text label = t.GetComponent<Text>();
-            if (label != null && !string.IsNullOrEmpty(label.text))
+            TextMesh mesh = t.GetComponent<TextMesh>();
+            string shown = label != null ? label.text : mesh != null ? mesh.text : null;
+            if (!string.IsNullOrEmpty(shown))
             {
-                text.Append("  \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+                text.Append("  \"").Append(shown.Replace("\n", "\\n")).Append('"');
             }
             text.AppendLine();
             foreach (Transform child in t)

@@ -100,6 +100,8 @@ namespace Host
         /// <summary>Adds the objects and components of a spec below root.</summary>
         public static void Children(Transform root, string spec)
         {
+            // A component that needs a RectTransform replaces the object's Transform, so the root is found anew each line.
+            GameObject rootObject = root.gameObject;
             foreach (string raw in spec.Split('\n'))
             {
                 string line = raw.Trim();
@@ -108,7 +110,7 @@ namespace Host
                     continue;
                 }
                 string[] parts = line.Split(new[] { ':' }, 2);
-                GameObject go = Path(root, parts[0].Trim());
+                GameObject go = Path(rootObject.transform, parts[0].Trim());
                 string types = parts.Length > 1 ? parts[1] : "";
                 foreach (string typeName in types.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
                 {

@@ -23,7 +23,10 @@ namespace Host
             ["BuildInfo"] = @"
                 Text: Text",
             ["CatAnimator"] = @"
-                Spine: SkeletonAnimation",
+                Spine GameObject (Cat): SkeletonAnimation
+                Spine GameObject (Cat)/Base: MeshRenderer
+                Spine GameObject (Cat)/Head: MeshRenderer
+                Spine GameObject (Cat)/L_Ear: MeshRenderer",
             ["CatBehaviour"] = @"
                 .: NavigationAgent CircleCollider2D
                 HeartRewards: RewardHeartsRenderer
@@ -137,6 +140,12 @@ namespace Host
                 CellRenderer: CellRenderer",
             ["CellRenderer"] = @"
                 .: SpriteRenderer",
+            ["CollectibleBehaviour"] = @"
+                CollectibleRenderer: SpriteRenderer CollectibleAnimator
+                CollectibleRenderer/AmountText: TextMesh
+                CollectibleRenderer/BonusText: TextMesh
+                CollectibleRenderer/AmountTextOnImage: TextMesh
+                TappedParticles: ParticleSystem",
             ["CurrencyTooltip"] = @"
                 BG: Image
                 Body
@@ -166,7 +175,11 @@ namespace Host
             ["CustomButton"] = @"
                 .: Image",
             ["CustomerAnimator"] = @"
-                Spine: SkeletonAnimation",
+                Spine GameObject (Customer): SkeletonAnimation
+                Spine GameObject (Customer)/Base: MeshRenderer
+                Spine GameObject (Customer)/R_Arm: MeshRenderer
+                Spine GameObject (Customer)/L_Arm: MeshRenderer
+                Spine GameObject (Customer)/Back: MeshRenderer",
             ["CustomFitter"] = @"
                 .: GridLayoutGroup",
             ["CustomerBehaviour"] = @"
@@ -176,7 +189,9 @@ namespace Host
                 InteractionRadius: CircleCollider2D
                 InteractionTimer: CustomerTimer
                 NameRenderer/InfoIcon: CustomerBioButton
-                CustomerRenderer: CustomerAnimator",
+                CustomerRenderer: CustomerAnimator
+                .: NavigationAgent
+                Spine GameObject (Effect): TraitMatchEffect SkeletonAnimation",
             ["CustomerBioPanel"] = @"
                 Name: Text
                 Ethnicity: Text
@@ -419,8 +434,6 @@ namespace Host
             ["HighlightedReward"] = @"
                 RewardImage: Image
                 Overlay",
-            ["HintBase"] = @"
-                .: MeshRenderer",
             ["HubContainer"] = @"
                 TaskView: GoalView
                 NewsView: NewsView
@@ -483,6 +496,8 @@ namespace Host
                 KittenEventHUD
                 KittenEventHUD/KittenEventBarHolder: AnimatedProgressBar
                 KittenEventHUD/KittenEventButton: Image",
+            ["LevelRenderer"] = @"
+                LevelText: TextMesh",
             ["LevelUpModalPanel"] = @"
                 Container
                 Container/Level: Text LocalizedText
@@ -806,7 +821,7 @@ namespace Host
                 Countdown: RectTransform",
             ["ShopUI"] = @"
                 .: ScrollRect
-                Viewport/Content
+                Viewport/Content: StackedRowsLayout
                 ResetTextTimer: Text",
             ["SideButtonsPanel"] = @"
                 SettingsButtonRoot/Button
@@ -829,6 +844,11 @@ namespace Host
                 Mask
                 Corners
                 Guidance",
+            ["SoftGuidance"] = @"
+                TargetGuidance: SoftGuidanceHint Image
+                CatInventoryGuidance: SoftGuidanceHint Image
+                DeliveryGuidance: SoftGuidanceHint Image
+                CloseGuidance: SoftGuidanceHint Image",
             ["SoftGuidanceHint"] = @"
                 .: Image",
             ["StatusPanel"] = @"
@@ -850,11 +870,15 @@ namespace Host
                 Hearts/HeartsImage: Image
                 Hearts/HeartsCurrencyBacking: Image
                 Tokens/TokensImage: Image
-                Tokens/TokensBacking: Image",
+                Tokens/TokensBacking: Image
+                XP/XPBarBG: Image",
             ["StoryTracker"] = @"
                 Dot: Image",
             ["StringRenderer"] = @"
                 Line: LineRenderer",
+            ["ThoughtBubble"] = @"
+                ThoughtBubbleRenderer/DefaultView/AttentionIcon: SpriteRenderer
+                ThoughtBubbleRenderer/DefaultView/TraitMatchIcon: SpriteRenderer",
             ["ThoughtBubbleAnimator"] = @"
                 Spine: SkeletonAnimation",
             ["ThoughtBubbleBase"] = @"
@@ -867,7 +891,7 @@ namespace Host
                 CatPaw
                 Particle System: ParticleSystem",
             ["TraitMatchEffect"] = @"
-                .: MeshRenderer",
+                .: SkeletonAnimation",
             ["TreatMGDraggableTreat"] = @"
                 .: Image",
             ["TutorialUIContainer"] = @"

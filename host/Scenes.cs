@@ -5,7 +5,12 @@ using CatCafe.Injection;
 using CatCafe.Managers;
 using CatCafe;
 using CatCafe.Behaviours;
+using CatCafe.CameraControl;
+using CatCafe.CustomerViewer;
 using CatCafe.UI;
+using CatCafe.UI.CatInventory;
+using CatCafe.UI.UIButton;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -25,6 +30,7 @@ namespace Host
             ProjectContext.PrefabFactory = BuildProjectContext;
             EngineHost.RegisterScene(LoginScene, 0, BuildLoginScene);
             EngineHost.RegisterScene(MainScene, 1, BuildMainScene);
+            EngineHost.RegisterScene(CustomerViewer, 2, BuildCustomerViewer);
         }
 
         /// <summary>The project context, with the settings of a release build: saves on the server, data from the backend.</summary>
@@ -61,7 +67,7 @@ namespace Host
                 Level: Text
                 CreatedOn: Text
                 UpdatedOn: Text");
-            installer.InputBlockerPanelPrefab.gameObject.AddComponent<Canvas>();
+            Dress(installer.InputBlockerPanelPrefab.gameObject);
 
             Transform canvas = Object(null, "Canvas", typeof(Canvas), typeof(RectTransform)).transform;
             Transform ui = Object(canvas, "LoginUI", typeof(LoginUI)).transform;
@@ -87,6 +93,7 @@ namespace Host
                 LoadingBar/FileStatus: Text
                 ModalLoginErrorDialoguePanel: ModalDialogueLoginScreen
                 ModalLoginErrorDialoguePanel/ErrorBackground: Image
+                ModalLoginErrorDialoguePanel/ModalBackground: Image
                 ModalLoginErrorDialoguePanel/Title: Text
                 ModalLoginErrorDialoguePanel/Description: Text
                 ModalLoginErrorDialoguePanel/AcceptButton: Image Button
@@ -104,7 +111,7 @@ namespace Host
                 GDPRPrivacyPanel/Submit/Text: Text
                 DeviceAccounts/ScrollView: ScrollRect
                 DeviceAccounts/ScrollView/Viewport/Content");
-            ui.Find("DeviceAccounts/ScrollView").GetComponent<ScrollRect>().content = (RectTransform)ui.Find("DeviceAccounts/ScrollView/Viewport/Content");
+            Content(ui.Find("DeviceAccounts/ScrollView"), "Viewport/Content");
 
             Object<SceneContext>(null, "SceneContext").Installers = new List<MonoInstaller> { installer };
         }
@@ -137,8 +144,8 @@ namespace Host
         static void BuildMainScene()
         {
             Common();
-            Camera.main.gameObject.AddComponent<CatCafe.CameraControl.CameraController>();
-            Object<BoxCollider2D>(Camera.main.transform, "CameraPanner", typeof(CatCafe.CameraControl.CameraPanner)).size = new Vector2(40f, 30f);
+            Camera.main.gameObject.AddComponent<CameraController>();
+            Object<BoxCollider2D>(Camera.main.transform, "CameraPanner", typeof(CameraPanner)).size = new Vector2(40f, 30f);
             Transform canvas = Object(null, "Canvas", typeof(Canvas), typeof(RectTransform)).transform;
             MainInstaller installer = Object<MainInstaller>(null, "MainInstaller");
             Fill(installer, MainPrefabs, canvas);
@@ -152,7 +159,9 @@ namespace Host
                 HintsRoot/DragHint: DragHint
                 FurnitureRoot: FurnitureRoot");
             Children(installer.StatusViewCanvasInstance.transform, "ResizableCanvas/StatusPanelRoot/StatusPanel: StatusPanel");
-            Children(installer.MenuPanelCanvasInstance.transform, "ResizableCanvas/MenuPanelRoot/MenuPanel: MenuPanel");
+            Children(installer.MenuPanelCanvasInstance.transform, @"
+                ResizableCanvas/MenuPanelRoot/MenuPanel: MenuPanel
+                ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton: CatInventoryButton CustomButton");
             Children(installer.FurnitureScrollRectContainer.transform, "RecycleArea: RecycleArea");
             Move(installer.SnapshotWidget, Object(null, "SnapshotCanvas", typeof(Canvas), typeof(RectTransform)).transform, "ResizableCanvas: Canvas");
             Move(installer.SideButtonsPanel, Object(null, "SideButtonsCanvas", typeof(Canvas), typeof(RectTransform)).transform, "");
@@ -206,6 +215,16 @@ namespace Host
                 Deserialize(go);
             }
             World(installer);
+            Bones(installer.CatPrefab, "root", "Body", "Head");
+            Bones(installer.KittenPrefab, "root", "Body", "Head");
+            Bones(installer.CustomerPrefab, "root", "Head", "Cat_Bone");
+            // The menu buttons' taps, as the inspector wires them.
+            Transform menu = installer.MenuPanelCanvasInstance.transform.Find("ResizableCanvas/MenuPanelRoot/MenuPanel");
+            menu.Find("CatInventoryButton").GetComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<CatInventoryButton>().OpenCatInventory);
+            menu.Find("DeliveryButton").gameObject.AddComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<DeliveryButton>().OpenDeliveryContainer);
+            menu.Find("ShopButton").gameObject.AddComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<ShopButton>().OnTap);
+            Content(installer.CatInfoContainer.transform.Find("Window/InfoBG"), "Mask/Container");
+            Content(installer.ShopUI.transform, "Viewport/Content");
             installer.CatInventory.transform.Find("BG/Viewport/Content").GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
             foreach (string name in MainHidden)
             {
@@ -243,6 +262,64 @@ namespace Host
             rect.position = new Vector3(x, y, 0f);
             rect.sizeDelta = new Vector2(width, height);
             return bounds;
+        }
+
+        /// <summary>The customer part types that the viewer has a controller for.</summary>
+        static readonly string[] ViewerPartTypes =
+        {
+            "Skins", "Hairstyles", "Eyes", "Brows", "Noses", "Mouths", "Beards", "Glasses", "Hats", "Shirts", "Belts",
+            "Bracelets", "Pants", "Skirts", "Socks", "Shoes"
+        };
+
+        /// <summary>
+        /// The dev menu's customer viewer: the manager with its part data, a customer to dress, one part controller
+        /// for each part type (arrows, hide button, label), the clash list and the button back to the café.
+        /// </summary>
+        static void BuildCustomerViewer()
+        {
+            Common();
+            Object<CoroutineRunner>(null, "CoroutineRunner");
+            Transform canvas = Object(null, "Canvas", typeof(Canvas), typeof(RectTransform)).transform;
+            CustomerViewerManager manager = Object<CustomerViewerManager>(null, "CustomerViewerManager", typeof(CustomerPartData));
+            manager.CustomerPartData = manager.GetComponent<CustomerPartData>();
+            manager.ViewCustomer = Object<SimpleCustomerAnimator>(null, "ViewCustomer");
+            manager.ControllerContents = Object(canvas, "Controllers").transform;
+            foreach (string type in ViewerPartTypes)
+            {
+                PartController controller = Object<PartController>(manager.ControllerContents, type);
+                controller.SlavePartType = type;
+                controller.CustomerViewerManager = manager;
+                controller.CustomerPartData = manager.CustomerPartData;
+                Children(controller.transform, @"
+                    L_Arrow: ChangePartButton BoxCollider2D
+                    R_Arrow: ChangePartButton BoxCollider2D
+                    HideButton: Button Image
+                    PartValue: Text");
+                controller.transform.Find("L_Arrow").GetComponent<ChangePartButton>().PartChangeAmount = -1;
+                controller.transform.Find("R_Arrow").GetComponent<ChangePartButton>().PartChangeAmount = 1;
+            }
+            manager.ClashContents = Object(canvas, "Clashes").transform;
+            Children(manager.ClashContents, "Clash: Text");
+            Children(canvas, "MiscButtons/Exit: Button Image");
+            canvas.Find("MiscButtons/Exit").GetComponent<Button>().onClick.AddListener(manager.ExitCustomerViewer);
+            foreach (GameObject go in EngineHost.Roots())
+            {
+                Dress(go);
+                Deserialize(go);
+            }
+        }
+
+        /// <summary>The bones that the code looks up on a prefab's skeleton, as its skeleton file would declare them.</summary>
+        static void Bones(Component prefab, params string[] bones)
+        {
+            SkeletonAnimation skeleton = prefab.GetComponentInChildren<SkeletonAnimation>(true);
+            skeleton.skeletonDataAsset = new SkeletonDataAsset { name = prefab.name + " SkeletonData", BoneNames = new List<string>(bones) };
+        }
+
+        /// <summary>A ScrollRect's content, as the inspector sets it.</summary>
+        static void Content(Transform scrollRect, string path)
+        {
+            scrollRect.GetComponent<ScrollRect>().content = (RectTransform)scrollRect.Find(path);
         }
 
         /// <summary>Puts a component's object below parent, at the end of a path of new objects ("A/B: Types" or "").</summary>

@@ -8,7 +8,6 @@ namespace DG.Tweening
     {
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            if ((object)target == null) System.Console.WriteLine("H9DEBUG DOFade null " + System.Environment.StackTrace);
             return ShortcutExtensions.Float(target, () => target.color.a, a => target.color = ShortcutExtensions.WithAlpha(target.color, a), endValue, duration);
         }
 

@@ -159,7 +159,9 @@ namespace UnityEngine
             {
                 return value;
             }
-            object instance = Activator.CreateInstance(type, true);
+            // Unity's serializer makes an object without a default constructor uninitialized.
+            object instance = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             CopyFields(value, instance, map);
             return instance;
         }
