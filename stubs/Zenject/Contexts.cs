@@ -91,6 +91,11 @@ namespace Zenject
 
         DiContainer _container;
 
+        public DiContainer Container
+        {
+            get { return _container; }
+        }
+
         void Awake()
         {
             _container = new DiContainer(ProjectContext.Instance.Container);

@@ -183,6 +183,11 @@ namespace Zenject
             }
         }
 
+        public TContract Resolve<TContract>()
+        {
+            return (TContract)Resolve(typeof(TContract), null, null);
+        }
+
         internal object Resolve(Type type, object id, Type requester)
         {
             for (DiContainer c = this; c != null; c = c._parent)
