@@ -22,7 +22,7 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            Task.Run(() => Fetch(url));
+            EngineHost.RunInBackground(() => Fetch(url).Wait());
         }
 
         private async Task Fetch(string url)
@@ -151,7 +151,7 @@ namespace UnityEngine.Networking
                     message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
                 }
             }
-            Task.Run(async () =>
+            EngineHost.RunInBackground(() => Task.Run(async () =>
             {
                 long code = 0;
                 byte[] body = null;
@@ -183,7 +183,7 @@ namespace UnityEngine.Networking
                     }
                     op.isDone = true;
                 });
-            });
+            }).Wait());
             return op;
         }
     }
