@@ -8,7 +8,9 @@ using CatCafe.Behaviours;
 using CatCafe.CameraControl;
 using CatCafe.CustomerViewer;
 using CatCafe.UI;
+using CatCafe.UI.AttentionBadge;
 using CatCafe.UI.CatInventory;
+using CatCafe.UI.ModalDialogue;
 using CatCafe.UI.UIButton;
 using Spine.Unity;
 using UnityEngine;
@@ -83,7 +85,7 @@ namespace Host
                 RecoverButton/Text: Text LocalizedText
                 BackButton: Image Button
                 BackButton/Text: Text LocalizedText
-                HelpButton: Image Button
+                HelpButton: Image Button StandaloneHelpButton
                 HelpButton/HelpText: Text LocalizedText
                 TroubleText: Text LocalizedText
                 IDText: Text
@@ -198,6 +200,9 @@ namespace Host
                 SpecialEffect/LegendaryCatParticles: ParticleSystem
                 RewardMultiplierButtons/MultiplyRewardsButton/TextParent/MultiplyRewardsText: Text LocalizedText");
             rewards.gameObject.SetActive(false);
+            // The dialogue panels that the inspector sets on their container, hidden until a dialogue shows.
+            ModalDialogueContainer dialogues = installer.ModalDialogueContainer;
+            dialogues.ModalErrorDialoguePanel = Object<ModalDialoguePanel>(dialogues.transform, "ModalErrorDialoguePanel");
             Object<Camera>(null, "ScreenshotCamera").enabled = false;
             Object<StartOfGameContainer>(null, "StartOfGameContainer");
             List<GameObject> all = new List<GameObject>(EngineHost.Roots());
@@ -223,9 +228,16 @@ namespace Host
             menu.Find("CatInventoryButton").GetComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<CatInventoryButton>().OpenCatInventory);
             menu.Find("DeliveryButton").gameObject.AddComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<DeliveryButton>().OpenDeliveryContainer);
             menu.Find("ShopButton").gameObject.AddComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<ShopButton>().OnTap);
+            // The settings button with its support badge, and the settings panel's register button.
+            GameObject settingsButton = installer.SideButtonsPanel.transform.Find("SettingsButtonRoot/Button").gameObject;
+            settingsButton.AddComponent<CustomButton>().RegisterEvent(settingsButton.AddComponent<SettingsButton>().ToggleSettingsMenu);
+            Object<HelpshiftAttentionBadge>(settingsButton.transform, "HelpshiftAttentionBadge");
+            installer.SettingsContainer.transform.Find("Window/ScrollView/Viewport/Content/AccountDataSettings/RegisterButton").gameObject
+                .AddComponent<CustomButton>().RegisterEvent(installer.SettingsContainer.OnRegisterButtonTapped);
             Content(installer.CatInfoContainer.transform.Find("Window/InfoBG"), "Mask/Container");
             Content(installer.ShopUI.transform, "Viewport/Content");
             installer.CatInventory.transform.Find("BG/Viewport/Content").GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+            dialogues.ModalErrorDialoguePanel.gameObject.SetActive(false);
             foreach (string name in MainHidden)
             {
                 ((Component)typeof(MainInstaller).GetField(name).GetValue(installer)).gameObject.SetActive(false);

@@ -75,6 +75,15 @@ namespace GameServer
         // Error logs the client posted, in order.
         public List<JObject> Logs { get { lock (_lock) { return _logs.ToList(); } } }
 
+        // For tests: values put over the settings reply (e.g. "maintenance", "min_version_ios").
+        public readonly JObject SettingsOverrides = new JObject();
+
+        // For tests: while set, every request is answered 503, as when the backend is down behind its gateway.
+        public volatile bool Offline;
+
+        // For tests: data files the DLC manifest lists, by name (e.g. "English"), as JSON.
+        public readonly Dictionary<string, string> DlcFiles = new Dictionary<string, string>();
+
         public string Start()
         {
             for (int attempt = 0; _listener == null; attempt++)
@@ -151,6 +160,11 @@ namespace GameServer
                 {
                     return;     // listener closed
                 }
+                if (Offline)
+                {
+                    TryReply(context, 503, Errors());
+                    continue;
+                }
                 try
                 {
                     lock (_lock)
@@ -180,10 +194,16 @@ namespace GameServer
 
             if (path.StartsWith("/dlc/"))
             {
-                // The DLC manifest lists no files, so the client keeps the data it ships with.
+                // The DLC manifest lists only the test's files, so the client otherwise keeps the data it ships with.
+                string file = Path.GetFileNameWithoutExtension(path);
                 if (path.EndsWith("/_manifest.json"))
                 {
-                    ReplyText(context, 200, DlcFile(new JObject { ["Items"] = new JArray() }.ToString(Formatting.None)));
+                    var items = new JArray(DlcFiles.Select(f => new JObject { ["file"] = f.Key, ["type"] = "json", ["md5"] = Md5(f.Value) }));
+                    ReplyText(context, 200, DlcFile(new JObject { ["Items"] = items }.ToString(Formatting.None)));
+                }
+                else if (DlcFiles.ContainsKey(file))
+                {
+                    ReplyText(context, 200, DlcFile(DlcFiles[file]));
                 }
                 else
                 {
@@ -320,7 +340,7 @@ namespace GameServer
         {
             var dlcVersions = new JArray(new JObject { ["maxBuild"] = 0, ["dlcVersion"] = "1" });
             uint now = Now();
-            return new JObject
+            var settings = new JObject
             {
                 ["id"] = 1,
                 ["name"] = "game",
@@ -353,6 +373,8 @@ namespace GameServer
                     ["platformSettings"] = new JObject()
                 }
             };
+            settings.Merge(SettingsOverrides);
+            return settings;
         }
 
         JObject Login(string deviceId, JObject body)
@@ -618,6 +640,14 @@ namespace GameServer
                 byte[] plain = Encoding.UTF8.GetBytes(json);
                 byte[] cipher = aes.EncryptCfb(plain, Encoding.UTF8.GetBytes(iv), System.Security.Cryptography.PaddingMode.PKCS7, 128);
                 return "\"" + iv + "\"" + Convert.ToBase64String(cipher);
+            }
+        }
+
+        static string Md5(string text)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLowerInvariant();
             }
         }
 

@@ -11,7 +11,7 @@ namespace CatCafe.Injection {
         /// Only this constant picks the server. The same value goes to both the PlatformServer
         /// instance and the "ServerURL" binding below.
         /// </summary>
-        private static readonly string SERVER_URL = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? PRODUCTION_SERVER_URL;
+        private static string SERVER_URL => System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? PRODUCTION_SERVER_URL;
 
         public override void InstallBindings() {
             Debug.Log("Installing Global Bindings");

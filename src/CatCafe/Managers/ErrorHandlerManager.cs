@@ -73,6 +73,7 @@ namespace CatCafe.Managers
         private void OnDestroy()
         {
             _remoteErrorHandler.OnErrorWithAction -= _remoteErrorHandler_OnErrorWithAction;
+            Application.logMessageReceivedThreaded -= HandleLogCallback;
         }
 
         /// <summary>Save state.</summary>

@@ -152,7 +152,7 @@ namespace CatCafe.UIControllers
 			}
 
 			// The panel's buttons are let through the blocker that was just created.
-			CustomButton[] allGameObjects = _currentModalPanel.GetComponentsInChildren<CustomButton>();
+			CustomButton[] allGameObjects = _currentModalPanel.GetComponentsInChildren<CustomButton>(true);
 			for(int i = 0; i < allGameObjects.Length; i++)
             {
 				// could be redundant, but ensures things are working as intended

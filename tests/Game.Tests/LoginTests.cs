@@ -1,0 +1,517 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CatCafe.Behaviours;
+using CatCafe.Data;
+using CatCafe.Enums;
+using CatCafe.Instances;
+using CatCafe.Managers;
+using CatCafe.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using UPlatform;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Start and login (A1 server gate, A2 DLC, A3 resume, A4 new guest, A5 Facebook, A6 recover, A7 privacy terms,
+    /// A8 café load, A9 save, A10 logout, A11 link to Facebook, A12 network errors, A13 runtime errors). Each test
+    /// starts the game itself on a backend of its own, which outlives the starts of one test.
+    /// </summary>
+    public class LoginTests : IDisposable
+    {
+        const string Login = "Canvas/LoginUI/";
+        const string Modal = Login + "ModalLoginErrorDialoguePanel/";
+        const string Privacy = Login + "GDPRPrivacyPanel/";
+        const string SettingsButton = "SideButtonsCanvas/SideButtonsPanel/SettingsButtonRoot/Button";
+        const string Account = "Canvas/SettingsContainer/Window/ScrollView/Viewport/Content/AccountDataSettings/";
+        const string Alert = "Canvas/ModalDialogueContainer/ModalErrorDialoguePanel/";
+
+        readonly GameServer.Server _server = new GameServer.Server();
+        readonly string _dataDir = Path.Combine(Path.GetTempPath(), "game-login-" + Guid.NewGuid().ToString("N"));
+        readonly List<string> _log = new List<string>();
+        readonly List<string> _errors = new List<string>();
+
+        public LoginTests()
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", _server.Start().TrimEnd('/'));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", _dataDir);
+            Application.logMessageReceived += OnLog;
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            Host.Program.Stop();
+            _server.Stop();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+            if (Directory.Exists(_dataDir))
+            {
+                Directory.Delete(_dataDir, true);
+            }
+        }
+
+        [Fact]
+        public void BuildBelowTheMinimumVersionStopsAtAnUpdateThatOpensTheStore()
+        {
+            _server.SettingsOverrides["min_version_ios"] = 99;
+            _server.SettingsOverrides["store_url_web"] = "https://store.example/cafe";
+
+            Start("frames 30");
+
+            Assert.Equal(Text("UPDATE_REQUIRED"), TextAt(Modal + "Title"));
+            Assert.False(Shown(Modal + "CancelButton"));
+            Run("tap " + Modal + "AcceptButton", "frames 30");
+            Assert.Equal("https://store.example/cafe", Application.OpenedUrls.Last());
+            Assert.False(Shown(Privacy));
+            Assert.False(File.Exists(AccountFile));
+        }
+
+        [Fact]
+        public void UpdateBehindTheRecommendedVersionCanBeSkipped()
+        {
+            _server.SettingsOverrides["recommended_version_ios"] = 99;
+
+            Start("frames 30");
+
+            Assert.Equal(Text("UPDATE_RECOMMENDED"), TextAt(Modal + "Title"));
+            Assert.False(Shown(Privacy));
+            Run("tap " + Modal + "CancelButton", "frames 60");
+            Assert.True(Shown(Privacy));
+        }
+
+        [Fact]
+        public void MaintenanceIsRetriedThreeTimesSilentlyThenPromptedAndTheRetryGoesOnWhenItEnds()
+        {
+            _server.SettingsOverrides["maintenance"] = true;
+
+            Start("frames 30");
+
+            Assert.Equal(4, _log.Count(m => m == "Get platform settings."));
+            Assert.Equal("SERVER CONTACT ERROR", TextAt(Modal + "Title"));
+            _server.SettingsOverrides["maintenance"] = false;
+            Run("tap " + Modal + "AcceptButton", "frames 60");
+            Assert.True(Shown(Privacy));
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void DownloadedStringTableReplacesTheOneShipped()
+        {
+            _server.DlcFiles["English"] = EnglishTable().Replace("\"Privacy terms\"", "\"Privacy terms, updated\"");
+
+            Start("frames 60");
+
+            Assert.Equal("Privacy terms, updated", TextAt(Privacy + "Title"));
+            Assert.True(File.Exists(Path.Combine(_dataDir, "English.json")));
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void DlcFileIsFetchedAgainOnlyWhenTheManifestChecksumChanges()
+        {
+            _server.DlcFiles["English"] = EnglishTable();
+            Start("frames 60");
+            Start("frames 60");
+            Assert.Equal(1, _log.Count(m => m == "Downloading English.json"));
+
+            _server.DlcFiles["English"] = EnglishTable().Replace("\"Privacy terms\"", "\"New privacy terms\"");
+            Start("frames 60");
+
+            Assert.Equal(2, _log.Count(m => m == "Downloading English.json"));
+            Assert.Equal("New privacy terms", TextAt(Privacy + "Title"));
+        }
+
+        [Fact]
+        public void UnreachableDlcIsRetriedThreeTimesSilentlyThenOffersARetry()
+        {
+            _server.SettingsOverrides["dlc_url"] = DeadUrl() + "/dlc/";
+
+            Start("frames 30");
+
+            Assert.Equal(4, _log.Count(m => m == "Downloading _manifest.json"));
+            Assert.Equal("Retry Update", TextAt(Modal + "Title"));
+            Run("tap " + Modal + "AcceptButton", "frames 30");
+            Assert.Equal(8, _log.Count(m => m == "Downloading _manifest.json"));
+            Assert.True(Shown(Modal));
+            Assert.False(File.Exists(AccountFile));
+        }
+
+        [Fact]
+        public void SecondStartResumesTheSavedAccountAndWorldWithoutAskingAgain()
+        {
+            EnterCafe();
+            string id = Get<PlayerAccountManager>().AccountID;
+            long coins = Get<WorldManager>().GetInventory().SC + 25;
+            Get<InventoryManager>().ModifyCurrency(Currency.SC, 25);
+            SaveInBackground();
+
+            Start("frames 150");
+
+            Assert.True(Get<StartableManager>().IsGameStarted());
+            Assert.Equal(id, Get<PlayerAccountManager>().AccountID);
+            Assert.Equal(coins, Get<WorldManager>().GetInventory().SC);
+            Assert.Equal(8, UnityEngine.Object.FindObjectsOfType<FurnitureBehaviour>().Length);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void NewGameOnADeviceWithAnAccountStartsAnotherGuest()
+        {
+            string first = StartOnDeviceWithAnAccount();
+            Assert.True(Shown(Login + "LoginButton"));
+
+            Run("tap " + Login + "NewGameButton", "frames 30");
+            Assert.True(Shown(Privacy));
+            Run("tap " + Privacy + "Submit", "frames 150");
+
+            Assert.True(Get<StartableManager>().IsGameStarted());
+            Assert.NotEqual(first, Get<PlayerAccountManager>().AccountID);
+            Assert.Equal(Constants.AccountTypes.GUEST, SavedAccount().AccountType);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void CancelledFacebookLoginShowsTheLoginChoicesAgain()
+        {
+            StartOnDeviceWithAnAccount();
+            Run("tap " + Login + "LoginButton");
+            Assert.True(Shown(Login + "FacebookButton"));
+            Assert.True(Shown(Login + "RecoverButton"));
+
+            Run("tap " + Login + "FacebookButton", "frames 30");
+
+            Assert.True(Shown(Login + "NewGameButton"));
+            Assert.True(Shown(Login + "LoginButton"));
+            Assert.False(Shown(Login + "FacebookButton"));
+            Assert.False(Get<LoginManager>().LoggedIn);
+            Assert.False(File.Exists(AccountFile));
+            // The help that the choices offer opens the FAQ (K4).
+            Run("tap " + Login + "HelpButton");
+            Assert.Equal("https://support.example/a/faq", Application.OpenedUrls.Last());
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void RecoveredDeviceAccountResumesItsGameWithoutAskingAgain()
+        {
+            string first = StartOnDeviceWithAnAccount();
+            Run("tap " + Login + "LoginButton", "tap " + Login + "RecoverButton", "frames 10");
+
+            DeviceAccountCard card = UnityEngine.Object.FindObjectOfType<DeviceAccountCard>();
+            Assert.Equal(Text("GUEST_PASS_TITLE_1") + " - " + first, card.transform.Find("Name").GetComponent<Text>().text);
+            card.ButtonTapped();    // the card's button, as its prefab wires it
+            Run("frames 150");
+
+            Assert.True(Get<StartableManager>().IsGameStarted());
+            Assert.Equal(first, Get<PlayerAccountManager>().AccountID);
+            Assert.Equal(card.AccountID, SavedAccount().AccountID);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void AcceptedPrivacyTermsAreKeptOnTheBackendAndTheirPageOpens()
+        {
+            Start("frames 60");
+            Assert.False(Read(Backend()).userGame.gdpr_acceptance);
+
+            Run("tap " + Privacy + "Privacy");
+            Assert.Equal("http://www.gamestudio.example/privacypolicy/", Application.OpenedUrls.Last());
+            Run("tap " + Privacy + "Submit", "frames 5");
+
+            Assert.True(Read(Backend()).userGame.gdpr_acceptance);
+            Assert.False(Shown(Privacy));
+        }
+
+        [Fact]
+        public void CafeLoadPlacesTheNewGameFurnitureAndStartsTheGame()
+        {
+            EnterCafe();
+
+            Assert.True(Get<StartableManager>().IsGameStarted());
+            // Eight of the nine new-game pieces stand in the world; the ninth goes to storage.
+            Assert.Equal(8, UnityEngine.Object.FindObjectsOfType<FurnitureBehaviour>().Length);
+            Assert.False(Get<WorldManager>().WorldInstance.IsNewSave);
+            Assert.Equal(1, Get<WorldManager>().GetSessionCount());
+            Assert.False(Get<LoadingScreenUI>().gameObject.activeInHierarchy);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void AutosaveSendsTheWorldToTheBackendEveryThirtySeconds()
+        {
+            EnterCafe();
+            PlatformServer<WorldInstance, CatCafePublicData> backend = Backend();
+            Get<InventoryManager>().ModifyCurrency(Currency.SC, 25);
+            long coins = Get<WorldManager>().GetInventory().SC;
+
+            Run("frames 700");
+            Assert.NotEqual(coins, World(Read(backend)).InventoryInstance.SC);
+            Run("frames 200");
+
+            Assert.Equal(coins, World(Read(backend)).InventoryInstance.SC);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void OldSaveIsMigratedWhenLoaded()
+        {
+            EnterCafe();
+            SaveInBackground();
+            PlatformServer<WorldInstance, CatCafePublicData> backend = Backend();
+            UserData<WorldInstance, CatCafePublicData> saved = Read(backend);
+            WorldInstance old = World(saved);
+            old.SaveVersion = 21;
+            old.InventoryInstance.XP = 150;
+            Await<UserData<WorldInstance, CatCafePublicData>>(done => backend.SaveUser(null, saved.userGame, old.ToJson(), true, d => done(d)));
+
+            Start("frames 150");
+
+            WorldInstance world = Get<WorldManager>().WorldInstance;
+            Assert.Equal(27, world.SaveVersion);
+            Assert.Equal(600, world.InventoryInstance.XP);
+            // Saves from before wall customisations get the new-game wall piece once more.
+            Assert.Equal(9, UnityEngine.Object.FindObjectsOfType<FurnitureBehaviour>().Length);
+            Assert.False(world.ShouldGiveWallCustomisations);
+            SaveInBackground();
+            Assert.Equal(27, World(Read(backend)).SaveVersion);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void LogoutSavesAndReturnsToTheLoginScreen()
+        {
+            EnterCafe();
+            PlatformServer<WorldInstance, CatCafePublicData> backend = Backend();
+            Get<InventoryManager>().ModifyCurrency(Currency.SC, 25);
+            long coins = Get<WorldManager>().GetInventory().SC;
+
+            Run("tap " + SettingsButton, "frames 20", "tap " + Account + "LogoutButton/LogoutImage", "frames 60");
+
+            Assert.False(File.Exists(AccountFile));
+            Assert.False(Get<LoginManager>().LoggedIn);
+            Assert.True(Shown(Login + "NewGameButton"));
+            Assert.True(Shown(Login + "LoginButton"));
+            Assert.Equal(coins, World(Read(backend)).InventoryInstance.SC);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void CancelledLinkToFacebookLeavesTheGuestAsItWas()
+        {
+            EnterCafe();
+            Run("tap " + SettingsButton, "frames 20");
+
+            Run("tap " + Account + "RegisterButton", "frames 10");
+
+            Assert.False(Get<PlayerAccountManager>().IsAccountLinkedToFacebook);
+            Assert.Equal(Constants.AccountTypes.GUEST, SavedAccount().AccountType);
+            Assert.True(Shown(Account + "RegisterButton"));
+            Assert.False(Shown(Alert));
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void SaveWithoutNetworkIsPromptedUntilTheBackendAnswersAgain()
+        {
+            EnterCafe();
+            PlatformServer<WorldInstance, CatCafePublicData> backend = Backend();
+            Get<InventoryManager>().ModifyCurrency(Currency.SC, 25);
+            long coins = Get<WorldManager>().GetInventory().SC;
+            _server.Offline = true;
+
+            SaveInBackground();
+            Assert.Equal(Text("ERROR_NO_CONNECTION_TITLE"), TextAt(Alert + "Title"));
+            // Still offline: the retry fails and asks again, with no restart.
+            Run("tap " + Alert + "DismissButton", "frames 30");
+            Assert.Equal(Text("ERROR_NO_CONNECTION_TITLE"), TextAt(Alert + "Title"));
+            Assert.True(Get<StartableManager>().IsGameStarted());
+            _server.Offline = false;
+            Run("tap " + Alert + "DismissButton", "frames 30");
+
+            Assert.False(Shown(Alert));
+            Assert.Equal(coins, World(Read(backend)).InventoryInstance.SC);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void LoggedExceptionIsStoredReportedBlocksSavingAndRestartsOnDismiss()
+        {
+            EnterCafe();
+            PlatformServer<WorldInstance, CatCafePublicData> backend = Backend();
+            Get<InventoryManager>().ModifyCurrency(Currency.SC, 25);
+            long coins = Get<WorldManager>().GetInventory().SC;
+
+            Debug.LogException(new InvalidOperationException("Broken in the cafe"));
+            Run("frames 10");
+
+            Assert.Equal(Text("ERROR_TITLE"), TextAt(Alert + "Title"));
+            Assert.Contains("Broken in the cafe", File.ReadAllText(Path.Combine(_dataDir, "ErrorInstance.json")));
+            Assert.Contains("Broken in the cafe", (string)_server.Logs.Single()["msg"]);
+            SaveInBackground();
+            Assert.NotEqual(coins, World(Read(backend)).InventoryInstance.SC);
+
+            Run("tap " + Alert + "DismissButton", "frames 150");
+
+            Assert.Equal(1, PlayerPrefs.GetInt("ErrorOccured"));
+            Assert.True(Get<StartableManager>().IsGameStarted());
+            Assert.True(Get<PersistenceManager>().DataValid);
+            Assert.Single(_errors);
+        }
+
+        [Fact]
+        public void ErrorAfterALogoutAndBackIsReportedOnce()
+        {
+            EnterCafe();
+            Run("tap " + SettingsButton, "frames 20", "tap " + Account + "LogoutButton/LogoutImage", "frames 60");
+            Run("tap " + Login + "LoginButton", "tap " + Login + "RecoverButton", "frames 10");
+            UnityEngine.Object.FindObjectOfType<DeviceAccountCard>().ButtonTapped();
+            Run("frames 150");
+            Assert.True(Get<StartableManager>().IsGameStarted());
+
+            Debug.LogError("Broken after coming back");
+            Run("frames 10");
+
+            Assert.Single(_server.Logs);
+        }
+
+        void OnLog(string condition, string stackTrace, LogType type)
+        {
+            _log.Add(condition);
+            if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
+            {
+                _errors.Add(condition + "\n" + stackTrace);
+            }
+        }
+
+        string AccountFile
+        {
+            get { return Path.Combine(_dataDir, "PlayerAccountInstance.json"); }
+        }
+
+        /// <summary>Starts the game (again) and runs the commands.</summary>
+        string Start(params string[] commands)
+        {
+            Host.Program.Start();
+            return Run(commands);
+        }
+
+        static string Run(params string[] commands)
+        {
+            StringWriter output = new StringWriter();
+            foreach (string command in commands)
+            {
+                Host.Program.Run(command, output);
+            }
+            Assert.DoesNotContain("tap: no active object", output.ToString());
+            return output.ToString();
+        }
+
+        /// <summary>A new guest accepts the privacy terms and is in the café.</summary>
+        void EnterCafe()
+        {
+            Start("frames 60", "tap " + Privacy + "Submit", "frames 150");
+            Assert.True(Get<StartableManager>().IsGameStarted());
+        }
+
+        /// <summary>Going to the background saves the game at once.</summary>
+        static void SaveInBackground()
+        {
+            EngineHost.SendApplicationPause(true);
+            Run("frames 30");
+        }
+
+        /// <summary>A guest played on this device, then the app's own record of it was lost; the game starts again.</summary>
+        string StartOnDeviceWithAnAccount()
+        {
+            EnterCafe();
+            string id = Get<PlayerAccountManager>().AccountID;
+            SaveInBackground();
+            File.Delete(AccountFile);
+            Start("frames 60");
+            return id;
+        }
+
+        static T Get<T>()
+        {
+            return UnityEngine.Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
+        }
+
+        static bool Shown(string path)
+        {
+            GameObject found = EngineHost.FindPath(path);
+            return found != null && found.activeInHierarchy;
+        }
+
+        static string TextAt(string path)
+        {
+            Assert.True(Shown(path), path + " is not shown");
+            return EngineHost.FindPath(path).GetComponent<Text>().text;
+        }
+
+        static string Text(string key)
+        {
+            return Get<LocalizationManager>().GetString(key);
+        }
+
+        static string EnglishTable()
+        {
+            return Resources.Load<TextAsset>("Data/LocalizationData/English").text;
+        }
+
+        /// <summary>The address of a backend that has gone away.</summary>
+        static string DeadUrl()
+        {
+            GameServer.Server gone = new GameServer.Server();
+            string url = gone.Start().TrimEnd('/');
+            gone.Stop();
+            return url;
+        }
+
+        AccountInformationInstance SavedAccount()
+        {
+            return JsonUtility.FromJson<AccountInformationInstance>(File.ReadAllText(AccountFile));
+        }
+
+        /// <summary>The backend, logged in as the account this device saved.</summary>
+        PlatformServer<WorldInstance, CatCafePublicData> Backend()
+        {
+            AccountInformationInstance account = SavedAccount();
+            PlatformServer<WorldInstance, CatCafePublicData> backend = new PlatformServer<WorldInstance, CatCafePublicData>(_server.BaseUrl.TrimEnd('/'));
+            string device = SystemInfo.deviceUniqueIdentifier;
+            backend.AccessToken = Await<LoginData>(done => backend.Login(device, account.AccountID, device, (int)account.AccountType, null, d => done(d))).access_token;
+            return backend;
+        }
+
+        static UserData<WorldInstance, CatCafePublicData> Read(PlatformServer<WorldInstance, CatCafePublicData> backend)
+        {
+            UserData<WorldInstance, CatCafePublicData> user = Await<UserData<WorldInstance, CatCafePublicData>>(done => backend.GetUser(d => done(d)));
+            Assert.False(user.HasErrors());
+            return user;
+        }
+
+        static WorldInstance World(UserData<WorldInstance, CatCafePublicData> user)
+        {
+            WorldInstance world = new WorldInstance();
+            world.FromJson(user.userGameBucketsJson);
+            return world;
+        }
+
+        /// <summary>Sends a request and runs frames until its callback has run on the main thread.</summary>
+        static T Await<T>(Action<Action<T>> send) where T : class
+        {
+            T result = null;
+            send(r => result = r);
+            for (int frame = 0; result == null && frame < 20; frame++)
+            {
+                EngineHost.Frame();
+            }
+            Assert.NotNull(result);
+            return result;
+        }
+    }
+}

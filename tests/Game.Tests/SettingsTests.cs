@@ -1,0 +1,185 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using CatCafe.Data;
+using CatCafe.Injection;
+using CatCafe.Instances;
+using CatCafe.Managers;
+using CatCafe.UI.Settings;
+using Runaway.Extensions;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Settings and support in the café of a new guest (K1 account info, K2 volumes, K3 notification toggles and
+    /// graphics mode, K4 help and the support badge, K5 community and legal links, K6 device language).
+    /// The login screen's help (K4) is tapped in LoginTests.
+    /// </summary>
+    public class SettingsTests : IClassFixture<Cafe>
+    {
+        const string SettingsButton = "SideButtonsCanvas/SideButtonsPanel/SettingsButtonRoot/Button";
+        const string Panel = "Canvas/SettingsContainer";
+        const string Content = Panel + "/Window/ScrollView/Viewport/Content/";
+        const string Account = Content + "AccountDataSettings/";
+        const string Community = Content + "CommunityAndSoundSettings/Community/";
+
+        readonly Cafe _cafe;
+
+        public SettingsTests(Cafe cafe)
+        {
+            _cafe = cafe;
+            if (!Shown(Panel))
+            {
+                _cafe.Run("tap " + SettingsButton, "frames 20");
+            }
+        }
+
+        [Fact]
+        public void SettingsShowTheGuestAccountWithItsLevelAndDatesAndClose()
+        {
+            Assert.Equal(_cafe.Get<PlayerAccountManager>().AccountID, TextAt(Account + "UserIDText"));
+            Assert.Equal(_cafe.Get<LocalizationManager>().GetString("GUEST_PASS_TITLE_1"), TextAt(Account + "NameText"));
+            Assert.Equal(_cafe.Get<WorldManager>().GetInventory().Level.ToString(), TextAt(Account + "LevelText"));
+            // The guest was made today: started and updated show the date as month/day/year.
+            string today = DateTime.Now.ToString("M/d/yy", CultureInfo.InvariantCulture);
+            Assert.Equal(today, TextAt(Account + "StartedText"));
+            Assert.Equal(today, TextAt(Account + "UpdatedText"));
+            Assert.True(Shown(Account + "RegisterButton"));
+            Assert.False(Shown(Content + "DevMenuArea1"));
+
+            _cafe.Run("tap " + Panel + "/Window/FakeCloseButton", "frames 30");
+
+            Assert.False(Shown(Panel));
+            Assert.Empty(_cafe.Errors);
+        }
+
+        [Fact]
+        public void VolumesChosenOnTheSlidersAreAppliedAndKept()
+        {
+            SettingsContainer settings = _cafe.Get<SettingsContainer>();
+            Slider music = Find<Slider>(Content + "CommunityAndSoundSettings/Sound/MusicSlider");
+            Slider sfx = Find<Slider>(Content + "CommunityAndSoundSettings/Sound/SFXSlider");
+
+            // The sliders' change events, as the inspector wires them.
+            music.value = 0.2f;
+            settings.OnMusicValueChanged();
+            sfx.value = 0.7f;
+            settings.OnSFXValueChanged();
+
+            Assert.Equal(0.2f, _cafe.Get<AudioManager>().MusicVolume);
+            Assert.Equal(0.7f, _cafe.Get<AudioManager>().SFXVolume);
+            Assert.Equal(0.2f, PlayerPrefs.GetFloat("MusicVolume"));
+            Assert.Equal(0.7f, PlayerPrefs.GetFloat("SFXVolume"));
+            Assert.Empty(_cafe.Errors);
+        }
+
+        [Fact]
+        public void NotificationAndGraphicsTogglesAreStored()
+        {
+            InventoryInstance inventory = _cafe.Get<WorldManager>().GetInventory();
+            bool customers = inventory.AllowCustomerNotifications;
+            bool baskets = inventory.AllowBasketNotifications;
+            bool freeBaskets = inventory.AllowFreeBasketNotifications;
+            int lowGraphics = PlayerPrefs.GetInt("LowGraphicsMode");
+
+            _cafe.Run(
+                "tap " + Content + "NotificationSettings/CustomersDoneToggle",
+                "tap " + Content + "NotificationSettings/DeliveryReadyToggle",
+                "tap " + Content + "NotificationSettings/BonusChestReadyToggle",
+                "tap " + Content + "TermsOfService/HighGraphicsModeToggle");
+
+            Assert.Equal(!customers, inventory.AllowCustomerNotifications);
+            Assert.Equal(!baskets, inventory.AllowBasketNotifications);
+            Assert.Equal(!freeBaskets, inventory.AllowFreeBasketNotifications);
+            Assert.Equal(1 - lowGraphics, PlayerPrefs.GetInt("LowGraphicsMode"));
+            Assert.Empty(_cafe.Errors);
+        }
+
+        [Fact]
+        public void HelpOpensTheFaqAndClearsTheSupportBadge()
+        {
+            const string badge = SettingsButton + "/HelpshiftAttentionBadge";
+            _cafe.Get<SupportManager>().didReceiveUnreadMessagesCount("2");     // Helpshift's callback
+            Assert.True(Shown(badge));
+
+            _cafe.Run("tap " + Community + "Help");
+
+            Assert.Equal("https://helpdesk.example/a/faq", Application.OpenedUrls.Last());
+            Assert.False(Shown(badge));
+            Assert.Empty(_cafe.Errors);
+        }
+
+        [Fact]
+        public void CommunityAndLegalButtonsOpenTheirPages()
+        {
+            int opened = Application.OpenedUrls.Count;
+
+            _cafe.Run(
+                "tap " + Community + "Facebook",
+                "tap " + Community + "Twitter",
+                "tap " + Content + "TermsOfService/ButtonHolder/TermsOfService",
+                "tap " + Content + "TermsOfService/ButtonHolder/PrivacyPolicy");
+
+            Assert.Equal(new[]
+            {
+                "https://www.facebook.com/examplegamepage/",
+                "https://www.twitter.com/examplegamepage",
+                "http://www.studio.example/termsofservice/",
+                "http://www.studio.example/privacypolicy/"
+            }, Application.OpenedUrls.Skip(opened));
+        }
+
+        [Fact]
+        public void TextsComeFromTheDeviceLanguagesTable()
+        {
+            Assert.Equal(Application.systemLanguage, _cafe.Get<LocalizationManager>().Language);
+            LocalizationStringData[] table = JsonHelper.FromJson<LocalizationStringData>(
+                Resources.Load<TextAsset>("Data/LocalizationData/" + Application.systemLanguage).text);
+
+            Assert.Equal(table.Single(s => s.Key == "GUEST_PASS_TITLE_1").String, TextAt(Account + "NameText"));
+        }
+
+        [Fact]
+        public void LanguageWithoutATableOfItsOwnFallsBackToEnglish()
+        {
+            GlobalSettings global = _cafe.Get<GlobalSettings>();
+            DataManager data = _cafe.Get<DataManager>();
+            LocalizationManager localization = _cafe.Get<LocalizationManager>();
+            try
+            {
+                global.OverrideLanguage = true;
+                global.Language = SystemLanguage.Japanese;
+                data.LoadLocalStrings();
+
+                Assert.Equal(SystemLanguage.Japanese, localization.Language);
+                Assert.Equal("Guest", localization.GetString("GUEST_PASS_TITLE_1"));
+                Assert.Equal("Key not found: NO_SUCH_KEY", localization.GetString("NO_SUCH_KEY"));
+            }
+            finally
+            {
+                global.OverrideLanguage = false;
+                data.LoadLocalStrings();
+            }
+        }
+
+        static bool Shown(string path)
+        {
+            GameObject found = EngineHost.FindPath(path);
+            return found != null && found.activeInHierarchy;
+        }
+
+        static T Find<T>(string path)
+        {
+            return EngineHost.FindPath(path).GetComponent<T>();
+        }
+
+        static string TextAt(string path)
+        {
+            Assert.True(Shown(path), path + " is not shown");
+            return Find<Text>(path).text;
+        }
+    }
+}
