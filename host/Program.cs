@@ -14,6 +14,12 @@ namespace Host
     {
         static GameServer.Server _server;
 
+        /// <summary>The backend stand-in this start began (null when GAME_SERVER_URL named another), for tests to post mail.</summary>
+        public static GameServer.Server Server
+        {
+            get { return _server; }
+        }
+
         public static int Main(string[] args)
         {
             TextReader commands = args.Length > 0 ? new StreamReader(args[0]) : Console.In;

@@ -220,6 +220,7 @@ namespace Host
                 DeliverySlots/SlotHolder: GridLayoutGroup
                 DeliverySlots/SlotHolder",
             ["DeliveryContentsInfo"] = @"
+                .: RectTransform
                 ContainsText: Text
                 Padding
                 SCReward
@@ -328,6 +329,9 @@ namespace Host
             ["FirstTimePlayingDialogue"] = @"
                 Container/TopDescription: Text LocalizedText
                 Container/BottomDescription: Text LocalizedText",
+            ["FloatyTextBehaviour"] = @"
+                .: RectTransform
+                Text: Text",
             ["FuristasClubMembershipPanel"] = @"
                 Container
                 Container/Buttons
@@ -388,7 +392,7 @@ namespace Host
                 Description/Text: Text
                 GameTitle: Text LocalizedText
                 PlayButton/Button: Button
-                PlayButton/Button/Text: LocalizedText
+                PlayButton/Button/Text: Text LocalizedText
                 CloseButton: CustomButton",
             ["GlobalInstaller"] = @"
                 .: GlobalSettings",
@@ -508,7 +512,20 @@ namespace Host
                 Container/Boxes/Box3/ItemName: Text
                 Container/Boxes/Box3/ItemImage: Image
                 Pole
-                Container/Glow: Image",
+                Container/Glow1: Image
+                Container/Glow2: Image
+                Container/Glow3: Image
+                Container/Glow4: Image
+                Container/Glow5: Image
+                Container/Glow6: Image
+                Container/Glow7: Image
+                Container/Glow8: Image
+                Container/Glow9: Image
+                Container/Glow10: Image
+                Container/Glow11: Image
+                Container/Glow12: Image
+                Container/Glow13: Image
+                Container/Glow14: Image",
             ["LoadingBar"] = @"
                 FillBar: Image
                 FileStatus: Text",
@@ -655,7 +672,17 @@ namespace Host
                 DismissButton: CustomButton
                 DenyButton: CustomButton",
             ["ModalGoalHelpPanel"] = @"
-                Container",
+                Container
+                Container/Description: Text LocalizedText
+                Container/HelpTile1/HelpImage: Image
+                Container/HelpTile1/HelpText: Text LocalizedText
+                Container/HelpTile2/HelpImage: Image
+                Container/HelpTile2/HelpText: Text LocalizedText
+                Container/HelpTile3/HelpImage: Image
+                Container/HelpTile3/HelpText: Text LocalizedText
+                Container/HelpTile4/HelpImage: Image
+                Container/HelpTile4/HelpText: Text LocalizedText
+                Container/FakeCloseButton: CustomButton",
             ["NewsItem"] = @"
                 StoryTitle: Text
                 StoryDate: Text
@@ -764,6 +791,7 @@ namespace Host
             ["Shelf"] = @"
                 Content",
             ["ShelfGame"] = @"
+                .: RectTransform
                 Image: Image
                 Tag
                 Tag/TextOnly/Text: Text
@@ -777,6 +805,7 @@ namespace Host
                 CatPaw
                 DustCloud: ParticleSystem",
             ["ShopCard"] = @"
+                .: RectTransform
                 Title: Text LocalizedText
                 Image: Image
                 ImageAndQuantity: RectTransform
@@ -817,16 +846,19 @@ namespace Host
                 PopParticleSystem: ParticleSystem
                 SizeAndScale/FauxCloseButton: CustomButton",
             ["ShopRow"] = @"
+                .: RectTransform
                 Title: RectTransform
-                Countdown: RectTransform",
+                Title/TitleText: Text LocalizedText
+                Countdown: RectTransform
+                Countdown/CountdownText: Text",
             ["ShopUI"] = @"
                 .: ScrollRect
                 Viewport/Content: StackedRowsLayout
                 ResetTextTimer: Text",
             ["SideButtonsPanel"] = @"
                 SettingsButtonRoot/Button
-                SnapshotModeButtonRoot/Button
-                InGameEventButtonRoot/Button
+                SnapshotModeButtonRoot/Button: SnapshotModeButton CustomButton
+                InGameEventButtonRoot/Button: IGEventButton CustomButton
                 SmallCameraButtonRoot/Button
                 SmallCameraButtonRoot/Button/Icon: Image
                 MediumCameraButtonRoot/Button
@@ -837,9 +869,13 @@ namespace Host
                 Badge: RectTransform
                 SnapshotIcon: Image",
             ["SnapshotShareDialogue"] = @"
-                Container/Photo
+                Container/Photo: LayoutElement
+                Container/Photo/PhotoImage: Image
                 Container/ShareTo: Text
-                Container/ButtonGroup",
+                Container/ButtonGroup
+                Container/ButtonGroup/TwitterButton/ButtonText: Text
+                Container/ButtonGroup/FacebookButton/ButtonText: Text
+                Container/ButtonGroup/TwitterButton/IncentiveBadge/AmountText: Text",
             ["SnapshotWidget"] = @"
                 Mask
                 Corners

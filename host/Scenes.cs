@@ -172,8 +172,9 @@ namespace Host
             Move(installer.DeliveryRewardContainer, rewards, "Summary/Cards");
             Children(rewards, @"
                 Light
+                Basket/BasketFront: Image
                 Basket/BasketFront/BasketLid
-                Basket/BasketFull
+                Basket/BasketFull: Image
                 Basket/CardCanvas/AnimationCardHolder/CatImage: Image
                 Basket/CardCanvas/AnimationCardHolder/TraitBG/TraitImage: Image
                 Basket/CardCanvas/AnimationCardHolder/LevelImage/Image: Image
@@ -191,20 +192,34 @@ namespace Host
                 Basket/CardCanvas/AnimationCardHolder/ApplicableCatsHolder/CatBox/Cats/Cat3: Image
                 Basket/CardCanvas/AnimationCardHolder/MultiplierText: Text
                 Close
-                TapToContinue: Text
-                SwipeUpToOpen: Text
-                Fade
+                TapToContinue: Text TextEffects
+                SwipeUpToOpen: Text TextEffects
+                Fade: Image
                 SpecialEffect/SpecialText: Text LocalizedText
                 SpecialEffect/NewCatParticles: ParticleSystem
                 SpecialEffect/EpicCatParticles: ParticleSystem
                 SpecialEffect/LegendaryCatParticles: ParticleSystem
                 RewardMultiplierButtons/MultiplyRewardsButton/TextParent/MultiplyRewardsText: Text LocalizedText");
             rewards.gameObject.SetActive(false);
-            // The dialogue panels that the inspector sets on their container, hidden until a dialogue shows.
-            ModalDialogueContainer dialogues = installer.ModalDialogueContainer;
-            dialogues.ModalErrorDialoguePanel = Object<ModalDialoguePanel>(dialogues.transform, "ModalErrorDialoguePanel");
             Object<Camera>(null, "ScreenshotCamera").enabled = false;
             Object<StartOfGameContainer>(null, "StartOfGameContainer");
+            // The dialogs' panels, which the scene holds below the dialog container, switched off until shown; some
+            // fields hold a panel of a kind of their own.
+            Dictionary<string, System.Type> panelTypes = new Dictionary<string, System.Type>
+            {
+                ["ModalLevelUpDialoguePanel"] = typeof(CatCafe.UI.ModalDialogue.LevelUpModalPanel),
+                ["CustomerBioPanel"] = typeof(CatCafe.UI.ModalDialogue.CustomerBioPanel),
+                ["VIPCustomerBioPanel"] = typeof(CatCafe.UI.ModalDialogue.CustomerBioPanel),
+                ["ModalGoalHelperDialoguePanel"] = typeof(CatCafe.UI.ModalDialogue.ModalGoalHelpPanel),
+                ["FirstTimePlayingDialoguePanel"] = typeof(CatCafe.UI.ModalDialogue.FirstTimePlayingDialogue)
+            };
+            foreach (System.Reflection.FieldInfo field in typeof(CatCafe.UI.ModalDialogue.ModalDialogueContainer).GetFields())
+            {
+                System.Type type = panelTypes.ContainsKey(field.Name) ? panelTypes[field.Name] : field.FieldType;
+                Component panel = Object(installer.ModalDialogueContainer.transform, field.Name, type).GetComponent(type);
+                field.SetValue(installer.ModalDialogueContainer, panel);
+                panel.gameObject.SetActive(false);
+            }
             List<GameObject> all = new List<GameObject>(EngineHost.Roots());
             foreach (System.Reflection.FieldInfo field in typeof(MainInstaller).GetFields())
             {
@@ -223,6 +238,17 @@ namespace Host
             Bones(installer.CatPrefab, "root", "Body", "Head");
             Bones(installer.KittenPrefab, "root", "Body", "Head");
             Bones(installer.CustomerPrefab, "root", "Head", "Cat_Bone");
+            // A delivery card shows its front; its info side is turned to by a tap.
+            installer.DeliverySlot.transform.Find("DeliveryAvailable/DeliveryRoot/MoreInfo").gameObject.SetActive(false);
+            // The shop cards' card and hanger, as the inspector sets them on the prefabs.
+            foreach (ShopCard card in new ShopCard[] { installer.ShopCardPrefab, installer.ShopCardComplexPrefab })
+            {
+                card.Card = Path(card.transform, "Card");
+                card.Hanger = Path(card.transform, "Hanger");
+            }
+            installer.ShopRowPrefab.LayoutChild = (RectTransform)Path(installer.ShopRowPrefab.transform, "Items").transform;
+            installer.ShopUI.TilingBackground = (RectTransform)Path(installer.ShopUI.transform, "Viewport/Content/TilingBackground").transform;
+            installer.ShopUI.TilingBackground.sizeDelta = new Vector2(0f, 400f);
             // The menu buttons' taps, as the inspector wires them.
             Transform menu = installer.MenuPanelCanvasInstance.transform.Find("ResizableCanvas/MenuPanelRoot/MenuPanel");
             menu.Find("CatInventoryButton").GetComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<CatInventoryButton>().OpenCatInventory);
@@ -234,10 +260,16 @@ namespace Host
             Object<HelpshiftAttentionBadge>(settingsButton.transform, "HelpshiftAttentionBadge");
             installer.SettingsContainer.transform.Find("Window/ScrollView/Viewport/Content/AccountDataSettings/RegisterButton").gameObject
                 .AddComponent<CustomButton>().RegisterEvent(installer.SettingsContainer.OnRegisterButtonTapped);
+            installer.ToDoButton.gameObject.AddComponent<CustomButton>().RegisterEvent(installer.ToDoButton.ToggleGoalMenu);
+            Transform sideButtons = installer.SideButtonsPanel.transform;
+            sideButtons.Find("SnapshotModeButtonRoot/Button").GetComponent<CustomButton>().RegisterEvent(sideButtons.GetComponentInChildren<CatCafe.SnapshotSharing.SnapshotModeButton>().OnClick);
+            sideButtons.Find("InGameEventButtonRoot/Button").GetComponent<CustomButton>().RegisterEvent(sideButtons.GetComponentInChildren<CatCafe.UI.InGameEvent.IGEventButton>().OpenEventPanel);
+            Transform hubTabs = installer.HubContainer.transform.Find("Tabs");
+            hubTabs.Find("GoalTab").gameObject.AddComponent<CustomButton>().RegisterEvent(installer.HubContainer.ShowGoalView);
+            hubTabs.Find("NewsTab").gameObject.AddComponent<CustomButton>().RegisterEvent(installer.HubContainer.ShowNewsView);
             Content(installer.CatInfoContainer.transform.Find("Window/InfoBG"), "Mask/Container");
             Content(installer.ShopUI.transform, "Viewport/Content");
             installer.CatInventory.transform.Find("BG/Viewport/Content").GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
-            dialogues.ModalErrorDialoguePanel.gameObject.SetActive(false);
             foreach (string name in MainHidden)
             {
                 ((Component)typeof(MainInstaller).GetField(name).GetValue(installer)).gameObject.SetActive(false);

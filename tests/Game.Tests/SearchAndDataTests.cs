@@ -38,9 +38,9 @@ namespace Game.Tests
                 "{\"ID\":\"spring\",\"EventType\":4,\"EventStartTimeProxy\":1700000000,\"EventDuration\":3600,\"PrimaryColourProxy\":\"#FF0000\"}," +
                 "{\"ID\":\"summer\",\"EventType\":1}]}";
 
-            IGEventData[] rows = JsonHelper.FromJson<IGEventData>(table);
+            List<IGEventData> rows = JsonHelper.FromJson<IGEventData>(table);
 
-            Assert.Equal(new[] { "spring", "summer" }, Array.ConvertAll(rows, r => r.ID));
+            Assert.Equal(new[] { "spring", "summer" }, rows.ConvertAll(r => r.ID));
             Assert.Equal(IGEventType.CAT_EVENT, rows[0].EventType);
             Assert.Equal(IGEventType.DoubleCurrencyEvent, rows[1].EventType);
             // Filled by OnAfterDeserialize from the proxies.

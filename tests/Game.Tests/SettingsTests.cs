@@ -136,7 +136,7 @@ namespace Game.Tests
         public void TextsComeFromTheDeviceLanguagesTable()
         {
             Assert.Equal(Application.systemLanguage, _cafe.Get<LocalizationManager>().Language);
-            LocalizationStringData[] table = JsonHelper.FromJson<LocalizationStringData>(
+            var table = JsonHelper.FromJson<LocalizationStringData>(
                 Resources.Load<TextAsset>("Data/LocalizationData/" + Application.systemLanguage).text);
 
             Assert.Equal(table.Single(s => s.Key == "GUEST_PASS_TITLE_1").String, TextAt(Account + "NameText"));

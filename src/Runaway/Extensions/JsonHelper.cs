@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Runaway.Extensions
@@ -9,9 +10,10 @@ namespace Runaway.Extensions
     /// </summary>
     public static class JsonHelper
     {
-        public static T[] FromJson<T>(string json)
+        // A list: the tables' users take it as one (IGEventManager reads Items as List<IGEventData>).
+        public static List<T> FromJson<T>(string json)
         {
-            return JsonUtility.FromJson<Wrapper<T>>(json).Items;
+            return new List<T>(JsonUtility.FromJson<Wrapper<T>>(json).Items);
         }
 
         public static string ToJson<T>(T[] items)

@@ -505,7 +505,8 @@ namespace CatCafe.UI.Delivery
 
         void Update()
         {
-            if(DeliveryInstance.TimerIsCountingDown){
+            // A collected slot holds no delivery until it is destroyed at the end of the frame.
+            if(DeliveryInstance != null && DeliveryInstance.TimerIsCountingDown){
                 RunDeliveryTimer();
             }
             else{

@@ -1,0 +1,314 @@
+using System;
+using System.Linq;
+using CatCafe.Data;
+using CatCafe.Enums;
+using CatCafe.Instances;
+using CatCafe.Managers;
+using CatCafe.UI;
+using CatCafe.UI.Delivery;
+using CatCafe.UI.ModalDialogue;
+using CatCafe.UIControllers;
+using UnityEngine;
+using UnityEngine.UI;
+using UPlatform;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Deliveries: F1 earn one by filling the hearts bar, F2 start its countdown, F3 hurry it with HC,
+    /// F4 open it and reveal the reward cards, F5 free deliveries claimed from the shop button.
+    /// </summary>
+    public class DeliveryTests : IClassFixture<Cafe>
+    {
+        const string Menu = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/";
+        readonly Cafe cafe;
+        readonly DeliveryManager deliveries;
+        readonly InventoryManager inventory;
+        readonly WorldManager world;
+
+        public DeliveryTests(Cafe cafe)
+        {
+            this.cafe = cafe;
+            deliveries = cafe.Get<DeliveryManager>();
+            inventory = cafe.Get<InventoryManager>();
+            world = cafe.Get<WorldManager>();
+            // Each test starts with no earned delivery, an empty hearts bar and no dialog.
+            foreach (DeliveryInstance delivery in deliveries.EarnedDeliveries.ToList())
+            {
+                world.RemoveEarnedDelivery(delivery);
+            }
+            world.GetInventory().Hearts = 0;
+            CloseDialogs();
+            cafe.Get<MenuManager>().DeselectAllButtons();
+            cafe.Run("frames 40");
+            cafe.Errors.Clear();
+        }
+
+        /// <summary>Closes the dialogs that come up meanwhile (a level-up's comes after its reward images load).</summary>
+        void CloseDialogs()
+        {
+            for (int i = 0; i < 30; i++)
+            {
+                cafe.Run("frames 10");
+                if (cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<ModalDialogueBase>())
+                {
+                    cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
+                }
+            }
+        }
+
+        DeliveryInstance EarnDelivery()
+        {
+            inventory.ModifyCurrency(Currency.Hearts, inventory.GetHeartsNeeded());
+            return deliveries.LastEarnedDelivery;
+        }
+
+        DeliverySlot OpenSlot()
+        {
+            cafe.Run("tap " + Menu + "DeliveryButton", "frames 40");
+            return UnityEngine.Object.FindObjectOfType<DeliverySlot>();
+        }
+
+        /// <summary>The server's HC balance, asked through the game's own client (an earn of nothing).</summary>
+        int ServerHC()
+        {
+            int? balance = null;
+            cafe.Get<PlatformServer<WorldInstance, CatCafePublicData>>().AddHC("Generic", 0, d => balance = d.current_hc);
+            Until(() => balance != null);
+            return balance.Value;
+        }
+
+        void NoErrors()
+        {
+            Assert.True(cafe.Errors.Count == 0, string.Join("\n", cafe.Errors));
+        }
+
+        void Until(Func<bool> done)
+        {
+            for (int frame = 0; frame < 300 && !done(); frame++)
+            {
+                System.Threading.Thread.Sleep(5);
+                cafe.Run("frames 1");
+            }
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void FillingTheHeartsBarEarnsADeliveryAndRaisesTheNextTarget()
+        {
+            long needed = inventory.GetHeartsNeeded();
+
+            inventory.ModifyCurrency(Currency.Hearts, needed - 1);
+            Assert.Empty(deliveries.EarnedDeliveries);
+            inventory.ModifyCurrency(Currency.Hearts, 1);
+            cafe.Run("frames 30");
+
+            DeliveryInstance earned = Assert.Single(deliveries.EarnedDeliveries);
+            Assert.NotNull(earned.DeliveryItemData);
+            Assert.False(earned.TimerIsCountingDown);
+            Assert.Equal(0, world.GetInventory().Hearts);
+            Assert.Equal(needed + 5, inventory.GetHeartsNeeded());
+            NoErrors();
+        }
+
+        [Fact]
+        public void BurntInDeliveriesComeFirstInTheirOrderAndAFullRackDiscardsHearts()
+        {
+            EarnedDeliveryTrackerInstance tracker = world.GetEarnedDeliveryTrackerInstance();
+            tracker.BurntInDeliveryPool.Clear();
+            tracker.BurntInDeliveryPool.Add(new PooledEarnedDeliveryInstance("B02"));
+            tracker.BurntInDeliveryPool.Add(new PooledEarnedDeliveryInstance("B01"));
+
+            // One gift that fills two bars earns two deliveries, the burnt-in ones in order, and keeps the rest.
+            long twoBars = inventory.GetHeartsNeeded() + inventory.GetHeartsNeeded(1);
+            TransactionReceiptInstance receipt = inventory.ModifyCurrency(Currency.Hearts, twoBars + 3);
+            Assert.Equal(2, receipt.BarFills);
+            Assert.Equal(new[] { "B02", "B01" }, deliveries.EarnedDeliveries.Select(d => d.DeliveryID));
+            Assert.Equal(3, world.GetInventory().Hearts);
+            Assert.Empty(tracker.BurntInDeliveryPool);
+            Assert.Equal(DeliveryType.Normal, EarnDelivery().DeliveryItemData.DeliveryType);      // then the random pool
+
+            // With the rack full (four for a non-member), hearts are thrown away and nothing is earned.
+            EarnDelivery();
+            Assert.True(deliveries.EarnedDeliveryLimitReached());
+            receipt = inventory.ModifyCurrency(Currency.Hearts, 1000);
+            Assert.False(receipt.TransactionSuccessful);
+            Assert.Equal(4, deliveries.EarnedDeliveries.Count);
+            Assert.Equal(0, world.GetInventory().Hearts);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, deliveries.EarnedDeliveries.Select(d => d.SlotIndex).OrderBy(i => i));
+        }
+
+        [Fact]
+        public void TappingADeliveryCardTwiceStartsItsCountdownUntilItCanBeOpened()
+        {
+            DeliveryInstance delivery = EarnDelivery();
+            DeliverySlot slot = OpenSlot();
+            Assert.NotNull(slot);
+            Assert.Same(delivery, slot.DeliveryInstance);
+
+            slot.HandleInput();     // the first tap shows the card's info side
+            cafe.Run("frames 30");
+            Assert.False(delivery.TimerIsCountingDown);
+            slot.GetComponentInChildren<DeliveryStartButton>().OnTap();
+            cafe.Run("frames 30");
+
+            Assert.True(delivery.TimerIsCountingDown);
+            Assert.False(delivery.IsOpenable);
+            Text timer = slot.transform.Find("DeliveryAvailable/DeliveryCountingTimer").GetComponent<Text>();
+            Assert.Equal(TimeManager.GetFriendlyTimeString(deliveries.GetTimeRemainingForDelivery(delivery)), timer.text);
+            Assert.NotEqual("", timer.text);
+
+            cafe.Get<TimeManager>().CheatTime(TimeSpan.FromSeconds(delivery.DeliveryItemData.Time + 2));
+            cafe.Run("frames 30");
+            Assert.False(delivery.TimerIsCountingDown);
+            Assert.True(delivery.IsOpenable);
+            Assert.True(slot.transform.Find("DeliveryAvailable/TapToCollect").gameObject.activeSelf);
+            NoErrors();
+        }
+
+        [Fact]
+        public void HurryingACountdownSpendsHCHereAndOnTheServer()
+        {
+            inventory.ModifyCurrency(Currency.HC, 20);      // an earn the server mirrors, so it has HC to spend
+            Until(() => ServerHC() >= 20);
+            int serverBefore = ServerHC();
+            DeliveryInstance delivery = EarnDelivery();
+            deliveries.BeginEarnedDeliveryCountdown(delivery);
+            DeliverySlot slot = OpenSlot();
+            long before = world.GetInventory().HC;
+            int cost = Mathf.Max(1, Mathf.CeilToInt(deliveries.GetTotalSecondsRemainingForDelivery(delivery) / 600f));     // 10 minutes a HC
+
+            slot.HandleInput();     // first tap: asks to confirm
+            Assert.Equal(before, world.GetInventory().HC);
+            slot.HandleInput();
+            cafe.Run("frames 10");
+
+            Assert.True(delivery.IsOpenable);
+            Assert.False(delivery.TimerIsCountingDown);
+            Assert.Equal(before - cost, world.GetInventory().HC);
+            Until(() => ServerHC() == serverBefore - cost);
+            NoErrors();
+        }
+
+        [Fact]
+        public void HurryingWithoutEnoughHCPromptsToBuyAndSpendsNothing()
+        {
+            DeliveryInstance delivery = EarnDelivery();
+            deliveries.BeginEarnedDeliveryCountdown(delivery);
+            DeliverySlot slot = OpenSlot();
+            long saved = world.GetInventory().HC;
+            world.GetInventory().HC = 0;
+            try
+            {
+                slot.HandleInput();
+                slot.HandleInput();
+                cafe.Run("frames 30");
+
+                Assert.True(cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<PurchaseMoreCurrencyBase>());
+                Assert.Equal(0, world.GetInventory().HC);
+                Assert.True(delivery.TimerIsCountingDown);
+                Assert.False(delivery.IsOpenable);
+            }
+            finally
+            {
+                world.GetInventory().HC = saved;
+            }
+        }
+
+        [Fact]
+        public void OpeningADeliveryGivesItsContentsAndRevealsACardForEach()
+        {
+            DeliveryInstance delivery = EarnDelivery();
+            deliveries.SpeedUpDelivery(delivery);
+            DeliverySlot slot = OpenSlot();
+            long sc = world.GetInventory().SC;
+            int scInBasket = deliveries.GetAmountOfFishInDeliveryInstance(delivery);
+
+            slot.HandleInput();     // tap the arrived basket
+            cafe.Run("frames 10");
+
+            Assert.Empty(deliveries.EarnedDeliveries);
+            Assert.Equal(sc + scInBasket, world.GetInventory().SC);
+            Assert.True(cafe.Get<DeliveryController>().RewardsShowing);
+            DeliveryRewardContainer rewards = cafe.Get<DeliveryRewardContainer>();
+            Transform root = rewards.transform.parent.parent.parent;
+            Assert.True(root.gameObject.activeSelf);
+
+            cafe.Run("frames 90");
+            rewards.HandleDrag(-300f);      // swipe up opens the basket
+            GameObject close = root.Find("Close").gameObject;
+            for (int i = 0; i < 600 && !close.activeSelf; i++)
+            {
+                rewards.FastForwardCard = true;     // a tap on the card
+                cafe.Run("frames 1");
+            }
+            Assert.True(close.activeSelf);
+            Assert.Equal(deliveries.DeliveryRewardCards.Count, rewards.GetComponentsInChildren<DeliveryRewardCard>().Length);
+
+            cafe.Get<ItemSelectionScrollViewManager>().HideRewards();
+            cafe.Run("frames 10");
+            Assert.False(root.gameObject.activeSelf);
+            Assert.False(cafe.Get<DeliveryController>().RewardsShowing);
+            NoErrors();
+        }
+
+        /// <summary>Free deliveries begin at level 3; none is waiting and the last one arrived now.</summary>
+        void ReadyForFreeDeliveries()
+        {
+            if (inventory.GetPlayerLevel() < 3)
+            {
+                inventory.ModifyCurrency(Currency.XP, 50);
+                CloseDialogs();
+            }
+            foreach (DeliveryInstance free in deliveries.FreeDeliveries.ToList())
+            {
+                world.RemoveFreeDelivery(free);
+            }
+            world.GetFreeDeliveryTrackerInstance().LastDeliveryArrivedTime = cafe.Get<TimeManager>().GetTime();
+            cafe.Run("frames 5");
+            Assert.Empty(deliveries.FreeDeliveries);
+        }
+
+        [Fact]
+        public void FreeDeliveriesArriveEveryThreeHoursAndTheShopButtonOpensOne()
+        {
+            ReadyForFreeDeliveries();
+
+            cafe.Get<TimeManager>().CheatTime(TimeSpan.FromHours(3.1));
+            cafe.Run("frames 5");
+            DeliveryInstance free1 = Assert.Single(deliveries.FreeDeliveries);
+            long sc = world.GetInventory().SC;
+
+            cafe.Run("tap " + Menu + "ShopButton", "frames 10");
+
+            Assert.Empty(deliveries.FreeDeliveries);
+            Assert.Equal(sc + deliveries.GetAmountOfFishInDeliveryInstance(free1), world.GetInventory().SC);
+            Assert.True(cafe.Get<DeliveryController>().RewardsShowing);
+            cafe.Get<DeliveryController>().HideRewards();
+            NoErrors();
+        }
+
+        [Fact]
+        public void FreeDeliveriesStopAtTheCapAndAClaimFromAFullListRestartsTheClock()
+        {
+            ReadyForFreeDeliveries();
+            TimeManager clock = cafe.Get<TimeManager>();
+
+            clock.CheatTime(TimeSpan.FromHours(9.5));       // three deliveries' time, but a non-member holds two
+            cafe.Run("frames 5");
+            Assert.Equal(2, deliveries.FreeDeliveries.Count);
+
+            Assert.True(deliveries.AttemptToClaimNextFreeDelivery());
+            cafe.Get<DeliveryController>().HideRewards();
+            cafe.Run("frames 5");
+            Assert.Single(deliveries.FreeDeliveries);
+            Assert.True(deliveries.GetTimeUntilNextFreeDelivery() > TimeSpan.FromHours(2.9));
+
+            clock.CheatTime(TimeSpan.FromHours(3.1));
+            cafe.Run("frames 5");
+            Assert.Equal(2, deliveries.FreeDeliveries.Count);
+            NoErrors();
+        }
+    }
+}

@@ -1,0 +1,350 @@
+using System;
+using System.Linq;
+using CatCafe.Data;
+using CatCafe.Enums;
+using CatCafe.Instances;
+using CatCafe.Managers;
+using CatCafe.SnapshotSharing;
+using CatCafe.UI;
+using CatCafe.UI.ModalDialogue;
+using CatCafe.UI.Shelf;
+using CatCafe.UIControllers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Social and sharing: J2 sharing a snapshot, J3 the cross-promotion shelf's visit reward, J4 the newsletter, J5 a
+    /// mailbox gift, J6 the rate-the-game prompt. (J1, snapshot mode: SnapshotTests.)
+    /// </summary>
+    public class SocialTests : IClassFixture<Cafe>
+    {
+        const string LevelUpButton = "tap Canvas/CatInfoContainer/Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton";
+        readonly Cafe cafe;
+        readonly InventoryManager inventory;
+        readonly ModalDialogueContainer dialogs;
+
+        public SocialTests(Cafe cafe)
+        {
+            this.cafe = cafe;
+            inventory = cafe.Get<InventoryManager>();
+            dialogs = cafe.Get<ModalDialogueContainer>();
+            if (inventory.GetPlayerLevel() < 4)
+            {
+                inventory.ModifyCurrency(Currency.XP, 130);
+            }
+            CloseDialogs();
+            cafe.Get<MenuManager>().DeselectAllButtons();
+            cafe.Run("frames 40");
+            cafe.Errors.Clear();
+        }
+
+        /// <summary>Closes the dialogs that come up meanwhile (a level-up's comes after its reward images load).</summary>
+        void CloseDialogs()
+        {
+            for (int i = 0; i < 30; i++)
+            {
+                cafe.Run("frames 10");
+                if (cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<ModalDialogueBase>())
+                {
+                    cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
+                }
+            }
+        }
+
+        void Until(Func<bool> done)
+        {
+            for (int frame = 0; frame < 300 && !done(); frame++)
+            {
+                System.Threading.Thread.Sleep(5);
+                cafe.Run("frames 1");
+            }
+            Assert.True(done());
+        }
+
+        void NoErrors()
+        {
+            Assert.True(cafe.Errors.Count == 0, string.Join("\n", cafe.Errors));
+        }
+
+        string Title(ModalDialoguePanel panel)
+        {
+            return panel.transform.Find("Title").GetComponent<Text>().text;
+        }
+
+        /// <summary>Snapshot mode and the shutter (storage access: the device refuses the first ask, the player allows the next).</summary>
+        void TakePhoto()
+        {
+            const string snapshotButton = "tap SideButtonsCanvas/SideButtonsPanel/SnapshotModeButtonRoot/Button";
+            if (!cafe.Get<PermissionManager>().IsStoragePermissionGranted())
+            {
+                cafe.Run(snapshotButton, "frames 30");
+                cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
+                cafe.Run("frames 30");
+                Action<bool> system = NoodlePermissionGranter.PermissionRequestCallback;
+                NoodlePermissionGranter.PermissionRequestCallback = granted => system(true);
+                try
+                {
+                    cafe.Run(snapshotButton, "frames 30");
+                }
+                finally
+                {
+                    NoodlePermissionGranter.PermissionRequestCallback = system;
+                }
+            }
+            else if (!cafe.Get<SnapshotModeManager>().SnapshotModeIsActive)
+            {
+                cafe.Run(snapshotButton, "frames 30");
+            }
+            cafe.Get<SnapshotWidget>().SnapshotTaken();
+            cafe.Run("frames 30");
+            Assert.True(dialogs.SnapshotShareDialogue.gameObject.activeSelf);
+        }
+
+        ShelfGame OpenShelfItem(ShelfItemType type)
+        {
+            if (!cafe.Get<GoalController>().IsShowing)
+            {
+                cafe.Run("tap Canvas/ToDoButton", "frames 60");
+            }
+            ShelfGame item = cafe.Get<Shelf>().GetComponentsInChildren<ShelfGame>(true).Single(g => g.ShelfItemType == type);
+            item.ShowGame();        // its tap
+            cafe.Run("frames 30");
+            return item;
+        }
+
+        [Fact]
+        public void SharingAPhotoToTwitterWithoutAnAccountFailsAndPaysNoIncentive()
+        {
+            TakePhoto();
+            SnapshotModeManager snapshots = cafe.Get<SnapshotModeManager>();
+            Assert.True(snapshots.IsSharingIncentiveActive());
+            long sc = inventory.GetCurrency(Currency.SC);
+            SnapshotShareDialogue share = dialogs.SnapshotShareDialogue;
+
+            // Save to device, the system share sheet and Facebook hand the photo on (or only log) and keep the dialog.
+            share.HandleDeviceButtonPressed();
+            share.HandleMoreButtonPressed();
+            share.HandleFacebookButtonPressed();
+            cafe.Run("frames 10");
+            Assert.True(share.gameObject.activeSelf);
+
+            share.HandleTwitterButtonPressed();     // no Twitter account on this device
+            cafe.Run("frames 30");
+
+            Assert.False(share.gameObject.activeSelf);
+            Assert.True(dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+            Assert.Equal(cafe.Get<LocalizationManager>().GetString("SNAPSHOT_SHARE_FAILURE_TITLE"), Title(dialogs.ModalNotificationDialoguePanel));
+            Assert.Equal(sc, inventory.GetCurrency(Currency.SC));
+            Assert.True(snapshots.IsSharingIncentiveActive());
+            snapshots.ExitSnapshotMode();
+            NoErrors();
+        }
+
+        [Fact]
+        public void VisitingASocialPageFromTheShelfPaysItsRewardOnceAndOpensThePage()
+        {
+            Shelf shelf = cafe.Get<Shelf>();
+            cafe.Run("tap Canvas/ToDoButton", "frames 60");
+            ShelfGame[] social = shelf.GetComponentsInChildren<ShelfGame>().Where(g => g.ShelfItemType == ShelfItemType.Facebook || g.ShelfItemType == ShelfItemType.Twitter).ToArray();
+            ShelfItemType type = Assert.Single(social).ShelfItemType;     // one social page at a time
+            ShelfItemData data = cafe.Get<DataManager>().ShelfItemDataDB.Items.Single(i => i.ShelfItemType == type);
+            long hc = inventory.GetCurrency(Currency.HC);
+            Application.OpenedUrls.Clear();
+
+            OpenShelfItem(type);
+            cafe.Run("tap Canvas/GamePortalPrefab/PlayButton/Button", "frames 30");
+
+            Assert.Equal(hc + 5, inventory.GetCurrency(Currency.HC));
+            Assert.Equal(new[] { data.URL }, Application.OpenedUrls);
+            Assert.Contains(type, inventory.GetVisitedShelfItems());
+            Assert.True(dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+            ShelfGame next = Assert.Single(shelf.GetComponentsInChildren<ShelfGame>(), g => g.ShelfItemType == ShelfItemType.Facebook || g.ShelfItemType == ShelfItemType.Twitter);
+            Assert.NotEqual(type, next.ShelfItemType);      // the visited page gives way to the other
+            NoErrors();
+        }
+
+        [Fact]
+        public void AGameOnTheShelfOpensItsStorePageAndPaysNothing()
+        {
+            ShelfItemData data = cafe.Get<DataManager>().ShelfItemDataDB.Items.Single(i => i.ShelfItemType == ShelfItemType.Flutter);
+            long hc = inventory.GetCurrency(Currency.HC);
+            Application.OpenedUrls.Clear();
+
+            OpenShelfItem(ShelfItemType.Flutter);
+            Assert.True(cafe.Get<GamePortal>().gameObject.activeSelf);
+            cafe.Run("tap Canvas/GamePortalPrefab/PlayButton/Button", "frames 30");
+
+            Assert.Equal(new[] { data.URL }, Application.OpenedUrls);
+            Assert.Equal(hc, inventory.GetCurrency(Currency.HC));
+            Assert.False(cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<ModalDialogueBase>());
+            Assert.False(cafe.Get<GamePortal>().gameObject.activeSelf);
+            NoErrors();
+        }
+
+        [Fact]
+        public void SubscribingToTheNewsletterThanksThePlayerAndPaysTenHC()
+        {
+            long hc = inventory.GetCurrency(Currency.HC);
+            OpenShelfItem(ShelfItemType.Email);
+            cafe.Run("tap Canvas/GamePortalPrefab/PlayButton/Button", "frames 30");
+            EmailInputDialogue email = cafe.Get<EmailInputDialogue>();
+            Assert.True(email.gameObject.activeSelf);
+
+            email.transform.Find("Container/InputField").GetComponent<InputField>().text = "player@example.com";
+            email.HandleEmailSubmitted();       // the submit button
+            Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+            Assert.Equal(cafe.Get<LocalizationManager>().GetString("SHOP_THANKS_TITLE"), Title(dialogs.ModalNotificationDialoguePanel));
+            Assert.Contains(ShelfItemType.Email, inventory.GetVisitedShelfItems());
+
+            cafe.Get<ModalDialogueManager>().CloseModalDialogue(true);
+            cafe.Run("frames 30");
+            Assert.Equal(hc + 10, inventory.GetCurrency(Currency.HC));
+            Assert.False(email.gameObject.activeSelf);
+            NoErrors();
+        }
+
+        [Fact]
+        public void AnAddressTheServerRefusesShowsAnErrorAndPaysNothing()
+        {
+            long hc = inventory.GetCurrency(Currency.HC);
+            EmailInputDialogue email = cafe.Get<EmailInputDialogue>();
+            email.Show(null);
+            cafe.Run("frames 10");
+
+            email.transform.Find("Container/InputField").GetComponent<InputField>().text = "not an address";
+            email.HandleEmailSubmitted();
+            Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+
+            Assert.Equal(cafe.Get<LocalizationManager>().GetString("SHOP_ERROR_TITLE"), Title(dialogs.ModalNotificationDialoguePanel));
+            cafe.Get<ModalDialogueManager>().CloseModalDialogue(true);
+            cafe.Run("frames 30");
+            Assert.Equal(hc, inventory.GetCurrency(Currency.HC));
+            Assert.True(email.gameObject.activeSelf);       // still there to correct the address
+            email.Close();
+            cafe.Run("frames 30");
+            NoErrors();
+        }
+
+        [Fact]
+        public void AMailboxGiftArrivesWithTheMailCheckAndIsGivenOnce()
+        {
+            long hc = inventory.GetCurrency(Currency.HC);
+            Host.Program.Server.AddMail(null, "A gift from the café", "HC", (int)MailTypes.Admin, 25);
+
+            cafe.Run("frames 900");     // the game checks its mail every 30 seconds
+            Until(() => inventory.GetCurrency(Currency.HC) == hc + 25);
+            Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+            Assert.Equal("You've got mail!", Title(dialogs.ModalNotificationDialoguePanel));
+            cafe.Get<ModalDialogueManager>().CloseModalDialogue(true);
+
+            cafe.Run("frames 1000");        // the next check finds it read
+            System.Threading.Thread.Sleep(200);
+            cafe.Run("frames 10");
+            Assert.Equal(hc + 25, inventory.GetCurrency(Currency.HC));
+            NoErrors();
+        }
+
+        /// <summary>Adopts cats from their detail card until four are adopted; the fourth brings the rate prompt.</summary>
+        void AdoptFourCats()
+        {
+            CatManager cats = cafe.Get<CatManager>();
+            foreach (CatInstance cat in cafe.Get<WorldManager>().GetAllCats().Where(c => c.Level == 0).ToList())
+            {
+                if (cats.GetAllAdoptedCats().Count >= 4)
+                {
+                    break;
+                }
+                cafe.Get<MenuManager>().OpenCatDetail(cat);
+                cafe.Run("frames 30", LevelUpButton, "frames 30");
+                cafe.Get<MenuManager>().DeselectAllButtons();
+                cafe.Run("frames 30");
+            }
+            Assert.Equal(4, cats.GetAllAdoptedCats().Count);
+        }
+
+        /// <summary>Closes other dialogs until the rate prompt (of that panel) shows, or none is left.</summary>
+        bool RatePromptShows(ModalDialoguePanel panel)
+        {
+            for (int i = 0; i < 30 && !panel.gameObject.activeSelf; i++)
+            {
+                cafe.Run("frames 10");
+                if (!panel.gameObject.activeSelf && cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<ModalDialogueBase>())
+                {
+                    cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
+                }
+            }
+            return panel.gameObject.activeSelf;
+        }
+
+        [Fact]
+        public void TheFourthAdoptedCatBringsTheRatePromptAndALikeOpensTheStore()
+        {
+            Assert.False(inventory.HasAcceptedRatePrompt());
+            AdoptFourCats();
+            Assert.True(RatePromptShows(dialogs.RatePromptDialoguePanel));
+            Application.OpenedUrls.Clear();
+
+            cafe.Get<ModalDialogueManager>().CloseModalDialogue(true);      // yes, I like it
+            Assert.True(RatePromptShows(dialogs.RatePromptDialoguePanelStage2));
+            cafe.Get<ModalDialogueManager>().CloseModalDialogue(true);      // rate it
+            cafe.Run("frames 30");
+
+            Assert.True(inventory.HasAcceptedRatePrompt());
+            Assert.Equal(new[] { "http://market.android.com/details?id=" + Application.identifier }, Application.OpenedUrls);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheRatePromptComesOncePerMilestoneAndNeverOnceAccepted()
+        {
+            // Four cats count as adopted for this test only.
+            CatInstance[] four = cafe.Get<WorldManager>().GetAllCats().Take(4).ToArray();
+            int[] levels = four.Select(c => c.Level).ToArray();
+            InventoryInstance saved = cafe.Get<WorldManager>().GetInventory();
+            bool accepted = saved.RatePromptAccepted;
+            int progress = saved.LastRatePromptProgress;
+            try
+            {
+                foreach (CatInstance cat in four)
+                {
+                    cat.Level = Math.Max(1, cat.Level);
+                }
+                Assert.Equal(4, cafe.Get<CatManager>().GetAllAdoptedCats().Count);
+                saved.RatePromptAccepted = false;
+                saved.LastRatePromptProgress = 4;       // already asked at four cats
+                cafe.Get<RatePromptManager>().CheckToShowRatePrompt();
+                cafe.Get<MenuManager>().DeselectAllButtons();
+                Assert.False(RatePromptShows(dialogs.RatePromptDialoguePanel));
+
+                saved.RatePromptAccepted = true;
+                saved.LastRatePromptProgress = 0;
+                cafe.Get<RatePromptManager>().CheckToShowRatePrompt();
+                cafe.Get<MenuManager>().DeselectAllButtons();
+                Assert.False(RatePromptShows(dialogs.RatePromptDialoguePanel));
+
+                saved.RatePromptAccepted = false;       // neither: asked
+                cafe.Get<RatePromptManager>().CheckToShowRatePrompt();
+                cafe.Get<MenuManager>().DeselectAllButtons();
+                Assert.True(RatePromptShows(dialogs.RatePromptDialoguePanel));
+                cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);     // no: the FAQ is offered
+                Assert.True(RatePromptShows(dialogs.RatePromptDialoguePanelStage2));
+                cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
+                cafe.Run("frames 30");
+                Assert.False(saved.RatePromptAccepted);
+            }
+            finally
+            {
+                saved.RatePromptAccepted = accepted;
+                saved.LastRatePromptProgress = progress;
+                for (int i = 0; i < four.Length; i++)
+                {
+                    four[i].Level = levels[i];
+                }
+            }
+            NoErrors();
+        }
+    }
+}
