@@ -208,6 +208,8 @@ namespace Host
                 TimerText: TextMesh MeshRenderer",
             ["CustomisableEnvironmentObject"] = @"
                 .: SpriteRenderer",
+            ["CustomisablePreview"] = @"
+                .: SpriteRenderer",
             ["DeliveryButton"] = @"
                 DeliveryImage: Image
                 CatPaw
@@ -374,7 +376,15 @@ namespace Host
                 RemoveSprite: SpriteRenderer
                 FurnitureRenderer: FurnitureAnimator",
             ["FurnitureCard"] = @"
-                ImageRoot",
+                .: RectTransform
+                ImageRoot/Portrait: Image
+                ImageRoot/Quantity/QuantityBacking: Image
+                ImageRoot/Quantity/QuantityText: Text
+                ImageRoot/BG/BorderImage: Image
+                ImageRoot/CostArea/CostText: Text
+                ImageRoot/Title/TitleText: Text LocalizedText
+                ImageRoot/LockedHolder/UnlockedLevelText: Text
+                ImageRoot/LockImage: Image",
             ["FurnitureInventoryButton"] = @"
                 FurnitureIcon: Image",
             ["FurnitureRuleArea"] = @"
@@ -490,10 +500,13 @@ namespace Host
             ["InteractiveFurnitureAnimatorBase"] = @"
                 FurnitureRenderer/FurnitureSkeleton: SkeletonAnimation",
             ["InteractiveFurnitureBehaviour"] = @"
-                .: BoxCollider2D",
+                .: BoxCollider2D
+                FurnitureRenderer/FurnitureSkeleton: SkeletonAnimation",
             ["KittenBehaviour"] = @"
                 .: NavigationAgent CircleCollider2D
                 KittenRenderer: KittenAnimator",
+            ["KittenBoxBehaviour"] = @"
+                KittenBoxRenderer: KittenBoxAnimator",
             ["KittenEventActivateButton"] = @"
                 SparkleStars",
             ["KittenEventContainer"] = @"

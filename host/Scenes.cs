@@ -5,11 +5,16 @@ using CatCafe.Injection;
 using CatCafe.Managers;
 using CatCafe;
 using CatCafe.Behaviours;
+using CatCafe.Behaviours.Environment;
 using CatCafe.CameraControl;
 using CatCafe.CustomerViewer;
+using CatCafe.Enums;
 using CatCafe.UI;
 using CatCafe.UI.AttentionBadge;
+using CatCafe.UI.CatInfo;
 using CatCafe.UI.CatInventory;
+using CatCafe.UI.CustomScrollRect;
+using CatCafe.UI.KittenEvent;
 using CatCafe.UI.ModalDialogue;
 using CatCafe.UI.UIButton;
 using Spine.Unity;
@@ -163,10 +168,22 @@ namespace Host
             Children(installer.StatusViewCanvasInstance.transform, "ResizableCanvas/StatusPanelRoot/StatusPanel: StatusPanel");
             Children(installer.MenuPanelCanvasInstance.transform, @"
                 ResizableCanvas/MenuPanelRoot/MenuPanel: MenuPanel
-                ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton: CatInventoryButton CustomButton");
+                ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton: CatInventoryButton CustomButton
+                ResizableCanvas/MenuPanelRoot/MenuPanel/FurnitureInventoryButton: FurnitureInventoryButton CustomButton");
             Children(installer.FurnitureScrollRectContainer.transform, "RecycleArea: RecycleArea");
+            Children(installer.CloseAllWindowsContainer.transform, "CloseAllWindowsButton: CloseAllWindowsButton CustomButton Image");
+            Children(installer.CatInfoContainer.transform, @"
+                Window/CloseButton: CatInfoCloseButton CustomButton Image
+                Window/NextCatButton: CustomButton Image
+                Window/PreviousCatButton: CustomButton Image");
             Move(installer.SnapshotWidget, Object(null, "SnapshotCanvas", typeof(Canvas), typeof(RectTransform)).transform, "ResizableCanvas: Canvas");
             Move(installer.SideButtonsPanel, Object(null, "SideButtonsCanvas", typeof(Canvas), typeof(RectTransform)).transform, "");
+            // The furniture view's canvas is rendered by the main camera (its cards look up their place in the camera's
+            // view), so it is scaled and placed as Unity places a Screen Space - Camera canvas.
+            Canvas furnitureCanvas = Object<Canvas>(null, "FurnitureCanvas", typeof(RectTransform));
+            furnitureCanvas.worldCamera = Camera.main;
+            furnitureCanvas.transform.localScale = Vector3.one * (2f * Camera.main.orthographicSize / Screen.height);
+            Move(installer.FurnitureScrollRectContainer, furnitureCanvas.transform, "");
             // The reward screen's parts sit beside the container, below the root three levels up that it shows and hides.
             Transform rewards = Object(canvas, "DeliveryRewards").transform;
             Move(installer.DeliveryRewardContainer, rewards, "Summary/Cards");
@@ -201,6 +218,8 @@ namespace Host
                 SpecialEffect/LegendaryCatParticles: ParticleSystem
                 RewardMultiplierButtons/MultiplyRewardsButton/TextParent/MultiplyRewardsText: Text LocalizedText");
             rewards.gameObject.SetActive(false);
+            // The kitten event's button (it shows when the kitten currency reaches its target).
+            Object(canvas, "KittenEventButton", typeof(KittenEventActivateButton), typeof(CustomButton), typeof(Image));
             Object<Camera>(null, "ScreenshotCamera").enabled = false;
             Object<StartOfGameContainer>(null, "StartOfGameContainer");
             // The dialogs' panels, which the scene holds below the dialog container, switched off until shown; some
@@ -235,6 +254,13 @@ namespace Host
                 Deserialize(go);
             }
             World(installer);
+            // The furniture view's category tabs, each with the furniture types the inspector gives it.
+            Transform tabs = installer.FurnitureScrollRectContainer.transform.Find("RectBody/Tabs");
+            foreach (FurnitureType[] types in new[] { new[] { FurnitureType.Normal, FurnitureType.FloorObject }, new[] { FurnitureType.Rug },
+                new[] { FurnitureType.Wall }, new[] { FurnitureType.WorldFloor }, new[] { FurnitureType.WorldWall } })
+            {
+                Object<ScrollRectTab>(tabs, types[0] + "Tab").FurnitureTypes = new List<FurnitureType>(types);
+            }
             Bones(installer.CatPrefab, "root", "Body", "Head");
             Bones(installer.KittenPrefab, "root", "Body", "Head");
             Bones(installer.CustomerPrefab, "root", "Head", "Cat_Bone");
@@ -250,6 +276,10 @@ namespace Host
             installer.ShopUI.TilingBackground = (RectTransform)Path(installer.ShopUI.transform, "Viewport/Content/TilingBackground").transform;
             installer.ShopUI.TilingBackground.sizeDelta = new Vector2(0f, 400f);
             // The menu buttons' taps, as the inspector wires them.
+            // What the prefabs set in the inspector: the kitten's name renderer, the customer's tag.
+            installer.KittenPrefab.CatNameRenderer = installer.KittenPrefab.GetComponentInChildren<CatCafe.Animators.CatNameRenderer>(true);
+            installer.CustomerPrefab.tag = "Customer";
+            // The buttons' taps, as the inspector wires them.
             Transform menu = installer.MenuPanelCanvasInstance.transform.Find("ResizableCanvas/MenuPanelRoot/MenuPanel");
             menu.Find("CatInventoryButton").GetComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<CatInventoryButton>().OpenCatInventory);
             menu.Find("DeliveryButton").gameObject.AddComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<DeliveryButton>().OpenDeliveryContainer);
@@ -267,6 +297,14 @@ namespace Host
             Transform hubTabs = installer.HubContainer.transform.Find("Tabs");
             hubTabs.Find("GoalTab").gameObject.AddComponent<CustomButton>().RegisterEvent(installer.HubContainer.ShowGoalView);
             hubTabs.Find("NewsTab").gameObject.AddComponent<CustomButton>().RegisterEvent(installer.HubContainer.ShowNewsView);
+            menu.Find("FurnitureInventoryButton").GetComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<FurnitureInventoryButton>().OpenFurnitureInventory);
+            CloseAllWindowsButton closeAll = installer.CloseAllWindowsContainer.GetComponentInChildren<CloseAllWindowsButton>();
+            closeAll.GetComponent<CustomButton>().RegisterEvent(closeAll.CloseAllWindows);
+            Transform catInfo = installer.CatInfoContainer.transform.Find("Window");
+            catInfo.Find("CloseButton").GetComponent<CustomButton>().RegisterEvent(catInfo.GetComponentInChildren<CatInfoCloseButton>(true).CloseCatInfo);
+            catInfo.Find("NextCatButton").GetComponent<CustomButton>().RegisterEvent(installer.CatInfoContainer.GoToNextCat);
+            catInfo.Find("PreviousCatButton").GetComponent<CustomButton>().RegisterEvent(installer.CatInfoContainer.GoToPreviousCat);
+            canvas.Find("KittenEventButton").GetComponent<CustomButton>().RegisterEvent(canvas.GetComponentInChildren<KittenEventActivateButton>().ActivateKittenEvent);
             Content(installer.CatInfoContainer.transform.Find("Window/InfoBG"), "Mask/Container");
             Content(installer.ShopUI.transform, "Viewport/Content");
             installer.CatInventory.transform.Find("BG/Viewport/Content").GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
@@ -280,7 +318,7 @@ namespace Host
         /// <summary>
         /// The café's world, in world units (the camera shows 10 high): the first area 12 x 8 round the origin with
         /// a wall strip along its top and the later areas to each side; the waiting area and the door below it; a
-        /// navigation grid over all of them.
+        /// navigation grid over all of them; the floor and the wall whose look the player chooses.
         /// </summary>
         static void World(MainInstaller installer)
         {
@@ -297,6 +335,8 @@ namespace Host
             FurnitureRuleArea floor = Place(Object<FurnitureRuleArea>(installer.FurnitureBoundsGroup.transform, "Floor"), 0f, -0.5f, 24f, 7f);
             floor.Normal = floor.Rug = floor.FloorObject = true;
             Place(Object<FurnitureRuleArea>(installer.FurnitureBoundsGroup.transform, "Wall"), 0f, 3.5f, 24f, 1f).Wall = true;
+            Object<CustomisableEnvironmentObject>(installer.GameEntitiesRoot.transform, "CafeFloor", typeof(SpriteRenderer)).FurnitureType = FurnitureType.WorldFloor;
+            Object<CustomisableEnvironmentObject>(installer.GameEntitiesRoot.transform, "CafeWall", typeof(SpriteRenderer)).FurnitureType = FurnitureType.WorldWall;
         }
 
         /// <summary>A world rectangle: centre and size in world units.</summary>

@@ -344,8 +344,9 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
-        // A text file at the path gives a TextAsset; art gives a blank placeholder named after the
-        // path; anything else (prefabs, Spine data...) is not there, so null.
+        // A text file at the path gives a TextAsset; art (a sprite, texture, font, atlas or Spine
+        // skeleton) gives a blank placeholder named after the path; anything else (prefabs...) is
+        // not there, so null.
         private static Object Load(string path, Type type)
         {
             if (string.IsNullOrEmpty(path))
@@ -406,6 +407,10 @@ namespace UnityEngine
             else if (type == typeof(SpriteAtlas))
             {
                 made = new SpriteAtlas();
+            }
+            else if (type == typeof(Spine.Unity.SkeletonDataAsset))
+            {
+                made = Spine.Unity.SkeletonDataAsset.Blank(name);
             }
             else
             {

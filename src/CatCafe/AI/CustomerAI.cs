@@ -980,9 +980,17 @@ namespace CatCafe.AI
             SetCurrentAction(CustomerAction.Unsure);
         }
 
+        /// <summary>
+        /// Holds the kittens until the last one has left, then the customer waits for service again.
+        /// </summary>
         public IEnumerator RunInteractWithKitten()
         {
-            yield return 0;
+            while (!InteractionInstance.InteractionHasConcluded)
+            {
+                yield return 0;
+            }
+            InteractionInstance = null;
+            SetCurrentAction(CustomerAction.Unsure);
         }
 
         public bool CanStartCatInteraction(CatInstance catInstance)
@@ -1088,9 +1096,25 @@ namespace CatCafe.AI
             _customerBehaviour.BioButton.OpenBioDialogue();
         }
 
+        /// <summary>
+        /// A waiting customer takes the kitten into a new kitten interaction; one already holding
+        /// kittens takes it as well (the interaction refuses more than MAX_KITTENS).
+        /// </summary>
         public bool TryStartKittenInteraction(KittenInstance kittenInstance)
         {
-            return false;
+            if (InteractionInstance == null)
+            {
+                new KittenInteractionInstance(_interactionManager, _timeManager, _furnitureManager, _dataManager, _collectibleManager, null, _customerInstance, kittenInstance);
+                SetCurrentAction(CustomerAction.InteractWithKitten);
+                return true;
+            }
+            KittenInteractionInstance kittenInteraction = InteractionInstance as KittenInteractionInstance;
+            if (kittenInteraction == null)
+            {
+                return false;
+            }
+            kittenInteraction.AddKittenToInteraction(kittenInstance);
+            return true;
         }
 
         public bool DoesCatMeetsLevelRequirement(CatInstance catInstance)
@@ -1173,7 +1197,9 @@ namespace CatCafe.AI
                     
                     if(!_scrollViewManager.IsItemSelectionScrollviewOpen())
                     {
-                        _menuManager.DeselectAllButtons();
+                        // The item selection view is left alone: hiding it would clear the target
+                        // customer just set, and the cat list below is opened for that customer.
+                        _menuManager.DeselectAllButtons(false);
                         _scrollViewManager.OpenScrollView(ItemType.Cats, FurnitureType.Normal);
                     }
                     else

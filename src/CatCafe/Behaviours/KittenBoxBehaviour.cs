@@ -23,13 +23,15 @@ namespace CatCafe.Behaviours
 		KittenBehaviour.Factory _kittenBehaviourFactory;
 		WorldManager _worldManager;
 		NavigationManager _navigationManager;
+		KittenEventManager _kittenEventManager;
 
 		[Inject]
-		void Initialise(KittenBehaviour.Factory kittenFactory, WorldManager worldManager, NavigationManager navigationManager)
+		void Initialise(KittenBehaviour.Factory kittenFactory, WorldManager worldManager, NavigationManager navigationManager, KittenEventManager kittenEventManager)
 		{
 			_kittenBehaviourFactory = kittenFactory;
 			_worldManager = worldManager;
 			_navigationManager = navigationManager;
+			_kittenEventManager = kittenEventManager;
 		}
 
 		#endregion
@@ -104,6 +106,7 @@ namespace CatCafe.Behaviours
 
 				yield return 0;
 			}
+			_kittenEventManager.BehaviourReady();
 		}
 
 		public void PlayArriveSequence()

@@ -163,7 +163,7 @@ namespace CatCafe.Managers
             // the end sequence is waiting.
             kittenEventInstance.IsEventActive = false;
 
-            var kittens = new List<KittenInstance>();
+            var kittens = GetKittensInWorld();
             
             foreach (KittenInstance kitten in kittens)
             {
@@ -171,22 +171,27 @@ namespace CatCafe.Managers
             }
 
 
-            KittenBoxInstance kittenBoxInstance = new KittenBoxInstance();
+            KittenBoxInstance kittenBoxInstance = KittenBox.ItemInstance as KittenBoxInstance;
             kittenBoxInstance.Behaviour.StartCoroutine(WaitToPlayEndKittenEventSequence());
         }
 
         public IEnumerator WaitToPlayEndKittenEventSequence()
         {
-            var allKittens = new List<KittenInstance>();
+            var allKittens = GetKittensInWorld();
 
-            // Waits frame by frame until no kittens remain before playing the box's exit.
+            // Waits frame by frame until no kittens remain before playing the box's exit; each
+            // kitten goes back into the box once no customer holds it.
             while (allKittens.Count > 0)
             {
-                allKittens = new List<KittenInstance>();
+                foreach (KittenInstance kitten in allKittens.Where(i => !i.IsInCustomerInteraction))
+                {
+                    (kitten.Behaviour as KittenBehaviour).RemoveFromWorld();
+                }
+                allKittens = GetKittensInWorld();
                 yield return 0;
             }
 
-            KittenBoxInstance kittenBoxInstance = new KittenBoxInstance();
+            KittenBoxInstance kittenBoxInstance = KittenBox.ItemInstance as KittenBoxInstance;
             (kittenBoxInstance.Behaviour as KittenBoxBehaviour).PlayEndKittenEventSequence();
             kittenBoxInstance.IsInWorld = false;
 
@@ -207,6 +212,15 @@ namespace CatCafe.Managers
         #endregion
 
         #region Checks
+        /// <summary>
+        /// The kittens the box has let out (KittenBehaviour.Factory puts them under KittensRoot),
+        /// until each is taken back.
+        /// </summary>
+        private List<KittenInstance> GetKittensInWorld()
+        {
+            return UnityEngine.Object.FindObjectsOfType<KittenBehaviour>().Select(i => i.ItemInstance as KittenInstance).Where(i => i.IsInWorld).ToList();
+        }
+
         public bool IsKittenEventActive()
         {
             TimedEventInstance kittenEventInstance = _worldManager.GetTimedEventInstanceForEventType(TimedEventType.KittenEvent);
@@ -253,6 +267,7 @@ namespace CatCafe.Managers
                 {
                     customerAI.FullInterrupt();
                 }
+                customerAI.ReadyForKittenMode = true;
             }
         }
 

@@ -151,7 +151,8 @@ namespace CatCafe.UIControllers
 					break;
 			}
 
-			// The panel's buttons are let through the blocker that was just created.
+			// The panel's buttons are let through the blocker that was just created; the panel is
+			// still inactive here, so its inactive buttons are included.
 			CustomButton[] allGameObjects = _currentModalPanel.GetComponentsInChildren<CustomButton>(true);
 			for(int i = 0; i < allGameObjects.Length; i++)
             {

@@ -66,23 +66,23 @@ namespace UnityEngine
             EngineHost.Quit();
         }
 
+        /// <summary>As in Unity, the main-thread handlers run before the threaded ones.</summary>
         internal static void RaiseLog(string condition, string stackTrace, LogType type, bool mainThread)
         {
+            if (logMessageReceived != null)
+            {
+                if (mainThread)
+                {
+                    logMessageReceived(condition, stackTrace, type);
+                }
+                else
+                {
+                    EngineHost.Post(() => logMessageReceived(condition, stackTrace, type));
+                }
+            }
             if (logMessageReceivedThreaded != null)
             {
                 logMessageReceivedThreaded(condition, stackTrace, type);
-            }
-            if (logMessageReceived == null)
-            {
-                return;
-            }
-            if (mainThread)
-            {
-                logMessageReceived(condition, stackTrace, type);
-            }
-            else
-            {
-                EngineHost.Post(() => logMessageReceived(condition, stackTrace, type));
             }
         }
     }

@@ -1,0 +1,426 @@
+using System.Collections.Generic;
+using System.Linq;
+using CatCafe.AI;
+using CatCafe.Behaviours;
+using CatCafe.CameraControl;
+using CatCafe.Enums;
+using CatCafe.Instances;
+using CatCafe.Managers;
+using CatCafe.UI;
+using CatCafe.UI.CustomScrollRect;
+using CatCafe.UIControllers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// World and furniture: B1 decorate mode, B2 place owned furniture, B3 buy furniture with tokens, B4 move or store
+    /// furniture, B5 recycle furniture for tokens, B6 change the wall or floor, B7 expansion areas on level-up,
+    /// B8 camera pan, back button, close-all and interactive furniture.
+    /// </summary>
+    public class FurnitureTests : IClassFixture<Cafe>, System.IDisposable
+    {
+        const string FurnitureButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/FurnitureInventoryButton";
+        const string NotificationDialogue = "Canvas/ModalDialogueContainer/ModalNotificationDialoguePanel";
+
+        readonly Cafe cafe;
+        readonly List<TransactionInstance> made = new List<TransactionInstance>();
+
+        public FurnitureTests(Cafe cafe)
+        {
+            this.cafe = cafe;
+            cafe.Get<InventoryManager>().OnCurrencyModified += Record;
+        }
+
+        public void Dispose()
+        {
+            cafe.Get<InventoryManager>().OnCurrencyModified -= Record;
+        }
+
+        /// <summary>Keeps each currency change made during the test.</summary>
+        void Record(TransactionReceiptInstance receipt)
+        {
+            made.Add(receipt.TransactionInstance);
+        }
+
+        [Fact]
+        public void B1_FurnitureButtonTogglesDecorateModeWithACardPerStoredItem()
+        {
+            FurnitureManager furniture = cafe.Get<FurnitureManager>();
+            EnterDecorateMode();
+
+            Assert.True(furniture.IsFurnitureModeActive());
+            Assert.True(cafe.Get<FurnitureScrollViewController>().IsShowing);
+            // A card for every stored item but the wall and floor that the café already shows.
+            WorldManager world = cafe.Get<WorldManager>();
+            string[] shown = { world.GetCustomisationID(FurnitureType.WorldWall), world.GetCustomisationID(FurnitureType.WorldFloor) };
+            Assert.Equal(furniture.GetValidFurnitureForCustomisation().Select(s => s.ItemID).Except(shown).OrderBy(id => id),
+                Object.FindObjectsOfType<FurnitureCard>().Select(c => c.ItemInstance.ItemID).OrderBy(id => id));
+
+            cafe.Run("tap " + FurnitureButton, "frames 30");
+            Assert.False(furniture.IsFurnitureModeActive());
+            Assert.False(cafe.Get<FurnitureScrollViewController>().IsShowing);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void B2_DraggingAStoredCardPlacesTheFurnitureWhereItIsDropped()
+        {
+            WorldManager world = cafe.Get<WorldManager>();
+            FurnitureStorageInstance stored = world.GetFurnitureStorageForData(cafe.Get<DataManager>().FurnitureDB.GetByID("FURN_004"));
+            stored.Quantity = 1;
+            EnterDecorateMode();
+
+            PointerEventData finger = PullOutCard("FURN_004");
+            Move(finger, Screen(-1.5f, -2.5f));
+            Release(finger);
+
+            FurnitureInstance placed = world.WorldInstance.FurnitureInstanceDB.Items.Last();
+            Assert.Equal("FURN_004", placed.ItemID);
+            Assert.True(placed.IsPlaced);
+            Assert.True(Vector2.Distance(placed.Behaviour.transform.position, new Vector2(-1.5f, -2.5f)) < 0.6f);
+            Assert.Equal(0, stored.Quantity);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void B3_BuyingFurnitureAsksToConfirmAndSpendsTokensOrOffersMoreTokens()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            WorldManager world = cafe.Get<WorldManager>();
+            inventory.ModifyCurrency(Currency.Tokens, 15 - inventory.GetCurrency(Currency.Tokens));
+            int count = world.WorldInstance.FurnitureInstanceDB.Items.Count;
+            EnterDecorateMode();
+            made.Clear();
+
+            // The chair costs 20 tokens: with 15 the drop offers more tokens and the preview goes.
+            PointerEventData finger = PullOutCard("FURN_002");
+            Move(finger, Screen(2.5f, -2.5f));
+            Release(finger);
+            cafe.Run("frames 10");
+            Assert.True(EngineHost.FindPath("Canvas/ModalDialogueContainer/PurchaseMoreCurrencyDialogue").activeInHierarchy);
+            Assert.DoesNotContain(made, t => t.Currency == Currency.Tokens);
+            Assert.Equal(count, world.WorldInstance.FurnitureInstanceDB.Items.Count);
+            cafe.Run("tap Canvas/ModalDialogueContainer/PurchaseMoreCurrencyDialogue/DenyButton", "frames 30");
+
+            // With 25 the drop asks to confirm; accepting buys it where it stands.
+            inventory.ModifyCurrency(Currency.Tokens, 10);
+            made.Clear();
+            finger = PullOutCard("FURN_002");
+            Move(finger, Screen(2.5f, -2.5f));
+            Release(finger);
+            cafe.Run("frames 10", "tap " + NotificationDialogue + "/DismissButton", "frames 30");
+            Assert.Contains(made, t => t.Currency == Currency.Tokens && t.Delta == -20);
+            Assert.Equal(count + 1, world.WorldInstance.FurnitureInstanceDB.Items.Count);
+            Assert.Equal("FURN_002", world.WorldInstance.FurnitureInstanceDB.Items.Last().ItemID);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void B4_PlacedFurnitureMovesAndGoesBackToStorageFromTheBottomOfTheScreen()
+        {
+            WorldManager world = cafe.Get<WorldManager>();
+            FurnitureInstance plant = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.ItemID == "FURN_010");
+            FurnitureStorageInstance stored = world.GetFurnitureStorageForData((CatCafe.Data.FurnitureItemData)plant.Data);
+            int quantity = stored.Quantity;
+            EnterDecorateMode();
+
+            // Selected with a tap, then dragged to a free spot.
+            Vector2 place = DragPlaced(plant, new Vector2(3.5f, -2.5f));
+            Assert.True(Vector2.Distance(place, new Vector2(3.5f, -2.5f)) < 0.6f);
+            Assert.True(plant.IsPlaced);
+
+            // Dropped on the bottom edge it goes back into storage.
+            PointerEventData finger = Press(plant.Behaviour.gameObject, Screen(place.x, place.y));
+            Move(finger, new Vector2(540f, 60f));
+            Release(finger);
+            cafe.Run("frames 5");
+            Assert.DoesNotContain(plant, world.WorldInstance.FurnitureInstanceDB.Items);
+            Assert.Equal(quantity + 1, stored.Quantity);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void B5_FurnitureDroppedOnTheRecycleAreaIsSoldForHalfItsCost()
+        {
+            WorldManager world = cafe.Get<WorldManager>();
+            FurnitureInstance rug = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.ItemID == "FURN_008");
+            EnterDecorateMode();
+
+            // Picked up, moved a little, and let go over the recycle area; the sale is confirmed.
+            Vector2 from = rug.Behaviour.transform.position;
+            Tap(rug.Behaviour.gameObject);
+            PointerEventData finger = Press(rug.Behaviour.gameObject, Screen(from.x, from.y));
+            Move(finger, Screen(from.x + 0.5f, from.y));
+            cafe.Run("frames 30");
+            ExecuteEvents.Execute(Object.FindObjectOfType<RecycleArea>().gameObject, finger, ExecuteEvents.pointerEnterHandler);
+            Release(finger);
+            cafe.Run("frames 10", "tap " + NotificationDialogue + "/DismissButton", "frames 30");
+
+            Assert.DoesNotContain(rug, world.WorldInstance.FurnitureInstanceDB.Items);
+            Assert.Contains(made, t => t.Currency == Currency.Tokens && t.Delta == 25 / 2);    // the rug costs 25
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void B6_ANewFloorIsPreviewedThenBoughtWithTokensAndLaid()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            WorldManager world = cafe.Get<WorldManager>();
+            ReachLevel(2);
+            inventory.ModifyCurrency(Currency.Tokens, 100);
+            EnterDecorateMode();
+            made.Clear();
+
+            // The tiled floor (60 tokens, from level 2) is previewed while dragged, then bought on the drop.
+            PointerEventData finger = PullOutCard("FURN_021");
+            Move(finger, Screen(0f, -1f));
+            cafe.Run("frames 10");
+            Assert.Equal("FURN_021", Object.FindObjectsOfType<CatCafe.Behaviours.Environment.CustomisableEnvironmentObject>()
+                .First(o => o.FurnitureType == FurnitureType.WorldFloor).GetComponent<SpriteRenderer>().sprite.name);
+            Release(finger);
+            cafe.Run("frames 10", "tap " + NotificationDialogue + "/DismissButton", "frames 30");
+
+            Assert.Equal("FURN_021", world.GetCustomisationID(FurnitureType.WorldFloor));
+            Assert.Contains(made, t => t.Currency == Currency.Tokens && t.Delta == -60);
+            Assert.Equal(1, world.GetFurnitureStorageForData(cafe.Get<DataManager>().FurnitureDB.GetByID("FURN_021")).Quantity);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void B7_ReachingLevel4UnlocksTheSecondAreaOfTheCafe()
+        {
+            ExpansionManager expansions = cafe.Get<ExpansionManager>();
+            Assert.True(cafe.Get<InventoryManager>().GetPlayerLevel() < 4);
+            Assert.False(expansions.UnlockedAreaContains(new Vector2(9f, 0f)));
+
+            ReachLevel(4);
+
+            Assert.True(expansions.UnlockedAreaContains(new Vector2(9f, 0f)));
+            Assert.False(expansions.UnlockedAreaContains(new Vector2(-9f, 0f)));
+            Assert.Equal(18f, ((RectTransform)cafe.Get<WorldBounds>().transform).rect.width);
+            Assert.Equal(8, expansions.GetNextUnlockLevel());
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void B8_TheCameraPansTheBackKeyClosesTheMenuAndATapOutsideClosesTheWindows()
+        {
+            // A drag across the empty café moves the camera the other way.
+            Transform camera = Camera.main.transform;
+            float x = camera.position.x;
+            PointerEventData finger = Press(Object.FindObjectOfType<CameraPanner>().gameObject, new Vector2(640f, 1000f));
+            Move(finger, new Vector2(440f, 1000f));
+            Release(finger);
+            cafe.Run("frames 60");
+            Assert.True(camera.position.x > x + 0.5f);
+
+            // The back key closes the open menu.
+            cafe.Run("tap MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton", "frames 30");
+            Assert.True(cafe.Get<CatInventoryController>().IsShowing);
+            cafe.Run("key Escape", "frames 30");
+            Assert.False(cafe.Get<CatInventoryController>().IsShowing);
+
+            // A tap on a waiting customer opens the cat list over a close-all layer; a tap on that layer closes the list.
+            Tap(WaitingCustomer().gameObject);
+            cafe.Run("frames 30");
+            Assert.True(cafe.Get<CatScrollViewController>().IsShowing);
+            cafe.Run("tap Canvas/CloseAllWindowsContainer/CloseAllWindowsButton", "frames 30");
+            Assert.False(cafe.Get<CatScrollViewController>().IsShowing);
+            Assert.False(EngineHost.FindPath("Canvas/CloseAllWindowsContainer").activeSelf);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void B8_InteractiveFurnitureShowsItsPlainSpriteWhileDragged()
+        {
+            cafe.Get<FurnitureManager>().GiveFurniture("FURN_123");
+            EnterDecorateMode();
+            PointerEventData finger = PullOutCard("FURN_123");
+            Move(finger, Screen(-3f, -1f));
+            Release(finger);
+            InteractiveFurnitureBehaviour box = Object.FindObjectOfType<InteractiveFurnitureBehaviour>();
+            Assert.True(box.InteractiveFurnitureAnimator.SkeletonAnimation.gameObject.activeSelf);
+
+            Tap(box.gameObject);
+            finger = Press(box.gameObject, Screen(-3f, -1f));
+            Move(finger, Screen(-3f, -2f));
+            Assert.False(box.InteractiveFurnitureAnimator.SkeletonAnimation.gameObject.activeSelf);
+            Assert.True(box.InteractiveFurnitureAnimator.BasicFurnitureAnimator.ForegroundRenderer.enabled);
+            Release(finger);
+            Assert.True(box.InteractiveFurnitureAnimator.SkeletonAnimation.gameObject.activeSelf);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void FurnitureDroppedWhereItCannotStandGoesBackAndAPurchasePreviewThereIsTakenAway()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            WorldManager world = cafe.Get<WorldManager>();
+            Vector2 bed = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.ItemID == "FURN_005").Behaviour.transform.position;
+            FurnitureInstance chair = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.ItemID == "FURN_002");
+            inventory.ModifyCurrency(Currency.Tokens, 100);
+            EnterDecorateMode();
+            made.Clear();
+
+            // A chair moved once, then dropped on a cat bed, snaps back to where it was put.
+            Vector2 place = DragPlaced(chair, new Vector2(2f, 1.5f));
+            DragPlaced(chair, bed);
+            Assert.Equal(place, (Vector2)chair.Behaviour.transform.position);
+            Assert.True(chair.IsPlaced);
+
+            // A chair to buy dropped on the cat bed asks nothing, costs nothing and goes.
+            int count = world.WorldInstance.FurnitureInstanceDB.Items.Count;
+            int shown = Object.FindObjectsOfType<FurnitureBehaviour>().Length;
+            PointerEventData finger = PullOutCard("FURN_002");
+            Move(finger, Screen(bed.x, bed.y));
+            Release(finger);
+            cafe.Run("frames 10");
+            Assert.False(EngineHost.FindPath(NotificationDialogue).activeInHierarchy);
+            Assert.DoesNotContain(made, t => t.Currency == Currency.Tokens);
+            Assert.Equal(count, world.WorldInstance.FurnitureInstanceDB.Items.Count);
+            Assert.Equal(shown, Object.FindObjectsOfType<FurnitureBehaviour>().Length);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void ADeclinedRecycleOrFloorPurchaseLeavesEverythingAsItWas()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            WorldManager world = cafe.Get<WorldManager>();
+            ReachLevel(2);
+            inventory.ModifyCurrency(Currency.Tokens, 100);
+            string floor = world.GetCustomisationID(FurnitureType.WorldFloor);
+            FurnitureInstance bed = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.ItemID == "FURN_006");
+            EnterDecorateMode();
+            made.Clear();
+
+            // Recycling declined: the cat bed goes back where it was put.
+            Vector2 place = DragPlaced(bed, new Vector2(3.5f, 1.5f));
+            PointerEventData finger = Press(bed.Behaviour.gameObject, Screen(place.x, place.y));
+            Move(finger, Screen(place.x - 0.5f, place.y));
+            cafe.Run("frames 30");
+            ExecuteEvents.Execute(Object.FindObjectOfType<RecycleArea>().gameObject, finger, ExecuteEvents.pointerEnterHandler);
+            Release(finger);
+            cafe.Run("frames 10", "tap " + NotificationDialogue + "/DenyButton", "frames 30");
+            Assert.Contains(bed, world.WorldInstance.FurnitureInstanceDB.Items);
+            Assert.Equal(place, (Vector2)bed.Behaviour.transform.position);
+
+            // A new floor declined: the café's floor comes back.
+            finger = PullOutCard("FURN_021");
+            Move(finger, Screen(0f, -1f));
+            Release(finger);
+            cafe.Run("frames 10", "tap " + NotificationDialogue + "/DenyButton", "frames 30");
+            Assert.Equal(floor, world.GetCustomisationID(FurnitureType.WorldFloor));
+            Assert.Equal(floor, Object.FindObjectsOfType<CatCafe.Behaviours.Environment.CustomisableEnvironmentObject>()
+                .First(o => o.FurnitureType == FurnitureType.WorldFloor).GetComponent<SpriteRenderer>().sprite.name);
+            Assert.DoesNotContain(made, t => t.Currency == Currency.Tokens);
+            Assert.Empty(cafe.Errors);
+        }
+
+        /// <summary>Selects placed furniture with a tap and drags it to a world point; returns where it came to rest.</summary>
+        Vector2 DragPlaced(FurnitureInstance furniture, Vector2 to)
+        {
+            Vector2 from = furniture.Behaviour.transform.position;
+            Tap(furniture.Behaviour.gameObject);
+            PointerEventData finger = Press(furniture.Behaviour.gameObject, Screen(from.x, from.y));
+            Move(finger, Screen(to.x, to.y));
+            Release(finger);
+            return furniture.Behaviour.transform.position;
+        }
+
+        /// <summary>Earns the XP of the levels up to that one and closes their level-up dialogues.</summary>
+        void ReachLevel(int level)
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            while (inventory.GetPlayerLevel() < level)
+            {
+                inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - cafe.Get<WorldManager>().GetInventory().XP);
+                cafe.Run("frames 60", "tap Canvas/ModalDialogueContainer/ModalLevelUpDialoguePanel/DismissButton", "frames 30");
+            }
+        }
+
+        /// <summary>Taps the furniture button, twice if decorate mode is already open, so that the cards are built anew.</summary>
+        void EnterDecorateMode()
+        {
+            if (cafe.Get<FurnitureManager>().IsFurnitureModeActive())
+            {
+                cafe.Run("tap " + FurnitureButton, "frames 30");
+            }
+            cafe.Run("tap " + FurnitureButton, "frames 30");
+        }
+
+        /// <summary>A customer waiting for a cat: the first cat is adopted if none is, then the clock goes on until one waits.</summary>
+        CustomerBehaviour WaitingCustomer()
+        {
+            if (Object.FindObjectOfType<CatBehaviour>() == null)
+            {
+                cafe.Run("tap MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton", "frames 30",
+                    "tap Canvas/CatInventory/BG/Viewport/Content/CatInventoryCard", "frames 30",
+                    "tap Canvas/CatInfoContainer/Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton", "frames 100",
+                    "key Escape", "frames 30");
+            }
+            for (int i = 0; i < 30; i++)
+            {
+                CustomerBehaviour customer = Object.FindObjectsOfType<CustomerBehaviour>()
+                    .FirstOrDefault(c => ((CustomerAI)c.AI).CurrentAction == CustomerAction.WaitForService);
+                if (customer != null)
+                {
+                    return customer;
+                }
+                cafe.Get<TimeManager>().CheatTime(System.TimeSpan.FromSeconds(10));
+                cafe.Run("frames 30");
+            }
+            throw new System.InvalidOperationException("No customer came");
+        }
+
+        static Vector2 Screen(float x, float y)
+        {
+            return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
+        }
+
+        /// <summary>A finger pressed on a card low on the screen and pulled up until the card comes out.</summary>
+        PointerEventData PullOutCard(string furnitureId)
+        {
+            FurnitureCard card = Object.FindObjectsOfType<FurnitureCard>().First(c => c._referencedFurnitureData.ID == furnitureId);
+            PointerEventData finger = Press(card.gameObject, new Vector2(540f, 200f));
+            Move(finger, new Vector2(540f, 260f));
+            Move(finger, new Vector2(540f, 340f));
+            return finger;
+        }
+
+        static void Tap(GameObject target)
+        {
+            PointerEventData finger = new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(target.transform.position) };
+            ExecuteEvents.Execute(target, finger, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target, finger, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(target, finger, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>The event system's part in a drag: the press, then the drag events sent to whatever object holds the drag.</summary>
+        static PointerEventData Press(GameObject target, Vector2 at)
+        {
+            PointerEventData finger = new PointerEventData(EventSystem.current) { position = at, pointerPress = target, pointerDrag = target };
+            ExecuteEvents.Execute(target, finger, ExecuteEvents.pointerDownHandler);
+            finger.dragging = true;
+            ExecuteEvents.Execute(target, finger, ExecuteEvents.beginDragHandler);
+            return finger;
+        }
+
+        void Move(PointerEventData finger, Vector2 to)
+        {
+            finger.position = to;
+            ExecuteEvents.Execute(finger.pointerDrag, finger, ExecuteEvents.dragHandler);
+            cafe.Run("frames 1");
+        }
+
+        void Release(PointerEventData finger)
+        {
+            ExecuteEvents.Execute(finger.pointerDrag, finger, ExecuteEvents.endDragHandler);
+            ExecuteEvents.Execute(finger.pointerPress, finger, ExecuteEvents.pointerUpHandler);
+            cafe.Run("frames 1");
+        }
+    }
+}
