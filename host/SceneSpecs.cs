@@ -327,7 +327,22 @@ namespace Host
                 Canvas/LevelText: Text",
             ["FCMShopArea"] = @"
                 MemberYES
-                MemberNOPE",
+                MemberNOPE
+                MemberYES/ClaimButton: CustomButton
+                MemberYES/ClaimButton/Image: Image
+                MemberYES/ClaimButton/Cover: Image
+                MemberYES/ClaimArea/Rewards/Reward1/Image: Image
+                MemberYES/ClaimArea/Rewards/Reward1/Quantity: Text
+                MemberYES/ClaimArea/Rewards/Reward2/Image: Image
+                MemberYES/ClaimArea/Rewards/Reward2/Quantity: Text
+                MemberYES/ClaimArea/Rewards/Reward3/Image: Image
+                MemberYES/ClaimArea/Rewards/Reward3/Quantity: Text
+                MemberYES/DaysLeft/Text: Text LocalizedText
+                MemberYES/DailyRewardStatus: Text LocalizedText
+                MemberNOPE/Backing: Image CustomButton
+                MemberNOPE/ImagesRoot/CatPortrait: Image
+                MemberNOPE/ImagesRoot/CurrencyRoot: RectTransform
+                MemberNOPE/FCMLabel/LabelText: Text LocalizedText",
             ["FirstTimePlayingDialogue"] = @"
                 Container/TopDescription: Text LocalizedText
                 Container/BottomDescription: Text LocalizedText",
@@ -709,6 +724,7 @@ namespace Host
                 NewsViewport/ScrollableContent/Content
                 NewsViewport/StoryTracker: StoryTracker",
             ["PackContentItemUI"] = @"
+                .: RectTransform
                 QuantityText: Text LocalizedText
                 Image: Image",
             ["PartController"] = @"
@@ -726,10 +742,12 @@ namespace Host
             ["PriceTagRenderer"] = @"
                 Canvas/PriceText: Text",
             ["PurchaseItem"] = @"
+                .: RectTransform
                 Image: Image
                 Quantity: Text
                 CloudPuffParticleSystem: ParticleSystem",
             ["PurchasedShopPack"] = @"
+                .: RectTransform
                 Image: Image",
             ["RatePromptDialog"] = @"
                 Container/Image: Image",
@@ -834,6 +852,8 @@ namespace Host
                 DiscountBadge/DiscountBacking: Image
                 DiscountBadge/FCMLabel: Text",
             ["ShopCardComplex"] = @"
+                .: RectTransform
+                Card/Contents: ManualContentFitter
                 Card/Timer/CountdownText: Text
                 Card/LimitedOffer: RectTransform
                 Card/Timer/ExpiresIn: Text",
@@ -867,6 +887,7 @@ namespace Host
             ["ShopUI"] = @"
                 .: ScrollRect
                 Viewport/Content: StackedRowsLayout
+                Viewport/Content/TilingBackground: Image
                 ResetTextTimer: Text",
             ["SideButtonsPanel"] = @"
                 SettingsButtonRoot/Button

@@ -142,10 +142,10 @@ namespace Host
         /// <summary>The installer's panels that the scene holds switched off until the code shows them.</summary>
         static readonly string[] MainHidden =
         {
-            "CatInfoContainer", "CatInventory", "DeliveryContainer", "DoubleRewardEventPanel", "EmailInputDialogue",
-            "FuristasClubMembershipPanel", "GamePortalPrefab", "GoalNotification", "HubContainer", "InGameEventPanel",
-            "MinigameContainer", "PurchaseMoreCurrencyPanel", "SettingsContainer", "ShelfPrefab", "ShopCardInformationUI",
-            "ShopUI", "SuccessfulPurchaseUI", "TutorialContainer", "VIPTraitUnlockFeedback"
+            "CatInfoContainer", "CatInventory", "CloseAllTooltipsContainer", "CurrencyTooltip", "DeliveryContainer",
+            "DoubleRewardEventPanel", "EmailInputDialogue", "FuristasClubMembershipPanel", "GamePortalPrefab", "GoalNotification",
+            "HubContainer", "InGameEventPanel", "MinigameContainer", "PurchaseMoreCurrencyPanel", "SettingsContainer", "ShelfPrefab",
+            "ShopCardInformationUI", "ShopUI", "TutorialContainer", "VIPTraitUnlockFeedback"
         };
 
         static void BuildMainScene()
@@ -222,23 +222,42 @@ namespace Host
             Object(canvas, "KittenEventButton", typeof(KittenEventActivateButton), typeof(CustomButton), typeof(Image));
             Object<Camera>(null, "ScreenshotCamera").enabled = false;
             Object<StartOfGameContainer>(null, "StartOfGameContainer");
-            // The dialogs' panels, which the scene holds below the dialog container, switched off until shown; some
-            // fields hold a panel of a kind of their own.
+            // The dialogs' panels, which the scene holds below the dialog container, switched off until shown: each of the
+            // kind its field names, or of a kind of its own; the installer's prompt is the container's.
             Dictionary<string, System.Type> panelTypes = new Dictionary<string, System.Type>
             {
-                ["ModalLevelUpDialoguePanel"] = typeof(CatCafe.UI.ModalDialogue.LevelUpModalPanel),
-                ["CustomerBioPanel"] = typeof(CatCafe.UI.ModalDialogue.CustomerBioPanel),
-                ["VIPCustomerBioPanel"] = typeof(CatCafe.UI.ModalDialogue.CustomerBioPanel),
-                ["ModalGoalHelperDialoguePanel"] = typeof(CatCafe.UI.ModalDialogue.ModalGoalHelpPanel),
-                ["FirstTimePlayingDialoguePanel"] = typeof(CatCafe.UI.ModalDialogue.FirstTimePlayingDialogue)
+                ["ModalLevelUpDialoguePanel"] = typeof(LevelUpModalPanel),
+                ["CustomerBioPanel"] = typeof(CustomerBioPanel),
+                ["VIPCustomerBioPanel"] = typeof(CustomerBioPanel),
+                ["ModalGoalHelperDialoguePanel"] = typeof(ModalGoalHelpPanel),
+                ["FirstTimePlayingDialoguePanel"] = typeof(FirstTimePlayingDialogue)
             };
-            foreach (System.Reflection.FieldInfo field in typeof(CatCafe.UI.ModalDialogue.ModalDialogueContainer).GetFields())
+            foreach (System.Reflection.FieldInfo field in typeof(ModalDialogueContainer).GetFields())
             {
-                System.Type type = panelTypes.ContainsKey(field.Name) ? panelTypes[field.Name] : field.FieldType;
-                Component panel = Object(installer.ModalDialogueContainer.transform, field.Name, type).GetComponent(type);
+                System.Type kind = panelTypes.ContainsKey(field.Name) ? panelTypes[field.Name] : field.FieldType;
+                Component panel = field.FieldType == typeof(PurchaseMoreCurrencyPrompt) ? installer.PurchaseMoreCurrencyPanel
+                    : Object(installer.ModalDialogueContainer.transform, field.Name, kind).GetComponent(field.FieldType);
+                panel.transform.SetParent(installer.ModalDialogueContainer.transform, false);
                 field.SetValue(installer.ModalDialogueContainer, panel);
                 panel.gameObject.SetActive(false);
             }
+            // The shop's parts that the scene holds: the detail card, the purchase failure dialogs, the club area, and the
+            // status panel's shop shortcut and currency tooltip.
+            installer.ShopCardInformationUI.ShopCardInformationCard = Object<ShopCardInformationCard>(installer.ShopCardInformationUI.transform, "ShopCardInformationCard");
+            installer.SuccessfulPurchaseUI.Spawn = (RectTransform)Object(installer.SuccessfulPurchaseUI.transform, "Spawn", typeof(RectTransform)).transform;
+            Object<FailedPurchaseUI>(canvas, "FailedPurchaseUI");
+            Object<FCMShopArea>(Path(installer.ShopUI.transform, "Viewport/Content").transform, "FCMShopArea");
+            Children(installer.StatusViewCanvasInstance.transform.Find("ResizableCanvas/StatusPanelRoot/StatusPanel"), @"
+                HC/HCImage: CatCafe.UI.ToolTip.CurrencyTooltipTarget BoxCollider2D
+                HC/ShopButton: ShopButtonOnCurrency CustomButton Image");
+            // The dev menu's parts, off unless the dev menu is on: one of its named buttons, the dev buttons and the game's
+            // test hooks; the build and analytics overlays.
+            Children(installer.DevMenuPanel.transform, @"
+                GiveSCButton: Button Image
+                DevButtons: ModalDevButton DeliveryDevButton ToggleInputBlockerButton StopMinigamesButton ComingSoonButton ModalDialogueButton
+                Tests: GoalTests HelpshiftTests ItemGiftingTests SharingTests ShopTests");
+            Object<BuildInfo>(canvas, "BuildInfo");
+            Object<AnalyticInfo>(canvas, "AnalyticInfo");
             List<GameObject> all = new List<GameObject>(EngineHost.Roots());
             foreach (System.Reflection.FieldInfo field in typeof(MainInstaller).GetFields())
             {
@@ -266,7 +285,8 @@ namespace Host
             Bones(installer.CustomerPrefab, "root", "Head", "Cat_Bone");
             // A delivery card shows its front; its info side is turned to by a tap.
             installer.DeliverySlot.transform.Find("DeliveryAvailable/DeliveryRoot/MoreInfo").gameObject.SetActive(false);
-            // The shop cards' card and hanger, as the inspector sets them on the prefabs.
+            // The shop cards' card and hanger and the shop row's items and width, as the inspector sets them on the prefabs;
+            // the shop's background tile.
             foreach (ShopCard card in new ShopCard[] { installer.ShopCardPrefab, installer.ShopCardComplexPrefab })
             {
                 card.Card = Path(card.transform, "Card");
@@ -275,6 +295,19 @@ namespace Host
             installer.ShopRowPrefab.LayoutChild = (RectTransform)Path(installer.ShopRowPrefab.transform, "Items").transform;
             installer.ShopUI.TilingBackground = (RectTransform)Path(installer.ShopUI.transform, "Viewport/Content/TilingBackground").transform;
             installer.ShopUI.TilingBackground.sizeDelta = new Vector2(0f, 400f);
+            ((RectTransform)installer.ShopRowPrefab.transform).sizeDelta = new Vector2(1000f, 300f);
+            // The shop's taps and settings, as the inspector wires them.
+            ShopCardInformationCard infoCard = installer.ShopCardInformationUI.ShopCardInformationCard;
+            infoCard.transform.Find("BuyButton").GetComponent<Button>().onClick.AddListener(infoCard.OnBuyButtonTapped);
+            FCMShopArea clubArea = installer.ShopUI.GetComponentInChildren<FCMShopArea>();
+            clubArea.transform.Find("MemberYES/ClaimButton").GetComponent<CustomButton>().RegisterEvent(clubArea.HandleClaimCurrencyButtonPressed);
+            clubArea.transform.Find("MemberNOPE/Backing").GetComponent<CustomButton>().RegisterEvent(clubArea.HandleNopeBackingClicked);
+            Transform clubButtons = installer.FuristasClubMembershipPanel.transform.Find("Container/Buttons");
+            clubButtons.Find("BuySubscription").GetComponent<CustomButton>().RegisterEvent(installer.FuristasClubMembershipPanel.BuyNewSubscriptionButtonClicked);
+            clubButtons.Find("Renew").GetComponent<CustomButton>().RegisterEvent(installer.FuristasClubMembershipPanel.RenewSubscriptionButtonClicked);
+            ShopButtonOnCurrency hcShortcut = installer.StatusViewCanvasInstance.GetComponentInChildren<ShopButtonOnCurrency>();
+            hcShortcut.typeToShortcutTo = CatCafe.Enums.ShopPackType.KittyKash;
+            hcShortcut.GetComponent<CustomButton>().RegisterEvent(hcShortcut.OnTap);
             // The menu buttons' taps, as the inspector wires them.
             // What the prefabs set in the inspector: the kitten's name renderer, the customer's tag.
             installer.KittenPrefab.CatNameRenderer = installer.KittenPrefab.GetComponentInChildren<CatCafe.Animators.CatNameRenderer>(true);

@@ -216,8 +216,8 @@ namespace Game.Tests
             OpenDetails(cafe, "CAT_003");
             made.Clear();
             cafe.Run("tap " + LevelUpSection + "/TopUpItemsButton", "frames 30");
-            Assert.True(EngineHost.FindPath("Canvas/ModalDialogueContainer/PurchaseMoreCurrencyDialogue").activeInHierarchy);
-            cafe.Run("tap Canvas/ModalDialogueContainer/PurchaseMoreCurrencyDialogue/DenyButton", "frames 30");
+            Assert.True(EngineHost.FindPath("Canvas/ModalDialogueContainer/PurchaseMoreCurrencyPanel").activeInHierarchy);
+            cafe.Run("tap Canvas/ModalDialogueContainer/PurchaseMoreCurrencyPanel/DenyButton", "frames 30");
             Assert.All(needed, i => Assert.Equal(0, inventory.GetCatUpgradeItemQuantityForID(i.id)));
 
             // With the items and hearts but short of fish, the level-up offers more fish too.
@@ -225,8 +225,8 @@ namespace Game.Tests
             mochi.UpdateHeartsForLevel(cats.GetHeartRequirementsToUpgradeForRarityAndLevel(((CatItemData)mochi.Data).Rarity, mochi.Level));
             OpenDetails(cafe, "CAT_003");
             cafe.Run("tap " + LevelUpSection + "/LevelUpButton", "frames 30");
-            Assert.True(EngineHost.FindPath("Canvas/ModalDialogueContainer/PurchaseMoreCurrencyDialogue").activeInHierarchy);
-            cafe.Run("tap Canvas/ModalDialogueContainer/PurchaseMoreCurrencyDialogue/DenyButton", "frames 30");
+            Assert.True(EngineHost.FindPath("Canvas/ModalDialogueContainer/PurchaseMoreCurrencyPanel").activeInHierarchy);
+            cafe.Run("tap Canvas/ModalDialogueContainer/PurchaseMoreCurrencyPanel/DenyButton", "frames 30");
 
             Assert.Equal(level, mochi.Level);
             Assert.True(cats.HasCatUpgradeItems(mochi));

@@ -100,10 +100,10 @@ namespace Game.Tests
             Move(finger, Screen(2.5f, -2.5f));
             Release(finger);
             cafe.Run("frames 10");
-            Assert.True(EngineHost.FindPath("Canvas/ModalDialogueContainer/PurchaseMoreCurrencyDialogue").activeInHierarchy);
+            Assert.True(EngineHost.FindPath("Canvas/ModalDialogueContainer/PurchaseMoreCurrencyPanel").activeInHierarchy);
             Assert.DoesNotContain(made, t => t.Currency == Currency.Tokens);
             Assert.Equal(count, world.WorldInstance.FurnitureInstanceDB.Items.Count);
-            cafe.Run("tap Canvas/ModalDialogueContainer/PurchaseMoreCurrencyDialogue/DenyButton", "frames 30");
+            cafe.Run("tap Canvas/ModalDialogueContainer/PurchaseMoreCurrencyPanel/DenyButton", "frames 30");
 
             // With 25 the drop asks to confirm; accepting buys it where it stands.
             inventory.ModifyCurrency(Currency.Tokens, 10);

@@ -295,13 +295,13 @@ namespace CatCafe.Managers
         {
             // HC is mirrored to the server before the local change is made. The server callback
             // stores the returned transaction id, which the next HC call sends back. This local
-            // change does not wait for that callback.
+            // change does not wait for that callback. A spend the wallet refuses below is not sent.
             if (transaction.Currency == Currency.HC)
             {
                 if (transaction.Delta > 0)
                     _platformServer.AddHC("Generic", (int) transaction.Delta, _playerInventory.LastHCTransaction,
                         data => { _playerInventory.LastHCTransaction = (int) data.hc_transaction_id; });
-                else
+                else if (CanAfford(Currency.HC, -transaction.Delta))
                     _platformServer.SpendHC("Generic", (int) -transaction.Delta, 1, _playerInventory.LastHCTransaction,
                     data => { _playerInventory.LastHCTransaction = (int) data.hc_transaction_id; });
             }

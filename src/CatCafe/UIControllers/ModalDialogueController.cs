@@ -213,7 +213,7 @@ namespace CatCafe.UIControllers
 				_currentModalBase.OnDialogueDismissed(accepted);
 			}
 
-			CustomButton[] allGameObjects = _currentModalPanel.GetComponentsInChildren<CustomButton>();
+			CustomButton[] allGameObjects = _currentModalPanel.GetComponentsInChildren<CustomButton>(true);
 			for (int i = 0; i < allGameObjects.Length; i++)
 			{
 				// could be redundant, but ensures things are working as intended

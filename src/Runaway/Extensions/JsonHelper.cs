@@ -6,7 +6,8 @@ namespace Runaway.Extensions
 {
     /// <summary>
     /// Reads and writes a table as a JSON object holding its rows in an "Items" array, e.g.
-    /// {"Items":[{"ID":"1"},{"ID":"2"}]}, with JsonUtility's rules for the row type.
+    /// {"Items":[{"ID":"1"},{"ID":"2"}]}, with JsonUtility's rules for the row type. The rows come back as a
+    /// List, which the game's tables are (IGEventManager reads them "as List").
     /// </summary>
     public static class JsonHelper
     {

@@ -120,6 +120,11 @@ namespace UnityEngine
             {
                 throw new NullReferenceException("routine is null");
             }
+            if (this == null)
+            {
+                // As Unity: a destroyed behaviour can start nothing (its scene went, e.g. a tween's callback came late).
+                throw new NullReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+            }
             if (!_gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");

@@ -1,0 +1,484 @@
+using System;
+using System.Linq;
+using CatCafe.Data;
+using CatCafe.Enums;
+using CatCafe.Events;
+using CatCafe.Instances;
+using CatCafe.Managers;
+using CatCafe.UI;
+using CatCafe.UI.ModalDialogue;
+using CatCafe.UI.ToolTip;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using UPlatform;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// I1 open the shop, I2 buy with in-game currency, I3 buy with real money, I4 timed and tiered offers, I5 club
+    /// membership, I6 daily club bonus, I7 hard currency kept on the backend, I8 XP and level-up, I9 currency tooltip.
+    /// </summary>
+    public class ShopAndCurrencyTests : IClassFixture<Cafe>
+    {
+        const string ShopButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/ShopButton";
+        const string StatusPanel = "StatusViewCanvasInstance/ResizableCanvas/StatusPanelRoot/StatusPanel";
+        const string BuyButton = "Canvas/ShopCardInformationUI/ShopCardInformationCard/BuyButton";
+        const string Dialogs = "Canvas/ModalDialogueContainer/";
+
+        readonly Cafe cafe;
+
+        public ShopAndCurrencyTests(Cafe cafe)
+        {
+            this.cafe = cafe;
+            DismissDialogs();
+            CloseShop();
+            cafe.Errors.Clear();
+        }
+
+        [Fact]
+        public void MenuButtonOpensTheShopWithTheDaysCardsAndTheCurrencyShortcutOpensItAtThatSection()
+        {
+            CloseShop();
+            cafe.Run("tap " + ShopButton, "frames 40");
+
+            ShopUI shop = cafe.Get<ShopUI>();
+            Assert.True(shop.gameObject.activeInHierarchy);
+            string[] packs = shop.GetComponentsInChildren<ShopCard>().Select(c => c.ShopPackData.ID).ToArray();
+            Assert.Contains("PACK_HC_SMALL", packs);
+            Assert.Contains("PACK_BASKET_GOOD", packs);
+            Assert.Contains(packs, id => id.StartsWith("I_UP_"));
+            Assert.Contains("$0.00", cafe.Run("dump Canvas/ShopUI"));
+
+            CloseShop();
+            shop.GetComponent<ScrollRect>().verticalNormalizedPosition = 1f;
+            cafe.Run("tap " + StatusPanel + "/HC/ShopButton", "frames 40");
+            Assert.True(shop.gameObject.activeInHierarchy);
+            Assert.Equal(0.18f, shop.GetComponent<ScrollRect>().verticalNormalizedPosition, 3);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void BuyingAnUpgradeItemWithCoinsSpendsThePriceAndGivesTheItem()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            ShopCard card = OpenShopCard(c => c.ShopPackData.PackType == ShopPackType.Item);
+            string item = card.ShopPackData.ContentList[0].ItemID;
+            long coins = inventory.GetCurrency(Currency.SC);
+            long owned = inventory.GetCatUpgradeItemQuantityForID(item);
+
+            cafe.Run("tap " + BuyButton, "frames 60");
+
+            Assert.Equal(coins - (long)card.ShopPackData.Price, inventory.GetCurrency(Currency.SC));
+            Assert.Equal(owned + 1, inventory.GetCatUpgradeItemQuantityForID(item));
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void ShortOfTokensTheBuyAsksToGetMoreAndSpendsNothing()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            cafe.Get<WorldManager>().GetInventory().Tokens = 0;
+            ShopCard card = OpenShopCard(c => c.ShopPackData.PackType == ShopPackType.Customisation);
+            string furniture = card.ShopPackData.ContentList[0].ItemID;
+            long stored = inventory.GetFurnitureQuantityForID(furniture);
+
+            cafe.Run("tap " + BuyButton, "frames 30");
+
+            Assert.Equal(0, inventory.GetCurrency(Currency.Tokens));
+            Assert.Equal(stored, inventory.GetFurnitureQuantityForID(furniture));
+            Assert.True(Shown("PurchaseMoreCurrencyPanel"));
+            // Accepting the prompt opens the shop at the tokens' section.
+            cafe.Get<ShopUI>().GetComponent<ScrollRect>().verticalNormalizedPosition = 1f;
+            cafe.Run("tap " + Dialogs + "PurchaseMoreCurrencyPanel/DismissButton", "frames 40");
+            Assert.False(Shown("PurchaseMoreCurrencyPanel"));
+            Assert.Equal(0f, cafe.Get<ShopUI>().GetComponent<ScrollRect>().verticalNormalizedPosition, 3);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void TheGamesStartOnALaterDayMakesANewShopRotation()
+        {
+            ShopManager shop = cafe.Get<ShopManager>();
+            shop.GameStarted();
+            ShopItemInstance[] yesterdays = shop.GetNonIAPInstances().ToArray();
+            Assert.False(shop.CheckShopDailyReset());
+
+            cafe.Get<TimeManager>().CheatTime(TimeSpan.FromDays(1));
+            Assert.True(shop.CheckShopDailyReset());
+            shop.GameStarted();
+            Assert.False(shop.CheckShopDailyReset());
+            Assert.All(shop.GetNonIAPInstances(), i => Assert.Equal(cafe.Get<TimeManager>().GetLocalisedTime().Date, i.DayCreated.Date));
+            Assert.Empty(shop.GetNonIAPInstances().Intersect(yesterdays));
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void RealMoneyPurchaseFailsUnpaidAndUnconfirmedAndGivesNothing()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            IAPErrors? failure = null;
+            IAPFailedEventHandler onFailed = (sender, e) => failure = e.IAPError;
+            cafe.Get<ShopManager>().OnIAPPurchaseFailed += onFailed;
+            long hc = inventory.GetCurrency(Currency.HC);
+            int backendHc = BackendHC();
+
+            // The store answers unpaid: the purchase fails and nothing is given.
+            OpenShopCard(c => c.ShopPackData.ID == "PACK_HC_SMALL");
+            cafe.Run("tap " + BuyButton, "tap " + BuyButton, "frames 30");
+            Assert.Equal(IAPErrors.PurchaseDeclined, failure);
+            Assert.False(Shown("ModalErrorDialoguePanel"));
+            Assert.Equal(hc, inventory.GetCurrency(Currency.HC));
+            Assert.False(inventory.HasPlayerPaid());
+            Assert.False(cafe.Get<CatCafe.Injection.GlobalSettings>().FreePurchases);
+
+            // Paid in the store, the backend still refuses to confirm it: the failure dialog, and nothing is given.
+            failure = null;
+            LocalStore.ApprovePurchase = p => true;
+            try
+            {
+                cafe.Run("tap " + BuyButton, "tap " + BuyButton);
+                RunUntil(() => failure != null);
+            }
+            finally
+            {
+                LocalStore.ApprovePurchase = null;
+                cafe.Get<ShopManager>().OnIAPPurchaseFailed -= onFailed;
+            }
+            Assert.Equal(IAPErrors.UnknownError, failure);
+            Assert.True(Shown("ModalErrorDialoguePanel"));
+            Assert.Equal(cafe.Get<LocalizationManager>().GetString("SHOP_ERROR_TITLE"), Text(Dialogs + "ModalErrorDialoguePanel/Title"));
+            Assert.Equal(hc, inventory.GetCurrency(Currency.HC));
+            Assert.Equal(backendHc, BackendHC());
+            Assert.False(inventory.HasPlayerPaid());
+            cafe.Run("tap " + Dialogs + "ModalErrorDialoguePanel/DismissButton", "frames 20");
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void FromLevelFiveATieredOfferShowsWithItsCountdown()
+        {
+            ReachLevel(5);
+            ResetTieredOffers();
+
+            ShopCard card = OpenShopCard(c => c.ShopPackData.PackType == ShopPackType.TieredIAP);
+
+            Assert.IsType<ShopCardComplex>(card);
+            Assert.Equal("PACK_TIERED_1", card.ShopPackData.ID);
+            TimedShopPackInstance offer = cafe.Get<ShopManager>().GetTimedShopPackInstanceForShopPack(card.ShopPackData);
+            Assert.Equal(0, offer.AmountPurchased);
+            Assert.NotEqual("", card.GetComponentInParent<ShopRow>().transform.Find("Countdown/CountdownText").GetComponent<Text>().text);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void AnExpiredTieredOfferIsRemovedAndTheSameOfferIsNotMadeAgainNext()
+        {
+            ReachLevel(5);
+            ResetTieredOffers();
+            TimeManager clock = cafe.Get<TimeManager>();
+            Assert.Equal(new[] { "PACK_TIERED_1" }, TieredOffers());
+
+            // Within its day the offer stays; after it, it is gone.
+            clock.CheatTime(TimeSpan.FromHours(23));
+            Assert.Equal(new[] { "PACK_TIERED_1" }, TieredOffers());
+            clock.CheatTime(TimeSpan.FromHours(2));
+            Assert.Empty(TieredOffers());
+            Assert.Empty(cafe.Get<WorldManager>().WorldInstance.TimedShopPackDB.Items);
+
+            // When the gap has passed, the only offer of the tier was the last one, so none is made.
+            clock.CheatTime(cafe.Get<DataManager>().MiscConfigDB.Items[0].TieredIAPTimeSpan);
+            Assert.Empty(TieredOffers());
+            Assert.Equal("PACK_TIERED_1", cafe.Get<InventoryManager>().GetLastIAPID());
+        }
+
+        [Fact]
+        public void JoiningTheClubFromTheShopFailsUnpaidAndLeavesANonMember()
+        {
+            FCMManager club = cafe.Get<FCMManager>();
+            club.WipeFCM();
+            string failedPack = null;
+            IAPFailedEventHandler onFailed = (sender, e) => failedPack = e.PackID;
+            cafe.Get<ShopManager>().OnIAPPurchaseFailed += onFailed;
+            try
+            {
+                CloseShop();
+                cafe.Run("tap " + ShopButton, "frames 40", "tap Canvas/ShopUI/Viewport/Content/FCMShopArea/MemberNOPE/Backing", "frames 30");
+                Assert.True(cafe.Get<FuristasClubMembershipPanel>().gameObject.activeInHierarchy);
+                Assert.True(Shown(cafe.Get<FuristasClubMembershipPanel>(), "Container/Buttons/BuySubscription"));
+
+                cafe.Run("tap Canvas/FuristasClubMembershipPanel/Container/Buttons/BuySubscription");
+                RunUntil(() => failedPack != null);
+            }
+            finally
+            {
+                cafe.Get<ShopManager>().OnIAPPurchaseFailed -= onFailed;
+            }
+            Assert.Equal("FCMSubscription", failedPack);
+            Assert.False(club.IsPlayerFCM());
+            Assert.Equal(FCMState.NonMember, club.GetCurrentFCMState());
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void ClubMemberClaimsTheDaysBonusFromTheShopOncePerDay()
+        {
+            FCMManager club = cafe.Get<FCMManager>();
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            club.WipeFCM();
+            club.AppendDaysToFCM(30);
+            CloseShop();
+            cafe.Run("tap " + ShopButton, "frames 40");
+            const string area = "Canvas/ShopUI/Viewport/Content/FCMShopArea/MemberYES/";
+            Assert.True(club.DailyCurrencyIsAvailable());
+            Assert.Equal("10", Text(area + "ClaimArea/Rewards/Reward1/Quantity"));
+            Assert.False(EngineHost.FindPath(area + "ClaimButton/Cover").activeSelf);
+            long hc = inventory.GetCurrency(Currency.HC), sc = inventory.GetCurrency(Currency.SC);
+
+            cafe.Run("tap " + area + "ClaimButton", "frames 200");
+
+            Assert.False(club.DailyCurrencyIsAvailable());
+            Assert.True(EngineHost.FindPath(area + "ClaimButton/Cover").activeSelf);
+            Assert.Equal(hc + 10, inventory.GetCurrency(Currency.HC));
+            Assert.Equal(sc + 50, inventory.GetCurrency(Currency.SC));
+            cafe.Get<TimeManager>().CheatTime(TimeSpan.FromDays(1));
+            cafe.Run("frames 5");
+            Assert.True(club.DailyCurrencyIsAvailable());
+            Assert.False(EngineHost.FindPath(area + "ClaimButton/Cover").activeSelf);
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void AnEndedMembershipPaysTheUnclaimedDaysAwaitsRenewalForADayThenEnds()
+        {
+            FCMManager club = cafe.Get<FCMManager>();
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            TimeManager clock = cafe.Get<TimeManager>();
+            club.WipeFCM();
+            club.AppendDaysToFCM(2);
+            club.AppendDaysToFCM(1);
+            Assert.Equal(3, club.GetPortionalDaysOfMembershipRemaining());
+
+            clock.CheatTime(TimeSpan.FromDays(3));
+            long unclaimedHC = club.GetUnclaimedCurrencyRewards()[0].Quantity;
+            long hc = inventory.GetCurrency(Currency.HC);
+            cafe.Run("frames 5");
+
+            Assert.False(club.IsPlayerFCM());
+            Assert.True(unclaimedHC >= 30);
+            Assert.Equal(hc + unclaimedHC, inventory.GetCurrency(Currency.HC));
+            Assert.Equal(FCMState.AwaitingRenewal, club.GetCurrentFCMState());
+            Assert.True(cafe.Get<FuristasClubMembershipPanel>().gameObject.activeInHierarchy);
+            Assert.True(Shown(cafe.Get<FuristasClubMembershipPanel>(), "Container/Buttons/Renew"));
+
+            clock.CheatTime(TimeSpan.FromHours(club.HoursOfFCMRenewal + 1));
+            cafe.Run("frames 5");
+            Assert.Equal(FCMState.NonMember, club.GetCurrentFCMState());
+            Assert.True(Shown(cafe.Get<FuristasClubMembershipPanel>(), "Container/Buttons/BuySubscription"));
+        }
+
+        [Fact]
+        public void HardCurrencyGainedAndSpentIsMirroredOnTheBackend()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            int backend = BackendHC();
+            long hc = inventory.GetCurrency(Currency.HC);
+
+            inventory.ModifyCurrency(Currency.HC, 50);
+            Assert.Equal(backend + 50, BackendHC());
+            inventory.ModifyCurrency(Currency.HC, -20);
+            Assert.Equal(backend + 30, BackendHC());
+
+            Assert.Equal(hc + 30, inventory.GetCurrency(Currency.HC));
+            Assert.NotEqual(0, cafe.Get<WorldManager>().GetInventory().LastHCTransaction);
+        }
+
+        [Fact]
+        public void HardCurrencySpendBeyondTheWalletIsRefusedAndLeavesTheBackendAlone()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            // A wallet of 10 while the backend holds at least 100.
+            inventory.ModifyCurrency(Currency.HC, 100);
+            int backend = BackendHC();
+            cafe.Get<WorldManager>().GetInventory().HC = 10;
+
+            TransactionReceiptInstance receipt = inventory.ModifyCurrency(Currency.HC, -20);
+
+            Assert.False(receipt.TransactionSuccessful);
+            Assert.Equal(10, inventory.GetCurrency(Currency.HC));
+            Assert.Equal(backend, BackendHC());
+        }
+
+        [Fact]
+        public void EnoughXPLevelsThePlayerUpGivesTheLevelsCoinsAndShowsTheLevelUpDialog()
+        {
+            DismissDialogs();
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            int level = (int)inventory.GetPlayerLevel();
+            long coins = inventory.GetCurrency(Currency.SC);
+
+            inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - cafe.Get<WorldManager>().GetInventory().XP);
+            RunUntil(() => Shown("ModalLevelUpDialoguePanel"));
+
+            Assert.Equal(level + 1, (int)inventory.GetPlayerLevel());
+            Assert.Equal(coins + RewardCoins(level + 1), inventory.GetCurrency(Currency.SC));
+            Assert.True(Shown("ModalLevelUpDialoguePanel"));
+            Assert.EndsWith(" " + (level + 1), Text(Dialogs + "ModalLevelUpDialoguePanel/Container/Level"));
+            Assert.Empty(cafe.Errors);
+            DismissDialogs();
+        }
+
+        [Fact]
+        public void XPForTwoLevelsGivesBothLevelUpsInTurnAndKeepsTheRest()
+        {
+            DismissDialogs();
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            InventoryInstance wallet = cafe.Get<WorldManager>().GetInventory();
+            int level = (int)inventory.GetPlayerLevel();
+            long first = inventory.GetXPRequiredForNextLevel() - wallet.XP;
+            long second = cafe.Get<DataManager>().PlayerLevelDB.GetByID((level + 2).ToString()).XPRequired;
+
+            inventory.ModifyCurrency(Currency.XP, first + second + 3);
+            RunUntil(() => Shown("ModalLevelUpDialoguePanel"));
+
+            Assert.Equal(level + 2, wallet.Level);
+            Assert.Equal(3, wallet.XP);
+            Assert.EndsWith(" " + (level + 1), Text(Dialogs + "ModalLevelUpDialoguePanel/Container/Level"));
+            cafe.Run("tap " + Dialogs + "ModalLevelUpDialoguePanel/DismissButton", "frames 60");
+            RunUntil(() => Shown("ModalLevelUpDialoguePanel"));
+            Assert.EndsWith(" " + (level + 2), Text(Dialogs + "ModalLevelUpDialoguePanel/Container/Level"));
+            DismissDialogs();
+        }
+
+        [Fact]
+        public void TappingACurrencyShowsItsTooltipAndTappingAgainHidesIt()
+        {
+            CurrencyTooltip tooltip = cafe.Get<CurrencyTooltip>();
+            if (tooltip.gameObject.activeSelf)
+            {
+                cafe.Run("tap " + StatusPanel + "/HC/HCImage", "frames 30");
+            }
+
+            cafe.Run("tap " + StatusPanel + "/HC/HCImage", "frames 30");
+
+            Assert.True(tooltip.gameObject.activeInHierarchy);
+            Assert.Equal(Currency.HC, tooltip.CurrentCurrency);
+            Assert.Equal(cafe.Get<LocalizationManager>().GetString("HC"), tooltip.Title.text);
+            cafe.Run("tap " + StatusPanel + "/HC/HCImage", "frames 30");
+            Assert.False(tooltip.gameObject.activeInHierarchy);
+            Assert.Empty(cafe.Errors);
+        }
+
+        /// <summary>The shop opened and the first card of a kind tapped, as the player's tap would; the detail card shows.</summary>
+        ShopCard OpenShopCard(Func<ShopCard, bool> which)
+        {
+            CloseShop();
+            cafe.Run("tap " + ShopButton, "frames 40");
+            ShopCard card = cafe.Get<ShopUI>().GetComponentsInChildren<ShopCard>().First(which);
+            card.OnTap();
+            cafe.Run("frames 40");
+            return card;
+        }
+
+        /// <summary>Gives the XP to reach the level, if the player is below it, and puts away the level-up dialogs.</summary>
+        void ReachLevel(int level)
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            while (inventory.GetPlayerLevel() < level)
+            {
+                inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - cafe.Get<WorldManager>().GetInventory().XP);
+            }
+            cafe.Run("frames 30");
+            DismissDialogs();
+        }
+
+        /// <summary>No tiered offer made yet, as for a player who has just reached the level.</summary>
+        void ResetTieredOffers()
+        {
+            WorldManager world = cafe.Get<WorldManager>();
+            world.RemoveAllTimedShopPacks();
+            world.SetLastTieredIAPStartTime(DateTime.MinValue);
+            cafe.Get<InventoryManager>().SetLastIAPID(string.Empty);
+        }
+
+        string[] TieredOffers()
+        {
+            DataManager data = cafe.Get<DataManager>();
+            return cafe.Get<ShopManager>().GetActiveAndAvailableIAPPacks().Where(id => data.ShopPackDB.GetByID(id).PackType == ShopPackType.TieredIAP).ToArray();
+        }
+
+        long RewardCoins(int level)
+        {
+            string reward = cafe.Get<DataManager>().PlayerLevelUpRewardsDB.Items.First(r => r.Level == level.ToString()).Reward1;
+            return long.Parse(reward.Substring(reward.IndexOf(':') + 1));
+        }
+
+        /// <summary>Taps away every dialog that is showing.</summary>
+        void DismissDialogs()
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                ModalDialoguePanel panel = cafe.Get<CatCafe.UI.ModalDialogue.ModalDialogueContainer>().GetComponentsInChildren<ModalDialoguePanel>().FirstOrDefault();
+                if (panel == null)
+                {
+                    return;
+                }
+                cafe.Run("tap " + Dialogs + panel.name + "/DismissButton", "frames 60");
+            }
+        }
+
+        static bool Shown(Component root, string path)
+        {
+            return root.transform.Find(path).gameObject.activeInHierarchy;
+        }
+
+        static string Text(string path)
+        {
+            return EngineHost.FindPath(path).GetComponent<Text>().text;
+        }
+
+        /// <summary>Closes the club panel, the detail card and the shop, where they are open.</summary>
+        void CloseShop()
+        {
+            if (cafe.Get<FuristasClubMembershipPanel>().gameObject.activeSelf)
+            {
+                cafe.Get<CatCafe.UIControllers.FuristasClubMemberController>().HideMenu();
+            }
+            cafe.Get<ShopCardInformationUI>().Hide();
+            cafe.Run("frames 40");
+            if (cafe.Get<ShopUI>().gameObject.activeInHierarchy)
+            {
+                cafe.Run("tap " + ShopButton, "frames 40");
+            }
+        }
+
+        /// <summary>Runs frames until the condition holds (a reply from the backend arrives on the frame loop).</summary>
+        void RunUntil(Func<bool> condition)
+        {
+            for (int frame = 0; !condition() && frame < 300; frame++)
+            {
+                EngineHost.Frame();
+            }
+        }
+
+        bool Shown(string dialog)
+        {
+            GameObject panel = EngineHost.FindPath(Dialogs + dialog);
+            return panel != null && panel.activeInHierarchy;
+        }
+
+        /// <summary>
+        /// The hard currency the backend holds for the player, once the game's requests in flight have landed (a frame waits
+        /// for them; an ADD_HC of nothing then answers with the balance).
+        /// </summary>
+        int BackendHC()
+        {
+            cafe.Run("frames 1");
+            HCTransactionData reply = null;
+            cafe.Get<PlatformServer<WorldInstance, CatCafePublicData>>().AddHC("Generic", 0, d => reply = d);
+            RunUntil(() => reply != null);
+            return reply.current_hc;
+        }
+    }
+}
