@@ -33,6 +33,7 @@ namespace Host
                 CatNameRenderer: CatNameRenderer
                 CatRenderer: CatAnimator",
             ["CatCard"] = @"
+                .: RectTransform
                 CardHolder/Portrait: Image
                 CardHolder/TraitAndLevelHolder/Trait/Trait1: Image
                 CardHolder/BGOutline: Image
@@ -145,7 +146,8 @@ namespace Host
                 CollectibleRenderer/AmountText: TextMesh
                 CollectibleRenderer/BonusText: TextMesh
                 CollectibleRenderer/AmountTextOnImage: TextMesh
-                TappedParticles: ParticleSystem",
+                CollectibleRenderer/CollectableFG: SpriteRenderer
+                TappedParticles: ParticleSystem ParticleSystemRenderer",
             ["CurrencyTooltip"] = @"
                 BG: Image
                 Body
@@ -191,16 +193,21 @@ namespace Host
                 NameRenderer/InfoIcon: CustomerBioButton
                 CustomerRenderer: CustomerAnimator
                 .: NavigationAgent
-                Spine GameObject (Effect): TraitMatchEffect SkeletonAnimation",
+                Spine GameObject (Effect): TraitMatchEffect SkeletonAnimation
+                DebugCross: DebugCross",
             ["CustomerBioPanel"] = @"
                 Name: Text
                 Ethnicity: Text
                 Age: Text
                 Occupation: Text
-                Paragraph: Text",
+                Paragraph1: Text
+                Paragraph2: Text
+                Paragraph3: Text
+                Paragraph4: Text",
             ["CustomerNameRenderer"] = @"
                 .: TextMesh",
             ["CustomerNote"] = @"
+                .: RectTransform
                 CustomerName: Text
                 Amount: Text
                 BonusRibbon",
@@ -587,9 +594,11 @@ namespace Host
                 Lid: Image
                 WinningsIcon: Image",
             ["MGOrder"] = @"
+                .: BoxCollider2D
                 Contents2x2
                 Contents2x1
-                Contents2x2/Ingredient: Image",
+                Contents2x2/Ingredient: Image
+                Contents2x2/Ingredient/Tick: Image",
             ["MenuPanel"] = @"
                 DeliveryButton: DeliveryButton
                 ShopButton: ShopButton",
@@ -605,7 +614,9 @@ namespace Host
             ["MinigameBase"] = @"
                 Window",
             ["MinigameBrushCat"] = @"
-                DummyCat: SkeletonAnimation",
+                DummyCat: SkeletonAnimation
+                Window/CleanlinessSlider: Slider
+                Window/Cat: MinigameBrushCatMGCat",
             ["MinigameBrushCatMGCat"] = @"
                 .: BoxCollider2D",
             ["MinigameContainer"] = @"
@@ -623,61 +634,117 @@ namespace Host
                 VideoMinigameExtraUI/VideoButtonHolder/VideoButtonText: Text
                 VideoMinigameExtraUI/VideoButtonHolder/VideoAndPlayImage/Image: Image
                 VideoMinigameExtraUI/VideoButtonHolder/VideoAndPlayImage/Text: Text
-                VideoMinigameExtraUI/ContinueButtonHolder
+                VideoMinigameExtraUI/ContinueButtonHolder: CustomButton
+                VideoMinigameExtraUI/VideoButtonHolder: CustomButton
                 VideoMinigameExtraUI/Rewards
                 Mask
                 TitleText
                 VideoMinigameExtraUI
                 VideoMinigameExtraUI/VideoButtonHolder
-                VideoMinigameExtraUI/Rewards/Reward: Image Text",
+                VideoMinigameExtraUI/Rewards/Reward0/Icon: Image
+                VideoMinigameExtraUI/Rewards/Reward0/BG: Image
+                VideoMinigameExtraUI/Rewards/Reward0/RewardAmount: Text
+                VideoMinigameExtraUI/Rewards/Reward1/Icon: Image
+                VideoMinigameExtraUI/Rewards/Reward1/BG: Image
+                VideoMinigameExtraUI/Rewards/Reward1/RewardAmount: Text
+                VideoMinigameExtraUI/Rewards/Reward2/Icon: Image
+                VideoMinigameExtraUI/Rewards/Reward2/BG: Image
+                VideoMinigameExtraUI/Rewards/Reward2/RewardAmount: Text
+                VideoMinigameExtraUI/Rewards/Reward3/Icon: Image
+                VideoMinigameExtraUI/Rewards/Reward3/BG: Image
+                VideoMinigameExtraUI/Rewards/Reward3/RewardAmount: Text",
             ["MinigameGiveCatTreat"] = @"
                 MainContainer
                 MainContainer/CatContainer
                 MainContainer/TreatContainer: RectTransform
-                MainContainer/CatContainer/Cat1: RawImage
-                MainContainer/CatContainer/Cat2: RawImage
-                MainContainer/CatContainer/Cat3: RawImage
-                MainContainer/DraggableTreat: Image",
+                MainContainer/CatContainer/Cat1: RawImage BoxCollider2D
+                MainContainer/CatContainer/Cat2: RawImage BoxCollider2D
+                MainContainer/CatContainer/Cat3: RawImage BoxCollider2D
+                MainContainer/TreatContainer/TreatBox: Image TreatMGTreatBox BoxCollider2D
+                MainContainer/DraggableTreat: Image TreatMGDraggableTreat BoxCollider2D",
+            ["MinigameCleanHairball"] = @"
+                Window/CleanSlider: Slider
+                Window/Hairball: HairballMGHairball",
+            ["MinigameCleanPawPrints"] = @"
+                Window/PawPrints/Paw1: Image
+                Window/PawPrints/Paw2: Image
+                Window/PawPrints/Paw3: Image
+                Window/ScrubArea: PawPrintsMGPaws BoxCollider2D
+                Window/ScrubParticles: ParticleSystem",
             ["MinigameInitiator"] = @"
                 MinigameInitiatorRenderer: SpriteRenderer",
             ["MinigameMakeCoffee"] = @"
-                Window/Table/Drink: Image
-                Window/MakeCoffeeMGArrow/Image: Image
+                Window/Table/Drink: Image Drink BoxCollider2D
                 Window/Table/WrongFeedback: Image
+                Window/Table/IngredientFeedback: ParticleSystem
+                Window/MakeCoffeeMGArrow/Image: Image
+                Window/RawImage: RawImage
+                Window/Order: CoffeeMGOrder
+                Window/Ingredients/Coffee: Image ServeCustomerMGDraggable
+                Window/Ingredients/Milk: Image ServeCustomerMGDraggable
+                Window/Ingredients/Sugar: Image ServeCustomerMGDraggable
+                Window/Ingredients/Tea: Image ServeCustomerMGDraggable
                 DummyCustomer: SkeletonAnimation
-                RawImage: RawImage
                 Cam: Camera",
             ["MinigameMakeSalad"] = @"
-                Window/Table/SaladBowl: Image
-                Window/MakeSaladMGArrow/Image: Image
+                Window/Table/SaladBowl: Image SaladBowl BoxCollider2D
                 Window/Table/WrongFeedback: Image
+                Window/Table/IngredientFeedback: ParticleSystem
+                Window/MakeSaladMGArrow/Image: Image
+                Window/RawImage: RawImage
+                Window/Order: SaladMGOrder
+                Window/Ingredients/Vinaigrette: Image ServeCustomerMGDraggable
+                Window/Ingredients/Capsicum: Image ServeCustomerMGDraggable
+                Window/Ingredients/Egg: Image ServeCustomerMGDraggable
+                Window/Ingredients/Tomatoes: Image ServeCustomerMGDraggable
                 DummyCustomer: SkeletonAnimation
-                RawImage: RawImage
                 Cam: Camera",
             ["MinigameMakeSmoothie"] = @"
-                Window/Table/Blender: Image
-                Window/MakeSmoothieMGArrow/Image: Image
+                Window/Table/Blender: Image Blender BoxCollider2D
                 Window/Table/WrongFeedback: Image
+                Window/Table/IngredientFeedback: ParticleSystem
+                Window/MakeSmoothieMGArrow/Image: Image
+                Window/RawImage: RawImage
+                Window/Order: SmoothieMGOrder
+                Window/Ingredients/SpinachAvo: Image ServeCustomerMGDraggable
+                Window/Ingredients/PineMango: Image ServeCustomerMGDraggable
+                Window/Ingredients/KiwiApple: Image ServeCustomerMGDraggable
+                Window/Ingredients/BananaBerry: Image ServeCustomerMGDraggable
                 DummyCustomer: SkeletonAnimation
-                RawImage: RawImage
                 Cam: Camera",
             ["MinigameMakeSundae"] = @"
-                Window/Table/Sundae: Image
-                Window/MakeSundaeMGArrow/Image: Image
+                Window/Table/Sundae: Image IcecreamGlass BoxCollider2D
                 Window/Table/WrongFeedback: Image
+                Window/Table/IngredientFeedback: ParticleSystem
+                Window/MakeSundaeMGArrow/Image: Image
+                Window/RawImage: RawImage
+                Window/Order: SundaeMGOrder
+                Window/Ingredients/ChocSauce: Image ServeCustomerMGDraggable
+                Window/Ingredients/Wafers: Image ServeCustomerMGDraggable
+                Window/Ingredients/Cherries: Image ServeCustomerMGDraggable
+                Window/Ingredients/Candy: Image ServeCustomerMGDraggable
                 DummyCustomer: SkeletonAnimation
-                RawImage: RawImage
                 Cam: Camera",
             ["MinigameMakeWaffles"] = @"
-                Window/Table/Plate: Image
-                Window/MakeWafflesMGArrow/Image: Image
+                Window/Table/Plate: Image WafflePlate BoxCollider2D
                 Window/Table/WrongFeedback: Image
+                Window/Table/IngredientFeedback: ParticleSystem
+                Window/MakeWafflesMGArrow/Image: Image
+                Window/RawImage: RawImage
+                Window/Order: WaffleMGOrder
+                Window/Ingredients/Syrup: Image ServeCustomerMGDraggable
+                Window/Ingredients/Banana: Image ServeCustomerMGDraggable
+                Window/Ingredients/Berry: Image ServeCustomerMGDraggable
+                Window/Ingredients/Cream: Image ServeCustomerMGDraggable
                 DummyCustomer: SkeletonAnimation
-                RawImage: RawImage
                 Cam: Camera",
             ["MinigameOpenCompartments"] = @"
                 ChestHolder/Lid
-                ChestHolder/DustParticles: ParticleSystem",
+                ChestHolder/DustParticles: ParticleSystem
+                Compartments/Compartment0: MGCompartment BoxCollider2D
+                Compartments/Compartment1: MGCompartment BoxCollider2D
+                Compartments/Compartment2: MGCompartment BoxCollider2D
+                Compartments/Compartment3: MGCompartment BoxCollider2D",
             ["ModalDialogueGDPR"] = @"
                 Submit: Button
                 Submit/Text: Text

@@ -15,6 +15,7 @@ using CatCafe.UI.CatInfo;
 using CatCafe.UI.CatInventory;
 using CatCafe.UI.CustomScrollRect;
 using CatCafe.UI.KittenEvent;
+using CatCafe.UI.Minigame;
 using CatCafe.UI.ModalDialogue;
 using CatCafe.UI.UIButton;
 using Spine.Unity;
@@ -308,6 +309,9 @@ namespace Host
             ShopButtonOnCurrency hcShortcut = installer.StatusViewCanvasInstance.GetComponentInChildren<ShopButtonOnCurrency>();
             hcShortcut.typeToShortcutTo = CatCafe.Enums.ShopPackType.KittyKash;
             hcShortcut.GetComponent<CustomButton>().RegisterEvent(hcShortcut.OnTap);
+            // The drag hint's hand, as its prefab's art.
+            installer.GameEntitiesRoot.transform.Find("HintsRoot/DragHint/Hand").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/Hints/DragHand");
+            Minigames(installer);
             // The menu buttons' taps, as the inspector wires them.
             // What the prefabs set in the inspector: the kitten's name renderer, the customer's tag.
             installer.KittenPrefab.CatNameRenderer = installer.KittenPrefab.GetComponentInChildren<CatCafe.Animators.CatNameRenderer>(true);
@@ -370,6 +374,32 @@ namespace Host
             Place(Object<FurnitureRuleArea>(installer.FurnitureBoundsGroup.transform, "Wall"), 0f, 3.5f, 24f, 1f).Wall = true;
             Object<CustomisableEnvironmentObject>(installer.GameEntitiesRoot.transform, "CafeFloor", typeof(SpriteRenderer)).FurnitureType = FurnitureType.WorldFloor;
             Object<CustomisableEnvironmentObject>(installer.GameEntitiesRoot.transform, "CafeWall", typeof(SpriteRenderer)).FurnitureType = FurnitureType.WorldWall;
+        }
+
+        /// <summary>
+        /// The minigames' inspector values: each ingredient's number (the piece is named after it), the treat game's
+        /// boxes and treat pointing at it and the treat's tag, the spill's kind of mess; the container's video and
+        /// continue buttons.
+        /// </summary>
+        static void Minigames(MainInstaller installer)
+        {
+            foreach (ServeCustomerMinigame game in new ServeCustomerMinigame[] { installer.MinigameMakeCoffeePrefab, installer.MinigameMakeSaladPrefab,
+                installer.MinigameMakeSundaePrefab, installer.MinigameMakeSmoothiePrefab, installer.MinigameMakeWafflesPrefab })
+            {
+                foreach (ServeCustomerMGDraggable piece in game.GetComponentsInChildren<ServeCustomerMGDraggable>(true))
+                {
+                    piece.myIngredient = (int)System.Enum.Parse(game.GetType().GetNestedType("Ingredient"), piece.name);
+                }
+            }
+            MinigameGiveCatTreat treats = installer.MinigameGiveCatTreatPrefab;
+            treats.GetComponentInChildren<TreatMGTreatBox>(true).Manager = treats;
+            TreatMGDraggableTreat treat = treats.GetComponentInChildren<TreatMGDraggableTreat>(true);
+            treat.Manager = treats;
+            treat.gameObject.tag = "DraggableCatTreat";
+            installer.MinigameCleanCoffeePrefab.GetComponentInChildren<PawPrintsMGPaws>(true).typeToClean = CleaningMGType.CoffeeSpill;
+            Transform extra = installer.MinigameContainer.transform.Find("VideoMinigameExtraUI");
+            extra.Find("VideoButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.VideoButtonClicked);
+            extra.Find("ContinueButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.CloseButtonClicked);
         }
 
         /// <summary>A world rectangle: centre and size in world units.</summary>

@@ -93,7 +93,8 @@ namespace DG.Tweening
         /// <summary>Stops the tween (first jumping to its end and firing OnComplete when <paramref name="complete"/>).</summary>
         public static void Kill(this Tween t, bool complete = false)
         {
-            if (!t.active)
+            // A tween that was never made is ignored, as DOTween does.
+            if (t == null || !t.active)
             {
                 return;
             }

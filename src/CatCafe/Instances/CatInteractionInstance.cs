@@ -1157,9 +1157,9 @@ namespace CatCafe.Instances
       SuspendStartTimeProxy = SuspendStartTime.ToBinary();
       ResumeTimeProxy = ResumeTime.ToBinary();
       InteractionSuspendDurationProxy = InteractionSuspendDuration.TotalSeconds;
-      // Before saving, the history is cut to its last entry (or null when empty), so
+      // Before saving, the history is cut to its last entry (or left empty), so
       // recent-history checks after a reload only see that one animation.
-      AnimationHistory = AnimationHistory.Count > 0 ? AnimationHistory.GetRange(AnimationHistory.Count-1, 1) : null;
+      AnimationHistory = AnimationHistory.Count > 0 ? AnimationHistory.GetRange(AnimationHistory.Count-1, 1) : new List<string>();
     }
 
     public TimeSpan GetTimeLeftInInteraction()

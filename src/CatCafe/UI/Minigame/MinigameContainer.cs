@@ -552,7 +552,7 @@ namespace CatCafe.UI.Minigame
 			// this ensures the UI ends on 100 percent, even if they don't ever hit 100 progress
 			_activeMinigame.CurrentProgress = 1.0f;
 
-			var successText = _successLabel.GetComponentInChildren<Text>();
+			var successText = _successLabel.GetComponentInChildren<Text>(true);
 			var color = successText.color;
 			color.a = 0;
 			successText.color = color;
@@ -571,7 +571,7 @@ namespace CatCafe.UI.Minigame
 			_progressCircleFillGlowEdges.color = new Color(1, 1, 1, 0);
 			_progressCircleFillGlow.color = new Color(1, 1, 1, 0);
 
-			var titleText = _titleTextLabel.GetComponentInChildren<Text>();
+			var titleText = _titleTextLabel.GetComponentInChildren<Text>(true);
 
 			Sequence successSequence = DOTween.Sequence();
 

@@ -19,8 +19,9 @@ namespace CatCafe.UI.Minigame
         private RectTransform _rectTransform;
         private Image _treatImage;
 
-        void Start()
+        protected override void Start()
 		{
+            base.Start();
             // Subscribed in Start, so Manager must be assigned before then; the handler is never
             // removed here.
             Manager.OnTreatDropped += HandleTreatDropped;

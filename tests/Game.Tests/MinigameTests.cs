@@ -1,0 +1,457 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CatCafe;
+using CatCafe.AI;
+using CatCafe.Behaviours;
+using CatCafe.Enums;
+using CatCafe.Instances;
+using CatCafe.Managers;
+using CatCafe.UI.Minigame;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// E0 a minigame is offered and opened, E1-E5 make coffee, salad, sundae, smoothie and waffles for a customer,
+    /// E6 brush the cat, E7 give it a treat, E8 clean paw prints or a coffee spill (and the hairball game), E9 open the
+    /// compartments; each won game pays its reward and closes. The rules: wrong ingredients, offers that run out, what
+    /// the compartments cost.
+    /// </summary>
+    public class MinigameTests : IClassFixture<Cafe>
+    {
+        const string Container = "Canvas/MinigameContainer";
+        readonly Cafe _cafe;
+        readonly MinigameManager _minigames;
+        readonly InventoryManager _inventory;
+        readonly CatInstance _cat;
+
+        public MinigameTests(Cafe cafe)
+        {
+            _cafe = cafe;
+            _minigames = cafe.Get<MinigameManager>();
+            _inventory = cafe.Get<InventoryManager>();
+            WorldManager world = cafe.Get<WorldManager>();
+            if (!world.GetAllCats().Any(c => c.Level > 0))
+            {
+                // The first cat, adopted from the collection as a new player does; it walks in soon after.
+                _cafe.Run("tap MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton", "frames 30",
+                    "tap Canvas/CatInventory/BG/Viewport/Content/CatInventoryCard", "frames 30",
+                    "tap Canvas/CatInfoContainer/Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton", "frames 30");
+                Until(() => world.GetAllCats().Any(c => c.Level > 0 && c.Behaviour != null));
+            }
+            _cat = world.GetAllCats().Single(c => c.Level > 0);
+        }
+
+        [Fact]
+        public void TheTimerOffersTheRewardChestOnTheFloorAndATapOpensIt()
+        {
+            while (_inventory.GetPlayerLevel() < 4f)
+            {
+                _inventory.ModifyCurrency(Currency.XP, _inventory.GetXPRequiredForNextLevel());
+            }
+            _cafe.Run("frames 60");
+            for (int i = 0; i < 5 && EngineHost.FindPath("Canvas/ModalDialogueContainer/ModalLevelUpDialoguePanel").activeSelf; i++)
+            {
+                _cafe.Run("key Escape", "frames 20");
+            }
+
+            // The chest comes back a cadence after the last one, then after a few seconds' delay.
+            Cheat(TimeSpan.FromSeconds(_cafe.Get<DataManager>().MinigameSettingsDB.Items.Single(s => s.Type == MinigameType.OpenCompartments).Cadence));
+            Until(() => Chest() != null);
+            _cafe.Run("frames 10");
+            Assert.True(Chest().ThoughtBubble.gameObject.activeInHierarchy);
+            Tap(Chest().gameObject);
+            _cafe.Run("frames 20");
+
+            Assert.NotNull(Game<MinigameOpenCompartments>());
+            Assert.True(_minigames.IsMinigameActive);
+            Assert.True(EngineHost.FindPath(Container).activeSelf);
+            Assert.Null(Chest());
+            // Closing it pays nothing.
+            long hc = _inventory.GetCurrency(Currency.HC);
+            _cafe.Get<MinigameContainer>().CloseButtonClicked();
+            Until(() => !EngineHost.FindPath(Container).activeSelf);
+            Assert.False(_minigames.IsMinigameActive);
+            Assert.Equal(hc, _inventory.GetCurrency(Currency.HC));
+            Assert.Empty(_cafe.Errors);
+            // The dev menu's switch: no other minigame is offered by the timers during the other tests.
+            UnityEngine.Object.FindObjectOfType<DebugCommands>().StopMinigamesHandler();
+        }
+
+        [Fact]
+        public void CoffeeOfferedToAServedCustomerIsMadeToOrderAndPays()
+        {
+            CustomerInstance customer = WaitingCustomer();
+            CustomerAI ai = (CustomerAI)customer.Behaviour.AI;
+            Tap(customer.Behaviour.gameObject);
+            Assert.True(ai.CanStartCatInteraction(_cat));
+            ai.StartCatInteraction(_cat);
+            Until(() => ai.CurrentAction == CustomerAction.InteractWithCat);
+            long hc = _inventory.GetCurrency(Currency.HC);
+
+            _minigames.StartMinigame(customer, MinigameType.Coffee);
+            _cafe.Run("frames 5");
+            Assert.True(ai.CanRunMinigame && ai.IsThoughtBubbleActive());
+            Tap(customer.Behaviour.gameObject);
+            _cafe.Run("frames 20");
+            MakeTheOrder(Game<MinigameMakeCoffee>());
+
+            Paid(hc);
+            // The session goes on to its end; the customer pays and leaves.
+            Cheat(TimeSpan.FromMinutes(5));
+            Until(() => !_cafe.Get<WorldManager>().GetAllCustomersInWorld().Contains(customer));
+        }
+
+        [Fact]
+        public void MakingTheSaladTheCustomerOrderedPays()
+        {
+            PlayForACustomer<MinigameMakeSalad>(MinigameType.MakeSalad);
+        }
+
+        [Fact]
+        public void MakingTheSundaeTheCustomerOrderedPays()
+        {
+            PlayForACustomer<MinigameMakeSundae>(MinigameType.MakeSundae);
+        }
+
+        [Fact]
+        public void MakingTheSmoothieTheCustomerOrderedPays()
+        {
+            PlayForACustomer<MinigameMakeSmoothie>(MinigameType.MakeSmoothie);
+        }
+
+        [Fact]
+        public void MakingTheWafflesTheCustomerOrderedPays()
+        {
+            PlayForACustomer<MinigameMakeWaffles>(MinigameType.MakeWaffles);
+        }
+
+        [Fact]
+        public void BrushingTheCatOfferingItUntilCleanPays()
+        {
+            long hc = _inventory.GetCurrency(Currency.HC);
+            OpenForTheCat(MinigameType.Brush);
+
+            MinigameBrushCat game = Game<MinigameBrushCat>();
+            Rub(game.GetComponentInChildren<MinigameBrushCatMGCat>().transform);
+            Assert.Equal(1f, game.CurrentProgress);
+            Paid(hc);
+        }
+
+        [Fact]
+        public void ATreatDraggedFromItsBoxOntoACatPays()
+        {
+            long hc = _inventory.GetCurrency(Currency.HC);
+            OpenForTheCat(MinigameType.GiveCatTreat);
+
+            MinigameGiveCatTreat game = Game<MinigameGiveCatTreat>();
+            Tap(game.GetComponentInChildren<TreatMGTreatBox>().gameObject);
+            Input.Queue(KeyCode.Mouse0, true);
+            Input.mousePosition = Camera.main.WorldToScreenPoint(game.transform.Find("MainContainer/CatContainer/Cat1").position);
+            _cafe.Run("frames 2");
+            Assert.True(game.transform.Find("MainContainer/DraggableTreat").gameObject.activeSelf);
+            Input.Queue(KeyCode.Mouse0, false);
+            _cafe.Run("frames 2");
+            Paid(hc);
+        }
+
+        [Fact]
+        public void ScrubbingAwayTheMessTheCatLeftPays()
+        {
+            long hc = _inventory.GetCurrency(Currency.HC);
+            _minigames.StartMinigame(_cat, MinigameType.CleanPawPrints);
+            _cafe.Run("frames 10");
+            MinigameInitiator mess = UnityEngine.Object.FindObjectsOfType<MinigameInitiator>().Single(i => i.ReferenceInstance == _cat);
+            Tap(mess.gameObject);
+            _cafe.Run("frames 20");
+
+            // Paw prints, or now and then a coffee spill: the same scrubbing, on other art.
+            MinigameCleanPawPrints game = Game<MinigameCleanPawPrints>();
+            Assert.Equal(mess.CleaningMGType == CleaningMGType.Paws ? typeof(MinigameCleanPawPrints) : typeof(MinigameCleanCoffee), game.GetType());
+            // The brush art, a blank stand-in here, is see-through where it scrubs as the game's brush is.
+            Texture2D brush = Resources.Load<Texture2D>("Sprites/Minigames/PawprintMinigame/brush_LowRes");
+            brush.SetPixels(0, 0, brush.width, brush.height, Enumerable.Repeat(Color.clear, brush.width * brush.height).ToArray());
+            Vector3 prints = game.transform.Find("Window/PawPrints").position;
+            Input.mousePosition = prints + new Vector3(-30f, 0f);
+            _cafe.Run("frames 1");
+            PointerEventData drag = new PointerEventData(EventSystem.current) { position = prints + new Vector3(30f, 0f) };
+            ExecuteEvents.Execute(game.GetComponentInChildren<PawPrintsMGPaws>().gameObject, drag, ExecuteEvents.beginDragHandler);
+            Assert.True(game.CurrentProgress >= 1f);
+            Paid(hc);
+        }
+
+        [Fact]
+        public void TheHairballGameCanBeMadeAndRubbedCleanThoughNothingOffersIt()
+        {
+            long hc = _inventory.GetCurrency(Currency.HC);
+            _minigames.CreateMinigame(new MinigameInitiatorInstance { MinigameType = MinigameType.ScrubHairball });
+            _cafe.Run("frames 20");
+
+            Rub(Game<MinigameCleanHairball>().GetComponentInChildren<HairballMGHairball>().transform);
+            Assert.Equal(1f, Game<MinigameCleanHairball>().CurrentProgress);
+            Paid(hc);
+        }
+
+        [Fact]
+        public void TheFirstCompartmentIsFreeAndWithNoVideoToWatchTheNextCostsHC()
+        {
+            MinigameOpenCompartments game = OpenChest();
+            MGCompartment sc = Compartment(game, Currency.SC);
+            MGCompartment tokens = Compartment(game, Currency.Tokens);
+            long scHeld = _inventory.GetCurrency(Currency.SC);
+            long tokensHeld = _inventory.GetCurrency(Currency.Tokens);
+            long hc = _inventory.GetCurrency(Currency.HC);
+
+            Tap(sc.gameObject);
+            Until(() => _inventory.GetCurrency(Currency.SC) == scHeld + sc.RewardInstance.Quantity && Button("VideoButtonHolder").activeSelf);
+            Tap(tokens.gameObject);
+            _cafe.Run("frames 60");
+            Assert.Equal(tokensHeld, _inventory.GetCurrency(Currency.Tokens));
+            // The rewarded-video stand-in never has an ad, so the extra compartment is bought with HC.
+            Assert.False(_cafe.Get<VideoPlayer>().IsVideoAvailable);
+            int cost = _cafe.Get<DataManager>().CompartmentMinigameDataDB.Items[0].ButtonCost[0];
+            Assert.Contains("\"" + cost + "\"", _cafe.Run("dump " + Container + "/VideoMinigameExtraUI/VideoButtonHolder"));
+            _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
+            Tap(tokens.gameObject);
+            Until(() => _inventory.GetCurrency(Currency.Tokens) == tokensHeld + tokens.RewardInstance.Quantity && Button("ContinueButtonHolder").activeSelf);
+            _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/ContinueButtonHolder");
+            Until(() => !EngineHost.FindPath(Container).activeSelf);
+
+            // Continuing closes the chest without the minigame reward.
+            Assert.Equal(hc - cost, _inventory.GetCurrency(Currency.HC));
+            Assert.False(_minigames.IsMinigameActive);
+            Assert.Empty(_cafe.Errors);
+        }
+
+        [Fact]
+        public void AWrongIngredientIsRefusedAndAnUnfinishedOrderCannotBeServed()
+        {
+            _minigames.CreateMinigame(WaitingCustomer(), MinigameType.Coffee);
+            _cafe.Run("frames 20");
+            MinigameMakeCoffee game = Game<MinigameMakeCoffee>();
+            Drink drink = game.GetComponentInChildren<Drink>();
+            ServeCustomerMGDraggable[] pieces = game.GetComponentsInChildren<ServeCustomerMGDraggable>();
+            // No drink takes all four ingredients.
+            ServeCustomerMGDraggable wrong = pieces.First(d => !game.ingredientsNeeded.Contains((MinigameMakeCoffee.Ingredient)d.myIngredient));
+            ServeCustomerMGDraggable right = pieces.First(d => d.myIngredient == (int)game.ingredientsNeeded[0]);
+
+            Drop(wrong, drink.transform);
+            Assert.Empty(drink.contents);
+            Assert.True(game.transform.Find("Window/Table/WrongFeedback").gameObject.activeSelf);
+            Drop(drink, game.CustomerOrderCard.transform);
+            _cafe.Run("frames 10");
+            Assert.True(_minigames.IsMinigameActive);
+            // An ingredient goes in once.
+            Drop(right, drink.transform);
+            Drop(right, drink.transform);
+            Assert.Single(drink.contents);
+            Assert.Equal(game.ingredientsNeeded.Count - 1, game.CustomerOrderCard.Needs.Count);
+
+            // Leaving without finishing pays nothing.
+            long hc = _inventory.GetCurrency(Currency.HC);
+            _minigames.DestroyMinigame(false);
+            Until(() => !EngineHost.FindPath(Container).activeSelf);
+            Assert.Equal(hc, _inventory.GetCurrency(Currency.HC));
+            Assert.Empty(_cafe.Errors);
+        }
+
+        [Fact]
+        public void AnOfferNotTakenInTimeEndsAndATapThenOpensNothing()
+        {
+            _minigames.StartMinigame(_cat, MinigameType.Brush);
+            _cafe.Run("frames 5");
+            Assert.True(_minigames.IsMinigameWaitingToStart);
+
+            Cheat(TimeSpan.FromSeconds(30));
+            _cafe.Run("frames 5");
+            Tap(_cat.Behaviour.gameObject);
+            _cafe.Run("frames 20");
+
+            Assert.False(_minigames.IsMinigameWaitingToStart);
+            Assert.False(_minigames.IsMinigameActive);
+            Assert.Null(Game<MinigameBase>());
+            Assert.Empty(_cafe.Errors);
+        }
+
+        [Fact]
+        public void EachFurtherCompartmentCostsMoreHCAndIsRefusedWhenThePlayerCannotPay()
+        {
+            MinigameOpenCompartments game = OpenChest();
+            int[] costs = _cafe.Get<DataManager>().CompartmentMinigameDataDB.Items[0].ButtonCost;
+            MGCompartment[] compartments = game.GetComponentsInChildren<MGCompartment>();
+            List<long> spent = new List<long>();
+            InventoryManager.OnCurrencyModifiedHandler record = r =>
+            {
+                if (r.TransactionInstance.Currency == Currency.HC && r.TransactionInstance.Delta < 0)
+                {
+                    spent.Add(-r.TransactionInstance.Delta);
+                }
+            };
+            _inventory.OnCurrencyModified += record;
+
+            Tap(compartments[0].gameObject);
+            for (int i = 1; i < 3; i++)
+            {
+                Until(() => Button("VideoButtonHolder").activeSelf);
+                _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
+                Tap(compartments[i].gameObject);
+            }
+            Until(() => Button("VideoButtonHolder").activeSelf);
+            Assert.Equal(new long[] { costs[0], costs[1] }, spent);
+            // Short of the third price: refused, nothing spent, the last compartment stays shut.
+            _inventory.ModifyCurrency(Currency.HC, costs[2] - 1 - _inventory.GetCurrency(Currency.HC));
+            spent.Clear();
+            _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
+            Assert.Equal(_cafe.Get<LocalizationManager>().GetString("NEED_HC"), UnityEngine.Object.FindObjectOfType<CatCafe.UI.Effects.FloatyTextBehaviour>().Text);
+            Tap(compartments[3].gameObject);
+            _cafe.Run("frames 90");
+            _inventory.OnCurrencyModified -= record;
+
+            Assert.Empty(spent);
+            Assert.Equal(0, game.CanOpenCompartment);
+            Assert.True(Button("VideoButtonHolder").activeSelf);
+            _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/ContinueButtonHolder");
+            Until(() => !EngineHost.FindPath(Container).activeSelf);
+            Assert.Empty(_cafe.Errors);
+        }
+
+        /// <summary>The chest as the timer offers it, tapped open.</summary>
+        MinigameOpenCompartments OpenChest()
+        {
+            _minigames.StartOpenCompartmentsMinigame();
+            Until(() => Chest() != null);
+            _cafe.Run("frames 10");
+            Tap(Chest().gameObject);
+            _cafe.Run("frames 60");
+            return Game<MinigameOpenCompartments>();
+        }
+
+        static MGCompartment Compartment(MinigameOpenCompartments game, Currency currency)
+        {
+            return game.GetComponentsInChildren<MGCompartment>().Single(c => c.RewardInstance.ItemType != ItemType.CatUpgradeItem && c.RewardInstance.Currency == currency);
+        }
+
+        static GameObject Button(string name)
+        {
+            return EngineHost.FindPath(Container + "/VideoMinigameExtraUI/" + name);
+        }
+
+        /// <summary>Offers the minigame on the cat, as the timers do, and taps the cat.</summary>
+        void OpenForTheCat(MinigameType type)
+        {
+            _minigames.StartMinigame(_cat, type);
+            _cafe.Run("frames 5");
+            Assert.True(((CatAI)_cat.Behaviour.AI).BehaviourThoughtBubble.isActiveAndEnabled);
+            Tap(_cat.Behaviour.gameObject);
+            _cafe.Run("frames 20");
+        }
+
+        /// <summary>Opens the minigame for a waiting customer, as a tap on the customer offering it does, and makes the order.</summary>
+        void PlayForACustomer<T>(MinigameType type) where T : ServeCustomerMinigame
+        {
+            long hc = _inventory.GetCurrency(Currency.HC);
+            _minigames.CreateMinigame(WaitingCustomer(), type);
+            _cafe.Run("frames 20");
+            MakeTheOrder(Game<T>());
+            Paid(hc);
+        }
+
+        /// <summary>Drops each ingredient the order card still lists on the drink, bowl, glass, blender or plate, and that on the order.</summary>
+        void MakeTheOrder(ServeCustomerMinigame game)
+        {
+            Component target = (Component)game.GetComponentInChildren<IServeCustomerDropTarget>();
+            for (int i = 0; i < 4 && game.CustomerOrderCard.Needs.Count > 0; i++)
+            {
+                int need = game.CustomerOrderCard.Needs[0];
+                Drop(game.GetComponentsInChildren<ServeCustomerMGDraggable>().Single(d => d.myIngredient == need), target.transform);
+            }
+            Assert.Empty(game.CustomerOrderCard.Needs);
+            Drop(target, game.CustomerOrderCard.transform);
+        }
+
+        /// <summary>A finger takes the piece, carries it over the target and lets go there.</summary>
+        static void Drop(Component piece, Transform target)
+        {
+            PointerEventData data = new PointerEventData(EventSystem.current);
+            ExecuteEvents.Execute(piece.gameObject, data, ExecuteEvents.pointerDownHandler);
+            Input.Queue(KeyCode.Mouse0, true);
+            EngineHost.Frame();
+            piece.transform.position = target.position;
+            Input.Queue(KeyCode.Mouse0, false);
+            EngineHost.Post(() => ExecuteEvents.Execute(piece.gameObject, data, ExecuteEvents.pointerUpHandler));
+            EngineHost.Frame();
+        }
+
+        /// <summary>A finger held down on the object and rubbed across it.</summary>
+        void Rub(Transform target)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(target.position + new Vector3(-0.3f, 0f));
+            Input.Queue(KeyCode.Mouse0, true);
+            _cafe.Run("frames 2");
+            Input.mousePosition = Camera.main.WorldToScreenPoint(target.position + new Vector3(0.3f, 0f));
+            _cafe.Run("frames 2");
+            Input.Queue(KeyCode.Mouse0, false);
+            _cafe.Run("frames 2");
+        }
+
+        /// <summary>The won minigame celebrates, pays its HC reward and closes.</summary>
+        void Paid(long hc)
+        {
+            long reward = _cafe.Get<DataManager>().MiscConfigDB.Items[0].KittenCurrencyRewardMinigame;
+            Until(() => !EngineHost.FindPath(Container).activeSelf && _inventory.GetCurrency(Currency.HC) == hc + reward);
+            Assert.False(_minigames.IsMinigameActive);
+            Assert.Null(Game<MinigameBase>());
+            Assert.Empty(_cafe.Errors);
+        }
+
+        /// <summary>The customer waiting for service, after moving the clock on for one to come if there is none.</summary>
+        CustomerInstance WaitingCustomer()
+        {
+            WorldManager world = _cafe.Get<WorldManager>();
+            if (!world.GetAllCustomersInWorld().Any(c => !c.HasPaired))
+            {
+                Cheat(TimeSpan.FromSeconds(10));
+            }
+            Until(() => world.GetAllCustomersInWorld().Any(c => ((CustomerAI)c.Behaviour.AI).CurrentAction == CustomerAction.WaitForService));
+            return world.GetAllCustomersInWorld().First(c => ((CustomerAI)c.Behaviour.AI).CurrentAction == CustomerAction.WaitForService);
+        }
+
+        MinigameInitiator Chest()
+        {
+            return UnityEngine.Object.FindObjectsOfType<MinigameInitiator>().SingleOrDefault(i => i.ReferenceInstance == null);
+        }
+
+        static T Game<T>() where T : MinigameBase
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>Taps an object as a finger would.</summary>
+        static void Tap(GameObject target)
+        {
+            PointerEventData data = new PointerEventData(EventSystem.current);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        void Cheat(TimeSpan time)
+        {
+            _cafe.Get<TimeManager>().CheatTime(time);
+        }
+
+        /// <summary>Runs frames, the game's clock going on with them, until done.</summary>
+        void Until(Func<bool> done)
+        {
+            for (int frame = 0; frame < 3000 && !done(); frame++)
+            {
+                Cheat(TimeSpan.FromSeconds(EngineHost.FrameStep));
+                EngineHost.Frame();
+            }
+            Assert.True(done());
+        }
+    }
+}
