@@ -298,7 +298,7 @@ namespace Zenject
             return component;
         }
 
-        /// <summary>Copies the prefab inactive, injects every MonoBehaviour of the copy, then activates it (so Awake runs after injection).</summary>
+        /// <summary>Copies the prefab with Awake held back, injects every MonoBehaviour of the copy, then lets Awake run.</summary>
         object InstantiatePrefab(Binder binder, Type resultType)
         {
             if (binder.Prefab == null)
@@ -306,31 +306,26 @@ namespace Zenject
                 throw new ZenjectException("Cannot create '" + resultType + "' for " + binder.Contract + ": the prefab given to FromComponentInNewPrefab is null");
             }
             GameObject prefab = binder.Prefab as GameObject ?? ((Component)binder.Prefab).gameObject;
-            bool wasActive = prefab.activeSelf;
             Transform parent = binder.Parent ?? DefaultParent;
             GameObject copy;
-            prefab.SetActive(false);
+            EngineHost.HoldAwake();
             try
             {
                 copy = parent != null ? Object.Instantiate(prefab, parent) : Object.Instantiate(prefab);
+                if (binder.GameObjectName != null)
+                {
+                    copy.name = binder.GameObjectName;
+                }
+                InjectGameObject(copy);
             }
             finally
             {
-                prefab.SetActive(wasActive);
+                EngineHost.ReleaseAwake();
             }
-            if (binder.GameObjectName != null)
-            {
-                copy.name = binder.GameObjectName;
-            }
-            InjectGameObject(copy);
             Component result = copy.GetComponentsInChildren<Component>(true).FirstOrDefault(c => resultType.IsInstanceOfType(c));
             if (result == null)
             {
                 throw new ZenjectException("The prefab '" + prefab.name + "' has no component of type '" + resultType + "'");
-            }
-            if (wasActive)
-            {
-                copy.SetActive(true);
             }
             return result;
         }

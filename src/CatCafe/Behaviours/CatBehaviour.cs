@@ -132,7 +132,7 @@ namespace CatCafe.Behaviours
             
             NavigationAgent = GetComponent<NavigationAgent>();
             
-            SkeletonAnimation anim = GetComponentInChildren<SkeletonAnimation>(true);
+            SkeletonAnimation anim = GetComponentInChildren<SkeletonAnimation>();
             // This is null if the skeleton has no "Body" bone, and Tick's bone attachment then
             // fails.
             _catBodyBone = anim.Skeleton.Bones.FirstOrDefault(i => i.Data.Name == "Body");

@@ -32,7 +32,7 @@ namespace UnityEngine
         static readonly Dictionary<string, SceneEntry> _scenes = new Dictionary<string, SceneEntry>();
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         static int _inBackground;
-        static List<MonoBehaviour> _deferred;
+        static readonly Stack<List<MonoBehaviour>> _held = new Stack<List<MonoBehaviour>>();
         static SceneEntry _pendingScene;
         static AsyncOperation _pendingOperation;
         internal static Scene ActiveScene;
@@ -61,6 +61,7 @@ namespace UnityEngine
             }
             _pendingScene = null;
             _pendingOperation = null;
+            _held.Clear();
             ActiveScene = default(Scene);
             QuitRequested = false;
             MainThread = Thread.CurrentThread;
@@ -353,14 +354,19 @@ namespace UnityEngine
         /// <summary>Awake (once) and OnEnable for a behaviour that has become active; deferred while a scene is built.</summary>
         static void Activate(MonoBehaviour mb)
         {
-            if (_deferred != null)
+            if (_held.Count > 0)
             {
-                if (!_deferred.Contains(mb))
+                if (!_held.Peek().Contains(mb))
                 {
-                    _deferred.Add(mb);
+                    _held.Peek().Add(mb);
                 }
                 return;
             }
+            ActivateNow(mb);
+        }
+
+        static void ActivateNow(MonoBehaviour mb)
+        {
             if (mb._destroyed || !mb.gameObject.activeInHierarchy)
             {
                 return;
@@ -546,6 +552,25 @@ namespace UnityEngine
             c._destroyed = true;
         }
 
+        /// <summary>
+        /// Holds back Awake and OnEnable of components that become active until the matching ReleaseAwake, which
+        /// runs them ordered by [DefaultExecutionOrder], then creation order. A scene's build runs inside a hold;
+        /// so does Zenject's copying of a prefab, which injects the copy before its Awake. A hold inside another
+        /// (a prefab copied while another is injected) releases its own objects at its end.
+        /// </summary>
+        public static void HoldAwake()
+        {
+            _held.Push(new List<MonoBehaviour>());
+        }
+
+        public static void ReleaseAwake()
+        {
+            foreach (MonoBehaviour mb in _held.Pop().OrderBy(m => ExecutionOrder(m.GetType())).ToArray())
+            {
+                ActivateNow(mb);
+            }
+        }
+
         static void LoadPendingScene()
         {
             SceneEntry entry = _pendingScene;
@@ -560,8 +585,7 @@ namespace UnityEngine
                 }
             }
             ActiveScene = new Scene(entry.Name, entry.BuildIndex);
-            _deferred = new List<MonoBehaviour>();
-            List<MonoBehaviour> deferred = _deferred;
+            HoldAwake();
             try
             {
                 entry.Build();
@@ -572,11 +596,7 @@ namespace UnityEngine
             }
             finally
             {
-                _deferred = null;
-            }
-            foreach (MonoBehaviour mb in deferred.OrderBy(m => ExecutionOrder(m.GetType())).ToArray())
-            {
-                Activate(mb);
+                ReleaseAwake();
             }
             SceneManager.RaiseSceneLoaded(ActiveScene);
             if (operation != null)

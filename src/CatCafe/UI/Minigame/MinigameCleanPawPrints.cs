@@ -26,7 +26,7 @@ namespace CatCafe.UI.Minigame
         [Inject]
         public void Initialise()
         {
-            _pawPrints = GetComponentInChildren<PawPrintsMGPaws>(true);
+            _pawPrints = GetComponentInChildren<PawPrintsMGPaws>();
             _totalPoints = 0;
         }
 

@@ -54,7 +54,7 @@ namespace CatCafe.UI.Minigame
             _statisticsManager = statisticsManager;
             OnCompartmentOpened += OnCompartmentOpenedHandler;
 
-            _compartments = transform.GetComponentsInChildren<MGCompartment>(true);
+            _compartments = transform.GetComponentsInChildren<MGCompartment>();
 
             Lid = transform.SearchForNamedChild("ChestHolder/Lid").gameObject;
             _lidStartingPos = Lid.transform.localPosition;
