@@ -23,7 +23,7 @@ namespace Game.Tests
                 // Login, as PlayerAccountManager does for a guest: the token it returns is kept for later calls.
                 string deviceId = SystemInfo.deviceUniqueIdentifier;
                 string accountId = Guid.NewGuid().ToString();
-                LoginData login = Await<LoginData>(done => platform.Login(deviceId, accountId, deviceId, (int)Constants.AccountTypes.GUEST, null, d => done(d)));
+                LoginData login = Cafe.Await<LoginData>(done => platform.Login(deviceId, accountId, deviceId, (int)Constants.AccountTypes.GUEST, null, d => done(d)));
                 Assert.False(login.HasErrors());
                 Assert.Equal(accountId, login.userAccount.account_id);
                 platform.AccessToken = login.access_token;
@@ -33,10 +33,10 @@ namespace Game.Tests
                 world.InventoryInstance.SC = 1234;
                 world.InventoryInstance.Level = 7;
                 UserGame<CatCafePublicData> userGame = new UserGame<CatCafePublicData> { @public = new CatCafePublicData { level = 7 } };
-                UserData<WorldInstance, CatCafePublicData> saved = Await<UserData<WorldInstance, CatCafePublicData>>(done => platform.SaveUser(null, userGame, world.ToJson(), true, d => done(d)));
+                UserData<WorldInstance, CatCafePublicData> saved = Cafe.Await<UserData<WorldInstance, CatCafePublicData>>(done => platform.SaveUser(null, userGame, world.ToJson(), true, d => done(d)));
                 Assert.False(saved.HasErrors());
 
-                UserData<WorldInstance, CatCafePublicData> read = Await<UserData<WorldInstance, CatCafePublicData>>(done => platform.GetUser(d => done(d)));
+                UserData<WorldInstance, CatCafePublicData> read = Cafe.Await<UserData<WorldInstance, CatCafePublicData>>(done => platform.GetUser(d => done(d)));
                 Assert.False(read.HasErrors());
                 Assert.Equal(7, read.userGame.@public.level);
                 WorldInstance loaded = new WorldInstance();
@@ -45,12 +45,12 @@ namespace Game.Tests
                 Assert.Equal(7, loaded.InventoryInstance.Level);
 
                 // Hard currency: a spend lowers the balance; one beyond it is refused and leaves it.
-                HCTransactionData start = Await<HCTransactionData>(done => platform.InitialiseHCBalance("Generic", 100, d => done(d)));
+                HCTransactionData start = Cafe.Await<HCTransactionData>(done => platform.InitialiseHCBalance("Generic", 100, d => done(d)));
                 Assert.Equal(100, start.current_hc);
-                HCTransactionData spent = Await<HCTransactionData>(done => platform.SpendHC("Generic", 30, 1, (int)start.hc_transaction_id, d => done(d)));
+                HCTransactionData spent = Cafe.Await<HCTransactionData>(done => platform.SpendHC("Generic", 30, 1, (int)start.hc_transaction_id, d => done(d)));
                 Assert.False(spent.HasErrors());
                 Assert.Equal(70, spent.current_hc);
-                HCTransactionData refused = Await<HCTransactionData>(done => platform.SpendHC("Generic", 500, 1, (int)spent.hc_transaction_id, d => done(d)));
+                HCTransactionData refused = Cafe.Await<HCTransactionData>(done => platform.SpendHC("Generic", 500, 1, (int)spent.hc_transaction_id, d => done(d)));
                 Assert.True(refused.HasErrors());
                 Assert.Contains((int)Constants.errors.ERROR_PARAMS_INCORRECT, refused.errors);
                 Assert.Equal(70, refused.current_hc);
@@ -59,19 +59,6 @@ namespace Game.Tests
             {
                 server.Stop();
             }
-        }
-
-        /// <summary>Sends a request and runs frames until its callback has run on the main thread.</summary>
-        static T Await<T>(Action<Action<T>> send) where T : class
-        {
-            T result = null;
-            send(r => result = r);
-            for (int frame = 0; result == null && frame < 20; frame++)
-            {
-                EngineHost.Frame();
-            }
-            Assert.NotNull(result);
-            return result;
         }
     }
 }

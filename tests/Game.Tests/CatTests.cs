@@ -22,30 +22,20 @@ namespace Game.Tests
     /// Cats: C1 browse the collection, C2 a cat's details and paging, C3 adopt or level up a cat, C4 top up upgrade
     /// items, C5 receive a new cat, C7 the kitten event (C6 is below).
     /// </summary>
-    public class CatTests : IClassFixture<Cafe>, IDisposable
+    public class CatTests : IClassFixture<Cafe>
     {
         const string CatInventoryButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton";
         const string CatInfo = "Canvas/CatInfoContainer/Window";
         const string LevelUpSection = CatInfo + "/InfoBG/Mask/Container/Content/LevelUpSection";
 
         readonly Cafe cafe;
-        readonly List<TransactionInstance> made = new List<TransactionInstance>();
+        readonly List<TransactionInstance> made;
 
         public CatTests(Cafe cafe)
         {
             this.cafe = cafe;
-            cafe.Get<InventoryManager>().OnCurrencyModified += Record;
-        }
-
-        public void Dispose()
-        {
-            cafe.Get<InventoryManager>().OnCurrencyModified -= Record;
-        }
-
-        /// <summary>Keeps each currency change made during the test.</summary>
-        void Record(TransactionReceiptInstance receipt)
-        {
-            made.Add(receipt.TransactionInstance);
+            made = cafe.Made;
+            made.Clear();
         }
 
         [Fact]
@@ -67,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void C2_ACatsCardOpensItsDetailsWhichPageThroughTheOwnedCatsAndClose()
         {
-            ReachLevel(cafe, 2);
+            cafe.ReachLevel(2);
             Adopted(cafe);
             OpenCollection(cafe);
 
@@ -117,7 +107,7 @@ namespace Game.Tests
         public void C4_TopUpBuysTheMissingUpgradeItemsForFish()
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
-            ReachLevel(cafe, 3);
+            cafe.ReachLevel(3);
             CatInstance mochi = Adopted(cafe);
             List<UpgradeItemProxy> needed = cafe.Get<CatManager>().GetItemRequirementsToUpgradeForCatInstance(mochi);
             inventory.ModifyItems(needed.ConvertAll(i => new UpgradeItemProxy(i.id, -inventory.GetCatUpgradeItemQuantityForID(i.id))));
@@ -141,7 +131,7 @@ namespace Game.Tests
             WorldManager world = cafe.Get<WorldManager>();
 
             // The Bengal comes at level 3, to be adopted; the Siamese waits for level 4.
-            ReachLevel(cafe, 3);
+            cafe.ReachLevel(3);
 
             CatInstance bengal = world.GetCatForItemID("CAT_002");
             Assert.NotNull(bengal);
@@ -196,7 +186,7 @@ namespace Game.Tests
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
             CatManager cats = cafe.Get<CatManager>();
-            ReachLevel(cafe, 3);
+            cafe.ReachLevel(3);
             CatInstance mochi = Adopted(cafe);
             int level = mochi.Level;
 
@@ -325,29 +315,7 @@ namespace Game.Tests
         CustomerBehaviour WaitingCustomer()
         {
             Adopted(cafe);
-            for (int i = 0; i < 30; i++)
-            {
-                CustomerBehaviour customer = Object.FindObjectsOfType<CustomerBehaviour>()
-                    .FirstOrDefault(c => ((CustomerAI)c.AI).CurrentAction == CustomerAction.WaitForService);
-                if (customer != null)
-                {
-                    return customer;
-                }
-                cafe.Get<TimeManager>().CheatTime(TimeSpan.FromSeconds(10));
-                cafe.Run("frames 30");
-            }
-            throw new InvalidOperationException("No customer came");
-        }
-
-        /// <summary>Earns the XP of the levels up to that one and closes their level-up dialogues.</summary>
-        internal static void ReachLevel(Cafe cafe, int level)
-        {
-            InventoryManager inventory = cafe.Get<InventoryManager>();
-            while (inventory.GetPlayerLevel() < level)
-            {
-                inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - cafe.Get<WorldManager>().GetInventory().XP);
-                cafe.Run("frames 60", "tap Canvas/ModalDialogueContainer/ModalLevelUpDialoguePanel/DismissButton", "frames 30");
-            }
+            return cafe.WaitForCustomer();
         }
 
         internal static void Tap(GameObject target)
@@ -386,7 +354,7 @@ namespace Game.Tests
         [Fact]
         public void C6_TappingTheTokenAboveAKneadingCatCollectsIt()
         {
-            CatTests.ReachLevel(cafe, 3);
+            cafe.ReachLevel(3);
             CatInstance mochi = CatTests.Adopted(cafe);
 
             // What MiniInteractionManager.Tick does every 15 to 25 seconds from player level 3; it passes over a

@@ -27,21 +27,13 @@ namespace Game.Tests
         {
             _cafe = cafe;
             _world = cafe.Get<WorldManager>();
-            if (!_world.GetAllCats().Any(c => c.Level > 0))
-            {
-                // The first cat, adopted from the collection as a new player does.
-                _cafe.Run("tap MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton", "frames 30",
-                    "tap Canvas/CatInventory/BG/Viewport/Content/CatInventoryCard", "frames 30",
-                    "tap Canvas/CatInfoContainer/Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton", "frames 100");
-            }
+            _cafe.AdoptFirstCat(100);
         }
 
         [Fact]
         public void ACustomerArrivesByTheGameClockAndWaitsInTheWaitingArea()
         {
             EmptyCafe();
-
-            _cafe.Run("frames 60");
             Assert.Empty(_world.GetAllCustomersInWorld());
             CustomerInstance customer = WaitingCustomer();
 
@@ -77,8 +69,8 @@ namespace Game.Tests
             _cafe.Get<InventoryManager>().OnCurrencyModified += record;
             CollectibleBehaviour[] lying = UnityEngine.Object.FindObjectsOfType<CollectibleBehaviour>();
 
-            Cheat(TimeSpan.FromMinutes(5));
-            Until(() => customer.Paid);
+            _cafe.Cheat(TimeSpan.FromMinutes(5));
+            _cafe.ClockUntil(() => customer.Paid);
             _cafe.Run("frames 30");
             CollectibleBehaviour payment = UnityEngine.Object.FindObjectsOfType<CollectibleBehaviour>().Except(lying)
                 .Single(c => c.CollectibleInstance.Currency == Currency.Hearts && c.CollectibleInstance.CustomerName == _cafe.Get<CustomerManager>().GetCustomerName(customer));
@@ -86,7 +78,7 @@ namespace Game.Tests
             long hearts = cat.TotalHeartsEarned;
             long amount = payment.CollectibleInstance.CurrencyAmount;
             Tap(payment.gameObject);
-            Until(() => cat.TotalHeartsEarned == hearts + amount && !_world.GetAllCustomersInWorld().Contains(customer));
+            _cafe.ClockUntil(() => cat.TotalHeartsEarned == hearts + amount && !_world.GetAllCustomersInWorld().Contains(customer));
             _cafe.Get<InventoryManager>().OnCurrencyModified -= record;
 
             // The hearts count for the cat that served and go on the player's heart bar.
@@ -125,7 +117,7 @@ namespace Game.Tests
             Assert.True(Ai(customer).CanStartCatInteraction(cat));
 
             // One cat, one waiting customer: no one else comes, however long it is.
-            Cheat(TimeSpan.FromMinutes(2));
+            _cafe.Cheat(TimeSpan.FromMinutes(2));
             _cafe.Run("frames 200");
             Assert.Single(_world.GetAllCustomersInWorld());
             Assert.Empty(_cafe.Errors);
@@ -146,7 +138,7 @@ namespace Game.Tests
             }
             // Three days pass while a customer waits, then the next two come one after the other.
             CustomerInstance waiting = WaitingCustomer();
-            Cheat(TimeSpan.FromHours(72));
+            _cafe.Cheat(TimeSpan.FromHours(72));
             _cafe.Run("frames 10");
             CustomerInstance vip = Next(waiting);
             CustomerInstance unique = Next(vip);
@@ -168,8 +160,8 @@ namespace Game.Tests
             _world.WorldInstance.ToJson();
             _cafe.Run("frames 5");
 
-            Cheat(TimeSpan.FromMinutes(5));
-            Until(() => customer.Paid);
+            _cafe.Cheat(TimeSpan.FromMinutes(5));
+            _cafe.ClockUntil(() => customer.Paid);
             Assert.True(_cafe.Get<PersistenceManager>().DataValid);
             Assert.Empty(_cafe.Errors);
         }
@@ -178,8 +170,8 @@ namespace Game.Tests
         CustomerInstance Next(CustomerInstance waiting)
         {
             Serve(waiting);
-            Cheat(TimeSpan.FromHours(3));
-            Until(() => !_world.GetAllCustomersInWorld().Contains(waiting));
+            _cafe.Cheat(TimeSpan.FromHours(3));
+            _cafe.ClockUntil(() => !_world.GetAllCustomersInWorld().Contains(waiting));
             return WaitingCustomer();
         }
 
@@ -192,8 +184,8 @@ namespace Game.Tests
                 {
                     Serve(customer);
                 }
-                Cheat(TimeSpan.FromHours(3));
-                Until(() => !_world.GetAllCustomersInWorld().Contains(customer));
+                _cafe.Cheat(TimeSpan.FromHours(3));
+                _cafe.ClockUntil(() => !_world.GetAllCustomersInWorld().Contains(customer));
             }
         }
 
@@ -203,9 +195,9 @@ namespace Game.Tests
             if (!_world.GetAllCustomersInWorld().Any(c => !c.HasPaired))
             {
                 EmptyCafe();
-                Cheat(TimeSpan.FromSeconds(10));
+                _cafe.Cheat(TimeSpan.FromSeconds(10));
             }
-            Until(() => _world.GetAllCustomersInWorld().Any(c => Ai(c).CurrentAction == CustomerAction.WaitForService));
+            _cafe.ClockUntil(() => _world.GetAllCustomersInWorld().Any(c => Ai(c).CurrentAction == CustomerAction.WaitForService));
             return _world.GetAllCustomersInWorld().Single(c => Ai(c).CurrentAction == CustomerAction.WaitForService);
         }
 
@@ -213,7 +205,7 @@ namespace Game.Tests
         void Serve(CustomerInstance customer)
         {
             DropCat(CatCardFor(customer), customer);
-            Until(() => Ai(customer).CurrentAction == CustomerAction.InteractWithCat);
+            _cafe.ClockUntil(() => Ai(customer).CurrentAction == CustomerAction.InteractWithCat);
         }
 
         /// <summary>Taps the customer, for the scroll view of cats to open, and gives the card of the free cat.</summary>
@@ -247,22 +239,6 @@ namespace Game.Tests
         static CustomerAI Ai(CustomerInstance customer)
         {
             return (CustomerAI)customer.Behaviour.AI;
-        }
-
-        void Cheat(TimeSpan time)
-        {
-            _cafe.Get<TimeManager>().CheatTime(time);
-        }
-
-        /// <summary>Runs frames, the game's clock going on with them, until done.</summary>
-        void Until(Func<bool> done)
-        {
-            for (int frame = 0; frame < 3000 && !done(); frame++)
-            {
-                Cheat(TimeSpan.FromSeconds(EngineHost.FrameStep));
-                EngineHost.Frame();
-            }
-            Assert.True(done());
         }
     }
 }

@@ -10,7 +10,6 @@ using CatCafe.Injection;
 using CatCafe.Instances;
 using CatCafe.Managers;
 using CatCafe.Tests;
-using CatCafe.UI;
 using CatCafe.UI.AttentionBadge;
 using CatCafe.UI.Dev;
 using CatCafe.UI.ModalDialogue;
@@ -37,7 +36,7 @@ namespace Game.Tests
         public DebugHookTests(Cafe cafe)
         {
             this.cafe = cafe;
-            DismissDialogs();
+            cafe.DismissDialogs();
             cafe.Errors.Clear();
         }
 
@@ -48,7 +47,7 @@ namespace Game.Tests
             InventoryManager inventory = cafe.Get<InventoryManager>();
             List<TransactionInstance> given = new List<TransactionInstance>();
             InventoryManager.OnCurrencyModifiedHandler onModified = r => given.Add(r.TransactionInstance);
-            int backend = BackendHC();
+            int backend = cafe.BackendHC();
             long level = (long)inventory.GetPlayerLevel();
             long hearts = inventory.GetHeartsNeeded();
             inventory.OnCurrencyModified += onModified;
@@ -67,7 +66,7 @@ namespace Game.Tests
 
             Assert.Equal(new long[] { 50, 50, 100, level * 10, hearts },
                 new[] { Currency.SC, Currency.HC, Currency.Tokens, Currency.XP, Currency.Hearts }.Select(c => given.First(t => t.Currency == c).Delta));
-            Assert.Equal(backend + 50, BackendHC());
+            Assert.Equal(backend + 50, cafe.BackendHC());
 
             CatUpgradeItemData item = cafe.Get<DataManager>().CatUpgradeItemDB.Items.Last();
             long owned = inventory.GetCatUpgradeItemQuantityForID(item.ID);
@@ -148,7 +147,7 @@ namespace Game.Tests
 
             UserData<WorldInstance, CatCafePublicData> saved = null;
             cafe.Get<PlatformServer<WorldInstance, CatCafePublicData>>().GetUser(d => saved = d);
-            RunUntil(() => saved != null);
+            cafe.RunUntil(() => saved != null);
             WorldInstance world = new WorldInstance();
             world.FromJson(saved.userGameBucketsJson);
             Assert.True(world.ShouldResetStateOnLoad);
@@ -164,9 +163,9 @@ namespace Game.Tests
 
             Assert.Equal("CustomerViewer", SceneManager.GetActiveScene().name);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<CustomerViewerManager>());
-            string hair = Text("Canvas/Controllers/Hairstyles/PartValue");
+            string hair = Cafe.Text("Canvas/Controllers/Hairstyles/PartValue");
             cafe.Run("tap Canvas/Controllers/Hairstyles/R_Arrow", "frames 5");
-            Assert.NotEqual(hair, Text("Canvas/Controllers/Hairstyles/PartValue"));
+            Assert.NotEqual(hair, Cafe.Text("Canvas/Controllers/Hairstyles/PartValue"));
 
             cafe.Run("tap Canvas/MiscButtons/Exit", "frames 120");
             Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
@@ -284,8 +283,8 @@ namespace Game.Tests
             hooks.CheckCanGiveLightFloor();
             hooks.GetSampleTieredIAPID();
             hooks.RatePrompt();
-            RunUntil(() => Shown("RatePromptDialoguePanel"));
-            Assert.True(Shown("RatePromptDialoguePanel"));
+            cafe.RunUntil(() => Cafe.Shown(Dialogs + "RatePromptDialoguePanel"));
+            Assert.True(Cafe.Shown(Dialogs + "RatePromptDialoguePanel"));
             Assert.Empty(cafe.Errors);
         }
 
@@ -297,10 +296,10 @@ namespace Game.Tests
 
             buttons.GetComponent<ModalDevButton>().MakeMultipleModalDialogues(2);
             cafe.Run("frames 20");
-            Assert.Equal("Title: 0", Text(Dialogs + "ModalNotificationDialoguePanel/Title"));
+            Assert.Equal("Title: 0", Cafe.Text(Dialogs + "ModalNotificationDialoguePanel/Title"));
             cafe.Run("tap " + Dialogs + "ModalNotificationDialoguePanel/DismissButton", "frames 20");
-            Assert.Equal("Title: 1", Text(Dialogs + "ModalNotificationDialoguePanel/Title"));
-            DismissDialogs();
+            Assert.Equal("Title: 1", Cafe.Text(Dialogs + "ModalNotificationDialoguePanel/Title"));
+            cafe.DismissDialogs();
 
             List<TransactionInstance> given = new List<TransactionInstance>();
             InventoryManager.OnCurrencyModifiedHandler onModified = r => given.Add(r.TransactionInstance);
@@ -323,8 +322,8 @@ namespace Game.Tests
 
             buttons.GetComponent<ModalDialogueButton>().GetError(true);
             cafe.Run("frames 20");
-            Assert.Equal("No error data available", Text(Dialogs + "ModalErrorViewerDialoguePanel/Description"));
-            DismissDialogs();
+            Assert.Equal("No error data available", Cafe.Text(Dialogs + "ModalErrorViewerDialoguePanel/Description"));
+            cafe.DismissDialogs();
 
             // The furniture areas' debug rectangles take their rect's size each frame.
             DebugRectangle area = UnityEngine.Object.FindObjectsOfType<DebugRectangle>().First();
@@ -346,7 +345,7 @@ namespace Game.Tests
                 SetSwitch(settings, "_showBuildInformation", true);
                 ReloadCafe();
                 Assert.True(cafe.Get<DevMenu>().gameObject.activeSelf);
-                Assert.StartsWith("Version: ", Text("Canvas/BuildInfo/Text"));
+                Assert.StartsWith("Version: ", Cafe.Text("Canvas/BuildInfo/Text"));
                 long coins = cafe.Get<InventoryManager>().GetCurrency(Currency.SC);
                 cafe.Run("tap Canvas/DevMenuPanel/GiveSCButton");
                 Assert.Equal(coins + 50, cafe.Get<InventoryManager>().GetCurrency(Currency.SC));
@@ -390,7 +389,7 @@ namespace Game.Tests
                 UnityEngine.Object.Destroy(store.gameObject);
             }
             Assert.Equal(new[] { IAPErrors.ProductUnavailable }, failures);
-            DismissDialogs();
+            cafe.DismissDialogs();
 
             // The share tests: no Java here, and no account to share to.
             List<string> log = new List<string>();
@@ -431,60 +430,14 @@ namespace Game.Tests
         /// </summary>
         void Settle()
         {
-            DismissDialogs();
+            cafe.DismissDialogs();
             cafe.Run("frames 300");
-            DismissDialogs();
+            cafe.DismissDialogs();
         }
 
         static void SetSwitch(GlobalSettings settings, string field, bool value)
         {
             typeof(GlobalSettings).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(settings, value);
-        }
-
-        /// <summary>
-        /// The hard currency the backend holds for the player, once the game's requests in flight have landed (a frame waits
-        /// for them; an ADD_HC of nothing then answers with the balance).
-        /// </summary>
-        int BackendHC()
-        {
-            cafe.Run("frames 1");
-            HCTransactionData reply = null;
-            cafe.Get<PlatformServer<WorldInstance, CatCafePublicData>>().AddHC("Generic", 0, d => reply = d);
-            RunUntil(() => reply != null);
-            return reply.current_hc;
-        }
-
-        void RunUntil(Func<bool> condition)
-        {
-            for (int frame = 0; !condition() && frame < 300; frame++)
-            {
-                EngineHost.Frame();
-            }
-        }
-
-        /// <summary>Taps away every dialog that is showing.</summary>
-        void DismissDialogs()
-        {
-            for (int i = 0; i < 10; i++)
-            {
-                ModalDialoguePanel panel = cafe.Get<ModalDialogueContainer>().GetComponentsInChildren<ModalDialoguePanel>().FirstOrDefault();
-                if (panel == null)
-                {
-                    return;
-                }
-                cafe.Run("tap " + Dialogs + panel.name + "/DismissButton", "frames 60");
-            }
-        }
-
-        bool Shown(string dialog)
-        {
-            GameObject panel = EngineHost.FindPath(Dialogs + dialog);
-            return panel != null && panel.activeInHierarchy;
-        }
-
-        static string Text(string path)
-        {
-            return EngineHost.FindPath(path).GetComponent<Text>().text;
         }
     }
 }

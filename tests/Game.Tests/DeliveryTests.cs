@@ -4,7 +4,6 @@ using CatCafe.Data;
 using CatCafe.Enums;
 using CatCafe.Instances;
 using CatCafe.Managers;
-using CatCafe.UI;
 using CatCafe.UI.Delivery;
 using CatCafe.UI.ModalDialogue;
 using CatCafe.UIControllers;
@@ -39,23 +38,7 @@ namespace Game.Tests
                 world.RemoveEarnedDelivery(delivery);
             }
             world.GetInventory().Hearts = 0;
-            CloseDialogs();
-            cafe.Get<MenuManager>().DeselectAllButtons();
-            cafe.Run("frames 40");
-            cafe.Errors.Clear();
-        }
-
-        /// <summary>Closes the dialogs that come up meanwhile (a level-up's comes after its reward images load).</summary>
-        void CloseDialogs()
-        {
-            for (int i = 0; i < 30; i++)
-            {
-                cafe.Run("frames 10");
-                if (cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<ModalDialogueBase>())
-                {
-                    cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
-                }
-            }
+            cafe.ClearScreen();
         }
 
         DeliveryInstance EarnDelivery()
@@ -75,23 +58,8 @@ namespace Game.Tests
         {
             int? balance = null;
             cafe.Get<PlatformServer<WorldInstance, CatCafePublicData>>().AddHC("Generic", 0, d => balance = d.current_hc);
-            Until(() => balance != null);
+            cafe.Until(() => balance != null);
             return balance.Value;
-        }
-
-        void NoErrors()
-        {
-            Assert.True(cafe.Errors.Count == 0, string.Join("\n", cafe.Errors));
-        }
-
-        void Until(Func<bool> done)
-        {
-            for (int frame = 0; frame < 300 && !done(); frame++)
-            {
-                System.Threading.Thread.Sleep(5);
-                cafe.Run("frames 1");
-            }
-            Assert.True(done());
         }
 
         [Fact]
@@ -109,7 +77,7 @@ namespace Game.Tests
             Assert.False(earned.TimerIsCountingDown);
             Assert.Equal(0, world.GetInventory().Hearts);
             Assert.Equal(needed + 5, inventory.GetHeartsNeeded());
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -164,14 +132,14 @@ namespace Game.Tests
             Assert.False(delivery.TimerIsCountingDown);
             Assert.True(delivery.IsOpenable);
             Assert.True(slot.transform.Find("DeliveryAvailable/TapToCollect").gameObject.activeSelf);
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
         public void HurryingACountdownSpendsHCHereAndOnTheServer()
         {
             inventory.ModifyCurrency(Currency.HC, 20);      // an earn the server mirrors, so it has HC to spend
-            Until(() => ServerHC() >= 20);
+            cafe.Until(() => ServerHC() >= 20);
             int serverBefore = ServerHC();
             DeliveryInstance delivery = EarnDelivery();
             deliveries.BeginEarnedDeliveryCountdown(delivery);
@@ -187,8 +155,8 @@ namespace Game.Tests
             Assert.True(delivery.IsOpenable);
             Assert.False(delivery.TimerIsCountingDown);
             Assert.Equal(before - cost, world.GetInventory().HC);
-            Until(() => ServerHC() == serverBefore - cost);
-            NoErrors();
+            cafe.Until(() => ServerHC() == serverBefore - cost);
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -250,7 +218,7 @@ namespace Game.Tests
             cafe.Run("frames 10");
             Assert.False(root.gameObject.activeSelf);
             Assert.False(cafe.Get<DeliveryController>().RewardsShowing);
-            NoErrors();
+            cafe.NoErrors();
         }
 
         /// <summary>Free deliveries begin at level 3; none is waiting and the last one arrived now.</summary>
@@ -259,7 +227,7 @@ namespace Game.Tests
             if (inventory.GetPlayerLevel() < 3)
             {
                 inventory.ModifyCurrency(Currency.XP, 50);
-                CloseDialogs();
+                cafe.CloseDialogs();
             }
             foreach (DeliveryInstance free in deliveries.FreeDeliveries.ToList())
             {
@@ -286,7 +254,7 @@ namespace Game.Tests
             Assert.Equal(sc + deliveries.GetAmountOfFishInDeliveryInstance(free1), world.GetInventory().SC);
             Assert.True(cafe.Get<DeliveryController>().RewardsShowing);
             cafe.Get<DeliveryController>().HideRewards();
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -308,7 +276,7 @@ namespace Game.Tests
             clock.CheatTime(TimeSpan.FromHours(3.1));
             cafe.Run("frames 5");
             Assert.Equal(2, deliveries.FreeDeliveries.Count);
-            NoErrors();
+            cafe.NoErrors();
         }
     }
 }

@@ -34,23 +34,7 @@ namespace Game.Tests
             {
                 inventory.ModifyCurrency(Currency.XP, 640);
             }
-            CloseDialogs();
-            cafe.Get<MenuManager>().DeselectAllButtons();
-            cafe.Run("frames 40");
-            cafe.Errors.Clear();
-        }
-
-        /// <summary>Closes the dialogs that come up meanwhile (a level-up's comes after its reward images load).</summary>
-        void CloseDialogs()
-        {
-            for (int i = 0; i < 30; i++)
-            {
-                cafe.Run("frames 10");
-                if (cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<ModalDialogueBase>())
-                {
-                    cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
-                }
-            }
+            cafe.ClearScreen();
         }
 
         /// <summary>Earns a delivery with hearts and opens it at once, as a hurried one is opened.</summary>
@@ -77,12 +61,7 @@ namespace Game.Tests
 
         string PanelText(string path)
         {
-            return EngineHost.FindPath(Panel + path).GetComponent<Text>().text;
-        }
-
-        void NoErrors()
-        {
-            Assert.True(cafe.Errors.Count == 0, string.Join("\n", cafe.Errors));
+            return Cafe.Text(Panel + path);
         }
 
         [Fact]
@@ -107,7 +86,7 @@ namespace Game.Tests
             Assert.Equal(before + card.Amount, events.CurrentEventCurrencyQuantity);
             Assert.Equal(events.CurrentEventCurrencyQuantity.ToString(), PanelText("Content/ScoreSection/CurrencyCounter/CurrencyValue"));
             cafe.Get<DeliveryController>().HideRewards();
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -135,7 +114,7 @@ namespace Game.Tests
             }
             Assert.True(events.EventIsActive);
             Assert.Equal(currency, events.CurrentEventCurrencyQuantity);
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -168,7 +147,7 @@ namespace Game.Tests
             cafe.Get<IGEventPanel>().GetComponentsInChildren<RewardItem>()[0].ClaimClick();      // a second claim gives nothing
             Assert.False(cafe.Get<DeliveryController>().RewardsShowing);
             Assert.Equal(sc + basketSC, inventory.GetCurrency(Currency.SC));
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -194,7 +173,7 @@ namespace Game.Tests
                 clock.CheatTime(-toEnd);
                 events.GameStarted();
             }
-            NoErrors();
+            cafe.NoErrors();
         }
     }
 }

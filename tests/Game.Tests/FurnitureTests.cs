@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using CatCafe.AI;
 using CatCafe.Behaviours;
 using CatCafe.CameraControl;
 using CatCafe.Enums;
@@ -20,29 +19,19 @@ namespace Game.Tests
     /// furniture, B5 recycle furniture for tokens, B6 change the wall or floor, B7 expansion areas on level-up,
     /// B8 camera pan, back button, close-all and interactive furniture.
     /// </summary>
-    public class FurnitureTests : IClassFixture<Cafe>, System.IDisposable
+    public class FurnitureTests : IClassFixture<Cafe>
     {
         const string FurnitureButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/FurnitureInventoryButton";
         const string NotificationDialogue = "Canvas/ModalDialogueContainer/ModalNotificationDialoguePanel";
 
         readonly Cafe cafe;
-        readonly List<TransactionInstance> made = new List<TransactionInstance>();
+        readonly List<TransactionInstance> made;
 
         public FurnitureTests(Cafe cafe)
         {
             this.cafe = cafe;
-            cafe.Get<InventoryManager>().OnCurrencyModified += Record;
-        }
-
-        public void Dispose()
-        {
-            cafe.Get<InventoryManager>().OnCurrencyModified -= Record;
-        }
-
-        /// <summary>Keeps each currency change made during the test.</summary>
-        void Record(TransactionReceiptInstance receipt)
-        {
-            made.Add(receipt.TransactionInstance);
+            made = cafe.Made;
+            made.Clear();
         }
 
         [Fact]
@@ -169,7 +158,7 @@ namespace Game.Tests
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
             WorldManager world = cafe.Get<WorldManager>();
-            ReachLevel(2);
+            cafe.ReachLevel(2);
             inventory.ModifyCurrency(Currency.Tokens, 100);
             EnterDecorateMode();
             made.Clear();
@@ -196,7 +185,7 @@ namespace Game.Tests
             Assert.True(cafe.Get<InventoryManager>().GetPlayerLevel() < 4);
             Assert.False(expansions.UnlockedAreaContains(new Vector2(9f, 0f)));
 
-            ReachLevel(4);
+            cafe.ReachLevel(4);
 
             Assert.True(expansions.UnlockedAreaContains(new Vector2(9f, 0f)));
             Assert.False(expansions.UnlockedAreaContains(new Vector2(-9f, 0f)));
@@ -290,7 +279,7 @@ namespace Game.Tests
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
             WorldManager world = cafe.Get<WorldManager>();
-            ReachLevel(2);
+            cafe.ReachLevel(2);
             inventory.ModifyCurrency(Currency.Tokens, 100);
             string floor = world.GetCustomisationID(FurnitureType.WorldFloor);
             FurnitureInstance bed = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.ItemID == "FURN_006");
@@ -331,17 +320,6 @@ namespace Game.Tests
             return furniture.Behaviour.transform.position;
         }
 
-        /// <summary>Earns the XP of the levels up to that one and closes their level-up dialogues.</summary>
-        void ReachLevel(int level)
-        {
-            InventoryManager inventory = cafe.Get<InventoryManager>();
-            while (inventory.GetPlayerLevel() < level)
-            {
-                inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - cafe.Get<WorldManager>().GetInventory().XP);
-                cafe.Run("frames 60", "tap Canvas/ModalDialogueContainer/ModalLevelUpDialoguePanel/DismissButton", "frames 30");
-            }
-        }
-
         /// <summary>Taps the furniture button, twice if decorate mode is already open, so that the cards are built anew.</summary>
         void EnterDecorateMode()
         {
@@ -362,18 +340,7 @@ namespace Game.Tests
                     "tap Canvas/CatInfoContainer/Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton", "frames 100",
                     "key Escape", "frames 30");
             }
-            for (int i = 0; i < 30; i++)
-            {
-                CustomerBehaviour customer = Object.FindObjectsOfType<CustomerBehaviour>()
-                    .FirstOrDefault(c => ((CustomerAI)c.AI).CurrentAction == CustomerAction.WaitForService);
-                if (customer != null)
-                {
-                    return customer;
-                }
-                cafe.Get<TimeManager>().CheatTime(System.TimeSpan.FromSeconds(10));
-                cafe.Run("frames 30");
-            }
-            throw new System.InvalidOperationException("No customer came");
+            return cafe.WaitForCustomer();
         }
 
         static Vector2 Screen(float x, float y)

@@ -4,7 +4,6 @@ using CatCafe.Enums;
 using CatCafe.Hub;
 using CatCafe.Instances;
 using CatCafe.Managers;
-using CatCafe.UI;
 using CatCafe.UI.Goal;
 using CatCafe.UI.UIButton;
 using CatCafe.UIControllers;
@@ -31,7 +30,7 @@ namespace Game.Tests
             world = cafe.Get<WorldManager>();
             FinishTutorial();
             cafe.Get<MenuManager>().DeselectAllButtons();
-            CloseDialogs();     // the end of the tutorial says so in one
+            cafe.CloseDialogs();     // the end of the tutorial says so in one
             cafe.Run("frames 40");
             cafe.Errors.Clear();
         }
@@ -39,12 +38,7 @@ namespace Game.Tests
         /// <summary>The first cat adopted as a player does it, the other tutorial goals counted as done.</summary>
         void FinishTutorial()
         {
-            if (!world.GetAllCats().Any(c => c.Level > 0))
-            {
-                cafe.Run("tap MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton", "frames 30",
-                    "tap Canvas/CatInventory/BG/Viewport/Content/CatInventoryCard", "frames 30",
-                    "tap Canvas/CatInfoContainer/Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton", "frames 60");
-            }
+            cafe.AdoptFirstCat(60);
             if (goals._goalInstances[0].SoloGoal)
             {
                 for (int i = 0; i < 6 && goals._goalInstances[0].SoloGoal; i++)
@@ -57,19 +51,6 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>Closes the dialogs that come up meanwhile (a level-up's comes after its reward images load).</summary>
-        void CloseDialogs()
-        {
-            for (int i = 0; i < 30; i++)
-            {
-                cafe.Run("frames 10");
-                if (cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<ModalDialogueBase>())
-                {
-                    cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
-                }
-            }
-        }
-
         GoalCardBase[] OpenGoals()
         {
             if (!cafe.Get<GoalController>().IsShowing)
@@ -78,11 +59,6 @@ namespace Game.Tests
             }
             cafe.Run("tap Canvas/HubContainer/Tabs/GoalTab", "frames 10");
             return cafe.Get<HubContainer>().GoalView.GetComponentsInChildren<GoalCardBase>();
-        }
-
-        void NoErrors()
-        {
-            Assert.True(cafe.Errors.Count == 0, string.Join("\n", cafe.Errors));
         }
 
         [Fact]
@@ -98,7 +74,7 @@ namespace Game.Tests
             Assert.True(bonus.gameObject.activeSelf);
             Assert.Equal(goals.AllCompleteGoalInstance.currentAmount + "/3", bonus.Find("GoalBarHolder/AmountCompletedText").GetComponent<Text>().text);
             Assert.NotEqual("", cafe.Get<HubContainer>().GoalView.transform.Find("ResetHolder/ResetTextTimer").GetComponent<Text>().text);
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -121,7 +97,7 @@ namespace Game.Tests
             Assert.NotSame(oldBonus, goals.AllCompleteGoalInstance);
             Assert.Equal(0, goals.AllCompleteGoalInstance.currentAmount);
             Assert.Equal(3, world.GetAllGoals().Count(g => g.Type != GoalType.AllComplete));
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -143,7 +119,7 @@ namespace Game.Tests
             Assert.False(collect.activeSelf);
             Assert.Equal(before + reward.Quantity, cafe.Get<InventoryManager>().GetCurrency(reward.Currency));
             Assert.Equal(bonusBefore + 1, goals.AllCompleteGoalInstance.currentAmount);
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -172,7 +148,7 @@ namespace Game.Tests
             goals.GiveReward(goals.AllCompleteGoalInstance);        // a second collect
             cafe.Run("frames 150");
             Assert.Equal(before + bonus.Quantity, cafe.Get<InventoryManager>().GetCurrency(bonus.Currency));
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -191,7 +167,7 @@ namespace Game.Tests
 
             cafe.Run("key Escape", "frames 30");
             Assert.False(help.gameObject.activeSelf);
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -209,7 +185,7 @@ namespace Game.Tests
             Application.OpenedUrls.Clear();
             cafe.Run("tap Canvas/HubContainer/NewsView/NewsViewport/ScrollableContent/Content/NewsItem/Button");
             Assert.Equal(new[] { "https://example.com/news" }, Application.OpenedUrls);
-            NoErrors();
+            cafe.NoErrors();
         }
     }
 }

@@ -63,11 +63,11 @@ namespace Game.Tests
 
             Start("frames 30");
 
-            Assert.Equal(Text("UPDATE_REQUIRED"), TextAt(Modal + "Title"));
-            Assert.False(Shown(Modal + "CancelButton"));
+            Assert.Equal(Text("UPDATE_REQUIRED"), Cafe.TextAt(Modal + "Title"));
+            Assert.False(Cafe.Shown(Modal + "CancelButton"));
             Run("tap " + Modal + "AcceptButton", "frames 30");
             Assert.Equal("https://store.example/cafe", Application.OpenedUrls.Last());
-            Assert.False(Shown(Privacy));
+            Assert.False(Cafe.Shown(Privacy));
             Assert.False(File.Exists(AccountFile));
         }
 
@@ -78,10 +78,10 @@ namespace Game.Tests
 
             Start("frames 30");
 
-            Assert.Equal(Text("UPDATE_RECOMMENDED"), TextAt(Modal + "Title"));
-            Assert.False(Shown(Privacy));
+            Assert.Equal(Text("UPDATE_RECOMMENDED"), Cafe.TextAt(Modal + "Title"));
+            Assert.False(Cafe.Shown(Privacy));
             Run("tap " + Modal + "CancelButton", "frames 60");
-            Assert.True(Shown(Privacy));
+            Assert.True(Cafe.Shown(Privacy));
         }
 
         [Fact]
@@ -92,10 +92,10 @@ namespace Game.Tests
             Start("frames 30");
 
             Assert.Equal(4, _log.Count(m => m == "Get platform settings."));
-            Assert.Equal("SERVER CONTACT ERROR", TextAt(Modal + "Title"));
+            Assert.Equal("SERVER CONTACT ERROR", Cafe.TextAt(Modal + "Title"));
             _server.SettingsOverrides["maintenance"] = false;
             Run("tap " + Modal + "AcceptButton", "frames 60");
-            Assert.True(Shown(Privacy));
+            Assert.True(Cafe.Shown(Privacy));
             Assert.Empty(_errors);
         }
 
@@ -106,7 +106,7 @@ namespace Game.Tests
 
             Start("frames 60");
 
-            Assert.Equal("Privacy terms, updated", TextAt(Privacy + "Title"));
+            Assert.Equal("Privacy terms, updated", Cafe.TextAt(Privacy + "Title"));
             Assert.True(File.Exists(Path.Combine(_dataDir, "English.json")));
             Assert.Empty(_errors);
         }
@@ -123,7 +123,7 @@ namespace Game.Tests
             Start("frames 60");
 
             Assert.Equal(2, _log.Count(m => m == "Downloading English.json"));
-            Assert.Equal("New privacy terms", TextAt(Privacy + "Title"));
+            Assert.Equal("New privacy terms", Cafe.TextAt(Privacy + "Title"));
         }
 
         [Fact]
@@ -134,10 +134,10 @@ namespace Game.Tests
             Start("frames 30");
 
             Assert.Equal(4, _log.Count(m => m == "Downloading _manifest.json"));
-            Assert.Equal("Retry Update", TextAt(Modal + "Title"));
+            Assert.Equal("Retry Update", Cafe.TextAt(Modal + "Title"));
             Run("tap " + Modal + "AcceptButton", "frames 30");
             Assert.Equal(8, _log.Count(m => m == "Downloading _manifest.json"));
-            Assert.True(Shown(Modal));
+            Assert.True(Cafe.Shown(Modal));
             Assert.False(File.Exists(AccountFile));
         }
 
@@ -163,10 +163,10 @@ namespace Game.Tests
         public void NewGameOnADeviceWithAnAccountStartsAnotherGuest()
         {
             string first = StartOnDeviceWithAnAccount();
-            Assert.True(Shown(Login + "LoginButton"));
+            Assert.True(Cafe.Shown(Login + "LoginButton"));
 
             Run("tap " + Login + "NewGameButton", "frames 30");
-            Assert.True(Shown(Privacy));
+            Assert.True(Cafe.Shown(Privacy));
             Run("tap " + Privacy + "Submit", "frames 150");
 
             Assert.True(Get<StartableManager>().IsGameStarted());
@@ -180,14 +180,14 @@ namespace Game.Tests
         {
             StartOnDeviceWithAnAccount();
             Run("tap " + Login + "LoginButton");
-            Assert.True(Shown(Login + "FacebookButton"));
-            Assert.True(Shown(Login + "RecoverButton"));
+            Assert.True(Cafe.Shown(Login + "FacebookButton"));
+            Assert.True(Cafe.Shown(Login + "RecoverButton"));
 
             Run("tap " + Login + "FacebookButton", "frames 30");
 
-            Assert.True(Shown(Login + "NewGameButton"));
-            Assert.True(Shown(Login + "LoginButton"));
-            Assert.False(Shown(Login + "FacebookButton"));
+            Assert.True(Cafe.Shown(Login + "NewGameButton"));
+            Assert.True(Cafe.Shown(Login + "LoginButton"));
+            Assert.False(Cafe.Shown(Login + "FacebookButton"));
             Assert.False(Get<LoginManager>().LoggedIn);
             Assert.False(File.Exists(AccountFile));
             // The help that the choices offer opens the FAQ (K4).
@@ -224,7 +224,7 @@ namespace Game.Tests
             Run("tap " + Privacy + "Submit", "frames 5");
 
             Assert.True(Read(Backend()).userGame.gdpr_acceptance);
-            Assert.False(Shown(Privacy));
+            Assert.False(Cafe.Shown(Privacy));
         }
 
         [Fact]
@@ -267,7 +267,7 @@ namespace Game.Tests
             WorldInstance old = World(saved);
             old.SaveVersion = 21;
             old.InventoryInstance.XP = 150;
-            Await<UserData<WorldInstance, CatCafePublicData>>(done => backend.SaveUser(null, saved.userGame, old.ToJson(), true, d => done(d)));
+            Cafe.Await<UserData<WorldInstance, CatCafePublicData>>(done => backend.SaveUser(null, saved.userGame, old.ToJson(), true, d => done(d)));
 
             Start("frames 150");
 
@@ -294,8 +294,8 @@ namespace Game.Tests
 
             Assert.False(File.Exists(AccountFile));
             Assert.False(Get<LoginManager>().LoggedIn);
-            Assert.True(Shown(Login + "NewGameButton"));
-            Assert.True(Shown(Login + "LoginButton"));
+            Assert.True(Cafe.Shown(Login + "NewGameButton"));
+            Assert.True(Cafe.Shown(Login + "LoginButton"));
             Assert.Equal(coins, World(Read(backend)).InventoryInstance.SC);
             Assert.Empty(_errors);
         }
@@ -310,8 +310,8 @@ namespace Game.Tests
 
             Assert.False(Get<PlayerAccountManager>().IsAccountLinkedToFacebook);
             Assert.Equal(Constants.AccountTypes.GUEST, SavedAccount().AccountType);
-            Assert.True(Shown(Account + "RegisterButton"));
-            Assert.False(Shown(Alert));
+            Assert.True(Cafe.Shown(Account + "RegisterButton"));
+            Assert.False(Cafe.Shown(Alert));
             Assert.Empty(_errors);
         }
 
@@ -325,15 +325,15 @@ namespace Game.Tests
             _server.Offline = true;
 
             SaveInBackground();
-            Assert.Equal(Text("ERROR_NO_CONNECTION_TITLE"), TextAt(Alert + "Title"));
+            Assert.Equal(Text("ERROR_NO_CONNECTION_TITLE"), Cafe.TextAt(Alert + "Title"));
             // Still offline: the retry fails and asks again, with no restart.
             Run("tap " + Alert + "DismissButton", "frames 30");
-            Assert.Equal(Text("ERROR_NO_CONNECTION_TITLE"), TextAt(Alert + "Title"));
+            Assert.Equal(Text("ERROR_NO_CONNECTION_TITLE"), Cafe.TextAt(Alert + "Title"));
             Assert.True(Get<StartableManager>().IsGameStarted());
             _server.Offline = false;
             Run("tap " + Alert + "DismissButton", "frames 30");
 
-            Assert.False(Shown(Alert));
+            Assert.False(Cafe.Shown(Alert));
             Assert.Equal(coins, World(Read(backend)).InventoryInstance.SC);
             Assert.Empty(_errors);
         }
@@ -349,7 +349,7 @@ namespace Game.Tests
             Debug.LogException(new InvalidOperationException("Broken in the cafe"));
             Run("frames 10");
 
-            Assert.Equal(Text("ERROR_TITLE"), TextAt(Alert + "Title"));
+            Assert.Equal(Text("ERROR_TITLE"), Cafe.TextAt(Alert + "Title"));
             Assert.Contains("Broken in the cafe", File.ReadAllText(Path.Combine(_dataDir, "ErrorInstance.json")));
             Assert.Contains("Broken in the cafe", (string)_server.Logs.Single()["msg"]);
             SaveInBackground();
@@ -441,18 +441,6 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
         }
 
-        static bool Shown(string path)
-        {
-            GameObject found = EngineHost.FindPath(path);
-            return found != null && found.activeInHierarchy;
-        }
-
-        static string TextAt(string path)
-        {
-            Assert.True(Shown(path), path + " is not shown");
-            return EngineHost.FindPath(path).GetComponent<Text>().text;
-        }
-
         static string Text(string key)
         {
             return Get<LocalizationManager>().GetString(key);
@@ -483,13 +471,13 @@ namespace Game.Tests
             AccountInformationInstance account = SavedAccount();
             PlatformServer<WorldInstance, CatCafePublicData> backend = new PlatformServer<WorldInstance, CatCafePublicData>(_server.BaseUrl.TrimEnd('/'));
             string device = SystemInfo.deviceUniqueIdentifier;
-            backend.AccessToken = Await<LoginData>(done => backend.Login(device, account.AccountID, device, (int)account.AccountType, null, d => done(d))).access_token;
+            backend.AccessToken = Cafe.Await<LoginData>(done => backend.Login(device, account.AccountID, device, (int)account.AccountType, null, d => done(d))).access_token;
             return backend;
         }
 
         static UserData<WorldInstance, CatCafePublicData> Read(PlatformServer<WorldInstance, CatCafePublicData> backend)
         {
-            UserData<WorldInstance, CatCafePublicData> user = Await<UserData<WorldInstance, CatCafePublicData>>(done => backend.GetUser(d => done(d)));
+            UserData<WorldInstance, CatCafePublicData> user = Cafe.Await<UserData<WorldInstance, CatCafePublicData>>(done => backend.GetUser(d => done(d)));
             Assert.False(user.HasErrors());
             return user;
         }
@@ -499,19 +487,6 @@ namespace Game.Tests
             WorldInstance world = new WorldInstance();
             world.FromJson(user.userGameBucketsJson);
             return world;
-        }
-
-        /// <summary>Sends a request and runs frames until its callback has run on the main thread.</summary>
-        static T Await<T>(Action<Action<T>> send) where T : class
-        {
-            T result = null;
-            send(r => result = r);
-            for (int frame = 0; result == null && frame < 20; frame++)
-            {
-                EngineHost.Frame();
-            }
-            Assert.NotNull(result);
-            return result;
         }
     }
 }

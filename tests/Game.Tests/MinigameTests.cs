@@ -34,13 +34,10 @@ namespace Game.Tests
             _minigames = cafe.Get<MinigameManager>();
             _inventory = cafe.Get<InventoryManager>();
             WorldManager world = cafe.Get<WorldManager>();
-            if (!world.GetAllCats().Any(c => c.Level > 0))
+            if (_cafe.AdoptFirstCat(30))
             {
-                // The first cat, adopted from the collection as a new player does; it walks in soon after.
-                _cafe.Run("tap MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton", "frames 30",
-                    "tap Canvas/CatInventory/BG/Viewport/Content/CatInventoryCard", "frames 30",
-                    "tap Canvas/CatInfoContainer/Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton", "frames 30");
-                Until(() => world.GetAllCats().Any(c => c.Level > 0 && c.Behaviour != null));
+                // The first cat walks in soon after.
+                _cafe.ClockUntil(() => world.GetAllCats().Any(c => c.Level > 0 && c.Behaviour != null));
             }
             _cat = world.GetAllCats().Single(c => c.Level > 0);
         }
@@ -59,8 +56,8 @@ namespace Game.Tests
             }
 
             // The chest comes back a cadence after the last one, then after a few seconds' delay.
-            Cheat(TimeSpan.FromSeconds(_cafe.Get<DataManager>().MinigameSettingsDB.Items.Single(s => s.Type == MinigameType.OpenCompartments).Cadence));
-            Until(() => Chest() != null);
+            _cafe.Cheat(TimeSpan.FromSeconds(_cafe.Get<DataManager>().MinigameSettingsDB.Items.Single(s => s.Type == MinigameType.OpenCompartments).Cadence));
+            _cafe.ClockUntil(() => Chest() != null);
             _cafe.Run("frames 10");
             Assert.True(Chest().ThoughtBubble.gameObject.activeInHierarchy);
             Tap(Chest().gameObject);
@@ -73,7 +70,7 @@ namespace Game.Tests
             // Closing it pays nothing.
             long hc = _inventory.GetCurrency(Currency.HC);
             _cafe.Get<MinigameContainer>().CloseButtonClicked();
-            Until(() => !EngineHost.FindPath(Container).activeSelf);
+            _cafe.ClockUntil(() => !EngineHost.FindPath(Container).activeSelf);
             Assert.False(_minigames.IsMinigameActive);
             Assert.Equal(hc, _inventory.GetCurrency(Currency.HC));
             Assert.Empty(_cafe.Errors);
@@ -89,7 +86,7 @@ namespace Game.Tests
             Tap(customer.Behaviour.gameObject);
             Assert.True(ai.CanStartCatInteraction(_cat));
             ai.StartCatInteraction(_cat);
-            Until(() => ai.CurrentAction == CustomerAction.InteractWithCat);
+            _cafe.ClockUntil(() => ai.CurrentAction == CustomerAction.InteractWithCat);
             long hc = _inventory.GetCurrency(Currency.HC);
 
             _minigames.StartMinigame(customer, MinigameType.Coffee);
@@ -101,8 +98,8 @@ namespace Game.Tests
 
             Paid(hc);
             // The session goes on to its end; the customer pays and leaves.
-            Cheat(TimeSpan.FromMinutes(5));
-            Until(() => !_cafe.Get<WorldManager>().GetAllCustomersInWorld().Contains(customer));
+            _cafe.Cheat(TimeSpan.FromMinutes(5));
+            _cafe.ClockUntil(() => !_cafe.Get<WorldManager>().GetAllCustomersInWorld().Contains(customer));
         }
 
         [Fact]
@@ -206,7 +203,7 @@ namespace Game.Tests
             long hc = _inventory.GetCurrency(Currency.HC);
 
             Tap(sc.gameObject);
-            Until(() => _inventory.GetCurrency(Currency.SC) == scHeld + sc.RewardInstance.Quantity && Button("VideoButtonHolder").activeSelf);
+            _cafe.ClockUntil(() => _inventory.GetCurrency(Currency.SC) == scHeld + sc.RewardInstance.Quantity && Button("VideoButtonHolder").activeSelf);
             Tap(tokens.gameObject);
             _cafe.Run("frames 60");
             Assert.Equal(tokensHeld, _inventory.GetCurrency(Currency.Tokens));
@@ -216,9 +213,9 @@ namespace Game.Tests
             Assert.Contains("\"" + cost + "\"", _cafe.Run("dump " + Container + "/VideoMinigameExtraUI/VideoButtonHolder"));
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
             Tap(tokens.gameObject);
-            Until(() => _inventory.GetCurrency(Currency.Tokens) == tokensHeld + tokens.RewardInstance.Quantity && Button("ContinueButtonHolder").activeSelf);
+            _cafe.ClockUntil(() => _inventory.GetCurrency(Currency.Tokens) == tokensHeld + tokens.RewardInstance.Quantity && Button("ContinueButtonHolder").activeSelf);
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/ContinueButtonHolder");
-            Until(() => !EngineHost.FindPath(Container).activeSelf);
+            _cafe.ClockUntil(() => !EngineHost.FindPath(Container).activeSelf);
 
             // Continuing closes the chest without the minigame reward.
             Assert.Equal(hc - cost, _inventory.GetCurrency(Currency.HC));
@@ -253,7 +250,7 @@ namespace Game.Tests
             // Leaving without finishing pays nothing.
             long hc = _inventory.GetCurrency(Currency.HC);
             _minigames.DestroyMinigame(false);
-            Until(() => !EngineHost.FindPath(Container).activeSelf);
+            _cafe.ClockUntil(() => !EngineHost.FindPath(Container).activeSelf);
             Assert.Equal(hc, _inventory.GetCurrency(Currency.HC));
             Assert.Empty(_cafe.Errors);
         }
@@ -265,7 +262,7 @@ namespace Game.Tests
             _cafe.Run("frames 5");
             Assert.True(_minigames.IsMinigameWaitingToStart);
 
-            Cheat(TimeSpan.FromSeconds(30));
+            _cafe.Cheat(TimeSpan.FromSeconds(30));
             _cafe.Run("frames 5");
             Tap(_cat.Behaviour.gameObject);
             _cafe.Run("frames 20");
@@ -295,11 +292,11 @@ namespace Game.Tests
             Tap(compartments[0].gameObject);
             for (int i = 1; i < 3; i++)
             {
-                Until(() => Button("VideoButtonHolder").activeSelf);
+                _cafe.ClockUntil(() => Button("VideoButtonHolder").activeSelf);
                 _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
                 Tap(compartments[i].gameObject);
             }
-            Until(() => Button("VideoButtonHolder").activeSelf);
+            _cafe.ClockUntil(() => Button("VideoButtonHolder").activeSelf);
             Assert.Equal(new long[] { costs[0], costs[1] }, spent);
             // Short of the third price: refused, nothing spent, the last compartment stays shut.
             _inventory.ModifyCurrency(Currency.HC, costs[2] - 1 - _inventory.GetCurrency(Currency.HC));
@@ -314,7 +311,7 @@ namespace Game.Tests
             Assert.Equal(0, game.CanOpenCompartment);
             Assert.True(Button("VideoButtonHolder").activeSelf);
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/ContinueButtonHolder");
-            Until(() => !EngineHost.FindPath(Container).activeSelf);
+            _cafe.ClockUntil(() => !EngineHost.FindPath(Container).activeSelf);
             Assert.Empty(_cafe.Errors);
         }
 
@@ -322,7 +319,7 @@ namespace Game.Tests
         MinigameOpenCompartments OpenChest()
         {
             _minigames.StartOpenCompartmentsMinigame();
-            Until(() => Chest() != null);
+            _cafe.ClockUntil(() => Chest() != null);
             _cafe.Run("frames 10");
             Tap(Chest().gameObject);
             _cafe.Run("frames 60");
@@ -401,7 +398,7 @@ namespace Game.Tests
         void Paid(long hc)
         {
             long reward = _cafe.Get<DataManager>().MiscConfigDB.Items[0].KittenCurrencyRewardMinigame;
-            Until(() => !EngineHost.FindPath(Container).activeSelf && _inventory.GetCurrency(Currency.HC) == hc + reward);
+            _cafe.ClockUntil(() => !EngineHost.FindPath(Container).activeSelf && _inventory.GetCurrency(Currency.HC) == hc + reward);
             Assert.False(_minigames.IsMinigameActive);
             Assert.Null(Game<MinigameBase>());
             Assert.Empty(_cafe.Errors);
@@ -413,9 +410,9 @@ namespace Game.Tests
             WorldManager world = _cafe.Get<WorldManager>();
             if (!world.GetAllCustomersInWorld().Any(c => !c.HasPaired))
             {
-                Cheat(TimeSpan.FromSeconds(10));
+                _cafe.Cheat(TimeSpan.FromSeconds(10));
             }
-            Until(() => world.GetAllCustomersInWorld().Any(c => ((CustomerAI)c.Behaviour.AI).CurrentAction == CustomerAction.WaitForService));
+            _cafe.ClockUntil(() => world.GetAllCustomersInWorld().Any(c => ((CustomerAI)c.Behaviour.AI).CurrentAction == CustomerAction.WaitForService));
             return world.GetAllCustomersInWorld().First(c => ((CustomerAI)c.Behaviour.AI).CurrentAction == CustomerAction.WaitForService);
         }
 
@@ -436,22 +433,6 @@ namespace Game.Tests
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
-        }
-
-        void Cheat(TimeSpan time)
-        {
-            _cafe.Get<TimeManager>().CheatTime(time);
-        }
-
-        /// <summary>Runs frames, the game's clock going on with them, until done.</summary>
-        void Until(Func<bool> done)
-        {
-            for (int frame = 0; frame < 3000 && !done(); frame++)
-            {
-                Cheat(TimeSpan.FromSeconds(EngineHost.FrameStep));
-                EngineHost.Frame();
-            }
-            Assert.True(done());
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Game.Tests
         public SettingsTests(Cafe cafe)
         {
             _cafe = cafe;
-            if (!Shown(Panel))
+            if (!Cafe.Shown(Panel))
             {
                 _cafe.Run("tap " + SettingsButton, "frames 20");
             }
@@ -40,19 +40,19 @@ namespace Game.Tests
         [Fact]
         public void SettingsShowTheGuestAccountWithItsLevelAndDatesAndClose()
         {
-            Assert.Equal(_cafe.Get<PlayerAccountManager>().AccountID, TextAt(Account + "UserIDText"));
-            Assert.Equal(_cafe.Get<LocalizationManager>().GetString("GUEST_PASS_TITLE_1"), TextAt(Account + "NameText"));
-            Assert.Equal(_cafe.Get<WorldManager>().GetInventory().Level.ToString(), TextAt(Account + "LevelText"));
+            Assert.Equal(_cafe.Get<PlayerAccountManager>().AccountID, Cafe.TextAt(Account + "UserIDText"));
+            Assert.Equal(_cafe.Get<LocalizationManager>().GetString("GUEST_PASS_TITLE_1"), Cafe.TextAt(Account + "NameText"));
+            Assert.Equal(_cafe.Get<WorldManager>().GetInventory().Level.ToString(), Cafe.TextAt(Account + "LevelText"));
             // The guest was made today: started and updated show the date as month/day/year.
             string today = DateTime.Now.ToString("M/d/yy", CultureInfo.InvariantCulture);
-            Assert.Equal(today, TextAt(Account + "StartedText"));
-            Assert.Equal(today, TextAt(Account + "UpdatedText"));
-            Assert.True(Shown(Account + "RegisterButton"));
-            Assert.False(Shown(Content + "DevMenuArea1"));
+            Assert.Equal(today, Cafe.TextAt(Account + "StartedText"));
+            Assert.Equal(today, Cafe.TextAt(Account + "UpdatedText"));
+            Assert.True(Cafe.Shown(Account + "RegisterButton"));
+            Assert.False(Cafe.Shown(Content + "DevMenuArea1"));
 
             _cafe.Run("tap " + Panel + "/Window/FakeCloseButton", "frames 30");
 
-            Assert.False(Shown(Panel));
+            Assert.False(Cafe.Shown(Panel));
             Assert.Empty(_cafe.Errors);
         }
 
@@ -103,12 +103,12 @@ namespace Game.Tests
         {
             const string badge = SettingsButton + "/HelpshiftAttentionBadge";
             _cafe.Get<SupportManager>().didReceiveUnreadMessagesCount("2");     // Helpshift's callback
-            Assert.True(Shown(badge));
+            Assert.True(Cafe.Shown(badge));
 
             _cafe.Run("tap " + Community + "Help");
 
             Assert.Equal("https://helpdesk.example/a/faq", Application.OpenedUrls.Last());
-            Assert.False(Shown(badge));
+            Assert.False(Cafe.Shown(badge));
             Assert.Empty(_cafe.Errors);
         }
 
@@ -139,7 +139,7 @@ namespace Game.Tests
             var table = JsonHelper.FromJson<LocalizationStringData>(
                 Resources.Load<TextAsset>("Data/LocalizationData/" + Application.systemLanguage).text);
 
-            Assert.Equal(table.Single(s => s.Key == "GUEST_PASS_TITLE_1").String, TextAt(Account + "NameText"));
+            Assert.Equal(table.Single(s => s.Key == "GUEST_PASS_TITLE_1").String, Cafe.TextAt(Account + "NameText"));
         }
 
         [Fact]
@@ -165,21 +165,9 @@ namespace Game.Tests
             }
         }
 
-        static bool Shown(string path)
-        {
-            GameObject found = EngineHost.FindPath(path);
-            return found != null && found.activeInHierarchy;
-        }
-
         static T Find<T>(string path)
         {
             return EngineHost.FindPath(path).GetComponent<T>();
-        }
-
-        static string TextAt(string path)
-        {
-            Assert.True(Shown(path), path + " is not shown");
-            return Find<Text>(path).text;
         }
     }
 }

@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
-using CatCafe.Data;
 using CatCafe.Enums;
 using CatCafe.Events;
 using CatCafe.Instances;
 using CatCafe.Managers;
 using CatCafe.UI;
-using CatCafe.UI.ModalDialogue;
 using CatCafe.UI.ToolTip;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -32,7 +30,7 @@ namespace Game.Tests
         public ShopAndCurrencyTests(Cafe cafe)
         {
             this.cafe = cafe;
-            DismissDialogs();
+            cafe.DismissDialogs();
             CloseShop();
             cafe.Errors.Clear();
         }
@@ -88,11 +86,11 @@ namespace Game.Tests
 
             Assert.Equal(0, inventory.GetCurrency(Currency.Tokens));
             Assert.Equal(stored, inventory.GetFurnitureQuantityForID(furniture));
-            Assert.True(Shown("PurchaseMoreCurrencyPanel"));
+            Assert.True(Cafe.Shown(Dialogs + "PurchaseMoreCurrencyPanel"));
             // Accepting the prompt opens the shop at the tokens' section.
             cafe.Get<ShopUI>().GetComponent<ScrollRect>().verticalNormalizedPosition = 1f;
             cafe.Run("tap " + Dialogs + "PurchaseMoreCurrencyPanel/DismissButton", "frames 40");
-            Assert.False(Shown("PurchaseMoreCurrencyPanel"));
+            Assert.False(Cafe.Shown(Dialogs + "PurchaseMoreCurrencyPanel"));
             Assert.Equal(0f, cafe.Get<ShopUI>().GetComponent<ScrollRect>().verticalNormalizedPosition, 3);
             Assert.Empty(cafe.Errors);
         }
@@ -122,13 +120,13 @@ namespace Game.Tests
             IAPFailedEventHandler onFailed = (sender, e) => failure = e.IAPError;
             cafe.Get<ShopManager>().OnIAPPurchaseFailed += onFailed;
             long hc = inventory.GetCurrency(Currency.HC);
-            int backendHc = BackendHC();
+            int backendHc = cafe.BackendHC();
 
             // The store answers unpaid: the purchase fails and nothing is given.
             OpenShopCard(c => c.ShopPackData.ID == "PACK_HC_SMALL");
             cafe.Run("tap " + BuyButton, "tap " + BuyButton, "frames 30");
             Assert.Equal(IAPErrors.PurchaseDeclined, failure);
-            Assert.False(Shown("ModalErrorDialoguePanel"));
+            Assert.False(Cafe.Shown(Dialogs + "ModalErrorDialoguePanel"));
             Assert.Equal(hc, inventory.GetCurrency(Currency.HC));
             Assert.False(inventory.HasPlayerPaid());
             Assert.False(cafe.Get<CatCafe.Injection.GlobalSettings>().FreePurchases);
@@ -139,7 +137,7 @@ namespace Game.Tests
             try
             {
                 cafe.Run("tap " + BuyButton, "tap " + BuyButton);
-                RunUntil(() => failure != null);
+                cafe.RunUntil(() => failure != null);
             }
             finally
             {
@@ -147,10 +145,10 @@ namespace Game.Tests
                 cafe.Get<ShopManager>().OnIAPPurchaseFailed -= onFailed;
             }
             Assert.Equal(IAPErrors.UnknownError, failure);
-            Assert.True(Shown("ModalErrorDialoguePanel"));
-            Assert.Equal(cafe.Get<LocalizationManager>().GetString("SHOP_ERROR_TITLE"), Text(Dialogs + "ModalErrorDialoguePanel/Title"));
+            Assert.True(Cafe.Shown(Dialogs + "ModalErrorDialoguePanel"));
+            Assert.Equal(cafe.Get<LocalizationManager>().GetString("SHOP_ERROR_TITLE"), Cafe.Text(Dialogs + "ModalErrorDialoguePanel/Title"));
             Assert.Equal(hc, inventory.GetCurrency(Currency.HC));
-            Assert.Equal(backendHc, BackendHC());
+            Assert.Equal(backendHc, cafe.BackendHC());
             Assert.False(inventory.HasPlayerPaid());
             cafe.Run("tap " + Dialogs + "ModalErrorDialoguePanel/DismissButton", "frames 20");
             Assert.Empty(cafe.Errors);
@@ -209,7 +207,7 @@ namespace Game.Tests
                 Assert.True(Shown(cafe.Get<FuristasClubMembershipPanel>(), "Container/Buttons/BuySubscription"));
 
                 cafe.Run("tap Canvas/FuristasClubMembershipPanel/Container/Buttons/BuySubscription");
-                RunUntil(() => failedPack != null);
+                cafe.RunUntil(() => failedPack != null);
             }
             finally
             {
@@ -232,7 +230,7 @@ namespace Game.Tests
             cafe.Run("tap " + ShopButton, "frames 40");
             const string area = "Canvas/ShopUI/Viewport/Content/FCMShopArea/MemberYES/";
             Assert.True(club.DailyCurrencyIsAvailable());
-            Assert.Equal("10", Text(area + "ClaimArea/Rewards/Reward1/Quantity"));
+            Assert.Equal("10", Cafe.Text(area + "ClaimArea/Rewards/Reward1/Quantity"));
             Assert.False(EngineHost.FindPath(area + "ClaimButton/Cover").activeSelf);
             long hc = inventory.GetCurrency(Currency.HC), sc = inventory.GetCurrency(Currency.SC);
 
@@ -282,13 +280,13 @@ namespace Game.Tests
         public void HardCurrencyGainedAndSpentIsMirroredOnTheBackend()
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
-            int backend = BackendHC();
+            int backend = cafe.BackendHC();
             long hc = inventory.GetCurrency(Currency.HC);
 
             inventory.ModifyCurrency(Currency.HC, 50);
-            Assert.Equal(backend + 50, BackendHC());
+            Assert.Equal(backend + 50, cafe.BackendHC());
             inventory.ModifyCurrency(Currency.HC, -20);
-            Assert.Equal(backend + 30, BackendHC());
+            Assert.Equal(backend + 30, cafe.BackendHC());
 
             Assert.Equal(hc + 30, inventory.GetCurrency(Currency.HC));
             Assert.NotEqual(0, cafe.Get<WorldManager>().GetInventory().LastHCTransaction);
@@ -300,39 +298,39 @@ namespace Game.Tests
             InventoryManager inventory = cafe.Get<InventoryManager>();
             // A wallet of 10 while the backend holds at least 100.
             inventory.ModifyCurrency(Currency.HC, 100);
-            int backend = BackendHC();
+            int backend = cafe.BackendHC();
             cafe.Get<WorldManager>().GetInventory().HC = 10;
 
             TransactionReceiptInstance receipt = inventory.ModifyCurrency(Currency.HC, -20);
 
             Assert.False(receipt.TransactionSuccessful);
             Assert.Equal(10, inventory.GetCurrency(Currency.HC));
-            Assert.Equal(backend, BackendHC());
+            Assert.Equal(backend, cafe.BackendHC());
         }
 
         [Fact]
         public void EnoughXPLevelsThePlayerUpGivesTheLevelsCoinsAndShowsTheLevelUpDialog()
         {
-            DismissDialogs();
+            cafe.DismissDialogs();
             InventoryManager inventory = cafe.Get<InventoryManager>();
             int level = (int)inventory.GetPlayerLevel();
             long coins = inventory.GetCurrency(Currency.SC);
 
             inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - cafe.Get<WorldManager>().GetInventory().XP);
-            RunUntil(() => Shown("ModalLevelUpDialoguePanel"));
+            cafe.RunUntil(() => Cafe.Shown(Dialogs + "ModalLevelUpDialoguePanel"));
 
             Assert.Equal(level + 1, (int)inventory.GetPlayerLevel());
             Assert.Equal(coins + RewardCoins(level + 1), inventory.GetCurrency(Currency.SC));
-            Assert.True(Shown("ModalLevelUpDialoguePanel"));
-            Assert.EndsWith(" " + (level + 1), Text(Dialogs + "ModalLevelUpDialoguePanel/Container/Level"));
+            Assert.True(Cafe.Shown(Dialogs + "ModalLevelUpDialoguePanel"));
+            Assert.EndsWith(" " + (level + 1), Cafe.Text(Dialogs + "ModalLevelUpDialoguePanel/Container/Level"));
             Assert.Empty(cafe.Errors);
-            DismissDialogs();
+            cafe.DismissDialogs();
         }
 
         [Fact]
         public void XPForTwoLevelsGivesBothLevelUpsInTurnAndKeepsTheRest()
         {
-            DismissDialogs();
+            cafe.DismissDialogs();
             InventoryManager inventory = cafe.Get<InventoryManager>();
             InventoryInstance wallet = cafe.Get<WorldManager>().GetInventory();
             int level = (int)inventory.GetPlayerLevel();
@@ -340,15 +338,15 @@ namespace Game.Tests
             long second = cafe.Get<DataManager>().PlayerLevelDB.GetByID((level + 2).ToString()).XPRequired;
 
             inventory.ModifyCurrency(Currency.XP, first + second + 3);
-            RunUntil(() => Shown("ModalLevelUpDialoguePanel"));
+            cafe.RunUntil(() => Cafe.Shown(Dialogs + "ModalLevelUpDialoguePanel"));
 
             Assert.Equal(level + 2, wallet.Level);
             Assert.Equal(3, wallet.XP);
-            Assert.EndsWith(" " + (level + 1), Text(Dialogs + "ModalLevelUpDialoguePanel/Container/Level"));
+            Assert.EndsWith(" " + (level + 1), Cafe.Text(Dialogs + "ModalLevelUpDialoguePanel/Container/Level"));
             cafe.Run("tap " + Dialogs + "ModalLevelUpDialoguePanel/DismissButton", "frames 60");
-            RunUntil(() => Shown("ModalLevelUpDialoguePanel"));
-            Assert.EndsWith(" " + (level + 2), Text(Dialogs + "ModalLevelUpDialoguePanel/Container/Level"));
-            DismissDialogs();
+            cafe.RunUntil(() => Cafe.Shown(Dialogs + "ModalLevelUpDialoguePanel"));
+            Assert.EndsWith(" " + (level + 2), Cafe.Text(Dialogs + "ModalLevelUpDialoguePanel/Container/Level"));
+            cafe.DismissDialogs();
         }
 
         [Fact]
@@ -390,7 +388,7 @@ namespace Game.Tests
                 inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - cafe.Get<WorldManager>().GetInventory().XP);
             }
             cafe.Run("frames 30");
-            DismissDialogs();
+            cafe.DismissDialogs();
         }
 
         /// <summary>No tiered offer made yet, as for a player who has just reached the level.</summary>
@@ -414,28 +412,9 @@ namespace Game.Tests
             return long.Parse(reward.Substring(reward.IndexOf(':') + 1));
         }
 
-        /// <summary>Taps away every dialog that is showing.</summary>
-        void DismissDialogs()
-        {
-            for (int i = 0; i < 10; i++)
-            {
-                ModalDialoguePanel panel = cafe.Get<CatCafe.UI.ModalDialogue.ModalDialogueContainer>().GetComponentsInChildren<ModalDialoguePanel>().FirstOrDefault();
-                if (panel == null)
-                {
-                    return;
-                }
-                cafe.Run("tap " + Dialogs + panel.name + "/DismissButton", "frames 60");
-            }
-        }
-
         static bool Shown(Component root, string path)
         {
             return root.transform.Find(path).gameObject.activeInHierarchy;
-        }
-
-        static string Text(string path)
-        {
-            return EngineHost.FindPath(path).GetComponent<Text>().text;
         }
 
         /// <summary>Closes the club panel, the detail card and the shop, where they are open.</summary>
@@ -451,34 +430,6 @@ namespace Game.Tests
             {
                 cafe.Run("tap " + ShopButton, "frames 40");
             }
-        }
-
-        /// <summary>Runs frames until the condition holds (a reply from the backend arrives on the frame loop).</summary>
-        void RunUntil(Func<bool> condition)
-        {
-            for (int frame = 0; !condition() && frame < 300; frame++)
-            {
-                EngineHost.Frame();
-            }
-        }
-
-        bool Shown(string dialog)
-        {
-            GameObject panel = EngineHost.FindPath(Dialogs + dialog);
-            return panel != null && panel.activeInHierarchy;
-        }
-
-        /// <summary>
-        /// The hard currency the backend holds for the player, once the game's requests in flight have landed (a frame waits
-        /// for them; an ADD_HC of nothing then answers with the balance).
-        /// </summary>
-        int BackendHC()
-        {
-            cafe.Run("frames 1");
-            HCTransactionData reply = null;
-            cafe.Get<PlatformServer<WorldInstance, CatCafePublicData>>().AddHC("Generic", 0, d => reply = d);
-            RunUntil(() => reply != null);
-            return reply.current_hc;
         }
     }
 }

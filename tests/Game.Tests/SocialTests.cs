@@ -35,38 +35,7 @@ namespace Game.Tests
             {
                 inventory.ModifyCurrency(Currency.XP, 130);
             }
-            CloseDialogs();
-            cafe.Get<MenuManager>().DeselectAllButtons();
-            cafe.Run("frames 40");
-            cafe.Errors.Clear();
-        }
-
-        /// <summary>Closes the dialogs that come up meanwhile (a level-up's comes after its reward images load).</summary>
-        void CloseDialogs()
-        {
-            for (int i = 0; i < 30; i++)
-            {
-                cafe.Run("frames 10");
-                if (cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<ModalDialogueBase>())
-                {
-                    cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
-                }
-            }
-        }
-
-        void Until(Func<bool> done)
-        {
-            for (int frame = 0; frame < 300 && !done(); frame++)
-            {
-                System.Threading.Thread.Sleep(5);
-                cafe.Run("frames 1");
-            }
-            Assert.True(done());
-        }
-
-        void NoErrors()
-        {
-            Assert.True(cafe.Errors.Count == 0, string.Join("\n", cafe.Errors));
+            cafe.ClearScreen();
         }
 
         string Title(ModalDialoguePanel panel)
@@ -140,7 +109,7 @@ namespace Game.Tests
             Assert.Equal(sc, inventory.GetCurrency(Currency.SC));
             Assert.True(snapshots.IsSharingIncentiveActive());
             snapshots.ExitSnapshotMode();
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -163,7 +132,7 @@ namespace Game.Tests
             Assert.True(dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
             ShelfGame next = Assert.Single(shelf.GetComponentsInChildren<ShelfGame>(), g => g.ShelfItemType == ShelfItemType.Facebook || g.ShelfItemType == ShelfItemType.Twitter);
             Assert.NotEqual(type, next.ShelfItemType);      // the visited page gives way to the other
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -181,7 +150,7 @@ namespace Game.Tests
             Assert.Equal(hc, inventory.GetCurrency(Currency.HC));
             Assert.False(cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<ModalDialogueBase>());
             Assert.False(cafe.Get<GamePortal>().gameObject.activeSelf);
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -195,7 +164,7 @@ namespace Game.Tests
 
             email.transform.Find("Container/InputField").GetComponent<InputField>().text = "player@example.com";
             email.HandleEmailSubmitted();       // the submit button
-            Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+            cafe.Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
             Assert.Equal(cafe.Get<LocalizationManager>().GetString("SHOP_THANKS_TITLE"), Title(dialogs.ModalNotificationDialoguePanel));
             Assert.Contains(ShelfItemType.Email, inventory.GetVisitedShelfItems());
 
@@ -203,7 +172,7 @@ namespace Game.Tests
             cafe.Run("frames 30");
             Assert.Equal(hc + 10, inventory.GetCurrency(Currency.HC));
             Assert.False(email.gameObject.activeSelf);
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -216,7 +185,7 @@ namespace Game.Tests
 
             email.transform.Find("Container/InputField").GetComponent<InputField>().text = "not an address";
             email.HandleEmailSubmitted();
-            Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+            cafe.Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
 
             Assert.Equal(cafe.Get<LocalizationManager>().GetString("SHOP_ERROR_TITLE"), Title(dialogs.ModalNotificationDialoguePanel));
             cafe.Get<ModalDialogueManager>().CloseModalDialogue(true);
@@ -225,7 +194,7 @@ namespace Game.Tests
             Assert.True(email.gameObject.activeSelf);       // still there to correct the address
             email.Close();
             cafe.Run("frames 30");
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -235,8 +204,8 @@ namespace Game.Tests
             Host.Program.Server.AddMail(null, "A gift from the café", "HC", (int)MailTypes.Admin, 25);
 
             cafe.Run("frames 900");     // the game checks its mail every 30 seconds
-            Until(() => inventory.GetCurrency(Currency.HC) == hc + 25);
-            Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+            cafe.Until(() => inventory.GetCurrency(Currency.HC) == hc + 25);
+            cafe.Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
             Assert.Equal("You've got mail!", Title(dialogs.ModalNotificationDialoguePanel));
             cafe.Get<ModalDialogueManager>().CloseModalDialogue(true);
 
@@ -244,7 +213,7 @@ namespace Game.Tests
             System.Threading.Thread.Sleep(200);
             cafe.Run("frames 10");
             Assert.Equal(hc + 25, inventory.GetCurrency(Currency.HC));
-            NoErrors();
+            cafe.NoErrors();
         }
 
         /// <summary>Adopts cats from their detail card until four are adopted; the fourth brings the rate prompt.</summary>
@@ -294,7 +263,7 @@ namespace Game.Tests
 
             Assert.True(inventory.HasAcceptedRatePrompt());
             Assert.Equal(new[] { "http://market.android.com/details?id=" + Application.identifier }, Application.OpenedUrls);
-            NoErrors();
+            cafe.NoErrors();
         }
 
         [Fact]
@@ -344,7 +313,7 @@ namespace Game.Tests
                     four[i].Level = levels[i];
                 }
             }
-            NoErrors();
+            cafe.NoErrors();
         }
     }
 }

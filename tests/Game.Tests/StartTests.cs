@@ -65,9 +65,9 @@ namespace Game.Tests
                 AccountInformationInstance account = JsonUtility.FromJson<AccountInformationInstance>(File.ReadAllText(Path.Combine(dataDir, "PlayerAccountInstance.json")));
                 PlatformServer<WorldInstance, CatCafePublicData> backend = new PlatformServer<WorldInstance, CatCafePublicData>(Environment.GetEnvironmentVariable("GAME_SERVER_URL"));
                 string device = SystemInfo.deviceUniqueIdentifier;
-                LoginData login = Await<LoginData>(done => backend.Login(device, account.AccountID, device, (int)account.AccountType, null, d => done(d)));
+                LoginData login = Cafe.Await<LoginData>(done => backend.Login(device, account.AccountID, device, (int)account.AccountType, null, d => done(d)));
                 backend.AccessToken = login.access_token;
-                UserData<WorldInstance, CatCafePublicData> saved = Await<UserData<WorldInstance, CatCafePublicData>>(done => backend.GetUser(d => done(d)));
+                UserData<WorldInstance, CatCafePublicData> saved = Cafe.Await<UserData<WorldInstance, CatCafePublicData>>(done => backend.GetUser(d => done(d)));
                 Assert.False(saved.HasErrors());
                 WorldInstance world = new WorldInstance();
                 world.FromJson(saved.userGameBucketsJson);
@@ -85,19 +85,6 @@ namespace Game.Tests
                     Directory.Delete(dataDir, true);
                 }
             }
-        }
-
-        /// <summary>Sends a request and runs frames until its callback has run on the main thread.</summary>
-        static T Await<T>(Action<Action<T>> send) where T : class
-        {
-            T result = null;
-            send(r => result = r);
-            for (int frame = 0; result == null && frame < 20; frame++)
-            {
-                EngineHost.Frame();
-            }
-            Assert.NotNull(result);
-            return result;
         }
     }
 }
