@@ -859,7 +859,7 @@ namespace CatCafe.UI.CatInfo
                 _modalDialogueManager.CreatePurchaseMoreCurrencyPrompt(Currency.SC);
                 return;
             }
-            if (!_catManager.CatCanBeUpgraded(_catInstance))
+            if (!_catManager.HasCatUpgradeItems(_catInstance))
             {
                 return;
             }
