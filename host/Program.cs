@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -68,7 +67,7 @@ namespace Host
             }
         }
 
-        /// <summary>Runs one command: frames N, seconds S, tap PATH, key NAME, dump [PATH], quit.</summary>
+        /// <summary>Runs one command: frames N, seconds S, tap PATH, drag FROM TO, type PATH TEXT, key NAME, dump [PATH], quit.</summary>
         public static void Run(string line, TextWriter output)
         {
             string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -86,7 +85,13 @@ namespace Host
                     Seconds(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
                     break;
                 case "tap":
-                    Tap(argument, output);
+                    Pointer.Tap(argument, output);
+                    break;
+                case "drag":
+                    Pointer.Drag(argument, output);
+                    break;
+                case "type":
+                    Pointer.Type(argument, output);
                     break;
                 case "key":
                     KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), argument, true);
@@ -132,29 +137,10 @@ namespace Host
             }
         }
 
-        /// <summary>Pointer down, up and click on the object at the path, as a finger would give them.</summary>
-        public static bool Tap(string path, TextWriter output)
-        {
-            GameObject target = EngineHost.FindPath(path);
-            if (target == null || !target.activeInHierarchy)
-            {
-                output.WriteLine("tap: no active object at " + path);
-                return false;
-            }
-            Vector3 screen = target.transform is RectTransform || Camera.main == null
-                ? target.transform.position
-                : Camera.main.WorldToScreenPoint(target.transform.position);
-            Input.mousePosition = screen;
-            Input.Queue(KeyCode.Mouse0, true);
-            Input.Queue(KeyCode.Mouse0, false);
-            PointerEventData data = new PointerEventData(EventSystem.current) { position = screen };
-            data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
-            return true;
-        }
-
-        /// <summary>The active hierarchy below a path (or every root), one object a line, with each Text's or TextMesh's string.</summary>
+        /// <summary>
+        /// The active hierarchy below a path (or every root), one object a line (its path step: Name[N] where siblings
+        /// share the name), with each Text's or TextMesh's string.
+        /// </summary>
         public static string Dump(string path)
         {
             StringBuilder text = new StringBuilder();
@@ -190,7 +176,7 @@ namespace Host
             {
                 return;
             }
-            text.Append(' ', depth * 2).Append(t.name);
+            text.Append(' ', depth * 2).Append(EngineHost.PathStep(t));
             Text label = t.GetComponent<Text>();
             TextMesh mesh = t.GetComponent<TextMesh>();
             string shown = label != null ? label.text : mesh != null ? mesh.text : null;

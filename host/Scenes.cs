@@ -313,9 +313,11 @@ namespace Host
             installer.GameEntitiesRoot.transform.Find("HintsRoot/DragHint/Hand").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/Hints/DragHand");
             Minigames(installer);
             // The menu buttons' taps, as the inspector wires them.
-            // What the prefabs set in the inspector: the kitten's name renderer, the customer's tag.
+            // What the prefabs set in the inspector: the kitten's name renderer, the customer's tag, a floaty text's lifespan
+            // (the one its factory gives by default).
             installer.KittenPrefab.CatNameRenderer = installer.KittenPrefab.GetComponentInChildren<CatCafe.Animators.CatNameRenderer>(true);
             installer.CustomerPrefab.tag = "Customer";
+            installer.FloatyTextBehaviourPrefab.DeathTimer = 2.5f;
             // The buttons' taps, as the inspector wires them.
             Transform menu = installer.MenuPanelCanvasInstance.transform.Find("ResizableCanvas/MenuPanelRoot/MenuPanel");
             menu.Find("CatInventoryButton").GetComponent<CustomButton>().RegisterEvent(menu.GetComponentInChildren<CatInventoryButton>().OpenCatInventory);

@@ -298,7 +298,8 @@ namespace Game.Tests
             }
             _cafe.ClockUntil(() => Button("VideoButtonHolder").activeSelf);
             Assert.Equal(new long[] { costs[0], costs[1] }, spent);
-            // Short of the third price: refused, nothing spent, the last compartment stays shut.
+            // Short of the third price (once the last reward has landed): refused, nothing spent, the last compartment stays shut.
+            _cafe.Run("frames 60");
             _inventory.ModifyCurrency(Currency.HC, costs[2] - 1 - _inventory.GetCurrency(Currency.HC));
             spent.Clear();
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");

@@ -639,22 +639,44 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The object at a slash-separated path of names from a root, active or not (for the start's commands).</summary>
+        /// <summary>
+        /// The object at a slash-separated path of names from a root, active or not (for the start's commands). A step
+        /// Name[N] takes the N-th object of that name among its siblings (from 0); a plain Name, the first through which
+        /// the rest of the path leads.
+        /// </summary>
         public static GameObject FindPath(string path)
         {
-            string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
-            foreach (GameObject root in _roots.ToArray())
+            Transform found = Find(_roots.Select(r => r._transform), path.Trim('/').Split('/'), 0);
+            return found != null ? found._gameObject : null;
+        }
+
+        static Transform Find(IEnumerable<Transform> level, string[] steps, int step)
+        {
+            string name = steps[step];
+            int index = -1;
+            int bracket = name.LastIndexOf('[');
+            if (bracket > 0 && name.EndsWith("]") && int.TryParse(name.Substring(bracket + 1, name.Length - bracket - 2), out index))
             {
-                if (root.name == parts[0])
+                name = name.Substring(0, bracket);
+            }
+            List<Transform> named = level.Where(t => t.name == name).ToList();
+            foreach (Transform t in index < 0 ? named : named.Skip(index).Take(1))
+            {
+                Transform found = step == steps.Length - 1 ? t : Find(t._children.ToArray(), steps, step + 1);
+                if (found != null)
                 {
-                    Transform t = parts.Length > 1 ? root.transform.Find(parts[1]) : root.transform;
-                    if (t != null)
-                    {
-                        return t.gameObject;
-                    }
+                    return found;
                 }
             }
             return null;
+        }
+
+        /// <summary>The path step that names an object: its name, with [N] where its siblings share the name.</summary>
+        public static string PathStep(Transform t)
+        {
+            List<Transform> named = (t._parent != null ? t._parent._children : _roots.Select(r => r._transform))
+                .Where(s => s.name == t.name).ToList();
+            return named.Count > 1 ? t.name + "[" + named.IndexOf(t) + "]" : t.name;
         }
     }
 }

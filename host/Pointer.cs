@@ -1,0 +1,227 @@
+// The start's finger and keyboard: taps, drags and typing, given to the game as Unity's event system and Input give
+// them, one frame at a time (the event system sends its events in the frame whose Input shows the press or release).
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Pointer
+    {
+        /// <summary>Pixels a finger moves before a drag begins (the event system's default).</summary>
+        const float DragThreshold = 10f;
+
+        /// <summary>Frames a drag takes from its first object to its end.</summary>
+        const int DragFrames = 10;
+
+        /// <summary>A finger on the screen: its event data, whether a lift still clicks, and the object under it.</summary>
+        class Finger
+        {
+            public PointerEventData Data;
+            public Vector2 PressedAt;
+            public bool Clickable = true;
+            public GameObject Over;
+        }
+
+        /// <summary>Pointer down, up and click on the object at the path, in two frames, as a finger gives them.</summary>
+        public static bool Tap(string path, TextWriter output)
+        {
+            GameObject target = Active(path, "tap", output);
+            if (target == null)
+            {
+                return false;
+            }
+            Release(Press(target, ScreenPoint(target)), target);
+            return true;
+        }
+
+        /// <summary>
+        /// A finger pressed on FROM, moved over several frames to TO and lifted there. TO is a path, a world point "x,y"
+        /// or an offset "+dx,+dy" in screen pixels from FROM.
+        /// </summary>
+        public static bool Drag(string argument, TextWriter output)
+        {
+            string[] parts = argument.Split(new[] { ' ' }, 2, System.StringSplitOptions.RemoveEmptyEntries);
+            GameObject source = parts.Length == 2 ? Active(parts[0], "drag", output) : null;
+            if (source == null)
+            {
+                output.WriteLine("drag: FROM TO expected, got " + argument);
+                return false;
+            }
+            string to = parts[1].Trim();
+            Vector2 start = ScreenPoint(source);
+            Vector2 end;
+            GameObject over = null;
+            string[] xy = to.TrimStart('+').Split(',');
+            float x, y;
+            if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+                && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+            {
+                end = to.StartsWith("+") ? start + new Vector2(x, y) : (Vector2)Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
+            }
+            else
+            {
+                over = Active(to, "drag", output);
+                if (over == null)
+                {
+                    return false;
+                }
+                end = ScreenPoint(over);
+            }
+            Finger finger = Press(source, start);
+            for (int frame = 1; frame <= DragFrames; frame++)
+            {
+                Move(finger, Vector2.Lerp(start, end, (float)frame / DragFrames), frame == DragFrames ? over : null);
+            }
+            Release(finger, over);
+            return true;
+        }
+
+        /// <summary>An input field's text typed and its edit ended, as a keyboard gives them.</summary>
+        public static bool Type(string argument, TextWriter output)
+        {
+            string[] parts = argument.Split(new[] { ' ' }, 2, System.StringSplitOptions.RemoveEmptyEntries);
+            string path = parts.Length > 0 ? parts[0] : "";
+            GameObject target = Active(path, "type", output);
+            InputField field = target != null ? target.GetComponent<InputField>() : null;
+            if (field == null)
+            {
+                output.WriteLine("type: no input field at " + path);
+                return false;
+            }
+            field.text = parts.Length > 1 ? parts[1] : "";
+            field.onEndEdit.Invoke(field.text);
+            return true;
+        }
+
+        static GameObject Active(string path, string command, TextWriter output)
+        {
+            GameObject found = EngineHost.FindPath(path);
+            if (found == null || !found.activeInHierarchy)
+            {
+                output.WriteLine(command + ": no active object at " + path);
+                return null;
+            }
+            return found;
+        }
+
+        /// <summary>Where an object is on the screen, seen by its canvas's camera or the main camera (UI and world alike).</summary>
+        static Vector2 ScreenPoint(GameObject target)
+        {
+            Canvas canvas = target.GetComponentInParent<Canvas>();
+            Camera camera = canvas != null && canvas.worldCamera != null ? canvas.worldCamera : Camera.main;
+            return camera != null ? camera.WorldToScreenPoint(target.transform.position) : target.transform.position;
+        }
+
+        /// <summary>Runs one frame in which the event system sends what the action sends.</summary>
+        static void InFrame(System.Action action)
+        {
+            EngineHost.Post(action);
+            EngineHost.Frame();
+        }
+
+        static Finger Press(GameObject target, Vector2 at)
+        {
+            Finger finger = new Finger { PressedAt = at, Over = target };
+            finger.Data = new PointerEventData(EventSystem.current) { position = at };
+            Input.mousePosition = at;
+            Input.Queue(KeyCode.Mouse0, true);
+            InFrame(() =>
+            {
+                ExecuteEvents.ExecuteHierarchy(target, finger.Data, ExecuteEvents.pointerEnterHandler);
+                finger.Data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, finger.Data, ExecuteEvents.pointerDownHandler)
+                    ?? Handler<IPointerClickHandler>(target);
+                finger.Data.pointerDrag = Handler<IDragHandler>(target);
+            });
+            return finger;
+        }
+
+        /// <summary>The finger moved to a point, over an object or none; the drag begins past the threshold and goes to whoever holds it now.</summary>
+        static void Move(Finger finger, Vector2 to, GameObject over)
+        {
+            Input.mousePosition = to;
+            InFrame(() =>
+            {
+                PointerEventData data = finger.Data;
+                data.delta = to - data.position;
+                data.position = to;
+                Hover(finger, over);
+                if (data.pointerDrag == null)
+                {
+                    return;
+                }
+                if (!data.dragging && (to - finger.PressedAt).magnitude >= DragThreshold)
+                {
+                    ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+                    data.dragging = true;
+                }
+                if (data.dragging)
+                {
+                    // A drag handed to another object ends the press on the first: it no longer clicks.
+                    if (data.pointerPress != data.pointerDrag)
+                    {
+                        ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+                        finger.Clickable = false;
+                        data.pointerPress = null;
+                    }
+                    ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+                }
+            });
+        }
+
+        /// <summary>The finger lifted over an object (or none): pointer up, a click where it was pressed, the drag's end.</summary>
+        static void Release(Finger finger, GameObject over)
+        {
+            Input.Queue(KeyCode.Mouse0, false);
+            InFrame(() =>
+            {
+                PointerEventData data = finger.Data;
+                ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+                if (finger.Clickable && data.pointerPress != null && data.pointerPress == Handler<IPointerClickHandler>(over))
+                {
+                    ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+                }
+                data.pointerPress = null;
+                if (data.pointerDrag != null && data.dragging)
+                {
+                    ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+                }
+                data.dragging = false;
+                data.pointerDrag = null;
+                Hover(finger, null);
+            });
+        }
+
+        /// <summary>Pointer exit on what the finger leaves, pointer enter on what comes under it.</summary>
+        static void Hover(Finger finger, GameObject over)
+        {
+            if (finger.Over == over)
+            {
+                return;
+            }
+            ExecuteEvents.ExecuteHierarchy(finger.Over, finger.Data, ExecuteEvents.pointerExitHandler);
+            finger.Over = over;
+            ExecuteEvents.ExecuteHierarchy(over, finger.Data, ExecuteEvents.pointerEnterHandler);
+        }
+
+        /// <summary>The object, or its nearest parent, with an active handler of that kind (where the event system sends it).</summary>
+        static GameObject Handler<T>(GameObject target) where T : IEventSystemHandler
+        {
+            for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
+            {
+                foreach (T handler in t.GetComponents<T>())
+                {
+                    Behaviour behaviour = handler as Behaviour;
+                    if (behaviour == null || behaviour.isActiveAndEnabled)
+                    {
+                        return t.gameObject;
+                    }
+                }
+            }
+            return null;
+        }
+    }
+}
