@@ -14,7 +14,7 @@ namespace Host
     {
         static GameServer.Server _server;
 
-        /// <summary>The backend stand-in this start began (null when GAME_SERVER_URL named another), for tests to post mail.</summary>
+        /// <summary>The backend stand-in this start began (null when GAME_SERVER_URL named another); the server command drives it.</summary>
         public static GameServer.Server Server
         {
             get { return _server; }
@@ -51,7 +51,8 @@ namespace Host
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
             {
                 _server = new GameServer.Server();
-                Environment.SetEnvironmentVariable("GAME_SERVER_URL", _server.Start().TrimEnd('/'));
+                string records = Path.Combine(EngineHost.PersistentDataPath, "GameServer.json");
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", _server.Start(records).TrimEnd('/'));
             }
             Scenes.Register();
             EngineHost.LoadSceneNow(Scenes.LoginScene);
@@ -99,9 +100,57 @@ namespace Host
                 case "quit":
                     Application.Quit();
                     break;
+                case "server":
+                    Operate(argument, output);
+                    break;
                 default:
                     output.WriteLine("unknown command: " + line);
                     break;
+            }
+        }
+
+        /// <summary>
+        /// What the backend's operator sets on the stand-in this start began: settings KEY VALUE (over the settings reply,
+        /// VALUE as JSON, else a string), offline on|off, dlc NAME FILE (a data table served as DLC), mail DATA AMOUNT
+        /// [MESSAGE] (an admin gift to every known user).
+        /// </summary>
+        static void Operate(string argument, TextWriter output)
+        {
+            string[] words = argument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (_server == null)
+            {
+                output.WriteLine("server: no backend stand-in was begun by this start");
+            }
+            else if (words.Length >= 3 && words[0] == "settings")
+            {
+                string value = string.Join(" ", words, 2, words.Length - 2);
+                Newtonsoft.Json.Linq.JToken token;
+                try
+                {
+                    token = Newtonsoft.Json.Linq.JToken.Parse(value);
+                }
+                catch (Newtonsoft.Json.JsonReaderException)
+                {
+                    token = value;
+                }
+                _server.SettingsOverrides[words[1]] = token;
+            }
+            else if (words.Length == 2 && words[0] == "offline" && (words[1] == "on" || words[1] == "off"))
+            {
+                _server.Offline = words[1] == "on";
+            }
+            else if (words.Length == 3 && words[0] == "dlc")
+            {
+                _server.DlcFiles[words[1]] = File.ReadAllText(words[2]);
+            }
+            else if (words.Length >= 3 && words[0] == "mail")
+            {
+                string message = string.Join(" ", words, 3, words.Length - 3);
+                _server.AddMail(null, message, words[1], (int)CatCafe.Managers.MailTypes.Admin, int.Parse(words[2]));
+            }
+            else
+            {
+                output.WriteLine("unknown command: server " + argument);
             }
         }
 

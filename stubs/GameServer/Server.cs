@@ -1,5 +1,6 @@
 // Stand-in for the game's backend: an HttpListener on 127.0.0.1 that answers the API paths of
-// Constants.UrlEndpoints from memory (users, devices, tokens, saves, hard currency, mailbox).
+// Constants.UrlEndpoints from memory (users, devices, tokens, saves, hard currency, mailbox), optionally
+// keeping its records in a file so that a later start goes on with them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,33 +60,48 @@ namespace GameServer
             public List<Mail> Mailbox = new List<Mail>();
         }
 
+        // What the backend keeps: users with their accounts, saves, balances and mail, and the devices they logged in on.
+        class Records
+        {
+            public List<UserRecord> Users = new List<UserRecord>();
+            public Dictionary<string, List<KeyValuePair<UserRecord, Account>>> Devices = new Dictionary<string, List<KeyValuePair<UserRecord, Account>>>();
+            public uint NextTransaction = 1;
+            public int NextMail = 1;
+        }
+
+        static readonly JsonSerializerSettings RecordsFormat = new JsonSerializerSettings { PreserveReferencesHandling = PreserveReferencesHandling.Objects };
+
         readonly object _lock = new object();
-        readonly List<UserRecord> _users = new List<UserRecord>();
+        Records _records = new Records();
         readonly Dictionary<string, UserRecord> _tokens = new Dictionary<string, UserRecord>();
-        readonly Dictionary<string, List<KeyValuePair<UserRecord, Account>>> _devices = new Dictionary<string, List<KeyValuePair<UserRecord, Account>>>();
         readonly List<JObject> _logs = new List<JObject>();
-        uint _nextTransaction = 1;
-        int _nextMail = 1;
         HttpListener _listener;
         Thread _thread;
         string _baseUrl;
+        string _recordsFile;
 
         public string BaseUrl { get { return _baseUrl; } }
 
         // Error logs the client posted, in order.
         public List<JObject> Logs { get { lock (_lock) { return _logs.ToList(); } } }
 
-        // For tests: values put over the settings reply (e.g. "maintenance", "min_version_ios").
+        // The operator's (server command): values put over the settings reply (e.g. "maintenance", "min_version_ios").
         public readonly JObject SettingsOverrides = new JObject();
 
-        // For tests: while set, every request is answered 503, as when the backend is down behind its gateway.
+        // The operator's: while set, every request is answered 503, as when the backend is down behind its gateway.
         public volatile bool Offline;
 
-        // For tests: data files the DLC manifest lists, by name (e.g. "English"), as JSON.
+        // The operator's: data files the DLC manifest lists, by name (e.g. "English"), as JSON.
         public readonly Dictionary<string, string> DlcFiles = new Dictionary<string, string>();
 
-        public string Start()
+        /// <summary>Starts listening; with a records file, goes on with the records kept there and keeps each change in it.</summary>
+        public string Start(string recordsFile = null)
         {
+            _recordsFile = recordsFile;
+            if (recordsFile != null && File.Exists(recordsFile))
+            {
+                _records = JsonConvert.DeserializeObject<Records>(File.ReadAllText(recordsFile), RecordsFormat);
+            }
             for (int attempt = 0; _listener == null; attempt++)
             {
                 var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -131,8 +147,8 @@ namespace GameServer
         {
             lock (_lock)
             {
-                int id = _nextMail++;
-                foreach (var user in _users.Where(u => accountId == null || u.Id == accountId || u.Accounts.Any(a => a.Id == accountId)))
+                int id = _records.NextMail++;
+                foreach (var user in _records.Users.Where(u => accountId == null || u.Id == accountId || u.Accounts.Any(a => a.Id == accountId)))
                 {
                     var item = new JObject
                     {
@@ -143,6 +159,7 @@ namespace GameServer
                     };
                     user.Mailbox.Add(new Mail { Item = item });
                 }
+                SaveRecords();
                 return id;
             }
         }
@@ -170,6 +187,10 @@ namespace GameServer
                     lock (_lock)
                     {
                         Handle(context);
+                        if (context.Request.HttpMethod == "POST")
+                        {
+                            SaveRecords();
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -194,7 +215,7 @@ namespace GameServer
 
             if (path.StartsWith("/dlc/"))
             {
-                // The DLC manifest lists only the test's files, so the client otherwise keeps the data it ships with.
+                // The DLC manifest lists only the files served, so the client otherwise keeps the data it ships with.
                 string file = Path.GetFileNameWithoutExtension(path);
                 if (path.EndsWith("/_manifest.json"))
                 {
@@ -265,6 +286,18 @@ namespace GameServer
             {
                 Reply(context, 404, Errors(0));
             }
+        }
+
+        /// <summary>Writes the records to the records file, if any, whole or not at all (a run may be killed at any time).</summary>
+        void SaveRecords()
+        {
+            if (_recordsFile == null)
+            {
+                return;
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(_recordsFile));
+            File.WriteAllText(_recordsFile + ".new", JsonConvert.SerializeObject(_records, RecordsFormat));
+            File.Move(_recordsFile + ".new", _recordsFile, true);
         }
 
         static bool IsProtected(string endpoint, bool get)
@@ -355,13 +388,13 @@ namespace GameServer
                 ["store_url_android"] = "",
                 ["store_url_ios"] = "",
                 ["store_url_web"] = "",
-                ["max_analytics_version_amazon"] = 0,
-                ["max_analytics_version_android"] = 0,
-                ["max_analytics_version_ios"] = 0,
+                // The default build numbers of GlobalSettings (Android 22, iOS 23): their analytics are sent.
+                ["max_analytics_version_amazon"] = 22,
+                ["max_analytics_version_android"] = 22,
+                ["max_analytics_version_ios"] = 23,
                 ["min_version_amazon"] = 1,
                 ["min_version_android"] = 1,
                 ["min_version_ios"] = 1,
-                // The default build numbers of GlobalSettings (Android 22, iOS 23).
                 ["recommended_version_amazon"] = 22,
                 ["recommended_version_android"] = 22,
                 ["recommended_version_ios"] = 23,
@@ -394,14 +427,14 @@ namespace GameServer
                 return Errors(ErrorFacebookLoginFailed);
             }
             Account account = null;
-            var user = _users.FirstOrDefault(u => (account = u.Accounts.FirstOrDefault(a => a.Type == type && a.Id == accountId)) != null);
+            var user = _records.Users.FirstOrDefault(u => (account = u.Accounts.FirstOrDefault(a => a.Type == type && a.Id == accountId)) != null);
             if (user == null)
             {
                 uint now = Now();
-                user = new UserRecord { Id = (_users.Count + 1).ToString(), CreatedOn = now, UpdatedOn = now };
+                user = new UserRecord { Id = (_records.Users.Count + 1).ToString(), CreatedOn = now, UpdatedOn = now };
                 user.UserGame = new JObject
                 {
-                    ["id"] = _users.Count + 1,
+                    ["id"] = _records.Users.Count + 1,
                     ["created_on"] = now,
                     ["updated_on"] = now,
                     ["maintenance"] = false,
@@ -412,12 +445,12 @@ namespace GameServer
                 };
                 account = new Account { Type = type, Id = accountId };
                 user.Accounts.Add(account);
-                _users.Add(user);
+                _records.Users.Add(user);
             }
             List<KeyValuePair<UserRecord, Account>> onDevice;
-            if (!_devices.TryGetValue(deviceId, out onDevice))
+            if (!_records.Devices.TryGetValue(deviceId, out onDevice))
             {
-                _devices[deviceId] = onDevice = new List<KeyValuePair<UserRecord, Account>>();
+                _records.Devices[deviceId] = onDevice = new List<KeyValuePair<UserRecord, Account>>();
             }
             if (!onDevice.Any(p => p.Key == user))
             {
@@ -438,7 +471,7 @@ namespace GameServer
                 return Errors(ErrorParamsIncorrect);
             }
             List<KeyValuePair<UserRecord, Account>> onDevice;
-            _devices.TryGetValue(deviceId, out onDevice);
+            _records.Devices.TryGetValue(deviceId, out onDevice);
             var users = new JArray();
             foreach (var pair in onDevice ?? new List<KeyValuePair<UserRecord, Account>>())
             {
@@ -471,7 +504,7 @@ namespace GameServer
             {
                 return Errors(ErrorAccountNotFoundToClaim);
             }
-            var owner = _users.FirstOrDefault(u => u.Accounts.Any(a => a.Type == type && a.Id == accountId));
+            var owner = _records.Users.FirstOrDefault(u => u.Accounts.Any(a => a.Type == type && a.Id == accountId));
             if (owner != null && owner != user)
             {
                 return Errors(ErrorSocialAccountExists);
@@ -565,7 +598,7 @@ namespace GameServer
         {
             user.HcUsed = true;
             var reply = Errors();
-            reply["hc_transaction_id"] = _nextTransaction++;
+            reply["hc_transaction_id"] = _records.NextTransaction++;
             reply["current_hc"] = user.Hc;
             return reply;
         }

@@ -19,7 +19,7 @@ namespace Game.Tests
     /// <summary>
     /// Start and login (A1 server gate, A2 DLC, A3 resume, A4 new guest, A5 Facebook, A6 recover, A7 privacy terms,
     /// A8 café load, A9 save, A10 logout, A11 link to Facebook, A12 network errors, A13 runtime errors). Each test
-    /// starts the game itself on a backend of its own, which outlives the starts of one test.
+    /// starts the game itself on a fresh folder, with the backend stand-in that the first start begins there.
     /// </summary>
     public class LoginTests : IDisposable
     {
@@ -30,14 +30,12 @@ namespace Game.Tests
         const string Account = "Canvas/SettingsContainer/Window/ScrollView/Viewport/Content/AccountDataSettings/";
         const string Alert = "Canvas/ModalDialogueContainer/ModalErrorDialoguePanel/";
 
-        readonly GameServer.Server _server = new GameServer.Server();
         readonly string _dataDir = Path.Combine(Path.GetTempPath(), "game-login-" + Guid.NewGuid().ToString("N"));
         readonly List<string> _log = new List<string>();
         readonly List<string> _errors = new List<string>();
 
         public LoginTests()
         {
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", _server.Start().TrimEnd('/'));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", _dataDir);
             Application.logMessageReceived += OnLog;
         }
@@ -46,8 +44,6 @@ namespace Game.Tests
         {
             Application.logMessageReceived -= OnLog;
             Host.Program.Stop();
-            _server.Stop();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
             if (Directory.Exists(_dataDir))
             {
@@ -58,10 +54,7 @@ namespace Game.Tests
         [Fact]
         public void BuildBelowTheMinimumVersionStopsAtAnUpdateThatOpensTheStore()
         {
-            _server.SettingsOverrides["min_version_ios"] = 99;
-            _server.SettingsOverrides["store_url_web"] = "https://store.example/cafe";
-
-            Start("frames 30");
+            Start("server settings min_version_ios 99", "server settings store_url_web https://store.example/cafe", "frames 30");
 
             Assert.Equal(Text("UPDATE_REQUIRED"), Cafe.TextAt(Modal + "Title"));
             Assert.False(Cafe.Shown(Modal + "CancelButton"));
@@ -74,9 +67,7 @@ namespace Game.Tests
         [Fact]
         public void UpdateBehindTheRecommendedVersionCanBeSkipped()
         {
-            _server.SettingsOverrides["recommended_version_ios"] = 99;
-
-            Start("frames 30");
+            Start("server settings recommended_version_ios 99", "frames 30");
 
             Assert.Equal(Text("UPDATE_RECOMMENDED"), Cafe.TextAt(Modal + "Title"));
             Assert.False(Cafe.Shown(Privacy));
@@ -87,14 +78,11 @@ namespace Game.Tests
         [Fact]
         public void MaintenanceIsRetriedThreeTimesSilentlyThenPromptedAndTheRetryGoesOnWhenItEnds()
         {
-            _server.SettingsOverrides["maintenance"] = true;
-
-            Start("frames 30");
+            Start("server settings maintenance true", "frames 30");
 
             Assert.Equal(4, _log.Count(m => m == "Get platform settings."));
             Assert.Equal("SERVER CONTACT ERROR", Cafe.TextAt(Modal + "Title"));
-            _server.SettingsOverrides["maintenance"] = false;
-            Run("tap " + Modal + "AcceptButton", "frames 60");
+            Run("server settings maintenance false", "tap " + Modal + "AcceptButton", "frames 60");
             Assert.True(Cafe.Shown(Privacy));
             Assert.Empty(_errors);
         }
@@ -102,9 +90,7 @@ namespace Game.Tests
         [Fact]
         public void DownloadedStringTableReplacesTheOneShipped()
         {
-            _server.DlcFiles["English"] = EnglishTable().Replace("\"Privacy terms\"", "\"Privacy terms, updated\"");
-
-            Start("frames 60");
+            Start("server dlc English " + EnglishFile("Privacy terms, updated"), "frames 60");
 
             Assert.Equal("Privacy terms, updated", Cafe.TextAt(Privacy + "Title"));
             Assert.True(File.Exists(Path.Combine(_dataDir, "English.json")));
@@ -114,13 +100,11 @@ namespace Game.Tests
         [Fact]
         public void DlcFileIsFetchedAgainOnlyWhenTheManifestChecksumChanges()
         {
-            _server.DlcFiles["English"] = EnglishTable();
-            Start("frames 60");
+            Start("server dlc English " + EnglishFile("Privacy terms"), "frames 60");
             Start("frames 60");
             Assert.Equal(1, _log.Count(m => m == "Downloading English.json"));
 
-            _server.DlcFiles["English"] = EnglishTable().Replace("\"Privacy terms\"", "\"New privacy terms\"");
-            Start("frames 60");
+            Start("server dlc English " + EnglishFile("New privacy terms"), "frames 60");
 
             Assert.Equal(2, _log.Count(m => m == "Downloading English.json"));
             Assert.Equal("New privacy terms", Cafe.TextAt(Privacy + "Title"));
@@ -129,9 +113,7 @@ namespace Game.Tests
         [Fact]
         public void UnreachableDlcIsRetriedThreeTimesSilentlyThenOffersARetry()
         {
-            _server.SettingsOverrides["dlc_url"] = DeadUrl() + "/dlc/";
-
-            Start("frames 30");
+            Start("server settings dlc_url " + DeadUrl() + "/dlc/", "frames 30");
 
             Assert.Equal(4, _log.Count(m => m == "Downloading _manifest.json"));
             Assert.Equal("Retry Update", Cafe.TextAt(Modal + "Title"));
@@ -149,7 +131,9 @@ namespace Game.Tests
             long coins = Get<WorldManager>().GetInventory().SC + 25;
             Get<InventoryManager>().ModifyCurrency(Currency.SC, 25);
             SaveInBackground();
+            Host.Program.Stop();
 
+            // The second start begins its backend anew, from the records it kept in the save folder.
             Start("frames 150");
 
             Assert.True(Get<StartableManager>().IsGameStarted());
@@ -225,6 +209,8 @@ namespace Game.Tests
 
             Assert.True(Read(Backend()).userGame.gdpr_acceptance);
             Assert.False(Cafe.Shown(Privacy));
+            // The analytics of this build are let through to the analytics SDK.
+            Assert.Contains("Firebase: LogEvent PostGDPR {1=Data was null}", _log);
         }
 
         [Fact]
@@ -322,7 +308,7 @@ namespace Game.Tests
             PlatformServer<WorldInstance, CatCafePublicData> backend = Backend();
             Get<InventoryManager>().ModifyCurrency(Currency.SC, 25);
             long coins = Get<WorldManager>().GetInventory().SC;
-            _server.Offline = true;
+            Run("server offline on");
 
             SaveInBackground();
             Assert.Equal(Text("ERROR_NO_CONNECTION_TITLE"), Cafe.TextAt(Alert + "Title"));
@@ -330,7 +316,7 @@ namespace Game.Tests
             Run("tap " + Alert + "DismissButton", "frames 30");
             Assert.Equal(Text("ERROR_NO_CONNECTION_TITLE"), Cafe.TextAt(Alert + "Title"));
             Assert.True(Get<StartableManager>().IsGameStarted());
-            _server.Offline = false;
+            Run("server offline off");
             Run("tap " + Alert + "DismissButton", "frames 30");
 
             Assert.False(Cafe.Shown(Alert));
@@ -351,7 +337,7 @@ namespace Game.Tests
 
             Assert.Equal(Text("ERROR_TITLE"), Cafe.TextAt(Alert + "Title"));
             Assert.Contains("Broken in the cafe", File.ReadAllText(Path.Combine(_dataDir, "ErrorInstance.json")));
-            Assert.Contains("Broken in the cafe", (string)_server.Logs.Single()["msg"]);
+            Assert.Contains("Broken in the cafe", (string)Host.Program.Server.Logs.Single()["msg"]);
             SaveInBackground();
             Assert.NotEqual(coins, World(Read(backend)).InventoryInstance.SC);
 
@@ -376,7 +362,7 @@ namespace Game.Tests
             Debug.LogError("Broken after coming back");
             Run("frames 10");
 
-            Assert.Single(_server.Logs);
+            Assert.Single(Host.Program.Server.Logs);
         }
 
         void OnLog(string condition, string stackTrace, LogType type)
@@ -446,9 +432,13 @@ namespace Game.Tests
             return Get<LocalizationManager>().GetString(key);
         }
 
-        static string EnglishTable()
+        /// <summary>A file holding the shipped string table with the privacy terms' title given, for the backend to serve.</summary>
+        string EnglishFile(string privacyTitle)
         {
-            return Resources.Load<TextAsset>("Data/LocalizationData/English").text;
+            Directory.CreateDirectory(_dataDir);
+            string file = Path.Combine(_dataDir, "Served.json");
+            File.WriteAllText(file, Resources.Load<TextAsset>("Data/LocalizationData/English").text.Replace("\"Privacy terms\"", "\"" + privacyTitle + "\""));
+            return file;
         }
 
         /// <summary>The address of a backend that has gone away.</summary>
@@ -469,7 +459,7 @@ namespace Game.Tests
         PlatformServer<WorldInstance, CatCafePublicData> Backend()
         {
             AccountInformationInstance account = SavedAccount();
-            PlatformServer<WorldInstance, CatCafePublicData> backend = new PlatformServer<WorldInstance, CatCafePublicData>(_server.BaseUrl.TrimEnd('/'));
+            PlatformServer<WorldInstance, CatCafePublicData> backend = new PlatformServer<WorldInstance, CatCafePublicData>(Host.Program.Server.BaseUrl.TrimEnd('/'));
             string device = SystemInfo.deviceUniqueIdentifier;
             backend.AccessToken = Cafe.Await<LoginData>(done => backend.Login(device, account.AccountID, device, (int)account.AccountType, null, d => done(d))).access_token;
             return backend;

@@ -201,7 +201,7 @@ namespace Game.Tests
         public void AMailboxGiftArrivesWithTheMailCheckAndIsGivenOnce()
         {
             long hc = inventory.GetCurrency(Currency.HC);
-            Host.Program.Server.AddMail(null, "A gift from the café", "HC", (int)MailTypes.Admin, 25);
+            cafe.Run("server mail HC 25 A gift from the café");
 
             cafe.Run("frames 900");     // the game checks its mail every 30 seconds
             cafe.Until(() => inventory.GetCurrency(Currency.HC) == hc + 25);
