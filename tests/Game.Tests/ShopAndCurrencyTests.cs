@@ -21,7 +21,7 @@ namespace Game.Tests
     public class ShopAndCurrencyTests : IClassFixture<Cafe>
     {
         const string ShopButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/ShopButton";
-        const string StatusPanel = "StatusViewCanvasInstance/ResizableCanvas/StatusPanelRoot/StatusPanel";
+        internal const string StatusPanel = "StatusViewCanvasInstance/ResizableCanvas/StatusPanelRoot/StatusPanel";
         const string BuyButton = "Canvas/ShopCardInformationUI/ShopCardInformationCard/BuyButton";
         const string Dialogs = "Canvas/ModalDialogueContainer/";
 
@@ -430,6 +430,32 @@ namespace Game.Tests
             {
                 cafe.Run("tap " + ShopButton, "frames 40");
             }
+        }
+    }
+
+    /// <summary>I7 for a new player, in a café of its own: the backend's hard currency starts from the new save's wallet.</summary>
+    public class NewPlayerHardCurrencyTests : IClassFixture<Cafe>
+    {
+        readonly Cafe cafe;
+
+        public NewPlayerHardCurrencyTests(Cafe cafe)
+        {
+            this.cafe = cafe;
+        }
+
+        [Fact]
+        public void ANewPlayersFirstHardCurrencySpendAndGainAreTakenByTheBackendToTheWalletsBalance()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            Assert.NotEqual(0, cafe.Get<WorldManager>().GetInventory().LastHCTransaction);
+
+            inventory.ModifyCurrency(Currency.HC, -20);
+            Assert.Equal(inventory.GetCurrency(Currency.HC), cafe.BackendHC());
+            inventory.ModifyCurrency(Currency.HC, 50);
+            cafe.Run("frames 120");
+            Assert.Equal(inventory.GetCurrency(Currency.HC), cafe.BackendHC());
+            Assert.Equal(cafe.BackendHC().ToString("n0"), Cafe.Text(ShopAndCurrencyTests.StatusPanel + "/HC/HCText"));
+            cafe.NoErrors();
         }
     }
 }

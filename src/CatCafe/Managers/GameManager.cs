@@ -1,10 +1,12 @@
 using System.Collections;
+using CatCafe.Data;
 using CatCafe.Enums;
 using CatCafe.Injection;
 using CatCafe.Instances;
 using CatCafe.UI;
 using CatCafe.UIControllers;
 using UnityEngine;
+using UPlatform;
 using Zenject;
 
 namespace CatCafe.Managers
@@ -47,6 +49,7 @@ namespace CatCafe.Managers
         private BackButtonManager _backButtonManager;
         private GamePauseManager _gamePauseManager;
         private PushNotificationManager _pushNotificationManager;
+        private PlatformServer<WorldInstance, CatCafePublicData> _platformServer;
 
         /// <summary>
         /// Set when this manager paused the game, so a resume without a pause is ignored.
@@ -66,7 +69,8 @@ namespace CatCafe.Managers
             PlayerAccountManager playerAccountManager, PersistenceManager persistenceManager,
             MailboxManager mailboxManager, GlobalSettings globalSettings, LoadingScreenUI loadingScreenUI,
             StartableManager startableManager, BackButtonManager backButtonManager,
-            GamePauseManager gamePauseManager, PushNotificationManager pushNotificationManager)
+            GamePauseManager gamePauseManager, PushNotificationManager pushNotificationManager,
+            PlatformServer<WorldInstance, CatCafePublicData> platformServer)
         {
             _dataManager = dataManager;
             _statsManager = statsManager;
@@ -99,6 +103,7 @@ namespace CatCafe.Managers
             _backButtonManager = backButtonManager;
             _gamePauseManager = gamePauseManager;
             _pushNotificationManager = pushNotificationManager;
+            _platformServer = platformServer;
         }
 
         /// <summary>
@@ -165,8 +170,9 @@ namespace CatCafe.Managers
         }
 
         /// <summary>
-        /// A new save gets the starting furniture; a save older than wall customisations gets the
-        /// starting wall pieces once. Both flags are spent here.
+        /// A new save gets the starting furniture and the backend's HC balance from its wallet; a
+        /// save older than wall customisations gets the starting wall pieces once. Both flags are
+        /// spent here.
         /// </summary>
         private void GiveNewFurniture()
         {
@@ -174,6 +180,8 @@ namespace CatCafe.Managers
             if (world.IsNewSave)
             {
                 _furnitureManager.GiveNewGameFurniture(false);
+                _platformServer.InitialiseHCBalance("Generic", (int) world.InventoryInstance.HC,
+                    data => { world.InventoryInstance.LastHCTransaction = (int) data.hc_transaction_id; });
             }
             else if (world.ShouldGiveWallCustomisations)
             {
