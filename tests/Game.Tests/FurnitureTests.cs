@@ -47,10 +47,15 @@ namespace Game.Tests
             string[] shown = { world.GetCustomisationID(FurnitureType.WorldWall), world.GetCustomisationID(FurnitureType.WorldFloor) };
             Assert.Equal(furniture.GetValidFurnitureForCustomisation().Select(s => s.ItemID).Except(shown).OrderBy(id => id),
                 Object.FindObjectsOfType<FurnitureCard>().Select(c => c.ItemInstance.ItemID).OrderBy(id => id));
+            // A placed piece tapped is picked and shows the floor's grid; leaving decorate mode hides it.
+            FurnitureInstance piece = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.IsPlaced && ((CatCafe.Data.FurnitureItemData)f.Data).FurnitureType == FurnitureType.Normal);
+            Tap(piece.Behaviour.gameObject);
+            Assert.NotEmpty(Object.FindObjectsOfType<CellBehaviour>());
 
             cafe.Run("tap " + FurnitureButton, "frames 30");
             Assert.False(furniture.IsFurnitureModeActive());
             Assert.False(cafe.Get<FurnitureScrollViewController>().IsShowing);
+            Assert.Empty(Object.FindObjectsOfType<CellBehaviour>());
             Assert.Empty(cafe.Errors);
         }
 

@@ -294,8 +294,6 @@ namespace CatCafe.Managers
         {
             if (!visible)
             {
-                // Note that _currentGridArea is never set to the area when it is shown, so later
-                // visible calls do not hit the early return and rebuild the overlay again.
                 _currentGridArea = FurnitureArea.Undefined;
             }
             else
@@ -304,6 +302,7 @@ namespace CatCafe.Managers
                 {
                     return;
                 }
+                _currentGridArea = area;
             }
             
             foreach (CellBehaviour cell in _cells)
