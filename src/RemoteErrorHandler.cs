@@ -65,6 +65,7 @@ public class RemoteErrorHandler
 		_playerAccountManager.OnErrorDuringLogin += _playerAccountManager_OnErrorDuringLogin;
 		_playerAccountManager.OnErrorDuringAddAccount += _playerAccountManager_OnErrorDuringAddAccount;
 		_playerAccountManager.OnErrorDuringEmailSubscribe += _playerAccountManager_OnErrorDuringEmailSubscribe;
+		_playerAccountManager.OnErrorDuringRecoverUser += _playerAccountManager_OnErrorDuringRecoverUser;
 
 		_persistenceManager.OnErrorDuringLoad += _persistenceManager_OnErrorDuringLoad;
 		_persistenceManager.OnErrorDuringSave += _persistenceManager_OnErrorDuringSave;
@@ -138,6 +139,18 @@ public class RemoteErrorHandler
 		}
 	}
 
+	/// <summary>
+	/// The prompt of the first error code. A reply without codes (the backend or the network failed)
+	/// gets the unknown-error prompt, as a save does.
+	/// </summary>
+	void ShowFirstErrorWithAction(ReturnedData data, Action onHandledAction) {
+		if (data.errors.Count > 0) {
+			ShowLocalizedErrorWithAction((Constants.errors)data.errors[0], onHandledAction);
+		} else {
+			ShowLocalizedErrorWithAction("ERROR_UNKNOWN_TITLE", "ERROR_UNKNOWN_DESC", onHandledAction);
+		}
+	}
+
 	void ShowErrorWithAction(string title, string description, Action onHandledAction) {
 		if(OnErrorWithAction != null) {
 			OnErrorWithAction(this, new RemoteErrorWithActionEventArgs(title, description, onHandledAction));
@@ -198,22 +211,26 @@ public class RemoteErrorHandler
 		if (retries >= RETRIES_BEFORE_RESET || (e.LoginData.StatusCode == System.Net.HttpStatusCode.OK && ContainsRestartWorthyError(e.LoginData)))
 		{
 			retries = 0;
-			// This indexes errors[0] without a count check. A version mismatch or maintenance flag
-			// with an empty error list reaches this line too.
-			ShowLocalizedErrorWithAction((Constants.errors)e.LoginData.errors[0], _gameLoadManager.Logout);
+			ShowFirstErrorWithAction(e.LoginData, _gameLoadManager.Logout);
 		} else if (e.LoginData.errors.Contains(33))
 		{
 			retries = 0;
 			ShowLocalizedErrorWithAction(Constants.errors.ERROR_FACEBOOK_LOGIN_FAILED, _loginManager.Logout);
 		} else if (retries >= SILENT_RETRIES)  {//If we failed SILENT_RETRIES, try again one more time.
 			retries++;
-			ShowLocalizedErrorWithAction((Constants.errors)e.LoginData.errors[0], () => { _playerAccountManager.Login(_playerAccountManager.AccountInformation, e.InterruptedAction); });
+			ShowFirstErrorWithAction(e.LoginData, () => { _playerAccountManager.Login(_playerAccountManager.AccountInformation, e.InterruptedAction); });
 
 		} else {
 			//Silently retry a few times in case connection is bad
 			retries++;
 			_playerAccountManager.Login(_playerAccountManager.AccountInformation, e.InterruptedAction);
 		}
+	}
+
+	void _playerAccountManager_OnErrorDuringRecoverUser(object sender, RecoverUserErrorEventArgs e)
+	{
+		PrintError("recover user", e.RecoveredUserData);
+		ShowFirstErrorWithAction(e.RecoveredUserData, _gameLoadManager.StartGameLoadSequence);
 	}
 
 	void _playerAccountManager_OnErrorDuringEmailSubscribe(object sender, RemoteErrorEventArgs<SubscriptionData> e)
@@ -285,10 +302,15 @@ public class RemoteErrorHandler
 		if (retries >= RETRIES_BEFORE_RESET || (e.UserData.StatusCode == System.Net.HttpStatusCode.OK && ContainsRestartWorthyError(e.UserData)))
 		{
 			retries = 0;
-			ShowLocalizedErrorWithAction((Constants.errors)e.UserData.errors[0], _gameLoadManager.Restart);
+			// Without error codes a version mismatch asks to reload, as a save does.
+			if (e.UserData.errors.Count == 0 && e.UserData.serverVersion != _platformSettingsManager.ServerVersion) {
+				ShowLocalizedErrorWithAction(Constants.errors.ERROR_RELOAD, _gameLoadManager.Restart);
+			} else {
+				ShowFirstErrorWithAction(e.UserData, _gameLoadManager.Restart);
+			}
 		} else if (retries >= SILENT_RETRIES) { //If we failed SILENT_RETRIES, try again one more time.
 			retries++;
-			ShowLocalizedErrorWithAction((Constants.errors)e.UserData.errors[0], () => { _persistenceManager.LoadGame(e.InterruptedAction); });
+			ShowFirstErrorWithAction(e.UserData, () => { _persistenceManager.LoadGame(e.InterruptedAction); });
 		} else {//Silently retry a few times in case connection is bad
 			retries++;
 			_persistenceManager.LoadGame(e.InterruptedAction);

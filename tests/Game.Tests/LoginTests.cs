@@ -339,6 +339,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BackendDownAtTheAccountLookupTheLoadOrTheLoginIsPromptedAndTheRetryGoesOnIntoTheCafe()
+        {
+            // The first start: the account lookup, then the new guest's load, find the backend down.
+            Host.Program.Start();
+            int lookups = 0;
+            Get<GameLoadManager>().OnRetrievingAccountsForDevice += (sender, e) => _server.Offline = lookups++ == 0;
+            Get<GameLoadManager>().OnGameDataDownloading += (sender, e) => _server.Offline = true;
+            Run("frames 60");
+            RetryWhenPromptedWithTheBackendBack();
+            RetryWhenPromptedWithTheBackendBack();
+            Run("tap " + Privacy + "Submit", "frames 150");
+            Assert.True(Get<StartableManager>().IsGameStarted());
+            SaveInBackground();
+
+            // The next start: the login finds it down.
+            Host.Program.Start();
+            Get<GameLoadManager>().OnLoggingIn += (sender, e) => _server.Offline = true;
+            Run("frames 60");
+            RetryWhenPromptedWithTheBackendBack();
+            Run("frames 90");
+
+            Assert.True(Get<StartableManager>().IsGameStarted());
+            Assert.Empty(_errors);
+        }
+
+        void RetryWhenPromptedWithTheBackendBack()
+        {
+            Assert.Equal(Text("ERROR_UNKNOWN_TITLE"), Cafe.TextAt(Modal + "Title"));
+            _server.Offline = false;
+            Run("tap " + Modal + "AcceptButton", "frames 60");
+        }
+
+        [Fact]
         public void LoggedExceptionIsStoredReportedBlocksSavingAndRestartsOnDismiss()
         {
             EnterCafe();
