@@ -11,6 +11,7 @@ using CatCafe.UI.Shelf;
 using CatCafe.UIControllers;
 using UnityEngine;
 using UnityEngine.UI;
+using UPlatform;
 using Xunit;
 
 namespace Game.Tests
@@ -213,6 +214,23 @@ namespace Game.Tests
             System.Threading.Thread.Sleep(200);
             cafe.Run("frames 10");
             Assert.Equal(hc + 25, inventory.GetCurrency(Currency.HC));
+            cafe.NoErrors();
+        }
+
+        [Fact]
+        public void AMailWithAnUnknownItemIsShownGivesNothingAndIsMarkedRead()
+        {
+            Host.Program.Server.AddMail(null, "A gift from an old version", "GIFT_FROM_NOWHERE", (int)MailTypes.Admin, 3);
+
+            cafe.Run("frames 900");
+            cafe.Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+            Assert.Equal("You've got mail!", Title(dialogs.ModalNotificationDialoguePanel));
+            cafe.Get<ModalDialogueManager>().CloseModalDialogue(true);
+            cafe.Run("frames 10");
+
+            MailboxData unread = Cafe.Await<MailboxData>(done => cafe.Get<PlatformServer<WorldInstance, CatCafePublicData>>().CheckMailbox(d => done(d)));
+            Assert.Empty(unread.mailItems);
+            Assert.True(cafe.Get<PersistenceManager>().DataValid);
             cafe.NoErrors();
         }
 

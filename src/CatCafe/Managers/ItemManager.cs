@@ -293,8 +293,8 @@ namespace CatCafe.Managers {
 		}
 
 		public List<ItemInfoInstance> GiveItem(string giftItem) {
-			// Get all items that are in that item instance
-			var itemInstances = CreateGiftItemInstanceList(giftItem);
+			// Get all items that are in that item instance; an unknown code gives none
+			var itemInstances = CreateGiftItemInstanceList(giftItem) ?? new List<ItemInfoInstance>();
 			
 			foreach (var instance in itemInstances) {
 				GiveItem(instance);
