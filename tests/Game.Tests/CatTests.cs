@@ -148,10 +148,11 @@ namespace Game.Tests
             InventoryManager inventory = cafe.Get<InventoryManager>();
             KittenEventManager kittens = cafe.Get<KittenEventManager>();
             CustomerBehaviour customer = WaitingCustomer();
-            // Kitten mode on (the data has it off); its currency is earned in customer interactions.
+            // Kitten mode on (the data has it off); its currency is earned in customer interactions. The save has had
+            // none yet and no minigame, so each cat that comes is offered the first brushing, but no kitten.
             MiscConfigData config = cafe.Get<DataManager>().MiscConfigDB.Items[0];
             config.KittenModeEnabled = 1;
-            cafe.Get<WorldManager>().NewInteraction();
+            Assert.Equal(0, cafe.Get<WorldManager>().GetTotalInteractionCount() + cafe.Get<WorldManager>().GetNumMinigamesCompleted());
             inventory.ModifyCurrency(Currency.KittenCurrency, config.KittenModeTarget);
 
             // The button starts the event: the kitten currency is spent and the box brings five kittens.
@@ -234,7 +235,6 @@ namespace Game.Tests
             CustomerBehaviour customer = WaitingCustomer();
             MiscConfigData config = cafe.Get<DataManager>().MiscConfigDB.Items[0];
             config.KittenModeEnabled = 1;
-            cafe.Get<WorldManager>().NewInteraction();
 
             // One short of the target, the button does nothing.
             inventory.ModifyCurrency(Currency.KittenCurrency, config.KittenModeTarget - 1 - inventory.GetCurrency(Currency.KittenCurrency));

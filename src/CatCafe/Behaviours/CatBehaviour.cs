@@ -191,9 +191,9 @@ namespace CatCafe.Behaviours
             RefreshNavigationStatusForCat();
             
             // The tutorial brush minigame runs only for a fresh save, with zero interactions and
-            // zero minigames done. Each cat that starts under those conditions will try to start
-            // it.
-            if (_worldManager.GetTotalInteractionCount() == 0 && _worldManager.GetNumMinigamesCompleted() == 0)
+            // zero minigames done. Each cat (not a kitten) that starts under those conditions will
+            // try to start it.
+            if (ItemInstance is CatInstance && _worldManager.GetTotalInteractionCount() == 0 && _worldManager.GetNumMinigamesCompleted() == 0)
             {
                 _minigameManager.StartMinigame(ItemInstance as CatInstance, MinigameType.Brush);
             }
