@@ -139,13 +139,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ATreatDraggedFromItsBoxOntoACatPays()
+        public void ATreatPickedSinksItsBoxAndDraggedOntoACatPays()
         {
             long hc = _inventory.GetCurrency(Currency.HC);
             OpenForTheCat(MinigameType.GiveCatTreat);
 
+            // A treat picked sinks and darkens its box; let go away from the cats, the box comes back.
             MinigameGiveCatTreat game = Game<MinigameGiveCatTreat>();
-            Tap(game.GetComponentInChildren<TreatMGTreatBox>().gameObject);
+            TreatMGTreatBox box = game.GetComponentInChildren<TreatMGTreatBox>();
+            UnityEngine.UI.Image image = box.GetComponent<UnityEngine.UI.Image>();
+            Tap(box.gameObject);
+            Input.Queue(KeyCode.Mouse0, true);
+            Input.mousePosition = Vector3.zero;
+            _cafe.Run("frames 12");
+            Assert.Equal(-156f, ((RectTransform)box.transform).anchoredPosition.y, 3);
+            Assert.Equal(0.35f, image.color.g, 3);
+            Input.Queue(KeyCode.Mouse0, false);
+            _cafe.Run("frames 12");
+            Assert.Equal(-121.775f, ((RectTransform)box.transform).anchoredPosition.y, 3);
+            Assert.Equal(Color.white, image.color);
+
+            Tap(box.gameObject);
             Input.Queue(KeyCode.Mouse0, true);
             Input.mousePosition = Camera.main.WorldToScreenPoint(game.transform.Find("MainContainer/CatContainer/Cat1").position);
             _cafe.Run("frames 2");

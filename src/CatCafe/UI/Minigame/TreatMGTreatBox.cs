@@ -22,6 +22,8 @@ namespace CatCafe.UI.Minigame
         protected override void Start()
 		{
             base.Start();
+            _rectTransform = GetComponent<RectTransform>();
+            _treatImage = GetComponent<Image>();
             // Subscribed in Start, so Manager must be assigned before then; the handler is never
             // removed here.
             Manager.OnTreatDropped += HandleTreatDropped;
