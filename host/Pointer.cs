@@ -53,7 +53,7 @@ namespace Host
             }
             string to = parts[1].Trim();
             Vector2 start = ScreenPoint(source);
-            Vector2 end;
+            Vector2 end = start;
             GameObject over = null;
             string[] xy = to.TrimStart('+').Split(',');
             float x, y;
@@ -69,12 +69,12 @@ namespace Host
                 {
                     return false;
                 }
-                end = ScreenPoint(over);
             }
             Finger finger = Press(source, start);
             for (int frame = 1; frame <= DragFrames; frame++)
             {
-                Move(finger, Vector2.Lerp(start, end, (float)frame / DragFrames), frame == DragFrames ? over : null);
+                // The finger goes to where the object is now, if it moves meanwhile.
+                Move(finger, Vector2.Lerp(start, over != null ? ScreenPoint(over) : end, (float)frame / DragFrames), frame == DragFrames ? over : null);
             }
             Release(finger, over);
             return true;
@@ -108,12 +108,24 @@ namespace Host
             return found;
         }
 
-        /// <summary>Where an object is on the screen, seen by its canvas's camera or the main camera (UI and world alike).</summary>
+        /// <summary>
+        /// Where an object is on the screen: seen by its root canvas's camera, or by the main camera for a world object; on
+        /// a canvas without a camera (an overlay), its pixels from the canvas's centre, which is the screen's.
+        /// </summary>
         static Vector2 ScreenPoint(GameObject target)
         {
-            Canvas canvas = target.GetComponentInParent<Canvas>();
-            Camera camera = canvas != null && canvas.worldCamera != null ? canvas.worldCamera : Camera.main;
-            return camera != null ? camera.WorldToScreenPoint(target.transform.position) : target.transform.position;
+            Canvas root = null;
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                root = t.GetComponent<Canvas>() ?? root;
+            }
+            Camera camera = root != null ? root.worldCamera : Camera.main;
+            if (camera != null)
+            {
+                return camera.WorldToScreenPoint(target.transform.position);
+            }
+            Vector2 offset = root != null ? (target.transform.position - root.transform.position) / root.transform.lossyScale.x : Vector3.zero;
+            return new Vector2(Screen.width / 2f, Screen.height / 2f) + offset;
         }
 
         /// <summary>Runs one frame in which the event system sends what the action sends.</summary>

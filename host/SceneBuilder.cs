@@ -167,7 +167,8 @@ namespace Host
 
         /// <summary>
         /// What loading a scene or prefab file gives the game's serialized fields that the file leaves empty: an
-        /// empty string, list or array, or a new instance of a serializable class (a UnityEvent among them).
+        /// empty string, list or array, or a new instance of a serializable class (a UnityEvent among them); and a UI
+        /// object's box collider the size the editor gave it.
         /// </summary>
         public static void Deserialize(GameObject go)
         {
@@ -183,6 +184,13 @@ namespace Host
 
         static void Defaults(object target, int depth)
         {
+            // A box collider added to a UI object in the editor takes the object's rect.
+            BoxCollider2D box = target as BoxCollider2D;
+            RectTransform rect = box != null ? box.transform as RectTransform : null;
+            if (rect != null && box.size == Vector2.one)
+            {
+                box.size = rect.rect.size;
+            }
             for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object) && !(t.Namespace ?? "").StartsWith("UnityEngine"); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

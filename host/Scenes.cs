@@ -154,7 +154,7 @@ namespace Host
             Common();
             Camera.main.gameObject.AddComponent<CameraController>();
             Object<BoxCollider2D>(Camera.main.transform, "CameraPanner", typeof(CameraPanner)).size = new Vector2(40f, 30f);
-            Transform canvas = Object(null, "Canvas", typeof(Canvas), typeof(RectTransform)).transform;
+            Transform canvas = CameraCanvas("Canvas");
             MainInstaller installer = Object<MainInstaller>(null, "MainInstaller");
             Fill(installer, MainPrefabs, canvas);
             GameObject manager = installer.GameManagerInstance.gameObject;
@@ -179,12 +179,13 @@ namespace Host
                 Window/PreviousCatButton: CustomButton Image");
             Move(installer.SnapshotWidget, Object(null, "SnapshotCanvas", typeof(Canvas), typeof(RectTransform)).transform, "ResizableCanvas: Canvas");
             Move(installer.SideButtonsPanel, Object(null, "SideButtonsCanvas", typeof(Canvas), typeof(RectTransform)).transform, "");
-            // The furniture view's canvas is rendered by the main camera (its cards look up their place in the camera's
-            // view), so it is scaled and placed as Unity places a Screen Space - Camera canvas.
-            Canvas furnitureCanvas = Object<Canvas>(null, "FurnitureCanvas", typeof(RectTransform));
-            furnitureCanvas.worldCamera = Camera.main;
-            furnitureCanvas.transform.localScale = Vector3.one * (2f * Camera.main.orthographicSize / Screen.height);
-            Move(installer.FurnitureScrollRectContainer, furnitureCanvas.transform, "");
+            Move(installer.FurnitureScrollRectContainer, CameraCanvas("FurnitureCanvas"), "");
+            // The rows of cards run along the bottom of the screen from its middle, below the waiting area, so that a card
+            // is pulled upward out of its row onto the café.
+            foreach (Component row in new Component[] { installer.CatSelectionScrollRectContainer, installer.FurnitureScrollRectContainer })
+            {
+                ((RectTransform)row.transform).anchoredPosition = new Vector2(0f, 100f - Screen.height / 2f);
+            }
             // The reward screen's parts sit beside the container, below the root three levels up that it shows and hides.
             Transform rewards = Object(canvas, "DeliveryRewards").transform;
             Move(installer.DeliveryRewardContainer, rewards, "Summary/Cards");
@@ -356,14 +357,15 @@ namespace Host
 
         /// <summary>
         /// The café's world, in world units (the camera shows 10 high): the first area 12 x 8 round the origin with
-        /// a wall strip along its top and the later areas to each side; the waiting area and the door below it; a
-        /// navigation grid over all of them; the floor and the wall whose look the player chooses.
+        /// a wall strip along its top and the later areas to each side; the waiting area in its lower part, above the
+        /// rows of cards at the bottom of the screen, and the door below it; a navigation grid over all of them; the floor
+        /// and the wall whose look the player chooses.
         /// </summary>
         static void World(MainInstaller installer)
         {
             Place(installer.WorldBounds, 0f, 0f, 12f, 8f);
             Place(installer.CameraBounds, 0f, 0f, 12.8f, 10f);
-            Place(installer.WaitingAreaBounds, 0f, -5f, 8f, 2f);
+            Place(installer.WaitingAreaBounds, 0.5f, -2.5f, 2f, 1f);
             installer.CafeDoor.transform.position = new Vector3(0f, -6.5f, 0f);
             installer.NavigationGrid.transform.position = new Vector3(0f, -1f, 0f);
             installer.NavigationGrid.GridWorldSize = new Vector2(24f, 14f);
@@ -402,6 +404,19 @@ namespace Host
             Transform extra = installer.MinigameContainer.transform.Find("VideoMinigameExtraUI");
             extra.Find("VideoButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.VideoButtonClicked);
             extra.Find("ContinueButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.CloseButtonClicked);
+        }
+
+        /// <summary>
+        /// A canvas rendered by the main camera, scaled and placed as Unity places a Screen Space - Camera canvas: the
+        /// main canvas (the game places its texts half a unit above its buttons, and its minigames' pieces meet in world
+        /// units) and the furniture view's (its cards look up their place in the camera's view).
+        /// </summary>
+        static Transform CameraCanvas(string name)
+        {
+            Canvas canvas = Object<Canvas>(null, name, typeof(RectTransform));
+            canvas.worldCamera = Camera.main;
+            canvas.transform.localScale = Vector3.one * (2f * Camera.main.orthographicSize / Screen.height);
+            return canvas.transform;
         }
 
         /// <summary>A world rectangle: centre and size in world units.</summary>

@@ -204,6 +204,17 @@ namespace Game.Tests
             Assert.True(done());
         }
 
+        /// <summary>The hierarchy path of an object, as the start's commands name it (Name[N] where siblings share a name).</summary>
+        public static string PathOf(Component component)
+        {
+            string path = EngineHost.PathStep(component.transform);
+            for (Transform t = component.transform.parent; t != null; t = t.parent)
+            {
+                path = EngineHost.PathStep(t) + "/" + path;
+            }
+            return path;
+        }
+
         public static bool Shown(string path)
         {
             GameObject found = EngineHost.FindPath(path);

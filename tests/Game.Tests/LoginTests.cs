@@ -330,8 +330,8 @@ namespace Game.Tests
             // The first start: the account lookup, then the new guest's load, find the backend down.
             Host.Program.Start();
             int lookups = 0;
-            Get<GameLoadManager>().OnRetrievingAccountsForDevice += (sender, e) => _server.Offline = lookups++ == 0;
-            Get<GameLoadManager>().OnGameDataDownloading += (sender, e) => _server.Offline = true;
+            Get<GameLoadManager>().OnRetrievingAccountsForDevice += (sender, e) => Host.Program.Server.Offline = lookups++ == 0;
+            Get<GameLoadManager>().OnGameDataDownloading += (sender, e) => Host.Program.Server.Offline = true;
             Run("frames 60");
             RetryWhenPromptedWithTheBackendBack();
             RetryWhenPromptedWithTheBackendBack();
@@ -341,7 +341,7 @@ namespace Game.Tests
 
             // The next start: the login finds it down.
             Host.Program.Start();
-            Get<GameLoadManager>().OnLoggingIn += (sender, e) => _server.Offline = true;
+            Get<GameLoadManager>().OnLoggingIn += (sender, e) => Host.Program.Server.Offline = true;
             Run("frames 60");
             RetryWhenPromptedWithTheBackendBack();
             Run("frames 90");
@@ -353,8 +353,7 @@ namespace Game.Tests
         void RetryWhenPromptedWithTheBackendBack()
         {
             Assert.Equal(Text("ERROR_UNKNOWN_TITLE"), Cafe.TextAt(Modal + "Title"));
-            _server.Offline = false;
-            Run("tap " + Modal + "AcceptButton", "frames 60");
+            Run("server offline off", "tap " + Modal + "AcceptButton", "frames 60");
         }
 
         [Fact]

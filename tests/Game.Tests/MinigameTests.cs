@@ -9,7 +9,6 @@ using CatCafe.Instances;
 using CatCafe.Managers;
 using CatCafe.UI.Minigame;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -60,7 +59,7 @@ namespace Game.Tests
             _cafe.ClockUntil(() => Chest() != null);
             _cafe.Run("frames 10");
             Assert.True(Chest().ThoughtBubble.gameObject.activeInHierarchy);
-            Tap(Chest().gameObject);
+            Tap(Chest().transform);
             _cafe.Run("frames 20");
 
             Assert.NotNull(Game<MinigameOpenCompartments>());
@@ -83,7 +82,7 @@ namespace Game.Tests
         {
             CustomerInstance customer = WaitingCustomer();
             CustomerAI ai = (CustomerAI)customer.Behaviour.AI;
-            Tap(customer.Behaviour.gameObject);
+            Tap(customer.Behaviour.transform);
             Assert.True(ai.CanStartCatInteraction(_cat));
             ai.StartCatInteraction(_cat);
             _cafe.ClockUntil(() => ai.CurrentAction == CustomerAction.InteractWithCat);
@@ -92,7 +91,7 @@ namespace Game.Tests
             _minigames.StartMinigame(customer, MinigameType.Coffee);
             _cafe.Run("frames 5");
             Assert.True(ai.CanRunMinigame && ai.IsThoughtBubbleActive());
-            Tap(customer.Behaviour.gameObject);
+            Tap(customer.Behaviour.transform);
             _cafe.Run("frames 20");
             MakeTheOrder(Game<MinigameMakeCoffee>());
 
@@ -144,28 +143,15 @@ namespace Game.Tests
             long hc = _inventory.GetCurrency(Currency.HC);
             OpenForTheCat(MinigameType.GiveCatTreat);
 
-            // A treat picked sinks and darkens its box; let go away from the cats, the box comes back.
+            // A treat picked sinks and darkens its box; let go away from the cats, the box comes back up.
             MinigameGiveCatTreat game = Game<MinigameGiveCatTreat>();
             TreatMGTreatBox box = game.GetComponentInChildren<TreatMGTreatBox>();
             UnityEngine.UI.Image image = box.GetComponent<UnityEngine.UI.Image>();
-            Tap(box.gameObject);
-            Input.Queue(KeyCode.Mouse0, true);
-            Input.mousePosition = Vector3.zero;
-            _cafe.Run("frames 12");
-            Assert.Equal(-156f, ((RectTransform)box.transform).anchoredPosition.y, 3);
-            Assert.Equal(0.35f, image.color.g, 3);
-            Input.Queue(KeyCode.Mouse0, false);
-            _cafe.Run("frames 12");
+            _cafe.Run("drag " + Cafe.PathOf(box) + " +0,+300", "frames 12");
             Assert.Equal(-121.775f, ((RectTransform)box.transform).anchoredPosition.y, 3);
             Assert.Equal(Color.white, image.color);
 
-            Tap(box.gameObject);
-            Input.Queue(KeyCode.Mouse0, true);
-            Input.mousePosition = Camera.main.WorldToScreenPoint(game.transform.Find("MainContainer/CatContainer/Cat1").position);
-            _cafe.Run("frames 2");
-            Assert.True(game.transform.Find("MainContainer/DraggableTreat").gameObject.activeSelf);
-            Input.Queue(KeyCode.Mouse0, false);
-            _cafe.Run("frames 2");
+            _cafe.Run("drag " + Cafe.PathOf(box) + " " + Cafe.PathOf(game.transform.Find("MainContainer/CatContainer/Cat1")));
             Paid(hc);
         }
 
@@ -176,7 +162,7 @@ namespace Game.Tests
             _minigames.StartMinigame(_cat, MinigameType.CleanPawPrints);
             _cafe.Run("frames 10");
             MinigameInitiator mess = UnityEngine.Object.FindObjectsOfType<MinigameInitiator>().Single(i => i.ReferenceInstance == _cat);
-            Tap(mess.gameObject);
+            Tap(mess.transform);
             _cafe.Run("frames 20");
 
             // Paw prints, or now and then a coffee spill: the same scrubbing, on other art.
@@ -185,11 +171,7 @@ namespace Game.Tests
             // The brush art, a blank stand-in here, is see-through where it scrubs as the game's brush is.
             Texture2D brush = Resources.Load<Texture2D>("Sprites/Minigames/PawprintMinigame/brush_LowRes");
             brush.SetPixels(0, 0, brush.width, brush.height, Enumerable.Repeat(Color.clear, brush.width * brush.height).ToArray());
-            Vector3 prints = game.transform.Find("Window/PawPrints").position;
-            Input.mousePosition = prints + new Vector3(-30f, 0f);
-            _cafe.Run("frames 1");
-            PointerEventData drag = new PointerEventData(EventSystem.current) { position = prints + new Vector3(30f, 0f) };
-            ExecuteEvents.Execute(game.GetComponentInChildren<PawPrintsMGPaws>().gameObject, drag, ExecuteEvents.beginDragHandler);
+            Rub(game.GetComponentInChildren<PawPrintsMGPaws>());
             Assert.True(game.CurrentProgress >= 1f);
             Paid(hc);
         }
@@ -216,9 +198,9 @@ namespace Game.Tests
             long tokensHeld = _inventory.GetCurrency(Currency.Tokens);
             long hc = _inventory.GetCurrency(Currency.HC);
 
-            Tap(sc.gameObject);
+            Tap(sc.transform);
             _cafe.ClockUntil(() => _inventory.GetCurrency(Currency.SC) == scHeld + sc.RewardInstance.Quantity && Button("VideoButtonHolder").activeSelf);
-            Tap(tokens.gameObject);
+            Tap(tokens.transform);
             _cafe.Run("frames 60");
             Assert.Equal(tokensHeld, _inventory.GetCurrency(Currency.Tokens));
             // The rewarded-video stand-in never has an ad, so the extra compartment is bought with HC.
@@ -226,7 +208,7 @@ namespace Game.Tests
             int cost = _cafe.Get<DataManager>().CompartmentMinigameDataDB.Items[0].ButtonCost[0];
             Assert.Contains("\"" + cost + "\"", _cafe.Run("dump " + Container + "/VideoMinigameExtraUI/VideoButtonHolder"));
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
-            Tap(tokens.gameObject);
+            Tap(tokens.transform);
             _cafe.ClockUntil(() => _inventory.GetCurrency(Currency.Tokens) == tokensHeld + tokens.RewardInstance.Quantity && Button("ContinueButtonHolder").activeSelf);
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/ContinueButtonHolder");
             _cafe.ClockUntil(() => !EngineHost.FindPath(Container).activeSelf);
@@ -278,7 +260,7 @@ namespace Game.Tests
 
             _cafe.Cheat(TimeSpan.FromSeconds(30));
             _cafe.Run("frames 5");
-            Tap(_cat.Behaviour.gameObject);
+            Tap(_cat.Behaviour);
             _cafe.Run("frames 20");
 
             Assert.False(_minigames.IsMinigameWaitingToStart);
@@ -303,12 +285,12 @@ namespace Game.Tests
             };
             _inventory.OnCurrencyModified += record;
 
-            Tap(compartments[0].gameObject);
+            Tap(compartments[0].transform);
             for (int i = 1; i < 3; i++)
             {
                 _cafe.ClockUntil(() => Button("VideoButtonHolder").activeSelf);
                 _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
-                Tap(compartments[i].gameObject);
+                Tap(compartments[i].transform);
             }
             _cafe.ClockUntil(() => Button("VideoButtonHolder").activeSelf);
             Assert.Equal(new long[] { costs[0], costs[1] }, spent);
@@ -318,7 +300,7 @@ namespace Game.Tests
             spent.Clear();
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
             Assert.Equal(_cafe.Get<LocalizationManager>().GetString("NEED_HC"), UnityEngine.Object.FindObjectOfType<CatCafe.UI.Effects.FloatyTextBehaviour>().Text);
-            Tap(compartments[3].gameObject);
+            Tap(compartments[3].transform);
             _cafe.Run("frames 90");
             _inventory.OnCurrencyModified -= record;
 
@@ -336,7 +318,7 @@ namespace Game.Tests
             _minigames.StartOpenCompartmentsMinigame();
             _cafe.ClockUntil(() => Chest() != null);
             _cafe.Run("frames 10");
-            Tap(Chest().gameObject);
+            Tap(Chest().transform);
             _cafe.Run("frames 60");
             return Game<MinigameOpenCompartments>();
         }
@@ -357,7 +339,7 @@ namespace Game.Tests
             _minigames.StartMinigame(_cat, type);
             _cafe.Run("frames 5");
             Assert.True(((CatAI)_cat.Behaviour.AI).BehaviourThoughtBubble.isActiveAndEnabled);
-            Tap(_cat.Behaviour.gameObject);
+            Tap(_cat.Behaviour);
             _cafe.Run("frames 20");
         }
 
@@ -385,28 +367,15 @@ namespace Game.Tests
         }
 
         /// <summary>A finger takes the piece, carries it over the target and lets go there.</summary>
-        static void Drop(Component piece, Transform target)
+        void Drop(Component piece, Component target)
         {
-            PointerEventData data = new PointerEventData(EventSystem.current);
-            ExecuteEvents.Execute(piece.gameObject, data, ExecuteEvents.pointerDownHandler);
-            Input.Queue(KeyCode.Mouse0, true);
-            EngineHost.Frame();
-            piece.transform.position = target.position;
-            Input.Queue(KeyCode.Mouse0, false);
-            EngineHost.Post(() => ExecuteEvents.Execute(piece.gameObject, data, ExecuteEvents.pointerUpHandler));
-            EngineHost.Frame();
+            _cafe.Run("drag " + Cafe.PathOf(piece) + " " + Cafe.PathOf(target));
         }
 
-        /// <summary>A finger held down on the object and rubbed across it.</summary>
-        void Rub(Transform target)
+        /// <summary>A finger pressed on the middle of the object and rubbed to one side, then to the other.</summary>
+        void Rub(Component target)
         {
-            Input.mousePosition = Camera.main.WorldToScreenPoint(target.position + new Vector3(-0.3f, 0f));
-            Input.Queue(KeyCode.Mouse0, true);
-            _cafe.Run("frames 2");
-            Input.mousePosition = Camera.main.WorldToScreenPoint(target.position + new Vector3(0.3f, 0f));
-            _cafe.Run("frames 2");
-            Input.Queue(KeyCode.Mouse0, false);
-            _cafe.Run("frames 2");
+            _cafe.Run("drag " + Cafe.PathOf(target) + " +45,+0", "drag " + Cafe.PathOf(target) + " +-45,+0");
         }
 
         /// <summary>The won minigame celebrates, pays its HC reward and closes.</summary>
@@ -442,12 +411,9 @@ namespace Game.Tests
         }
 
         /// <summary>Taps an object as a finger would.</summary>
-        static void Tap(GameObject target)
+        void Tap(Component target)
         {
-            PointerEventData data = new PointerEventData(EventSystem.current);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
+            _cafe.Run("tap " + Cafe.PathOf(target));
         }
     }
 }

@@ -24,13 +24,17 @@ namespace UnityEngine.EventSystems
 
         public bool dragging { get; set; }
 
-        /// <summary>The camera of the pressed object's canvas (none for an overlay canvas).</summary>
+        /// <summary>The camera of the pressed object's root canvas, which its nested canvases share (none for an overlay canvas).</summary>
         public Camera pressEventCamera
         {
             get
             {
-                Canvas canvas = pointerPress != null ? pointerPress.GetComponentInParent<Canvas>() : null;
-                return canvas != null ? canvas.worldCamera : null;
+                Canvas root = null;
+                for (Transform t = pointerPress != null ? pointerPress.transform : null; t != null; t = t.parent)
+                {
+                    root = t.GetComponent<Canvas>() ?? root;
+                }
+                return root != null ? root.worldCamera : null;
             }
         }
     }
