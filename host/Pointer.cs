@@ -138,7 +138,7 @@ namespace Host
         static Finger Press(GameObject target, Vector2 at)
         {
             Finger finger = new Finger { PressedAt = at, Over = target };
-            finger.Data = new PointerEventData(EventSystem.current) { position = at };
+            finger.Data = new PointerEventData(EventSystem.current) { position = at, pointerEnter = target };
             Input.mousePosition = at;
             Input.Queue(KeyCode.Mouse0, true);
             InFrame(() =>
@@ -216,6 +216,7 @@ namespace Host
             }
             ExecuteEvents.ExecuteHierarchy(finger.Over, finger.Data, ExecuteEvents.pointerExitHandler);
             finger.Over = over;
+            finger.Data.pointerEnter = over;
             ExecuteEvents.ExecuteHierarchy(over, finger.Data, ExecuteEvents.pointerEnterHandler);
         }
 

@@ -9,6 +9,7 @@ using CatCafe.Behaviours.Environment;
 using CatCafe.CameraControl;
 using CatCafe.CustomerViewer;
 using CatCafe.Enums;
+using CatCafe.SnapshotSharing;
 using CatCafe.UI;
 using CatCafe.UI.AttentionBadge;
 using CatCafe.UI.CatInfo;
@@ -17,6 +18,7 @@ using CatCafe.UI.CustomScrollRect;
 using CatCafe.UI.KittenEvent;
 using CatCafe.UI.Minigame;
 using CatCafe.UI.ModalDialogue;
+using CatCafe.UI.Shelf;
 using CatCafe.UI.UIButton;
 using Spine.Unity;
 using UnityEngine;
@@ -345,6 +347,7 @@ namespace Host
             catInfo.Find("NextCatButton").GetComponent<CustomButton>().RegisterEvent(installer.CatInfoContainer.GoToNextCat);
             catInfo.Find("PreviousCatButton").GetComponent<CustomButton>().RegisterEvent(installer.CatInfoContainer.GoToPreviousCat);
             canvas.Find("KittenEventButton").GetComponent<CustomButton>().RegisterEvent(canvas.GetComponentInChildren<KittenEventActivateButton>().ActivateKittenEvent);
+            SharingVolumesAndLockSign(installer);
             Content(installer.CatInfoContainer.transform.Find("Window/InfoBG"), "Mask/Container");
             Content(installer.ShopUI.transform, "Viewport/Content");
             installer.CatInventory.transform.Find("BG/Viewport/Content").GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
@@ -404,6 +407,47 @@ namespace Host
             Transform extra = installer.MinigameContainer.transform.Find("VideoMinigameExtraUI");
             extra.Find("VideoButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.VideoButtonClicked);
             extra.Find("ContinueButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.CloseButtonClicked);
+        }
+
+        /// <summary>
+        /// The inspector's joins for sharing, the volumes and the world's edge: a shelf tile's tap (on the prefab, so each
+        /// tile shows its own game), the newsletter's submit button; snapshot mode's size buttons, the shutter on the frame
+        /// (hidden with it outside snapshot mode) and the share dialog's buttons; the settings' volume sliders; and the
+        /// café's right-hand edge with its lock sign, which the code moves and labels.
+        /// </summary>
+        static void SharingVolumesAndLockSign(MainInstaller installer)
+        {
+            installer.ShelfGamePrefab.gameObject.AddComponent<Button>().onClick.AddPersistentListener(installer.ShelfGamePrefab, "ShowGame");
+            Children(installer.EmailInputDialogue.transform, "Container/SubmitButton: Button Image");
+            installer.EmailInputDialogue.transform.Find("Container/SubmitButton").GetComponent<Button>().onClick.AddListener(installer.EmailInputDialogue.HandleEmailSubmitted);
+            Transform sideButtons = installer.SideButtonsPanel.transform;
+            foreach (SnapshotCameraSize size in new[] { SnapshotCameraSize.Small, SnapshotCameraSize.Medium, SnapshotCameraSize.Large })
+            {
+                GameObject button = sideButtons.Find(size + "CameraButtonRoot/Button").gameObject;
+                SnapshotCameraSizeButton sizeButton = button.AddComponent<SnapshotCameraSizeButton>();
+                sizeButton.CameraSize = size;
+                button.AddComponent<CustomButton>().RegisterEvent(sizeButton.ButtonClickedHandler);
+            }
+            SnapshotWidget widget = installer.SnapshotWidget;
+            Object<CustomButton>(widget.transform, "ShutterButton", typeof(Image)).RegisterEvent(widget.SnapshotTaken);
+            widget.gameObject.SetActive(false);
+            SnapshotShareDialogue share = installer.ModalDialogueContainer.SnapshotShareDialogue;
+            Transform shareButtons = share.transform.Find("Container/ButtonGroup");
+            Children(shareButtons, @"
+                TwitterButton: Button Image
+                FacebookButton: Button Image
+                MoreButton: Button Image
+                DeviceButton: Button Image");
+            shareButtons.Find("TwitterButton").GetComponent<Button>().onClick.AddListener(share.HandleTwitterButtonPressed);
+            shareButtons.Find("FacebookButton").GetComponent<Button>().onClick.AddListener(share.HandleFacebookButtonPressed);
+            shareButtons.Find("MoreButton").GetComponent<Button>().onClick.AddListener(share.HandleMoreButtonPressed);
+            shareButtons.Find("DeviceButton").GetComponent<Button>().onClick.AddListener(share.HandleDeviceButtonPressed);
+            Transform sound = installer.SettingsContainer.transform.Find("Window/ScrollView/Viewport/Content/CommunityAndSoundSettings/Sound");
+            sound.Find("MusicSlider").GetComponent<Slider>().onValueChanged.AddPersistentListener(installer.SettingsContainer, "OnMusicValueChanged");
+            sound.Find("SFXSlider").GetComponent<Slider>().onValueChanged.AddPersistentListener(installer.SettingsContainer, "OnSFXValueChanged");
+            GameObject edge = Object(installer.GameEntitiesRoot.transform, "WorldBoundary", typeof(WorldBoundaryBehaviour));
+            Dress(edge);
+            Deserialize(edge);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's assets and Resources: text assets come from Resources/ beside the binary; art is blank placeholders.
+// Stand-in for UnityEngine's assets and Resources: text assets come from Resources/ beside the binary; art is blank placeholders
+// (opaque white, a brush's clear).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -421,10 +422,16 @@ namespace UnityEngine
             return made;
         }
 
+        // Blank art is opaque white, but a brush's (art named "brush...") is clear: a brush stamps its alpha on what it
+        // scrubs, so its blank wipes rather than keeps.
         internal static Texture2D BlankTexture(string name)
         {
             Texture2D texture = new Texture2D(100, 100);
             texture.name = name;
+            if (name.StartsWith("brush", StringComparison.OrdinalIgnoreCase))
+            {
+                texture.SetPixels(0, 0, 100, 100, new Color[100 * 100]);
+            }
             return texture;
         }
 

@@ -133,7 +133,8 @@ namespace UnityEngine
         }
     }
 
-    // Java calls exist only on Android; here they are logged and answer default values.
+    // Java calls exist only on Android; here they are logged and answer default values, or a Java object that is
+    // asked for (an activity, an intent) as another such stand-in named after the call.
     public class AndroidJavaObject : IDisposable
     {
         protected readonly string ClassName;
@@ -151,19 +152,24 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args)
         {
             Call(methodName, args);
-            return default(T);
+            return Answer<T>(methodName);
         }
 
         public T CallStatic<T>(string methodName, params object[] args)
         {
             Call(methodName, args);
-            return default(T);
+            return Answer<T>(methodName);
         }
 
         public T GetStatic<T>(string fieldName)
         {
             Call(fieldName);
-            return default(T);
+            return Answer<T>(fieldName);
+        }
+
+        T Answer<T>(string memberName)
+        {
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(ClassName + "." + memberName) : default(T);
         }
 
         public void Dispose()

@@ -186,9 +186,11 @@ namespace Game.Tests
         [Fact]
         public void B7_ReachingLevel4UnlocksTheSecondAreaOfTheCafe()
         {
+            const string lockSign = "GameEntitiesRoot/WorldBoundary/LockBehaviour/LockRenderer/Canvas/LevelText";
             ExpansionManager expansions = cafe.Get<ExpansionManager>();
             Assert.True(cafe.Get<InventoryManager>().GetPlayerLevel() < 4);
             Assert.False(expansions.UnlockedAreaContains(new Vector2(9f, 0f)));
+            Assert.Contains("\"Unlocks at level 4\"", cafe.Run("dump " + lockSign));
 
             cafe.ReachLevel(4);
 
@@ -196,6 +198,9 @@ namespace Game.Tests
             Assert.False(expansions.UnlockedAreaContains(new Vector2(-9f, 0f)));
             Assert.Equal(18f, ((RectTransform)cafe.Get<WorldBounds>().transform).rect.width);
             Assert.Equal(8, expansions.GetNextUnlockLevel());
+            // The lock sign stands past the new right-hand edge and names the next level.
+            Assert.Contains("\"Unlocks at level 8\"", cafe.Run("dump " + lockSign));
+            Assert.Equal(12.8f, EngineHost.FindPath("GameEntitiesRoot/WorldBoundary").transform.position.x, 3);
             Assert.Empty(cafe.Errors);
         }
 

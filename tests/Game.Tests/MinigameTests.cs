@@ -168,9 +168,6 @@ namespace Game.Tests
             // Paw prints, or now and then a coffee spill: the same scrubbing, on other art.
             MinigameCleanPawPrints game = Game<MinigameCleanPawPrints>();
             Assert.Equal(mess.CleaningMGType == CleaningMGType.Paws ? typeof(MinigameCleanPawPrints) : typeof(MinigameCleanCoffee), game.GetType());
-            // The brush art, a blank stand-in here, is see-through where it scrubs as the game's brush is.
-            Texture2D brush = Resources.Load<Texture2D>("Sprites/Minigames/PawprintMinigame/brush_LowRes");
-            brush.SetPixels(0, 0, brush.width, brush.height, Enumerable.Repeat(Color.clear, brush.width * brush.height).ToArray());
             Rub(game.GetComponentInChildren<PawPrintsMGPaws>());
             Assert.True(game.CurrentProgress >= 1f);
             Paid(hc);

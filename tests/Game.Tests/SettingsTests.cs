@@ -5,10 +5,8 @@ using CatCafe.Data;
 using CatCafe.Injection;
 using CatCafe.Instances;
 using CatCafe.Managers;
-using CatCafe.UI.Settings;
 using Runaway.Extensions;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -59,20 +57,14 @@ namespace Game.Tests
         [Fact]
         public void VolumesChosenOnTheSlidersAreAppliedAndKept()
         {
-            SettingsContainer settings = _cafe.Get<SettingsContainer>();
-            Slider music = Find<Slider>(Content + "CommunityAndSoundSettings/Sound/MusicSlider");
-            Slider sfx = Find<Slider>(Content + "CommunityAndSoundSettings/Sound/SFXSlider");
+            // A finger takes each slider's knob from its middle: music to a fifth, sound effects to seven tenths.
+            _cafe.Run("drag " + Content + "CommunityAndSoundSettings/Sound/MusicSlider +-30,+0",
+                "drag " + Content + "CommunityAndSoundSettings/Sound/SFXSlider +20,+0");
 
-            // The sliders' change events, as the inspector wires them.
-            music.value = 0.2f;
-            settings.OnMusicValueChanged();
-            sfx.value = 0.7f;
-            settings.OnSFXValueChanged();
-
-            Assert.Equal(0.2f, _cafe.Get<AudioManager>().MusicVolume);
-            Assert.Equal(0.7f, _cafe.Get<AudioManager>().SFXVolume);
-            Assert.Equal(0.2f, PlayerPrefs.GetFloat("MusicVolume"));
-            Assert.Equal(0.7f, PlayerPrefs.GetFloat("SFXVolume"));
+            Assert.Equal(0.2f, _cafe.Get<AudioManager>().MusicVolume, 3);
+            Assert.Equal(0.7f, _cafe.Get<AudioManager>().SFXVolume, 3);
+            Assert.Equal(0.2f, PlayerPrefs.GetFloat("MusicVolume"), 3);
+            Assert.Equal(0.7f, PlayerPrefs.GetFloat("SFXVolume"), 3);
             Assert.Empty(_cafe.Errors);
         }
 
@@ -163,11 +155,6 @@ namespace Game.Tests
                 global.OverrideLanguage = false;
                 data.LoadLocalStrings();
             }
-        }
-
-        static T Find<T>(string path)
-        {
-            return EngineHost.FindPath(path).GetComponent<T>();
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using CatCafe.Enums;
 using CatCafe.Managers;
@@ -27,7 +26,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SnapshotModeWaitsForStorageAccessThenTakesAPhotoAndOffersToShareIt()
+        public void SnapshotModeAsksForStorageAccessThenTakesAPhotoAndOffersToShareIt()
         {
             // The camera button shows from level 3.
             cafe.Get<InventoryManager>().ModifyCurrency(Currency.XP, 50);
@@ -40,33 +39,36 @@ namespace Game.Tests
             SnapshotModeManager snapshots = cafe.Get<SnapshotModeManager>();
             ModalDialogueContainer dialogs = cafe.Get<ModalDialogueContainer>();
 
-            // The device refuses storage access (the permission plugin's stand-in): no snapshot mode, a dialog says why.
-            cafe.Run(SnapshotButton, "frames 30");
-            Assert.False(snapshots.SnapshotModeIsActive);
-            Assert.True(dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
-            Assert.Equal(cafe.Get<LocalizationManager>().GetString("PERMISSION_DENIED_TITLE"), dialogs.ModalNotificationDialoguePanel.transform.Find("Title").GetComponent<Text>().text);
-            cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
-            cafe.Run("frames 30");
-
-            // Asked again, the player allows it (the test answers the system's prompt).
-            Action<bool> system = NoodlePermissionGranter.PermissionRequestCallback;
-            NoodlePermissionGranter.PermissionRequestCallback = granted => system(true);
+            // The player refuses storage access (the test answers the system's prompt): no snapshot mode; a dialog says why
+            // and its button opens the game's page in the system settings, and the game goes on saving.
+            NoodlePermissionGranter.UserAllows = false;
             try
             {
                 cafe.Run(SnapshotButton, "frames 30");
             }
             finally
             {
-                NoodlePermissionGranter.PermissionRequestCallback = system;
+                NoodlePermissionGranter.UserAllows = true;
             }
-            Assert.True(snapshots.SnapshotModeIsActive);
+            Assert.False(snapshots.SnapshotModeIsActive);
+            Assert.True(dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+            Assert.Equal(cafe.Get<LocalizationManager>().GetString("PERMISSION_DENIED_TITLE"), dialogs.ModalNotificationDialoguePanel.transform.Find("Title").GetComponent<Text>().text);
+            cafe.Run("tap Canvas/ModalDialogueContainer/ModalNotificationDialoguePanel/DismissButton", "frames 30");
+            Assert.False(dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
+            Assert.True(cafe.Get<PersistenceManager>().DataValid);
+
+            // Asked again, the player allows it: the frame shows, at the size its button picks.
             SnapshotWidget widget = cafe.Get<SnapshotWidget>();
+            Assert.False(widget.gameObject.activeInHierarchy);
+            cafe.Run(SnapshotButton, "frames 30");
+            Assert.True(snapshots.SnapshotModeIsActive);
             Assert.True(widget.gameObject.activeInHierarchy);
+            cafe.Run("tap SideButtonsCanvas/SideButtonsPanel/SmallCameraButtonRoot/Button", "frames 10");
+            Assert.Equal(widget.SmallDimensions, widget.RootRect.sizeDelta);
 
             string photo = Path.Combine(Application.persistentDataPath, "MyCatCafe_.png");
             Assert.False(File.Exists(photo));
-            widget.SnapshotTaken();     // the shutter
-            cafe.Run("frames 30");
+            cafe.Run("tap SnapshotCanvas/ResizableCanvas/SnapshotWidget/ShutterButton", "frames 30");
 
             Assert.True(File.Exists(photo));
             Assert.True(dialogs.SnapshotShareDialogue.gameObject.activeSelf);

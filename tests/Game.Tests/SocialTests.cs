@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using CatCafe.Data;
 using CatCafe.Enums;
@@ -22,6 +23,7 @@ namespace Game.Tests
     /// </summary>
     public class SocialTests : IClassFixture<Cafe>
     {
+        const string SnapshotButton = "tap SideButtonsCanvas/SideButtonsPanel/SnapshotModeButtonRoot/Button";
         const string LevelUpButton = "tap Canvas/CatInfoContainer/Window/InfoBG/Mask/Container/Content/LevelUpSection/LevelUpButton";
         readonly Cafe cafe;
         readonly InventoryManager inventory;
@@ -44,32 +46,14 @@ namespace Game.Tests
             return panel.transform.Find("Title").GetComponent<Text>().text;
         }
 
-        /// <summary>Snapshot mode and the shutter (storage access: the device refuses the first ask, the player allows the next).</summary>
+        /// <summary>Snapshot mode and the shutter (the player allows storage access when asked).</summary>
         void TakePhoto()
         {
-            const string snapshotButton = "tap SideButtonsCanvas/SideButtonsPanel/SnapshotModeButtonRoot/Button";
-            if (!cafe.Get<PermissionManager>().IsStoragePermissionGranted())
+            if (!cafe.Get<SnapshotModeManager>().SnapshotModeIsActive)
             {
-                cafe.Run(snapshotButton, "frames 30");
-                cafe.Get<ModalDialogueManager>().CloseModalDialogue(false);
-                cafe.Run("frames 30");
-                Action<bool> system = NoodlePermissionGranter.PermissionRequestCallback;
-                NoodlePermissionGranter.PermissionRequestCallback = granted => system(true);
-                try
-                {
-                    cafe.Run(snapshotButton, "frames 30");
-                }
-                finally
-                {
-                    NoodlePermissionGranter.PermissionRequestCallback = system;
-                }
+                cafe.Run(SnapshotButton, "frames 30");
             }
-            else if (!cafe.Get<SnapshotModeManager>().SnapshotModeIsActive)
-            {
-                cafe.Run(snapshotButton, "frames 30");
-            }
-            cafe.Get<SnapshotWidget>().SnapshotTaken();
-            cafe.Run("frames 30");
+            cafe.Run("tap SnapshotCanvas/ResizableCanvas/SnapshotWidget/ShutterButton", "frames 30");
             Assert.True(dialogs.SnapshotShareDialogue.gameObject.activeSelf);
         }
 
@@ -80,8 +64,7 @@ namespace Game.Tests
                 cafe.Run("tap Canvas/ToDoButton", "frames 60");
             }
             ShelfGame item = cafe.Get<Shelf>().GetComponentsInChildren<ShelfGame>(true).Single(g => g.ShelfItemType == type);
-            item.ShowGame();        // its tap
-            cafe.Run("frames 30");
+            cafe.Run("tap " + Cafe.PathOf(item), "frames 30");
             return item;
         }
 
@@ -93,23 +76,34 @@ namespace Game.Tests
             Assert.True(snapshots.IsSharingIncentiveActive());
             long sc = inventory.GetCurrency(Currency.SC);
             SnapshotShareDialogue share = dialogs.SnapshotShareDialogue;
+            const string buttons = "tap Canvas/ModalDialogueContainer/SnapshotShareDialogue/Container/ButtonGroup/";
 
             // Save to device, the system share sheet and Facebook hand the photo on (or only log) and keep the dialog.
-            share.HandleDeviceButtonPressed();
-            share.HandleMoreButtonPressed();
-            share.HandleFacebookButtonPressed();
-            cafe.Run("frames 10");
+            List<string> said = new List<string>();
+            Application.LogCallback log = (message, stack, type) => said.Add(message);
+            Application.logMessageReceived += log;
+            try
+            {
+                cafe.Run(buttons + "DeviceButton", buttons + "MoreButton", buttons + "FacebookButton", "frames 10");
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            Assert.Contains("SavedSnapshotExists: True", said);
+            Assert.Contains(said, m => m.StartsWith("NativeShare: image/png " + Application.persistentDataPath));
+            Assert.Contains("FB SHARE", said);
             Assert.True(share.gameObject.activeSelf);
 
-            share.HandleTwitterButtonPressed();     // no Twitter account on this device
-            cafe.Run("frames 30");
+            cafe.Run(buttons + "TwitterButton", "frames 30");     // no Twitter account on this device
 
             Assert.False(share.gameObject.activeSelf);
             Assert.True(dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
             Assert.Equal(cafe.Get<LocalizationManager>().GetString("SNAPSHOT_SHARE_FAILURE_TITLE"), Title(dialogs.ModalNotificationDialoguePanel));
             Assert.Equal(sc, inventory.GetCurrency(Currency.SC));
             Assert.True(snapshots.IsSharingIncentiveActive());
-            snapshots.ExitSnapshotMode();
+            cafe.Run("tap Canvas/ModalDialogueContainer/ModalNotificationDialoguePanel/DismissButton", "frames 30", SnapshotButton, "frames 10");
+            Assert.False(snapshots.SnapshotModeIsActive);
             cafe.NoErrors();
         }
 
@@ -163,8 +157,7 @@ namespace Game.Tests
             EmailInputDialogue email = cafe.Get<EmailInputDialogue>();
             Assert.True(email.gameObject.activeSelf);
 
-            email.transform.Find("Container/InputField").GetComponent<InputField>().text = "player@example.com";
-            email.HandleEmailSubmitted();       // the submit button
+            cafe.Run("type Canvas/EmailInputDialogue/Container/InputField player@example.com", "tap Canvas/EmailInputDialogue/Container/SubmitButton");
             cafe.Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
             Assert.Equal(cafe.Get<LocalizationManager>().GetString("SHOP_THANKS_TITLE"), Title(dialogs.ModalNotificationDialoguePanel));
             Assert.Contains(ShelfItemType.Email, inventory.GetVisitedShelfItems());
@@ -184,8 +177,7 @@ namespace Game.Tests
             email.Show(null);
             cafe.Run("frames 10");
 
-            email.transform.Find("Container/InputField").GetComponent<InputField>().text = "not an address";
-            email.HandleEmailSubmitted();
+            cafe.Run("type Canvas/EmailInputDialogue/Container/InputField not an address", "tap Canvas/EmailInputDialogue/Container/SubmitButton");
             cafe.Until(() => dialogs.ModalNotificationDialoguePanel.gameObject.activeSelf);
 
             Assert.Equal(cafe.Get<LocalizationManager>().GetString("SHOP_ERROR_TITLE"), Title(dialogs.ModalNotificationDialoguePanel));

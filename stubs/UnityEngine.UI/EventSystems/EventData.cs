@@ -18,19 +18,25 @@ namespace UnityEngine.EventSystems
 
         public Vector2 delta { get; set; }
 
+        public GameObject pointerEnter { get; set; }
+
         public GameObject pointerPress { get; set; }
 
         public GameObject pointerDrag { get; set; }
 
         public bool dragging { get; set; }
 
-        /// <summary>The camera of the pressed object's root canvas, which its nested canvases share (none for an overlay canvas).</summary>
+        /// <summary>
+        /// The camera of the pressed object's root canvas, which its nested canvases share (none for an overlay canvas);
+        /// while the press is sent, the object under the pointer's.
+        /// </summary>
         public Camera pressEventCamera
         {
             get
             {
                 Canvas root = null;
-                for (Transform t = pointerPress != null ? pointerPress.transform : null; t != null; t = t.parent)
+                GameObject pressed = pointerPress ?? pointerEnter;
+                for (Transform t = pressed != null ? pressed.transform : null; t != null; t = t.parent)
                 {
                     root = t.GetComponent<Canvas>() ?? root;
                 }

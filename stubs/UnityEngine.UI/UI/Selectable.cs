@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.UI (uGUI): Selectable, Button, Toggle and Slider; a pointer click presses a Button and flips a Toggle.
+// Stand-in for UnityEngine.UI (uGUI): Selectable, Button, Toggle and Slider; a pointer click presses a Button and flips a
+// Toggle, a press or drag moves a Slider.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -75,11 +76,25 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    /// <summary>A horizontal slider, left to right: a press or drag sets the value from the pointer's place along its rect.</summary>
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
         float m_MinValue;
         float m_MaxValue = 1f;
         float m_Value;
+
+        SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public SliderEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
 
         public float minValue
         {
@@ -101,11 +116,42 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Kept within minValue..maxValue.</summary>
+        /// <summary>Kept within minValue..maxValue; a new value fires onValueChanged.</summary>
         public virtual float value
         {
             get { return m_Value; }
-            set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); }
+            set
+            {
+                float clamped = Mathf.Clamp(value, m_MinValue, m_MaxValue);
+                if (m_Value == clamped)
+                {
+                    return;
+                }
+                m_Value = clamped;
+                m_OnValueChanged.Invoke(clamped);
+            }
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            UpdateDrag(eventData);
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            UpdateDrag(eventData);
+        }
+
+        void UpdateDrag(PointerEventData eventData)
+        {
+            RectTransform rect = (RectTransform)transform;
+            Vector2 local;
+            if (!IsActive() || !IsInteractable() || rect.rect.width <= 0f
+                || !RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, eventData.position, eventData.pressEventCamera, out local))
+            {
+                return;
+            }
+            value = Mathf.Lerp(m_MinValue, m_MaxValue, Mathf.Clamp01((local.x - rect.rect.x) / rect.rect.width));
         }
     }
 }
