@@ -44,14 +44,13 @@ namespace Host
         /// </summary>
         public static bool Drag(string argument, TextWriter output)
         {
-            string[] parts = argument.Split(new[] { ' ' }, 2, System.StringSplitOptions.RemoveEmptyEntries);
-            GameObject source = parts.Length == 2 ? Active(parts[0], "drag", output) : null;
+            string from, to;
+            GameObject source = Split(argument, out from, out to) ? Active(from, "drag", output) : null;
             if (source == null)
             {
                 output.WriteLine("drag: FROM TO expected, got " + argument);
                 return false;
             }
-            string to = parts[1].Trim();
             Vector2 start = ScreenPoint(source);
             Vector2 end = start;
             GameObject over = null;
@@ -83,18 +82,34 @@ namespace Host
         /// <summary>An input field's text typed and its edit ended, as a keyboard gives them.</summary>
         public static bool Type(string argument, TextWriter output)
         {
-            string[] parts = argument.Split(new[] { ' ' }, 2, System.StringSplitOptions.RemoveEmptyEntries);
-            string path = parts.Length > 0 ? parts[0] : "";
-            GameObject target = Active(path, "type", output);
+            string path, text;
+            GameObject target = Split(argument, out path, out text) ? Active(path, "type", output) : null;
             InputField field = target != null ? target.GetComponent<InputField>() : null;
             if (field == null)
             {
-                output.WriteLine("type: no input field at " + path);
+                output.WriteLine("type: no input field at the start of " + argument);
                 return false;
             }
-            field.text = parts.Length > 1 ? parts[1] : "";
+            field.text = text;
             field.onEndEdit.Invoke(field.text);
             return true;
+        }
+
+        /// <summary>A path (whose names may hold spaces) and what follows it: split at the first space after which an object stands.</summary>
+        static bool Split(string argument, out string path, out string rest)
+        {
+            for (int space = argument.IndexOf(' '); space > 0; space = argument.IndexOf(' ', space + 1))
+            {
+                path = argument.Substring(0, space);
+                rest = argument.Substring(space + 1).Trim();
+                if (EngineHost.FindPath(path) != null)
+                {
+                    return true;
+                }
+            }
+            path = argument;
+            rest = "";
+            return EngineHost.FindPath(path) != null;
         }
 
         static GameObject Active(string path, string command, TextWriter output)

@@ -204,6 +204,23 @@ namespace Game.Tests
             Assert.True(done());
         }
 
+        /// <summary>A tap on the object, through the start's command.</summary>
+        public void Tap(Component target)
+        {
+            Assert.Equal("", Run("tap " + PathOf(target)));
+        }
+
+        /// <summary>A drag from the object onto another, or to a point or offset (see the start's drag command).</summary>
+        public void Drag(Component from, string to)
+        {
+            Assert.Equal("", Run("drag " + PathOf(from) + " " + to));
+        }
+
+        public void Drag(Component from, Component to)
+        {
+            Drag(from, PathOf(to));
+        }
+
         /// <summary>The hierarchy path of an object, as the start's commands name it (Name[N] where siblings share a name).</summary>
         public static string PathOf(Component component)
         {

@@ -11,7 +11,6 @@ using CatCafe.UI.CatInfo;
 using CatCafe.UI.CatInventory;
 using CatCafe.UIControllers;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -164,7 +163,8 @@ namespace Game.Tests
             // A kitten dropped on the waiting customer is held, and its token comes.
             KittenBehaviour kitten = Object.FindObjectOfType<KittenBehaviour>();
             made.Clear();
-            DragOnto(kitten, customer.transform.position);
+            cafe.Drag(kitten, customer);
+                cafe.Run("frames 1");
             Assert.IsType<KittenInteractionInstance>(((CustomerAI)customer.AI).InteractionInstance);
             Assert.True(((KittenInstance)kitten.ItemInstance).IsInCustomerInteraction);
             cafe.Run("frames 60");
@@ -249,7 +249,8 @@ namespace Game.Tests
             KittenBehaviour[] all = Object.FindObjectsOfType<KittenBehaviour>();
             foreach (KittenBehaviour kitten in all.Take(4))
             {
-                DragOnto(kitten, customer.transform.position);
+                cafe.Drag(kitten, customer);
+                cafe.Run("frames 1");
             }
             Assert.Equal(3, all.Count(k => ((KittenInstance)k.ItemInstance).IsInCustomerInteraction));
 
@@ -277,7 +278,7 @@ namespace Game.Tests
 
         internal static void TapCard(Cafe cafe, string catId)
         {
-            Tap(Object.FindObjectsOfType<CatInventoryCards>().Single(c => c.CatItemData.ID == catId).gameObject);
+            cafe.Tap(Object.FindObjectsOfType<CatInventoryCards>().Single(c => c.CatItemData.ID == catId));
             cafe.Run("frames 30");
         }
 
@@ -318,24 +319,6 @@ namespace Game.Tests
             return cafe.WaitForCustomer();
         }
 
-        internal static void Tap(GameObject target)
-        {
-            PointerEventData finger = new PointerEventData(EventSystem.current) { position = target.transform.position };
-            ExecuteEvents.Execute(target, finger, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.Execute(target, finger, ExecuteEvents.pointerUpHandler);
-            ExecuteEvents.Execute(target, finger, ExecuteEvents.pointerClickHandler);
-        }
-
-        /// <summary>A finger picks the kitten up and lets it go over a world point.</summary>
-        void DragOnto(KittenBehaviour kitten, Vector2 point)
-        {
-            PointerEventData finger = new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(kitten.transform.position) };
-            kitten.OnBeginDrag(finger);
-            finger.position = Camera.main.WorldToScreenPoint(point);
-            kitten.OnDrag(finger);
-            cafe.Run("frames 1");
-            kitten.OnEndDrag(finger);
-        }
     }
 
     /// <summary>
@@ -373,7 +356,7 @@ namespace Game.Tests
             List<TransactionInstance> made = new List<TransactionInstance>();
             InventoryManager.OnCurrencyModifiedHandler record = receipt => made.Add(receipt.TransactionInstance);
             cafe.Get<InventoryManager>().OnCurrencyModified += record;
-            CatTests.Tap(Object.FindObjectOfType<GhostCollectibleBehaviour>().gameObject);
+            cafe.Tap(Object.FindObjectOfType<GhostCollectibleBehaviour>());
             cafe.Run("frames 120");
             cafe.Get<InventoryManager>().OnCurrencyModified -= record;
             Assert.Contains(made, t => t.Currency == Currency.Tokens && t.Delta == 1);

@@ -8,7 +8,6 @@ using CatCafe.Instances;
 using CatCafe.Managers;
 using CatCafe.UI.CustomScrollRect;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -49,7 +48,7 @@ namespace Game.Tests
             CustomerInstance customer = WaitingCustomer();
 
             CatCard card = CatCardFor(customer);
-            DropCat(card, customer);
+            _cafe.Drag(card, customer.Behaviour);
             _cafe.Run("frames 30");
 
             CatInteractionInstance session = _world.GetAllCatInteractions().Single(i => i.CustomerID == customer.InstanceID);
@@ -77,7 +76,7 @@ namespace Game.Tests
             CatInstance cat = _world.GetCatForItemID(payment.CollectibleInstance.CatID);
             long hearts = cat.TotalHeartsEarned;
             long amount = payment.CollectibleInstance.CurrencyAmount;
-            Tap(payment.gameObject);
+            _cafe.Tap(payment);
             _cafe.ClockUntil(() => cat.TotalHeartsEarned == hearts + amount && !_world.GetAllCustomersInWorld().Contains(customer));
             _cafe.Get<InventoryManager>().OnCurrencyModified -= record;
 
@@ -155,7 +154,7 @@ namespace Game.Tests
         public void ASessionSavedAsItStartsStillEndsInPaymentAndTheGameKeepsSaving()
         {
             CustomerInstance customer = WaitingCustomer();
-            DropCat(CatCardFor(customer), customer);
+            _cafe.Drag(CatCardFor(customer), customer.Behaviour);
             // The world written out as a save writes it, in the frame the session begins.
             _world.WorldInstance.ToJson();
             _cafe.Run("frames 5");
@@ -204,7 +203,7 @@ namespace Game.Tests
         /// <summary>Taps the customer and drops the free cat's card of the scroll view on them.</summary>
         void Serve(CustomerInstance customer)
         {
-            DropCat(CatCardFor(customer), customer);
+            _cafe.Drag(CatCardFor(customer), customer.Behaviour);
             _cafe.ClockUntil(() => Ai(customer).CurrentAction == CustomerAction.InteractWithCat);
         }
 
@@ -217,23 +216,6 @@ namespace Game.Tests
                 _cafe.Run("tap " + Customer, "frames 10");
             }
             return UnityEngine.Object.FindObjectsOfType<CatCard>().Single(c => c.gameObject.activeInHierarchy);
-        }
-
-        /// <summary>Drags a cat out of its card and lets go of it over the customer.</summary>
-        static void DropCat(CatCard card, CustomerInstance customer)
-        {
-            PointerEventData drag = new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(customer.Behaviour.transform.position) };
-            card.RemoveCard(drag);
-            ExecuteEvents.Execute(drag.pointerDrag, drag, ExecuteEvents.dragHandler);
-            ExecuteEvents.Execute(drag.pointerDrag, drag, ExecuteEvents.endDragHandler);
-        }
-
-        /// <summary>Touches an object, as a finger's press and release on it.</summary>
-        static void Tap(GameObject target)
-        {
-            PointerEventData data = new PointerEventData(EventSystem.current);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
         }
 
         static CustomerAI Ai(CustomerInstance customer)

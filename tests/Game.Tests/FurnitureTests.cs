@@ -49,7 +49,7 @@ namespace Game.Tests
                 Object.FindObjectsOfType<FurnitureCard>().Select(c => c.ItemInstance.ItemID).OrderBy(id => id));
             // A placed piece tapped is picked and shows the floor's grid; leaving decorate mode hides it.
             FurnitureInstance piece = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.IsPlaced && ((CatCafe.Data.FurnitureItemData)f.Data).FurnitureType == FurnitureType.Normal);
-            Tap(piece.Behaviour.gameObject);
+            cafe.Tap(piece.Behaviour);
             Assert.NotEmpty(Object.FindObjectsOfType<CellBehaviour>());
 
             cafe.Run("tap " + FurnitureButton, "frames 30");
@@ -67,14 +67,14 @@ namespace Game.Tests
             stored.Quantity = 1;
             EnterDecorateMode();
 
-            PointerEventData finger = PullOutCard("FURN_004");
-            Move(finger, Screen(-1.5f, -2.5f));
-            Release(finger);
+            // Pulled up out of its row onto an empty spot of the floor.
+            Vector2 spot = Above(Card("FURN_004"), 1.5f);
+            cafe.Drag(Card("FURN_004"), Point(spot));
 
             FurnitureInstance placed = world.WorldInstance.FurnitureInstanceDB.Items.Last();
             Assert.Equal("FURN_004", placed.ItemID);
             Assert.True(placed.IsPlaced);
-            Assert.True(Vector2.Distance(placed.Behaviour.transform.position, new Vector2(-1.5f, -2.5f)) < 0.6f);
+            Assert.True(Vector2.Distance(placed.Behaviour.transform.position, spot) < 0.6f);
             Assert.Equal(0, stored.Quantity);
             Assert.Empty(cafe.Errors);
         }
@@ -90,9 +90,8 @@ namespace Game.Tests
             made.Clear();
 
             // The chair costs 20 tokens: with 15 the drop offers more tokens and the preview goes.
-            PointerEventData finger = PullOutCard("FURN_002");
-            Move(finger, Screen(2.5f, -2.5f));
-            Release(finger);
+            Vector2 spot = Above(Card("FURN_002"), -0.5f);
+            cafe.Drag(Card("FURN_002"), Point(spot));
             cafe.Run("frames 10");
             Assert.True(EngineHost.FindPath("Canvas/ModalDialogueContainer/PurchaseMoreCurrencyPanel").activeInHierarchy);
             Assert.DoesNotContain(made, t => t.Currency == Currency.Tokens);
@@ -102,9 +101,7 @@ namespace Game.Tests
             // With 25 the drop asks to confirm; accepting buys it where it stands.
             inventory.ModifyCurrency(Currency.Tokens, 10);
             made.Clear();
-            finger = PullOutCard("FURN_002");
-            Move(finger, Screen(2.5f, -2.5f));
-            Release(finger);
+            cafe.Drag(Card("FURN_002"), Point(spot));
             cafe.Run("frames 10", "tap " + NotificationDialogue + "/DismissButton", "frames 30");
             Assert.Contains(made, t => t.Currency == Currency.Tokens && t.Delta == -20);
             Assert.Equal(count + 1, world.WorldInstance.FurnitureInstanceDB.Items.Count);
@@ -127,9 +124,7 @@ namespace Game.Tests
             Assert.True(plant.IsPlaced);
 
             // Dropped on the bottom edge it goes back into storage.
-            PointerEventData finger = Press(plant.Behaviour.gameObject, Screen(place.x, place.y));
-            Move(finger, new Vector2(540f, 60f));
-            Release(finger);
+            cafe.Drag(plant.Behaviour, Point(new Vector2(place.x, -4.9f)));
             cafe.Run("frames 5");
             Assert.DoesNotContain(plant, world.WorldInstance.FurnitureInstanceDB.Items);
             Assert.Equal(quantity + 1, stored.Quantity);
@@ -143,14 +138,9 @@ namespace Game.Tests
             FurnitureInstance rug = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.ItemID == "FURN_008");
             EnterDecorateMode();
 
-            // Picked up, moved a little, and let go over the recycle area; the sale is confirmed.
-            Vector2 from = rug.Behaviour.transform.position;
-            Tap(rug.Behaviour.gameObject);
-            PointerEventData finger = Press(rug.Behaviour.gameObject, Screen(from.x, from.y));
-            Move(finger, Screen(from.x + 0.5f, from.y));
-            cafe.Run("frames 30");
-            ExecuteEvents.Execute(Object.FindObjectOfType<RecycleArea>().gameObject, finger, ExecuteEvents.pointerEnterHandler);
-            Release(finger);
+            // Picked with a tap, dragged and let go over the recycle area; the sale is confirmed.
+            cafe.Tap(rug.Behaviour);
+            cafe.Drag(rug.Behaviour, Object.FindObjectOfType<RecycleArea>());
             cafe.Run("frames 10", "tap " + NotificationDialogue + "/DismissButton", "frames 30");
 
             Assert.DoesNotContain(rug, world.WorldInstance.FurnitureInstanceDB.Items);
@@ -169,13 +159,11 @@ namespace Game.Tests
             made.Clear();
 
             // The tiled floor (60 tokens, from level 2) is previewed while dragged, then bought on the drop.
-            PointerEventData finger = PullOutCard("FURN_021");
-            Move(finger, Screen(0f, -1f));
+            cafe.Drag(Card("FURN_021"), Point(Above(Card("FURN_021"), -1f)));
             cafe.Run("frames 10");
             Assert.Equal("FURN_021", Object.FindObjectsOfType<CatCafe.Behaviours.Environment.CustomisableEnvironmentObject>()
                 .First(o => o.FurnitureType == FurnitureType.WorldFloor).GetComponent<SpriteRenderer>().sprite.name);
-            Release(finger);
-            cafe.Run("frames 10", "tap " + NotificationDialogue + "/DismissButton", "frames 30");
+            cafe.Run("tap " + NotificationDialogue + "/DismissButton", "frames 30");
 
             Assert.Equal("FURN_021", world.GetCustomisationID(FurnitureType.WorldFloor));
             Assert.Contains(made, t => t.Currency == Currency.Tokens && t.Delta == -60);
@@ -205,9 +193,7 @@ namespace Game.Tests
             // A drag across the empty café moves the camera the other way.
             Transform camera = Camera.main.transform;
             float x = camera.position.x;
-            PointerEventData finger = Press(Object.FindObjectOfType<CameraPanner>().gameObject, new Vector2(640f, 1000f));
-            Move(finger, new Vector2(440f, 1000f));
-            Release(finger);
+            cafe.Drag(Object.FindObjectOfType<CameraPanner>(), "+-200,+0");
             cafe.Run("frames 60");
             Assert.True(camera.position.x > x + 0.5f);
 
@@ -218,7 +204,7 @@ namespace Game.Tests
             Assert.False(cafe.Get<CatInventoryController>().IsShowing);
 
             // A tap on a waiting customer opens the cat list over a close-all layer; a tap on that layer closes the list.
-            Tap(WaitingCustomer().gameObject);
+            cafe.Tap(WaitingCustomer());
             cafe.Run("frames 30");
             Assert.True(cafe.Get<CatScrollViewController>().IsShowing);
             cafe.Run("tap Canvas/CloseAllWindowsContainer/CloseAllWindowsButton", "frames 30");
@@ -232,15 +218,15 @@ namespace Game.Tests
         {
             cafe.Get<FurnitureManager>().GiveFurniture("FURN_123");
             EnterDecorateMode();
-            PointerEventData finger = PullOutCard("FURN_123");
-            Move(finger, Screen(-3f, -1f));
-            Release(finger);
+            Vector2 spot = Above(Card("FURN_123"), 2f);
+            cafe.Drag(Card("FURN_123"), Point(spot));
             InteractiveFurnitureBehaviour box = Object.FindObjectOfType<InteractiveFurnitureBehaviour>();
             Assert.True(box.InteractiveFurnitureAnimator.SkeletonAnimation.gameObject.activeSelf);
 
-            Tap(box.gameObject);
-            finger = Press(box.gameObject, Screen(-3f, -1f));
-            Move(finger, Screen(-3f, -2f));
+            // Held in the middle of a drag (which no command stops in), it shows its plain sprite.
+            cafe.Tap(box);
+            PointerEventData finger = Press(box.gameObject, Screen(spot.x, spot.y));
+            Move(finger, Screen(spot.x, spot.y - 1f));
             Assert.False(box.InteractiveFurnitureAnimator.SkeletonAnimation.gameObject.activeSelf);
             Assert.True(box.InteractiveFurnitureAnimator.BasicFurnitureAnimator.ForegroundRenderer.enabled);
             Release(finger);
@@ -268,9 +254,7 @@ namespace Game.Tests
             // A chair to buy dropped on the cat bed asks nothing, costs nothing and goes.
             int count = world.WorldInstance.FurnitureInstanceDB.Items.Count;
             int shown = Object.FindObjectsOfType<FurnitureBehaviour>().Length;
-            PointerEventData finger = PullOutCard("FURN_002");
-            Move(finger, Screen(bed.x, bed.y));
-            Release(finger);
+            cafe.Drag(Card("FURN_002"), Point(bed));
             cafe.Run("frames 10");
             Assert.False(EngineHost.FindPath(NotificationDialogue).activeInHierarchy);
             Assert.DoesNotContain(made, t => t.Currency == Currency.Tokens);
@@ -293,19 +277,13 @@ namespace Game.Tests
 
             // Recycling declined: the cat bed goes back where it was put.
             Vector2 place = DragPlaced(bed, new Vector2(3.5f, 1.5f));
-            PointerEventData finger = Press(bed.Behaviour.gameObject, Screen(place.x, place.y));
-            Move(finger, Screen(place.x - 0.5f, place.y));
-            cafe.Run("frames 30");
-            ExecuteEvents.Execute(Object.FindObjectOfType<RecycleArea>().gameObject, finger, ExecuteEvents.pointerEnterHandler);
-            Release(finger);
+            cafe.Drag(bed.Behaviour, Object.FindObjectOfType<RecycleArea>());
             cafe.Run("frames 10", "tap " + NotificationDialogue + "/DenyButton", "frames 30");
             Assert.Contains(bed, world.WorldInstance.FurnitureInstanceDB.Items);
             Assert.Equal(place, (Vector2)bed.Behaviour.transform.position);
 
             // A new floor declined: the café's floor comes back.
-            finger = PullOutCard("FURN_021");
-            Move(finger, Screen(0f, -1f));
-            Release(finger);
+            cafe.Drag(Card("FURN_021"), Point(Above(Card("FURN_021"), -1f)));
             cafe.Run("frames 10", "tap " + NotificationDialogue + "/DenyButton", "frames 30");
             Assert.Equal(floor, world.GetCustomisationID(FurnitureType.WorldFloor));
             Assert.Equal(floor, Object.FindObjectsOfType<CatCafe.Behaviours.Environment.CustomisableEnvironmentObject>()
@@ -317,11 +295,8 @@ namespace Game.Tests
         /// <summary>Selects placed furniture with a tap and drags it to a world point; returns where it came to rest.</summary>
         Vector2 DragPlaced(FurnitureInstance furniture, Vector2 to)
         {
-            Vector2 from = furniture.Behaviour.transform.position;
-            Tap(furniture.Behaviour.gameObject);
-            PointerEventData finger = Press(furniture.Behaviour.gameObject, Screen(from.x, from.y));
-            Move(finger, Screen(to.x, to.y));
-            Release(finger);
+            cafe.Tap(furniture.Behaviour);
+            cafe.Drag(furniture.Behaviour, Point(to));
             return furniture.Behaviour.transform.position;
         }
 
@@ -348,27 +323,26 @@ namespace Game.Tests
             return cafe.WaitForCustomer();
         }
 
+        static FurnitureCard Card(string furnitureId)
+        {
+            return Object.FindObjectsOfType<FurnitureCard>().First(c => c._referencedFurnitureData.ID == furnitureId);
+        }
+
+        /// <summary>The floor spot straight above a card of the row at the bottom of the screen, where a card pulled up goes.</summary>
+        static Vector2 Above(FurnitureCard card, float y)
+        {
+            return new Vector2(card.transform.position.x, y);
+        }
+
+        /// <summary>A world point as the drag command takes it.</summary>
+        static string Point(Vector2 point)
+        {
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1}", point.x, point.y);
+        }
+
         static Vector2 Screen(float x, float y)
         {
             return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
-        }
-
-        /// <summary>A finger pressed on a card low on the screen and pulled up until the card comes out.</summary>
-        PointerEventData PullOutCard(string furnitureId)
-        {
-            FurnitureCard card = Object.FindObjectsOfType<FurnitureCard>().First(c => c._referencedFurnitureData.ID == furnitureId);
-            PointerEventData finger = Press(card.gameObject, new Vector2(540f, 200f));
-            Move(finger, new Vector2(540f, 260f));
-            Move(finger, new Vector2(540f, 340f));
-            return finger;
-        }
-
-        static void Tap(GameObject target)
-        {
-            PointerEventData finger = new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(target.transform.position) };
-            ExecuteEvents.Execute(target, finger, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.Execute(target, finger, ExecuteEvents.pointerUpHandler);
-            ExecuteEvents.Execute(target, finger, ExecuteEvents.pointerClickHandler);
         }
 
         /// <summary>The event system's part in a drag: the press, then the drag events sent to whatever object holds the drag.</summary>

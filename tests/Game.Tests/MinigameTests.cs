@@ -59,7 +59,7 @@ namespace Game.Tests
             _cafe.ClockUntil(() => Chest() != null);
             _cafe.Run("frames 10");
             Assert.True(Chest().ThoughtBubble.gameObject.activeInHierarchy);
-            Tap(Chest().transform);
+            _cafe.Tap(Chest());
             _cafe.Run("frames 20");
 
             Assert.NotNull(Game<MinigameOpenCompartments>());
@@ -82,7 +82,7 @@ namespace Game.Tests
         {
             CustomerInstance customer = WaitingCustomer();
             CustomerAI ai = (CustomerAI)customer.Behaviour.AI;
-            Tap(customer.Behaviour.transform);
+            _cafe.Tap(customer.Behaviour);
             Assert.True(ai.CanStartCatInteraction(_cat));
             ai.StartCatInteraction(_cat);
             _cafe.ClockUntil(() => ai.CurrentAction == CustomerAction.InteractWithCat);
@@ -91,7 +91,7 @@ namespace Game.Tests
             _minigames.StartMinigame(customer, MinigameType.Coffee);
             _cafe.Run("frames 5");
             Assert.True(ai.CanRunMinigame && ai.IsThoughtBubbleActive());
-            Tap(customer.Behaviour.transform);
+            _cafe.Tap(customer.Behaviour);
             _cafe.Run("frames 20");
             MakeTheOrder(Game<MinigameMakeCoffee>());
 
@@ -132,7 +132,7 @@ namespace Game.Tests
             OpenForTheCat(MinigameType.Brush);
 
             MinigameBrushCat game = Game<MinigameBrushCat>();
-            Rub(game.GetComponentInChildren<MinigameBrushCatMGCat>().transform);
+            Rub(game.GetComponentInChildren<MinigameBrushCatMGCat>());
             Assert.Equal(1f, game.CurrentProgress);
             Paid(hc);
         }
@@ -147,11 +147,12 @@ namespace Game.Tests
             MinigameGiveCatTreat game = Game<MinigameGiveCatTreat>();
             TreatMGTreatBox box = game.GetComponentInChildren<TreatMGTreatBox>();
             UnityEngine.UI.Image image = box.GetComponent<UnityEngine.UI.Image>();
-            _cafe.Run("drag " + Cafe.PathOf(box) + " +0,+300", "frames 12");
+            _cafe.Drag(box, "+0,+300");
+            _cafe.Run("frames 12");
             Assert.Equal(-121.775f, ((RectTransform)box.transform).anchoredPosition.y, 3);
             Assert.Equal(Color.white, image.color);
 
-            _cafe.Run("drag " + Cafe.PathOf(box) + " " + Cafe.PathOf(game.transform.Find("MainContainer/CatContainer/Cat1")));
+            _cafe.Drag(box, game.transform.Find("MainContainer/CatContainer/Cat1"));
             Paid(hc);
         }
 
@@ -162,7 +163,7 @@ namespace Game.Tests
             _minigames.StartMinigame(_cat, MinigameType.CleanPawPrints);
             _cafe.Run("frames 10");
             MinigameInitiator mess = UnityEngine.Object.FindObjectsOfType<MinigameInitiator>().Single(i => i.ReferenceInstance == _cat);
-            Tap(mess.transform);
+            _cafe.Tap(mess);
             _cafe.Run("frames 20");
 
             // Paw prints, or now and then a coffee spill: the same scrubbing, on other art.
@@ -183,7 +184,7 @@ namespace Game.Tests
             _minigames.CreateMinigame(new MinigameInitiatorInstance { MinigameType = MinigameType.ScrubHairball });
             _cafe.Run("frames 20");
 
-            Rub(Game<MinigameCleanHairball>().GetComponentInChildren<HairballMGHairball>().transform);
+            Rub(Game<MinigameCleanHairball>().GetComponentInChildren<HairballMGHairball>());
             Assert.Equal(1f, Game<MinigameCleanHairball>().CurrentProgress);
             Paid(hc);
         }
@@ -198,9 +199,9 @@ namespace Game.Tests
             long tokensHeld = _inventory.GetCurrency(Currency.Tokens);
             long hc = _inventory.GetCurrency(Currency.HC);
 
-            Tap(sc.transform);
+            _cafe.Tap(sc);
             _cafe.ClockUntil(() => _inventory.GetCurrency(Currency.SC) == scHeld + sc.RewardInstance.Quantity && Button("VideoButtonHolder").activeSelf);
-            Tap(tokens.transform);
+            _cafe.Tap(tokens);
             _cafe.Run("frames 60");
             Assert.Equal(tokensHeld, _inventory.GetCurrency(Currency.Tokens));
             // The rewarded-video stand-in never has an ad, so the extra compartment is bought with HC.
@@ -208,7 +209,7 @@ namespace Game.Tests
             int cost = _cafe.Get<DataManager>().CompartmentMinigameDataDB.Items[0].ButtonCost[0];
             Assert.Contains("\"" + cost + "\"", _cafe.Run("dump " + Container + "/VideoMinigameExtraUI/VideoButtonHolder"));
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
-            Tap(tokens.transform);
+            _cafe.Tap(tokens);
             _cafe.ClockUntil(() => _inventory.GetCurrency(Currency.Tokens) == tokensHeld + tokens.RewardInstance.Quantity && Button("ContinueButtonHolder").activeSelf);
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/ContinueButtonHolder");
             _cafe.ClockUntil(() => !EngineHost.FindPath(Container).activeSelf);
@@ -231,15 +232,15 @@ namespace Game.Tests
             ServeCustomerMGDraggable wrong = pieces.First(d => !game.ingredientsNeeded.Contains((MinigameMakeCoffee.Ingredient)d.myIngredient));
             ServeCustomerMGDraggable right = pieces.First(d => d.myIngredient == (int)game.ingredientsNeeded[0]);
 
-            Drop(wrong, drink.transform);
+            _cafe.Drag(wrong, drink);
             Assert.Empty(drink.contents);
             Assert.True(game.transform.Find("Window/Table/WrongFeedback").gameObject.activeSelf);
-            Drop(drink, game.CustomerOrderCard.transform);
+            _cafe.Drag(drink, game.CustomerOrderCard);
             _cafe.Run("frames 10");
             Assert.True(_minigames.IsMinigameActive);
             // An ingredient goes in once.
-            Drop(right, drink.transform);
-            Drop(right, drink.transform);
+            _cafe.Drag(right, drink);
+            _cafe.Drag(right, drink);
             Assert.Single(drink.contents);
             Assert.Equal(game.ingredientsNeeded.Count - 1, game.CustomerOrderCard.Needs.Count);
 
@@ -260,7 +261,7 @@ namespace Game.Tests
 
             _cafe.Cheat(TimeSpan.FromSeconds(30));
             _cafe.Run("frames 5");
-            Tap(_cat.Behaviour);
+            _cafe.Tap(_cat.Behaviour);
             _cafe.Run("frames 20");
 
             Assert.False(_minigames.IsMinigameWaitingToStart);
@@ -285,12 +286,12 @@ namespace Game.Tests
             };
             _inventory.OnCurrencyModified += record;
 
-            Tap(compartments[0].transform);
+            _cafe.Tap(compartments[0]);
             for (int i = 1; i < 3; i++)
             {
                 _cafe.ClockUntil(() => Button("VideoButtonHolder").activeSelf);
                 _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
-                Tap(compartments[i].transform);
+                _cafe.Tap(compartments[i]);
             }
             _cafe.ClockUntil(() => Button("VideoButtonHolder").activeSelf);
             Assert.Equal(new long[] { costs[0], costs[1] }, spent);
@@ -300,7 +301,7 @@ namespace Game.Tests
             spent.Clear();
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
             Assert.Equal(_cafe.Get<LocalizationManager>().GetString("NEED_HC"), UnityEngine.Object.FindObjectOfType<CatCafe.UI.Effects.FloatyTextBehaviour>().Text);
-            Tap(compartments[3].transform);
+            _cafe.Tap(compartments[3]);
             _cafe.Run("frames 90");
             _inventory.OnCurrencyModified -= record;
 
@@ -318,7 +319,7 @@ namespace Game.Tests
             _minigames.StartOpenCompartmentsMinigame();
             _cafe.ClockUntil(() => Chest() != null);
             _cafe.Run("frames 10");
-            Tap(Chest().transform);
+            _cafe.Tap(Chest());
             _cafe.Run("frames 60");
             return Game<MinigameOpenCompartments>();
         }
@@ -339,7 +340,7 @@ namespace Game.Tests
             _minigames.StartMinigame(_cat, type);
             _cafe.Run("frames 5");
             Assert.True(((CatAI)_cat.Behaviour.AI).BehaviourThoughtBubble.isActiveAndEnabled);
-            Tap(_cat.Behaviour);
+            _cafe.Tap(_cat.Behaviour);
             _cafe.Run("frames 20");
         }
 
@@ -360,22 +361,17 @@ namespace Game.Tests
             for (int i = 0; i < 4 && game.CustomerOrderCard.Needs.Count > 0; i++)
             {
                 int need = game.CustomerOrderCard.Needs[0];
-                Drop(game.GetComponentsInChildren<ServeCustomerMGDraggable>().Single(d => d.myIngredient == need), target.transform);
+                _cafe.Drag(game.GetComponentsInChildren<ServeCustomerMGDraggable>().Single(d => d.myIngredient == need), target);
             }
             Assert.Empty(game.CustomerOrderCard.Needs);
-            Drop(target, game.CustomerOrderCard.transform);
-        }
-
-        /// <summary>A finger takes the piece, carries it over the target and lets go there.</summary>
-        void Drop(Component piece, Component target)
-        {
-            _cafe.Run("drag " + Cafe.PathOf(piece) + " " + Cafe.PathOf(target));
+            _cafe.Drag(target, game.CustomerOrderCard);
         }
 
         /// <summary>A finger pressed on the middle of the object and rubbed to one side, then to the other.</summary>
         void Rub(Component target)
         {
-            _cafe.Run("drag " + Cafe.PathOf(target) + " +45,+0", "drag " + Cafe.PathOf(target) + " +-45,+0");
+            _cafe.Drag(target, "+45,+0");
+            _cafe.Drag(target, "+-45,+0");
         }
 
         /// <summary>The won minigame celebrates, pays its HC reward and closes.</summary>
@@ -410,10 +406,5 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectOfType<T>();
         }
 
-        /// <summary>Taps an object as a finger would.</summary>
-        void Tap(Component target)
-        {
-            _cafe.Run("tap " + Cafe.PathOf(target));
-        }
     }
 }
