@@ -220,8 +220,10 @@ namespace Host
                 SpecialEffect/LegendaryCatParticles: ParticleSystem
                 RewardMultiplierButtons/MultiplyRewardsButton/TextParent/MultiplyRewardsText: Text LocalizedText");
             rewards.gameObject.SetActive(false);
-            // The kitten event's button (it shows when the kitten currency reaches its target).
-            Object(canvas, "KittenEventButton", typeof(KittenEventActivateButton), typeof(CustomButton), typeof(Image));
+            // The kitten event's HUD: its bar, where collected kitten currency flies to, and its button (it shows when the
+            // kitten currency reaches its target).
+            Children(Object<KittenEventContainer>(canvas, "KittenEventContainer").transform,
+                "KittenEventHUD/KittenEventButton: KittenEventActivateButton CustomButton Image");
             Object<Camera>(null, "ScreenshotCamera").enabled = false;
             Object<StartOfGameContainer>(null, "StartOfGameContainer");
             // The dialogs' panels, which the scene holds below the dialog container, switched off until shown: each of the
@@ -344,7 +346,7 @@ namespace Host
             catInfo.Find("CloseButton").GetComponent<CustomButton>().RegisterEvent(catInfo.GetComponentInChildren<CatInfoCloseButton>(true).CloseCatInfo);
             catInfo.Find("NextCatButton").GetComponent<CustomButton>().RegisterEvent(installer.CatInfoContainer.GoToNextCat);
             catInfo.Find("PreviousCatButton").GetComponent<CustomButton>().RegisterEvent(installer.CatInfoContainer.GoToPreviousCat);
-            canvas.Find("KittenEventButton").GetComponent<CustomButton>().RegisterEvent(canvas.GetComponentInChildren<KittenEventActivateButton>().ActivateKittenEvent);
+            canvas.Find("KittenEventContainer/KittenEventHUD/KittenEventButton").GetComponent<CustomButton>().RegisterEvent(canvas.GetComponentInChildren<KittenEventActivateButton>().ActivateKittenEvent);
             Content(installer.CatInfoContainer.transform.Find("Window/InfoBG"), "Mask/Container");
             Content(installer.ShopUI.transform, "Viewport/Content");
             installer.CatInventory.transform.Find("BG/Viewport/Content").GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;

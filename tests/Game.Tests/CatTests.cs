@@ -155,7 +155,7 @@ namespace Game.Tests
             inventory.ModifyCurrency(Currency.KittenCurrency, config.KittenModeTarget);
 
             // The button starts the event: the kitten currency is spent and the box brings five kittens.
-            cafe.Run("tap Canvas/KittenEventButton", "frames 300");
+            cafe.Run("tap Canvas/KittenEventContainer/KittenEventHUD/KittenEventButton", "frames 300");
             Assert.True(kittens.IsKittenEventActive());
             Assert.Equal(0, inventory.GetCurrency(Currency.KittenCurrency));
             Assert.Equal(5, Object.FindObjectsOfType<KittenBehaviour>().Length);
@@ -164,7 +164,7 @@ namespace Game.Tests
             KittenBehaviour kitten = Object.FindObjectOfType<KittenBehaviour>();
             made.Clear();
             cafe.Drag(kitten, customer);
-                cafe.Run("frames 1");
+            cafe.Run("frames 1");
             Assert.IsType<KittenInteractionInstance>(((CustomerAI)customer.AI).InteractionInstance);
             Assert.True(((KittenInstance)kitten.ItemInstance).IsInCustomerInteraction);
             cafe.Run("frames 60");
@@ -238,13 +238,13 @@ namespace Game.Tests
 
             // One short of the target, the button does nothing.
             inventory.ModifyCurrency(Currency.KittenCurrency, config.KittenModeTarget - 1 - inventory.GetCurrency(Currency.KittenCurrency));
-            cafe.Run("tap Canvas/KittenEventButton", "frames 30");
+            cafe.Run("tap Canvas/KittenEventContainer/KittenEventHUD/KittenEventButton", "frames 30");
             Assert.False(kittens.IsKittenEventActive());
             Assert.Equal(config.KittenModeTarget - 1, inventory.GetCurrency(Currency.KittenCurrency));
 
             // A customer holds three kittens at most.
             inventory.ModifyCurrency(Currency.KittenCurrency, 1);
-            cafe.Run("tap Canvas/KittenEventButton", "frames 300");
+            cafe.Run("tap Canvas/KittenEventContainer/KittenEventHUD/KittenEventButton", "frames 300");
             time.CheatTime(TimeSpan.FromSeconds(28));
             KittenBehaviour[] all = Object.FindObjectsOfType<KittenBehaviour>();
             foreach (KittenBehaviour kitten in all.Take(4))
