@@ -120,8 +120,21 @@ namespace Host
                 DeviceAccounts/ScrollView: ScrollRect
                 DeviceAccounts/ScrollView/Viewport/Content");
             Content(ui.Find("DeviceAccounts/ScrollView"), "Viewport/Content");
+            LoginJoins(installer, ui);
 
             Object<SceneContext>(null, "SceneContext").Installers = new List<MonoInstaller> { installer };
+        }
+
+        /// <summary>
+        /// The login scene's joins that the editor makes: the account card's button calls its own card, and the login
+        /// dialog's buttons carry their labels (the dialog sets its title and description only).
+        /// </summary>
+        static void LoginJoins(LoginInstaller installer, Transform ui)
+        {
+            DeviceAccountCard card = installer.DeviceAccountCardPrefab;
+            card.transform.Find("Button").GetComponent<Button>().onClick.AddPersistentListener(card, "ButtonTapped");
+            ui.Find("ModalLoginErrorDialoguePanel/AcceptButton/Text").GetComponent<Text>().text = "OK";
+            ui.Find("ModalLoginErrorDialoguePanel/CancelButton/Text").GetComponent<Text>().text = "Cancel";
         }
 
         /// <summary>The installer's fields that FromComponentInNewPrefab copies: assets, not scene objects.</summary>
@@ -313,6 +326,7 @@ namespace Host
             // The drag hint's hand, as its prefab's art.
             installer.GameEntitiesRoot.transform.Find("HintsRoot/DragHint/Hand").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/Hints/DragHand");
             Minigames(installer);
+            ShopDeliveryAndGoalJoins(installer, rewards);
             // The menu buttons' taps, as the inspector wires them.
             // What the prefabs set in the inspector: the kitten's name renderer, the customer's tag, a floaty text's lifespan
             // (the one its factory gives by default).
@@ -404,6 +418,75 @@ namespace Host
             Transform extra = installer.MinigameContainer.transform.Find("VideoMinigameExtraUI");
             extra.Find("VideoButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.VideoButtonClicked);
             extra.Find("ContinueButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.CloseButtonClicked);
+        }
+
+        /// <summary>
+        /// The taps and values that the editor gives the shop, the status panel, the deliveries and the goals: the shop
+        /// cards' backgrounds (a basket's card shows only its wide one); a tooltip target on each currency's icon (the
+        /// icon the status panel pulses for it) and the full-screen backing that closes the tooltips; the delivery slot's
+        /// card (its basket), start and hurry buttons, an info button on the card (on both its sides) and a collect button
+        /// on the arrived basket, below the slot where they look for it; the reward screen's fast-forward area and close
+        /// button; the goal cards' collect and help buttons, the all-goals-complete button and the tutorial card's help.
+        /// </summary>
+        static void ShopDeliveryAndGoalJoins(MainInstaller installer, Transform rewards)
+        {
+            foreach (ShopCard card in new ShopCard[] { installer.ShopCardPrefab, installer.ShopCardComplexPrefab })
+            {
+                foreach (string background in new[] { "NormalBackground", "SpecialBackground", "WideBackground" })
+                {
+                    OnTap(card, background, "OnTap");
+                }
+            }
+            Transform status = installer.StatusViewCanvasInstance.transform.Find("ResizableCanvas/StatusPanelRoot/StatusPanel");
+            Dictionary<string, Currency> icons = new Dictionary<string, Currency>
+            {
+                ["SC/SCImage"] = Currency.SC, ["Hearts/HeartsImage"] = Currency.Hearts, ["Tokens/TokensImage"] = Currency.Tokens, ["LevelIcon"] = Currency.XP
+            };
+            foreach (KeyValuePair<string, Currency> icon in icons)
+            {
+                Children(status, icon.Key + ": CatCafe.UI.ToolTip.CurrencyTooltipTarget BoxCollider2D");
+                status.Find(icon.Key).GetComponent<CatCafe.UI.ToolTip.CurrencyTooltipTarget>().Currency = icon.Value;
+            }
+            CatCafe.UI.ToolTip.CloseTooltipsButton closeTooltips = Object<CatCafe.UI.ToolTip.CloseTooltipsButton>(installer.CloseAllTooltipsContainer.transform,
+                "Backing", typeof(CustomButton), typeof(Image));
+            closeTooltips.GetComponent<CustomButton>().RegisterEvent(closeTooltips.CloseAllTooltips);
+
+            CatCafe.UI.Delivery.DeliverySlot slot = installer.DeliverySlot;
+            Children(slot.transform, @"
+                DeliveryAvailable/DeliveryRoot/InfoButton: DeliveryInfoButton Image
+                DeliveryAvailable/BasketArrived: DeliveryCollectButton");
+            Transform slotCard = slot.transform.Find("DeliveryAvailable/DeliveryRoot");
+            OnTap(slot, "DeliveryAvailable/DeliveryRoot", "HandleInput");
+            OnTap(slotCard.GetComponentInChildren<CatCafe.UI.Delivery.DeliveryStartButton>(true), ".", "OnTap");
+            OnTap(slotCard.GetComponentInChildren<CatCafe.UI.Delivery.DeliverySlotButton>(true), ".", "TapDeliveryButton");
+            OnTap(slotCard.GetComponentInChildren<CatCafe.UI.Delivery.DeliveryInfoButton>(true), ".", "TapDeliveryInfoButton");
+            OnTap(slot.GetComponentInChildren<CatCafe.UI.Delivery.DeliveryCollectButton>(true), ".", "TapDeliveryCollectButton");
+            CatCafe.UI.Delivery.DeliveryRewardFastForwardButtron fastForward = Object<CatCafe.UI.Delivery.DeliveryRewardFastForwardButtron>(rewards,
+                "FastForwardButton", typeof(CustomButton), typeof(Image));
+            fastForward.GetComponent<CustomButton>().RegisterEvent(fastForward.FastForwardRewardCard);
+            GameObject close = rewards.Find("Close").gameObject;
+            close.AddComponent<CustomButton>().RegisterEvent(close.AddComponent<RewardCloseButton>().CloseDeliveryRewardWindow);
+
+            CatCafe.UI.Goal.GoalCardBase goalCard = installer.GoalCardBase;
+            OnTap(goalCard.GetComponentInChildren<GoalCollectButton>(true), ".", "CollectReward");
+            OnTap(goalCard.GetComponentInChildren<GoalHelpButton>(true), ".", "CreateHelpModal");
+            CatCafe.UI.Goal.GoalView goals = installer.HubContainer.GetComponentInChildren<CatCafe.UI.Goal.GoalView>(true);
+            goals.transform.Find("AllGoalsCompleteHolder/GoalCollectButtonHolder/CollectButton").gameObject.AddComponent<CustomButton>()
+                .RegisterEvent(goals.CollectAllGoalsComplete);
+            GoalHelpButton tutorialHelp = installer.TutorialContainer.transform.Find("Card/HelpIcon").GetComponent<GoalHelpButton>();
+            tutorialHelp.gameObject.AddComponent<CustomButton>().RegisterEvent(tutorialHelp.CreateHelpModal);
+        }
+
+        /// <summary>
+        /// A tap on the object at a path below the target (".": the target's own) calls the target's method, as the
+        /// inspector sets a prefab's button: a persistent listener, so each copy calls its own copy.
+        /// </summary>
+        static void OnTap(Component target, string path, string method)
+        {
+            GameObject button = Path(target.transform, path);
+            Children(button.transform, ".: CustomButton");
+            Deserialize(button);
+            button.GetComponent<CustomButton>()._event.AddPersistentListener(target, method);
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace Game.Tests
     {
         const string CatInventoryButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/CatInventoryButton";
         const string CatInfo = "Canvas/CatInfoContainer/Window";
-        const string LevelUpSection = CatInfo + "/InfoBG/Mask/Container/Content/LevelUpSection";
+        internal const string LevelUpSection = CatInfo + "/InfoBG/Mask/Container/Content/LevelUpSection";
 
         readonly Cafe cafe;
         readonly List<TransactionInstance> made;

@@ -53,6 +53,15 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectOfType<DeliverySlot>();
         }
 
+        /// <summary>A tap on the slot's object at that path below its card (DeliveryAvailable), as a finger gives it.</summary>
+        void Tap(DeliverySlot slot, string path, int frames = 30)
+        {
+            cafe.Run("tap " + Cafe.PathOf(slot) + "/DeliveryAvailable/" + path, "frames " + frames);
+        }
+
+        const string Basket = "DeliveryRoot/DeliveryInfo/Basket";
+        const string RewardScreen = "Canvas/DeliveryRewards/";
+
         /// <summary>The server's HC balance, asked through the game's own client (an earn of nothing).</summary>
         int ServerHC()
         {
@@ -115,11 +124,16 @@ namespace Game.Tests
             Assert.NotNull(slot);
             Assert.Same(delivery, slot.DeliveryInstance);
 
-            slot.HandleInput();     // the first tap shows the card's info side
-            cafe.Run("frames 30");
+            // The first tap on the basket shows the card's info side; the card's info button turns it back and over again.
+            GameObject info = slot.transform.Find("DeliveryAvailable/DeliveryRoot/MoreInfo").gameObject;
+            Tap(slot, Basket);
+            Assert.True(info.activeSelf);
+            Tap(slot, "DeliveryRoot/InfoButton");
+            Assert.False(info.activeSelf);
+            Tap(slot, "DeliveryRoot/InfoButton");
+            Assert.True(info.activeSelf);
             Assert.False(delivery.TimerIsCountingDown);
-            slot.GetComponentInChildren<DeliveryStartButton>().OnTap();
-            cafe.Run("frames 30");
+            Tap(slot, "DeliveryRoot/MoreInfo/StartDeliveryButton/Button");
 
             Assert.True(delivery.TimerIsCountingDown);
             Assert.False(delivery.IsOpenable);
@@ -138,6 +152,7 @@ namespace Game.Tests
         [Fact]
         public void HurryingACountdownSpendsHCHereAndOnTheServer()
         {
+            cafe.ReachLevel(3);     // the level from which the card offers its hurry button
             inventory.ModifyCurrency(Currency.HC, 20);      // an earn the server mirrors, so it has HC to spend
             cafe.Until(() => ServerHC() >= 20);
             int serverBefore = ServerHC();
@@ -147,10 +162,9 @@ namespace Game.Tests
             long before = world.GetInventory().HC;
             int cost = Mathf.Max(1, Mathf.CeilToInt(deliveries.GetTotalSecondsRemainingForDelivery(delivery) / 600f));     // 10 minutes a HC
 
-            slot.HandleInput();     // first tap: asks to confirm
+            Tap(slot, "DeliveryRoot/DeliveryInfo/HurryButton/Button", 10);     // first tap: asks to confirm
             Assert.Equal(before, world.GetInventory().HC);
-            slot.HandleInput();
-            cafe.Run("frames 10");
+            Tap(slot, "DeliveryRoot/DeliveryInfo/HurryButton/Button", 10);
 
             Assert.True(delivery.IsOpenable);
             Assert.False(delivery.TimerIsCountingDown);
@@ -169,9 +183,8 @@ namespace Game.Tests
             world.GetInventory().HC = 0;
             try
             {
-                slot.HandleInput();
-                slot.HandleInput();
-                cafe.Run("frames 30");
+                Tap(slot, Basket, 10);
+                Tap(slot, Basket);
 
                 Assert.True(cafe.Get<ModalDialogueController>().ContainsOrIsShowingDialogueOfType<PurchaseMoreCurrencyBase>());
                 Assert.Equal(0, world.GetInventory().HC);
@@ -193,8 +206,7 @@ namespace Game.Tests
             long sc = world.GetInventory().SC;
             int scInBasket = deliveries.GetAmountOfFishInDeliveryInstance(delivery);
 
-            slot.HandleInput();     // tap the arrived basket
-            cafe.Run("frames 10");
+            Tap(slot, "BasketArrived", 10);
 
             Assert.Empty(deliveries.EarnedDeliveries);
             Assert.Equal(sc + scInBasket, world.GetInventory().SC);
@@ -203,19 +215,16 @@ namespace Game.Tests
             Transform root = rewards.transform.parent.parent.parent;
             Assert.True(root.gameObject.activeSelf);
 
-            cafe.Run("frames 90");
-            rewards.HandleDrag(-300f);      // swipe up opens the basket
+            cafe.Run("frames 90", "drag " + RewardScreen + "FastForwardButton +0,+300");      // a swipe up opens the basket
             GameObject close = root.Find("Close").gameObject;
-            for (int i = 0; i < 600 && !close.activeSelf; i++)
+            for (int i = 0; i < 300 && !close.activeSelf; i++)
             {
-                rewards.FastForwardCard = true;     // a tap on the card
-                cafe.Run("frames 1");
+                cafe.Run("tap " + RewardScreen + "FastForwardButton");      // a tap hurries the card on
             }
             Assert.True(close.activeSelf);
             Assert.Equal(deliveries.DeliveryRewardCards.Count, rewards.GetComponentsInChildren<DeliveryRewardCard>().Length);
 
-            cafe.Get<ItemSelectionScrollViewManager>().HideRewards();
-            cafe.Run("frames 10");
+            cafe.Run("tap " + RewardScreen + "Close", "frames 10");
             Assert.False(root.gameObject.activeSelf);
             Assert.False(cafe.Get<DeliveryController>().RewardsShowing);
             cafe.NoErrors();

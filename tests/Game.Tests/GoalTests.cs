@@ -112,8 +112,7 @@ namespace Game.Tests
             GameObject collect = cards[0].transform.Find("GoalCollectButtonHolder").gameObject;
             Assert.True(collect.activeSelf);
 
-            collect.GetComponentInChildren<GoalCollectButton>().CollectReward();
-            cafe.Run("frames 150");
+            cafe.Run("tap " + Cafe.PathOf(collect.GetComponentInChildren<GoalCollectButton>()), "frames 150");
 
             Assert.True(goal.RewardGiven);
             Assert.False(collect.activeSelf);
@@ -140,8 +139,7 @@ namespace Game.Tests
             ItemInfoInstance bonus = cafe.Get<ItemManager>().CreateGiftItemInstanceList(goals.AllCompleteGoalInstance.RewardType)[0];
             long before = cafe.Get<InventoryManager>().GetCurrency(bonus.Currency);
 
-            cafe.Get<HubContainer>().GoalView.CollectAllGoalsComplete();
-            cafe.Run("frames 150");
+            cafe.Run("frames 10", "tap Canvas/HubContainer/TaskView/AllGoalsCompleteHolder/GoalCollectButtonHolder/CollectButton", "frames 150");
             Assert.True(goals.AllCompleteGoalInstance.RewardGiven);
             Assert.Equal(before + bonus.Quantity, cafe.Get<InventoryManager>().GetCurrency(bonus.Currency));
 
@@ -157,8 +155,7 @@ namespace Game.Tests
             GoalCardBase[] cards = OpenGoals();
             GoalType type = goals._goalInstances[0].Type;
 
-            cards[0].GetComponentInChildren<GoalHelpButton>().CreateHelpModal();
-            cafe.Run("frames 30");
+            cafe.Run("tap " + Cafe.PathOf(cards[0].GetComponentInChildren<GoalHelpButton>()), "frames 30");
 
             Transform help = cafe.Get<CatCafe.UI.ModalDialogue.ModalDialogueContainer>().ModalGoalHelperDialoguePanel.transform;
             Assert.True(help.gameObject.activeSelf);

@@ -70,6 +70,8 @@ namespace Game.Tests
             Start("server settings recommended_version_ios 99", "frames 30");
 
             Assert.Equal(Text("UPDATE_RECOMMENDED"), Cafe.TextAt(Modal + "Title"));
+            Assert.Equal("OK", Cafe.TextAt(Modal + "AcceptButton/Text"));
+            Assert.Equal("Cancel", Cafe.TextAt(Modal + "CancelButton/Text"));
             Assert.False(Cafe.Shown(Privacy));
             Run("tap " + Modal + "CancelButton", "frames 60");
             Assert.True(Cafe.Shown(Privacy));
@@ -188,8 +190,7 @@ namespace Game.Tests
 
             DeviceAccountCard card = UnityEngine.Object.FindObjectOfType<DeviceAccountCard>();
             Assert.Equal(Text("GUEST_PASS_TITLE_1") + " - " + first, card.transform.Find("Name").GetComponent<Text>().text);
-            card.ButtonTapped();    // the card's button, as its prefab wires it
-            Run("frames 150");
+            Run("tap " + Cafe.PathOf(card) + "/Button", "frames 150");
 
             Assert.True(Get<StartableManager>().IsGameStarted());
             Assert.Equal(first, Get<PlayerAccountManager>().AccountID);
@@ -387,8 +388,7 @@ namespace Game.Tests
             EnterCafe();
             Run("tap " + SettingsButton, "frames 20", "tap " + Account + "LogoutButton/LogoutImage", "frames 60");
             Run("tap " + Login + "LoginButton", "tap " + Login + "RecoverButton", "frames 10");
-            UnityEngine.Object.FindObjectOfType<DeviceAccountCard>().ButtonTapped();
-            Run("frames 150");
+            Run("tap " + Cafe.PathOf(UnityEngine.Object.FindObjectOfType<DeviceAccountCard>()) + "/Button", "frames 150");
             Assert.True(Get<StartableManager>().IsGameStarted());
 
             Debug.LogError("Broken after coming back");

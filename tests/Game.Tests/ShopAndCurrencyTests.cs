@@ -60,8 +60,10 @@ namespace Game.Tests
         [Fact]
         public void BuyingAnUpgradeItemWithCoinsSpendsThePriceAndGivesTheItem()
         {
+            // Two cats bring three upgrade items to the next day's shop; the third card of their row is tapped by its Name[2] path.
+            TwoCatsAndANewDay();
             InventoryManager inventory = cafe.Get<InventoryManager>();
-            ShopCard card = OpenShopCard(c => c.ShopPackData.PackType == ShopPackType.Item);
+            ShopCard card = OpenShopCard(c => c.ShopPackData.PackType == ShopPackType.Item && Cafe.PathOf(c).EndsWith("/Items/ShopCard[2]"));
             string item = card.ShopPackData.ContentList[0].ItemID;
             long coins = inventory.GetCurrency(Currency.SC);
             long owned = inventory.GetCatUpgradeItemQuantityForID(item);
@@ -70,6 +72,25 @@ namespace Game.Tests
 
             Assert.Equal(coins - (long)card.ShopPackData.Price, inventory.GetCurrency(Currency.SC));
             Assert.Equal(owned + 1, inventory.GetCatUpgradeItemQuantityForID(item));
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void BuyingABasketWithGemsTakesAConfirmingTapAndOpensIt()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            inventory.ModifyCurrency(Currency.HC, 50);
+            ShopCard card = OpenShopCard(c => c.ShopPackData.PackType == ShopPackType.Delivery && c.ShopPackData.PriceCurrency == Currency.HC);
+            long hc = inventory.GetCurrency(Currency.HC);
+
+            cafe.Run("tap " + BuyButton, "frames 10");
+            Assert.Equal(hc, inventory.GetCurrency(Currency.HC));
+            cafe.Run("tap " + BuyButton, "frames 30");
+
+            Assert.Equal(hc - (long)card.ShopPackData.Price, inventory.GetCurrency(Currency.HC));
+            Assert.True(cafe.Get<CatCafe.UIControllers.DeliveryController>().RewardsShowing);
+            cafe.Get<CatCafe.UIControllers.DeliveryController>().HideRewards();
+            cafe.Run("frames 10");
             Assert.Empty(cafe.Errors);
         }
 
@@ -350,7 +371,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TappingACurrencyShowsItsTooltipAndTappingAgainHidesIt()
+        public void TappingACurrencyShowsItsTooltipAndTappingAgainOrTheBackingHidesIt()
         {
             CurrencyTooltip tooltip = cafe.Get<CurrencyTooltip>();
             if (tooltip.gameObject.activeSelf)
@@ -365,6 +386,18 @@ namespace Game.Tests
             Assert.Equal(cafe.Get<LocalizationManager>().GetString("HC"), tooltip.Title.text);
             cafe.Run("tap " + StatusPanel + "/HC/HCImage", "frames 30");
             Assert.False(tooltip.gameObject.activeInHierarchy);
+
+            // Each other currency's icon shows its own; the backing behind them closes it.
+            foreach (Currency currency in new[] { Currency.SC, Currency.Hearts, Currency.Tokens, Currency.XP })
+            {
+                string icon = currency == Currency.XP ? "/LevelIcon" : "/" + currency + "/" + currency + "Image";
+                cafe.Run("tap " + StatusPanel + icon, "frames 30");
+                Assert.True(tooltip.gameObject.activeInHierarchy);
+                Assert.Equal(currency, tooltip.CurrentCurrency);
+                cafe.Run("tap Canvas/CloseAllTooltipsContainer/Backing", "frames 30");
+                Assert.False(tooltip.gameObject.activeInHierarchy);
+                Assert.False(Cafe.Shown("Canvas/CloseAllTooltipsContainer"));
+            }
             Assert.Empty(cafe.Errors);
         }
 
@@ -374,9 +407,26 @@ namespace Game.Tests
             CloseShop();
             cafe.Run("tap " + ShopButton, "frames 40");
             ShopCard card = cafe.Get<ShopUI>().GetComponentsInChildren<ShopCard>().First(which);
-            card.OnTap();
-            cafe.Run("frames 40");
+            string background = new[] { "NormalBackground", "SpecialBackground", "WideBackground" }.First(b => Cafe.Shown(Cafe.PathOf(card) + "/" + b));
+            cafe.Run("tap " + Cafe.PathOf(card) + "/" + background, "frames 40");
+            Assert.Same(card, cafe.Get<ShopCardInformationUI>().StaticCard);
             return card;
+        }
+
+        /// <summary>The first cat and the Bengal that level 3 brings adopted as a player does them, and the next day's shop.</summary>
+        void TwoCatsAndANewDay()
+        {
+            cafe.AdoptFirstCat(60);
+            ReachLevel(3);
+            if (cafe.Get<WorldManager>().GetCatForItemID("CAT_002").Level == 0)
+            {
+                CatTests.OpenDetails(cafe, "CAT_002");
+                cafe.Run("tap " + CatTests.LevelUpSection + "/LevelUpButton", "frames 120");
+            }
+            cafe.Get<MenuManager>().DeselectAllButtons();
+            cafe.Get<TimeManager>().CheatTime(TimeSpan.FromDays(1));
+            cafe.Get<ShopManager>().GameStarted();
+            cafe.Run("frames 40");
         }
 
         /// <summary>Gives the XP to reach the level, if the player is below it, and puts away the level-up dialogs.</summary>

@@ -47,6 +47,14 @@ namespace Game.Tests
             Assert.Equal("t_assign1", next.ItemID);
             Assert.True(next.SoloGoal);
             Assert.Equal(text.GetString(next.Description), description.text);
+
+            // The card's help icon opens the help for its goal's type (G4).
+            cafe.Run("tap Canvas/TutorialContainer/Card/HelpIcon", "frames 30");
+            Transform help = cafe.Get<CatCafe.UI.ModalDialogue.ModalDialogueContainer>().ModalGoalHelperDialoguePanel.transform;
+            Assert.True(help.gameObject.activeSelf);
+            string title = cafe.Get<DataManager>().GoalHelpItemsDB.Items.First(h => h.Type == next.Type).Title;
+            Assert.Contains(text.GetString(title), help.GetComponentsInChildren<Text>().Select(t => t.text));
+            cafe.Run("key Escape", "frames 30");
             Assert.Empty(cafe.Errors);
         }
 
