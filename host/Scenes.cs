@@ -41,7 +41,11 @@ namespace Host
             EngineHost.RegisterScene(CustomerViewer, 2, BuildCustomerViewer);
         }
 
-        /// <summary>The project context, with the settings of a release build: saves on the server, data from the backend.</summary>
+        /// <summary>
+        /// The project context, with the settings of a release build: saves on the server, data from the backend; with
+        /// GAME_DEVELOPMENT_BUILD=1, those of a development build, whose inspector turns the dev menu, the build
+        /// information and the detailed errors on (free purchases stay off).
+        /// </summary>
         static GameObject BuildProjectContext()
         {
             GameObject go = new GameObject("ProjectContext");
@@ -49,6 +53,13 @@ namespace Host
             GlobalSettings settings = go.AddComponent<GlobalSettings>();
             settings.SaveLocally = false;
             settings.DownloadDLC = true;
+            if (System.Environment.GetEnvironmentVariable("GAME_DEVELOPMENT_BUILD") == "1")
+            {
+                foreach (string field in new[] { "_devMenuEnabled", "_showBuildInformation", "_showDetailedErrors" })
+                {
+                    typeof(GlobalSettings).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(settings, true);
+                }
+            }
             go.AddComponent<GlobalInstaller>();
             return go;
         }
@@ -252,12 +263,8 @@ namespace Host
             Children(installer.StatusViewCanvasInstance.transform.Find("ResizableCanvas/StatusPanelRoot/StatusPanel"), @"
                 HC/HCImage: CatCafe.UI.ToolTip.CurrencyTooltipTarget BoxCollider2D
                 HC/ShopButton: ShopButtonOnCurrency CustomButton Image");
-            // The dev menu's parts, off unless the dev menu is on: one of its named buttons, the dev buttons and the game's
-            // test hooks; the build and analytics overlays.
-            Children(installer.DevMenuPanel.transform, @"
-                GiveSCButton: Button Image
-                DevButtons: ModalDevButton DeliveryDevButton ToggleInputBlockerButton StopMinigamesButton ComingSoonButton ModalDialogueButton
-                Tests: GoalTests HelpshiftTests ItemGiftingTests SharingTests ShopTests");
+            // The dev menu's parts, off unless the dev menu is on; the build and analytics overlays.
+            DevMenuParts(installer.DevMenuPanel.transform);
             Object<BuildInfo>(canvas, "BuildInfo");
             Object<AnalyticInfo>(canvas, "AnalyticInfo");
             List<GameObject> all = new List<GameObject>(EngineHost.Roots());
@@ -404,6 +411,69 @@ namespace Host
             Transform extra = installer.MinigameContainer.transform.Find("VideoMinigameExtraUI");
             extra.Find("VideoButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.VideoButtonClicked);
             extra.Find("ContinueButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.CloseButtonClicked);
+        }
+
+        /// <summary>The buttons that the dev menu joins to its commands by name.</summary>
+        static readonly string[] DevMenuButtons =
+        {
+            "ResetGameButton", "GiveXPButton", "GiveSCButton", "GiveHCButton", "GiveFCButton", "GiveFurnitureButton", "GiveHearts",
+            "LevelUpAllCats", "CheatTimeButton", "StopMinigames", "GiveAllCatsButton", "CustomerViewer", "GiveItems",
+            "IntroduceVIPCustomer", "TriggerBrushMinigame", "TriggerDrinkMinigame", "TriggerPawprintsMinigame", "TriggerSaladMinigame",
+            "TriggerSundaeMinigame", "TriggerSmoothieMinigame", "TriggerAdMinigame", "TriggerWaffleMinigame", "GiveCatHearts",
+            "Free Delivery", "IntroduceCherry", "IntroduceSarah", "IntroduceRiley", "IntroduceJunSeo", "IntroduceJordan", "IntroduceSuzy",
+            "ToggleShareIncentive", "IntroduceUniqueCustomer", "IntroduceShelby"
+        };
+
+        /// <summary>The values that the inspector gives the dev buttons' methods that take one.</summary>
+        static readonly Dictionary<string, object> DevButtonValues = new Dictionary<string, object>
+        {
+            ["MakeMultipleModalDialogues"] = 3,
+            ["CloseModal"] = false,
+            ["GetError"] = true
+        };
+
+        /// <summary>
+        /// The dev menu (it hides itself unless the dev menu is on): a button that opens its menu, and in the menu a button
+        /// that closes it, the buttons that it joins by name, and the dev buttons and test hooks, each public method of
+        /// theirs with a button named after it that calls it (the input blocker does not stop them, so the blocker's
+        /// button lifts it again and the dialog's closes a dialog). Where the dev menu joins a command to that name too,
+        /// the button is the game's CustomButton, which the dev menu does not join.
+        /// </summary>
+        static void DevMenuParts(Transform panel)
+        {
+            GameObject menu = Object(panel, "Menu", typeof(RectTransform));
+            Object<Button>(panel, "OpenButton", typeof(Image)).onClick.AddListener(() => menu.SetActive(true));
+            Object<Button>(menu.transform, "CloseButton", typeof(Image)).onClick.AddListener(() => menu.SetActive(false));
+            foreach (string name in DevMenuButtons)
+            {
+                Object(menu.transform, name, typeof(Button), typeof(Image));
+            }
+            Children(menu.transform, @"
+                DevButtons: ModalDevButton DeliveryDevButton ToggleInputBlockerButton StopMinigamesButton ComingSoonButton ModalDialogueButton
+                Tests: GoalTests HelpshiftTests ItemGiftingTests SharingTests ShopTests");
+            foreach (string holder in new[] { "DevButtons", "Tests" })
+            {
+                Transform hooks = menu.transform.Find(holder);
+                foreach (MonoBehaviour hook in hooks.GetComponents<MonoBehaviour>())
+                {
+                    foreach (System.Reflection.MethodInfo method in hook.GetType().GetMethods(System.Reflection.BindingFlags.Instance
+                        | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
+                    {
+                        CustomButton.HandleButton tapped = method.GetParameters().Length == 0
+                            ? (CustomButton.HandleButton)System.Delegate.CreateDelegate(typeof(CustomButton.HandleButton), hook, method)
+                            : () => method.Invoke(hook, new[] { DevButtonValues[method.Name] });
+                        GameObject button = Object(hooks, method.Name, typeof(Image));
+                        if (System.Array.IndexOf(DevMenuButtons, method.Name) >= 0)
+                        {
+                            button.AddComponent<CustomButton>().RegisterEvent(tapped);
+                        }
+                        else
+                        {
+                            button.AddComponent<Button>().onClick.AddListener(tapped.Invoke);
+                        }
+                    }
+                }
+            }
         }
 
         /// <summary>

@@ -23,16 +23,22 @@ namespace Game.Tests
     /// The running game, started by the start's own code: a new guest has logged in on the backend stand-in,
     /// accepted the privacy terms and is in the café. A test class takes it as a class fixture.
     /// </summary>
-    public sealed class Cafe : IDisposable
+    public class Cafe : IDisposable
     {
         public readonly List<string> Errors = new List<string>();
         public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         /// <summary>Each currency change made since the game started; a test class clears it as it begins.</summary>
         public readonly List<TransactionInstance> Made = new List<TransactionInstance>();
 
-        public Cafe()
+        public Cafe() : this(false)
+        {
+        }
+
+        /// <summary>A development start (GAME_DEVELOPMENT_BUILD=1) when asked, else a release start.</summary>
+        protected Cafe(bool development)
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+            Environment.SetEnvironmentVariable("GAME_DEVELOPMENT_BUILD", development ? "1" : null);
             Application.logMessageReceived += OnLog;
             Host.Program.Start();
             Run("frames 60",
@@ -250,6 +256,7 @@ namespace Game.Tests
             Application.logMessageReceived -= OnLog;
             Host.Program.Stop();
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+            Environment.SetEnvironmentVariable("GAME_DEVELOPMENT_BUILD", null);
             if (Directory.Exists(DataDir))
             {
                 Directory.Delete(DataDir, true);

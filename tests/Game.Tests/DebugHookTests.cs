@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CatCafe;
+using CatCafe.AI;
+using CatCafe.Behaviours;
 using CatCafe.CustomerViewer;
 using CatCafe.Data;
 using CatCafe.Enums;
@@ -9,11 +11,9 @@ using CatCafe.Events;
 using CatCafe.Injection;
 using CatCafe.Instances;
 using CatCafe.Managers;
-using CatCafe.Tests;
 using CatCafe.UI.AttentionBadge;
-using CatCafe.UI.Dev;
-using CatCafe.UI.ModalDialogue;
-using CatCafe.UI.UIButton;
+using CatCafe.UI.CustomScrollRect;
+using CatCafe.UI.Minigame;
 using Runaway.Extensions.Social;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -23,17 +23,27 @@ using Xunit;
 
 namespace Game.Tests
 {
+    /// <summary>The running game of a development start (GAME_DEVELOPMENT_BUILD=1): the dev menu shows.</summary>
+    public sealed class DevelopmentCafe : Cafe
+    {
+        public DevelopmentCafe() : base(true)
+        {
+        }
+    }
+
     /// <summary>
     /// L1 dev menu commands, L2 customer viewer, L3 GoalTests, L4 HelpshiftTests, L5 ItemGiftingTests, L6 SharingTests,
-    /// L7 ShopTests, L8 misc dev buttons, L9 the dev switches of GlobalSettings, L10 the test doubles.
+    /// L7 ShopTests, L8 misc dev buttons, L9 the dev switches of GlobalSettings, L10 the test doubles; in a development
+    /// start, whose dev menu has a button for each command and test hook.
     /// </summary>
-    public class DebugHookTests : IClassFixture<Cafe>
+    public class DebugHookTests : IClassFixture<DevelopmentCafe>
     {
         const string Dialogs = "Canvas/ModalDialogueContainer/";
+        const string Menu = "Canvas/DevMenuPanel/Menu/";
 
         readonly Cafe cafe;
 
-        public DebugHookTests(Cafe cafe)
+        public DebugHookTests(DevelopmentCafe cafe)
         {
             this.cafe = cafe;
             cafe.DismissDialogs();
@@ -41,9 +51,8 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DevCurrencyCommandsGiveWhatTheyNameAndTheHardCurrencyReachesTheBackend()
+        public void DevCurrencyButtonsGiveWhatTheyNameAndTheHardCurrencyReachesTheBackend()
         {
-            DebugCommands dev = cafe.Get<DebugCommands>();
             InventoryManager inventory = cafe.Get<InventoryManager>();
             List<TransactionInstance> given = new List<TransactionInstance>();
             InventoryManager.OnCurrencyModifiedHandler onModified = r => given.Add(r.TransactionInstance);
@@ -53,11 +62,7 @@ namespace Game.Tests
             inventory.OnCurrencyModified += onModified;
             try
             {
-                dev.GiveSCButtonHandler();
-                dev.GiveHCButtonHandler();
-                dev.GiveFCHandler();
-                dev.GiveXPButtonHandler();
-                dev.GiveHeartsHandler();
+                Tap("GiveSCButton", "GiveHCButton", "GiveFCButton", "GiveXPButton", "GiveHearts");
             }
             finally
             {
@@ -70,79 +75,109 @@ namespace Game.Tests
 
             CatUpgradeItemData item = cafe.Get<DataManager>().CatUpgradeItemDB.Items.Last();
             long owned = inventory.GetCatUpgradeItemQuantityForID(item.ID);
-            dev.GiveItemsHandler();
+            Tap("GiveItems");
             Assert.Equal(owned + 50, inventory.GetCatUpgradeItemQuantityForID(item.ID));
             Assert.Empty(cafe.Errors);
         }
 
         [Fact]
-        public void DevWorldCommandsGiveCatsAndFurnitureLevelCatsMoveTheClockAndGiveADelivery()
+        public void DevWorldButtonsGiveCatsAndFurnitureLevelCatsMoveTheClockAndGiveADelivery()
         {
-            DebugCommands dev = cafe.Get<DebugCommands>();
             WorldManager world = cafe.Get<WorldManager>();
             DataManager data = cafe.Get<DataManager>();
 
-            dev.GiveAllCatsHandler();
+            Tap("GiveAllCatsButton");
             Assert.All(data.CatsDB.Items.Where(c => c.IsActiveStatus == CatIsActiveStatus.Active), c => Assert.True(world.HasPlayerUnlockedCat(c.ID)));
             Dictionary<CatInstance, int> levels = world.GetAllCats().ToDictionary(c => c, c => c.Level);
-            dev.LevelUpAllCats();
+            Tap("LevelUpAllCats");
             Assert.All(levels, l => Assert.Equal(l.Value == 0 || l.Value == 10 ? l.Value : l.Value + 1, l.Key.Level));
-            dev.GiveCatHearts();
+            Tap("GiveCatHearts");
             Assert.All(world.GetAllCats(), c => Assert.True(c.TotalHeartsEarned >= 50));
 
             FurnitureItemData furniture = data.FurnitureDB.Items.First();
             long stored = cafe.Get<InventoryManager>().GetFurnitureQuantityStoredForID(furniture.ID);
-            dev.GiveFurnitureButtonHandler();
+            Tap("GiveFurnitureButton");
             Assert.Equal(stored + 1, cafe.Get<InventoryManager>().GetFurnitureQuantityStoredForID(furniture.ID));
 
             DateTime before = cafe.Get<TimeManager>().GetTime();
-            dev.SkipTimeButtonHandler();
+            Tap("CheatTimeButton");
             Assert.InRange(cafe.Get<TimeManager>().GetTime() - before, TimeSpan.FromHours(2), TimeSpan.FromHours(2.1));
 
-            dev.FreeDelivery();
+            Tap("Free Delivery");
             Assert.Contains(world.GetAllFreeDeliveries(), d => d.DeliveryID == "FC01");
             cafe.Run("frames 10");
             Assert.Empty(cafe.Errors);
         }
 
         [Fact]
-        public void DevVisitorCommandsQueueVIPsAndUniqueCustomersPlaceAnAdChestStopMinigamesAndToggleTheShareIncentive()
+        public void DevVisitorButtonsQueueVIPsAndUniqueCustomersPlaceAnAdChestStopMinigamesAndToggleTheShareIncentive()
         {
-            DebugCommands dev = cafe.Get<DebugCommands>();
             VIPManager vips = cafe.Get<VIPManager>();
             CustomerManager customers = cafe.Get<CustomerManager>();
 
-            dev.IntroduceVIPCustomerHandler();
+            Tap("IntroduceVIPCustomer");
             Assert.True(vips.NextCustomerShouldBeVIP);
-            Action[] introductions = { dev.IntroduceCherryHandler, dev.IntroduceSarahHandler, dev.IntroduceRileyHandler, dev.IntroduceJunSeoHandler, dev.IntroduceJordanHandler, dev.IntroduceSuzyHandler };
+            string[] introductions = { "IntroduceCherry", "IntroduceSarah", "IntroduceRiley", "IntroduceJunSeo", "IntroduceJordan", "IntroduceSuzy" };
             for (int i = 0; i < introductions.Length; i++)
             {
-                introductions[i]();
+                Tap(introductions[i]);
                 Assert.Equal("VIP_00" + (i + 1), vips.PendingVIP.ID);
             }
 
-            dev.ArriveShelby();
+            Tap("IntroduceShelby");
             Assert.True(customers.ForceUniqueCustomer);
             Assert.Equal("CUST_008", customers.PendingUniqueCustomer.ID);
+            customers.ForceUniqueCustomer = false;
+            Tap("IntroduceUniqueCustomer");
+            Assert.True(customers.ForceUniqueCustomer);
 
             int chests = UnityEngine.Object.FindObjectsOfType<CatCafe.Behaviours.MinigameInitiator>().Length;
-            dev.TriggerAdMinigameHandler();
+            Tap("TriggerAdMinigame");
             cafe.Run("frames 5");
             Assert.Equal(chests + 1, UnityEngine.Object.FindObjectsOfType<CatCafe.Behaviours.MinigameInitiator>().Length);
-            dev.StopMinigamesHandler();
+            cafe.Get<MinigameManager>().StopMinigames = false;
+            Tap("StopMinigames");
             Assert.True(cafe.Get<MinigameManager>().StopMinigames);
 
             SnapshotModeManager snapshots = cafe.Get<SnapshotModeManager>();
             bool sharing = snapshots.IsSharingIncentiveActive();
-            dev.ToggleIncentivisedShare();
+            Tap("ToggleShareIncentive");
             Assert.NotEqual(sharing, snapshots.IsSharingIncentiveActive());
+            Assert.Empty(cafe.Errors);
+        }
+
+        [Fact]
+        public void TheWaffleButtonOffersTheWafflesToAServedCustomerAndTheGamePlayedWithDragsPays()
+        {
+            // No timer offers the customer another game meanwhile.
+            Tap("StopMinigames");
+            ServeACustomer();
+            long hc = cafe.Get<InventoryManager>().GetCurrency(Currency.HC);
+
+            Tap("TriggerWaffleMinigame");
+            cafe.Run("frames 5");
+            CustomerBehaviour offered = UnityEngine.Object.FindObjectsOfType<CustomerBehaviour>().Single(c => ((CustomerAI)c.AI).CanRunMinigame);
+            cafe.Run("tap " + Cafe.PathOf(offered), "frames 20");
+            MinigameMakeWaffles game = UnityEngine.Object.FindObjectOfType<MinigameMakeWaffles>();
+            Assert.NotNull(game);
+            // Each ingredient onto the plate (those not ordered are refused), then the plate onto the order.
+            Component plate = (Component)game.GetComponentInChildren<IServeCustomerDropTarget>();
+            foreach (ServeCustomerMGDraggable piece in game.GetComponentsInChildren<ServeCustomerMGDraggable>())
+            {
+                cafe.Run("drag " + Cafe.PathOf(piece) + " " + Cafe.PathOf(plate));
+            }
+            Assert.Empty(game.CustomerOrderCard.Needs);
+            cafe.Run("drag " + Cafe.PathOf(plate) + " " + Cafe.PathOf(game.CustomerOrderCard));
+
+            long reward = cafe.Get<DataManager>().MiscConfigDB.Items[0].KittenCurrencyRewardMinigame;
+            cafe.ClockUntil(() => !Cafe.Shown("Canvas/MinigameContainer") && cafe.Get<InventoryManager>().GetCurrency(Currency.HC) == hc + reward);
             Assert.Empty(cafe.Errors);
         }
 
         [Fact]
         public void DevResetIsSavedOnTheBackendForTheNextLoad()
         {
-            cafe.Get<DebugCommands>().ResetGameButtonHandler();
+            Tap("ResetGameButton");
             cafe.Run("frames 60");
 
             UserData<WorldInstance, CatCafePublicData> saved = null;
@@ -158,7 +193,7 @@ namespace Game.Tests
         public void CustomerViewerDressesACustomerAndGoesBackToTheCafe()
         {
             Settle();
-            cafe.Get<DebugCommands>().GoToCustomerViewerHandler();
+            Tap("CustomerViewer");
             cafe.Run("frames 30");
 
             Assert.Equal("CustomerViewer", SceneManager.GetActiveScene().name);
@@ -180,7 +215,7 @@ namespace Game.Tests
             GoalInstance[] goals = world.GetAllGoals().Where(g => g.Type != GoalType.AllComplete).ToArray();
             Assert.NotEmpty(goals);
 
-            Hook<CatCafe.Tests.GoalTests>().ForceNewGoals();
+            Tap("Tests/ForceNewGoals");
 
             GoalInstance[] newGoals = world.GetAllGoals().Where(g => g.Type != GoalType.AllComplete).ToArray();
             Assert.Equal(goals.Length, newGoals.Length);
@@ -191,98 +226,87 @@ namespace Game.Tests
         [Fact]
         public void HelpshiftTestsTurnTheSupportBadgeOnAndOffAndOpenTheFAQInTheBrowser()
         {
-            HelpshiftTests hooks = Hook<HelpshiftTests>();
             HelpshiftAttentionBadge badge = EngineHost.FindPath("SideButtonsCanvas/SideButtonsPanel/SettingsButtonRoot/Button/HelpshiftAttentionBadge").GetComponent<HelpshiftAttentionBadge>();
 
-            hooks.TurnAttentionBadgesOn();
+            Tap("Tests/TurnAttentionBadgesOn");
             Assert.True(badge.gameObject.activeSelf);
-            hooks.TurnAttentionBadgesOff();
+            Tap("Tests/TurnAttentionBadgesOff");
             Assert.False(badge.gameObject.activeSelf);
 
-            hooks.TurnAttentionBadgesOn();
+            Tap("Tests/TurnAttentionBadgesOn");
             int opened = Application.OpenedUrls.Count;
-            hooks.OpenFAQ();
+            Tap("Tests/OpenFAQ");
             Assert.Single(Application.OpenedUrls.Skip(opened), url => url.Contains("faq"));
             Assert.False(badge.gameObject.activeSelf);
         }
 
         [Fact]
-        public void ItemGiftingTestsGiveNothing()
+        public void ItemGiftingTestsGiveTheItemsOfTheirGifts()
         {
-            InventoryInstance wallet = cafe.Get<WorldManager>().GetInventory();
-            string before = JsonUtility.ToJson(wallet);
-            int cats = cafe.Get<WorldManager>().GetAllCats().Count;
-            ItemGiftingTests hooks = Hook<ItemGiftingTests>();
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            IList<CatUpgradeItemData> items = cafe.Get<DataManager>().CatUpgradeItemDB.Items;
+            long upgradeItems = items.Sum(i => inventory.GetCatUpgradeItemQuantityForID(i.ID));
+            cafe.Made.Clear();
 
-            hooks.RunGiftTest1();
-            hooks.RunGiftTest2();
-            hooks.RunGiftCatTest();
-            hooks.RunGiftHC();
-            hooks.RunGiftFC();
-            hooks.RunGiveEpicItems();
+            Tap("Tests/RunGiftTest1", "Tests/RunGiftTest2", "Tests/RunGiftCatTest", "Tests/RunGiftHC", "Tests/RunGiftFC", "Tests/RunGiveEpicItems");
 
-            Assert.Equal(before, JsonUtility.ToJson(wallet));
-            Assert.Equal(cats, cafe.Get<WorldManager>().GetAllCats().Count);
+            // Two brushes, then upgrade items of a rarity: 1 uncommon, and 100 common, 90 uncommon, 50 rare, 30 epic and 15
+            // legendary (of the rarity or the next lower one that the player's cats use).
+            Assert.Equal(upgradeItems + 2 + 1 + 100 + 90 + 50 + 30 + 15, items.Sum(i => inventory.GetCatUpgradeItemQuantityForID(i.ID)));
+            Assert.Contains(cafe.Get<CatManager>().GetAllActiveCats(), c => c.ItemID == "CAT_003");
+            Assert.Contains(cafe.Made, t => t.Currency == Currency.HC && t.Delta == 10);
+            Assert.Contains(cafe.Made, t => t.Currency == Currency.Tokens && t.Delta == 100);
+            Assert.Contains(cafe.Made, t => t.Currency == Currency.SC && t.Delta == 537);
+            Assert.Empty(cafe.Errors);
         }
 
         [Fact]
         public void SharingTestsAddAndRemoveTheSnapshotShareIncentive()
         {
             SnapshotModeManager snapshots = cafe.Get<SnapshotModeManager>();
-            SharingTests hooks = Hook<SharingTests>();
 
-            hooks.AddShapshotShareIncentive();
-            cafe.Run("frames 1");
+            Tap("Tests/AddShapshotShareIncentive");
             Assert.True(snapshots.IsSharingIncentiveActive());
-            hooks.RemoveSnapshotShareIncentive();
+            Tap("Tests/RemoveSnapshotShareIncentive");
             Assert.False(snapshots.IsSharingIncentiveActive());
         }
 
         [Fact]
         public void ShopTestsMoveTheIAPTierTheClubDaysAndTheClockAndRollNewShopItems()
         {
-            ShopTests hooks = Hook<ShopTests>();
             InventoryManager inventory = cafe.Get<InventoryManager>();
             FCMManager club = cafe.Get<FCMManager>();
 
-            hooks.ResetIAPTier();
+            Tap("Tests/ResetIAPTier");
             Assert.Equal(1, inventory.GetIAPTier());
-            hooks.IncrementIAPTier();
-            hooks.IncrementIAPTier();
-            hooks.IncrementIAPTier();
+            Tap("Tests/IncrementIAPTier", "Tests/IncrementIAPTier", "Tests/IncrementIAPTier");
             Assert.Equal(3, inventory.GetIAPTier());
-            hooks.DecrementIAPTier();
-            hooks.DecrementIAPTier();
+            Tap("Tests/DecrementIAPTier", "Tests/DecrementIAPTier");
             Assert.Equal(2, inventory.GetIAPTier());
-            hooks.ResetIAPTier();
+            Tap("Tests/ResetIAPTier");
 
-            hooks.CancelFCM();
-            hooks.GiveFCMDays();
+            Tap("Tests/CancelFCM", "Tests/GiveFCMDays");
             Assert.True(club.IsPlayerFCM());
             Assert.Equal(3, club.GetPortionalDaysOfMembershipRemaining());
-            hooks.FCMLastDay();
+            Tap("Tests/FCMLastDay");
             Assert.Equal(1, club.GetPortionalDaysOfMembershipRemaining());
-            hooks.FCMDayAfter();
+            Tap("Tests/FCMDayAfter");
             cafe.Run("frames 5");
             Assert.False(club.IsPlayerFCM());
-            hooks.CancelFCM();
+            Tap("Tests/CancelFCM");
             Assert.Equal(FCMState.NonMember, club.GetCurrentFCMState());
 
             DateTime before = cafe.Get<TimeManager>().GetTime();
-            hooks.SkipOneWeek();
+            Tap("Tests/SkipOneWeek");
             Assert.InRange(cafe.Get<TimeManager>().GetTime() - before, TimeSpan.FromDays(7), TimeSpan.FromDays(7.01));
 
             ShopItemInstance[] items = cafe.Get<ShopManager>().GetNonIAPInstances().ToArray();
-            hooks.ForceNewShopItems();
+            Tap("Tests/ForceNewShopItems");
             Assert.NotEmpty(cafe.Get<ShopManager>().GetNonIAPInstances());
             Assert.Empty(cafe.Get<ShopManager>().GetNonIAPInstances().Intersect(items));
 
-            hooks.CheckCanGiveBonChan();
-            hooks.CheckCanGiveOri();
-            hooks.CheckCanGiveBasicFloor();
-            hooks.CheckCanGiveLightFloor();
-            hooks.GetSampleTieredIAPID();
-            hooks.RatePrompt();
+            Tap("Tests/CheckCanGiveBonChan", "Tests/CheckCanGiveOri", "Tests/CheckCanGiveBasicFloor", "Tests/CheckCanGiveLightFloor",
+                "Tests/GetSampleTieredIAPID", "Tests/RatePrompt");
             cafe.RunUntil(() => Cafe.Shown(Dialogs + "RatePromptDialoguePanel"));
             Assert.True(Cafe.Shown(Dialogs + "RatePromptDialoguePanel"));
             Assert.Empty(cafe.Errors);
@@ -291,36 +315,33 @@ namespace Game.Tests
         [Fact]
         public void DevButtonsQueueDialogsGiveHeartsBlockInputStopMinigamesAndShowTheErrorLog()
         {
-            Transform buttons = Hook<ModalDevButton>().transform;
             InputBlockerManager blocker = cafe.Get<InputBlockerManager>();
 
-            buttons.GetComponent<ModalDevButton>().MakeMultipleModalDialogues(2);
+            Tap("DevButtons/MakeMultipleModalDialogues");
             cafe.Run("frames 20");
-            Assert.Equal("Title: 0", Cafe.Text(Dialogs + "ModalNotificationDialoguePanel/Title"));
-            cafe.Run("tap " + Dialogs + "ModalNotificationDialoguePanel/DismissButton", "frames 20");
-            Assert.Equal("Title: 1", Cafe.Text(Dialogs + "ModalNotificationDialoguePanel/Title"));
+            Assert.Equal("Title: 0", Cafe.TextAt(Dialogs + "ModalNotificationDialoguePanel/Title"));
+            Tap("DevButtons/CloseModal");
+            cafe.Run("frames 20");
+            Assert.Equal("Title: 1", Cafe.TextAt(Dialogs + "ModalNotificationDialoguePanel/Title"));
             cafe.DismissDialogs();
 
-            List<TransactionInstance> given = new List<TransactionInstance>();
-            InventoryManager.OnCurrencyModifiedHandler onModified = r => given.Add(r.TransactionInstance);
-            cafe.Get<InventoryManager>().OnCurrencyModified += onModified;
-            buttons.GetComponent<DeliveryDevButton>().GiveHearts();
-            cafe.Get<InventoryManager>().OnCurrencyModified -= onModified;
-            Assert.Equal(50, given.Single(t => t.Currency == Currency.Hearts).Delta);
+            cafe.Made.Clear();
+            Tap("DevButtons/GiveHearts");
+            Assert.Equal(50, cafe.Made.Single(t => t.Currency == Currency.Hearts).Delta);
 
-            buttons.GetComponent<ToggleInputBlockerButton>().OpenInputBlocker();
+            Tap("DevButtons/OpenInputBlocker");
             Assert.True(blocker.UIBlocked);
-            buttons.GetComponent<ToggleInputBlockerButton>().OpenInputBlocker();
+            Tap("DevButtons/OpenInputBlocker");
             Assert.False(blocker.UIBlocked);
 
             cafe.Get<MinigameManager>().StopMinigames = false;
-            buttons.GetComponent<StopMinigamesButton>().MakeStopMinigames();
+            Tap("DevButtons/MakeStopMinigames");
             Assert.True(cafe.Get<MinigameManager>().StopMinigames);
 
-            buttons.GetComponent<ComingSoonButton>().ComingSoonTapped();
+            Tap("DevButtons/ComingSoonTapped");
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.text == cafe.Get<LocalizationManager>().GetString("TOOLTIP_COMING_SOON"));
 
-            buttons.GetComponent<ModalDialogueButton>().GetError(true);
+            Tap("DevButtons/GetError");
             cafe.Run("frames 20");
             Assert.Equal("No error data available", Cafe.Text(Dialogs + "ModalErrorViewerDialoguePanel/Description"));
             cafe.DismissDialogs();
@@ -332,34 +353,32 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DevSwitchesShowTheDevMenuAndBuildInformationOnlyUnderTheMasterSwitch()
+        public void ADevelopmentStartShowsTheDevMenuBuildInformationAndDevAreasUnderTheMasterSwitch()
         {
             GlobalSettings settings = cafe.Get<GlobalSettings>();
             Assert.False(settings.FreePurchases);
-            Assert.False(cafe.Get<DevMenu>().gameObject.activeSelf);
-            Assert.False(EngineHost.FindPath("Canvas/BuildInfo").activeSelf);
+            Assert.True(settings.ShowDetailedErrors);
+            Assert.True(Cafe.Shown(Menu + "GiveSCButton"));
+            Assert.StartsWith("Version: ", Cafe.TextAt("Canvas/BuildInfo/Text"));
+            // The menu closes, and opens again.
+            Tap("CloseButton");
+            Assert.False(Cafe.Shown(Menu + "GiveSCButton"));
+            cafe.Run("tap Canvas/DevMenuPanel/OpenButton");
+            Assert.True(Cafe.Shown(Menu + "GiveSCButton"));
+            // The settings show their developer areas.
+            cafe.Run("tap SideButtonsCanvas/SideButtonsPanel/SettingsButtonRoot/Button", "frames 30");
+            Assert.All(new[] { "1", "2", "3" }, n => Assert.True(Cafe.Shown("Canvas/SettingsContainer/Window/ScrollView/Viewport/Content/DevMenuArea" + n)));
+            cafe.Run("tap Canvas/SettingsContainer/Window/FakeCloseButton", "frames 60");
             try
             {
-                // As the inspector would set them; the scene reads them when it loads.
-                SetSwitch(settings, "_devMenuEnabled", true);
-                SetSwitch(settings, "_showBuildInformation", true);
-                ReloadCafe();
-                Assert.True(cafe.Get<DevMenu>().gameObject.activeSelf);
-                Assert.StartsWith("Version: ", Cafe.Text("Canvas/BuildInfo/Text"));
-                long coins = cafe.Get<InventoryManager>().GetCurrency(Currency.SC);
-                cafe.Run("tap Canvas/DevMenuPanel/GiveSCButton");
-                Assert.Equal(coins + 50, cafe.Get<InventoryManager>().GetCurrency(Currency.SC));
-
                 settings.EnableDeveloperFeatures = false;
                 ReloadCafe();
-                Assert.False(cafe.Get<DevMenu>().gameObject.activeSelf);
-                Assert.False(EngineHost.FindPath("Canvas/BuildInfo").activeSelf);
+                Assert.False(Cafe.Shown("Canvas/DevMenuPanel"));
+                Assert.False(Cafe.Shown("Canvas/BuildInfo"));
             }
             finally
             {
                 settings.EnableDeveloperFeatures = true;
-                SetSwitch(settings, "_devMenuEnabled", false);
-                SetSwitch(settings, "_showBuildInformation", false);
                 ReloadCafe();
             }
             Assert.Empty(cafe.Errors);
@@ -409,10 +428,27 @@ namespace Game.Tests
             Assert.Empty(cafe.Errors);
         }
 
-        /// <summary>A dev button or test hook of the game, as the scene holds it below the dev menu (injected at the scene's load).</summary>
-        T Hook<T>() where T : MonoBehaviour
+        /// <summary>Taps the dev menu's buttons (a command's, or a dev button's or test hook's below its holder), one after the other.</summary>
+        void Tap(params string[] buttons)
         {
-            return cafe.Get<DevMenu>().GetComponentInChildren<T>(true);
+            foreach (string button in buttons)
+            {
+                Assert.Equal("", cafe.Run("tap " + Menu + button));
+            }
+        }
+
+        /// <summary>
+        /// A customer served as a player serves one: the first cat adopted if none is yet, the waiting customer tapped and
+        /// a free cat's card dropped on them.
+        /// </summary>
+        void ServeACustomer()
+        {
+            cafe.AdoptFirstCat(30);
+            CustomerBehaviour customer = cafe.WaitForCustomer();
+            cafe.Run("tap " + Cafe.PathOf(customer), "frames 10");
+            CatCard card = UnityEngine.Object.FindObjectsOfType<CatCard>().First(c => c.gameObject.activeInHierarchy);
+            cafe.Run("drag " + Cafe.PathOf(card) + " " + Cafe.PathOf(customer));
+            cafe.ClockUntil(() => ((CustomerAI)customer.AI).CurrentAction == CustomerAction.InteractWithCat);
         }
 
         /// <summary>Loads the café's scene again, as the customer viewer's way back does.</summary>
@@ -433,11 +469,6 @@ namespace Game.Tests
             cafe.DismissDialogs();
             cafe.Run("frames 300");
             cafe.DismissDialogs();
-        }
-
-        static void SetSwitch(GlobalSettings settings, string field, bool value)
-        {
-            typeof(GlobalSettings).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(settings, value);
         }
     }
 }

@@ -58,6 +58,9 @@ namespace Game.Tests
                 Assert.NotNull(cat);
                 Assert.Equal("CAT_003", cat.ItemInstance.ItemID);
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<CustomerBehaviour>());
+                // Without the development setting the start is a release build: no dev menu, no build information.
+                Assert.False(Cafe.Shown("Canvas/DevMenuPanel"));
+                Assert.False(Cafe.Shown("Canvas/BuildInfo"));
 
                 // Going to the background saves at once; the backend then holds the world with the adopted cat.
                 EngineHost.SendApplicationPause(true);

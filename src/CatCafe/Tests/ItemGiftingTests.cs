@@ -10,9 +10,10 @@ namespace CatCafe.Tests {
 		private ItemManager _itemManager;
 		
 		/// <summary>
-		/// Has an empty body, so every RunGift method below currently has no effect.
+		/// Gives each item of the gift string through the item manager.
 		/// </summary>
 		private void TestItemGifting(string item){
+			_itemManager.GiveItem(item);
 		}
 
 		public void RunGiftTest1(){
