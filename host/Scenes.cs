@@ -43,7 +43,11 @@ namespace Host
             EngineHost.RegisterScene(CustomerViewer, 2, BuildCustomerViewer);
         }
 
-        /// <summary>The project context, with the settings of a release build: saves on the server, data from the backend.</summary>
+        /// <summary>
+        /// The project context, with the settings of a release build: saves on the server, data from the backend; with
+        /// GAME_DEVELOPMENT_BUILD=1, those of a development build, whose inspector turns the dev menu, the build
+        /// information and the detailed errors on (free purchases stay off).
+        /// </summary>
         static GameObject BuildProjectContext()
         {
             GameObject go = new GameObject("ProjectContext");
@@ -51,6 +55,13 @@ namespace Host
             GlobalSettings settings = go.AddComponent<GlobalSettings>();
             settings.SaveLocally = false;
             settings.DownloadDLC = true;
+            if (System.Environment.GetEnvironmentVariable("GAME_DEVELOPMENT_BUILD") == "1")
+            {
+                foreach (string field in new[] { "_devMenuEnabled", "_showBuildInformation", "_showDetailedErrors" })
+                {
+                    typeof(GlobalSettings).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(settings, true);
+                }
+            }
             go.AddComponent<GlobalInstaller>();
             return go;
         }
@@ -122,8 +133,21 @@ namespace Host
                 DeviceAccounts/ScrollView: ScrollRect
                 DeviceAccounts/ScrollView/Viewport/Content");
             Content(ui.Find("DeviceAccounts/ScrollView"), "Viewport/Content");
+            LoginJoins(installer, ui);
 
             Object<SceneContext>(null, "SceneContext").Installers = new List<MonoInstaller> { installer };
+        }
+
+        /// <summary>
+        /// The login scene's joins that the editor makes: the account card's button calls its own card, and the login
+        /// dialog's buttons carry their labels (the dialog sets its title and description only).
+        /// </summary>
+        static void LoginJoins(LoginInstaller installer, Transform ui)
+        {
+            DeviceAccountCard card = installer.DeviceAccountCardPrefab;
+            card.transform.Find("Button").GetComponent<Button>().onClick.AddPersistentListener(card, "ButtonTapped");
+            ui.Find("ModalLoginErrorDialoguePanel/AcceptButton/Text").GetComponent<Text>().text = "OK";
+            ui.Find("ModalLoginErrorDialoguePanel/CancelButton/Text").GetComponent<Text>().text = "Cancel";
         }
 
         /// <summary>The installer's fields that FromComponentInNewPrefab copies: assets, not scene objects.</summary>
@@ -222,8 +246,10 @@ namespace Host
                 SpecialEffect/LegendaryCatParticles: ParticleSystem
                 RewardMultiplierButtons/MultiplyRewardsButton/TextParent/MultiplyRewardsText: Text LocalizedText");
             rewards.gameObject.SetActive(false);
-            // The kitten event's button (it shows when the kitten currency reaches its target).
-            Object(canvas, "KittenEventButton", typeof(KittenEventActivateButton), typeof(CustomButton), typeof(Image));
+            // The kitten event's HUD: its bar, where collected kitten currency flies to, and its button (it shows when the
+            // kitten currency reaches its target).
+            Children(Object<KittenEventContainer>(canvas, "KittenEventContainer").transform,
+                "KittenEventHUD/KittenEventButton: KittenEventActivateButton CustomButton Image");
             Object<Camera>(null, "ScreenshotCamera").enabled = false;
             Object<StartOfGameContainer>(null, "StartOfGameContainer");
             // The dialogs' panels, which the scene holds below the dialog container, switched off until shown: each of the
@@ -254,12 +280,8 @@ namespace Host
             Children(installer.StatusViewCanvasInstance.transform.Find("ResizableCanvas/StatusPanelRoot/StatusPanel"), @"
                 HC/HCImage: CatCafe.UI.ToolTip.CurrencyTooltipTarget BoxCollider2D
                 HC/ShopButton: ShopButtonOnCurrency CustomButton Image");
-            // The dev menu's parts, off unless the dev menu is on: one of its named buttons, the dev buttons and the game's
-            // test hooks; the build and analytics overlays.
-            Children(installer.DevMenuPanel.transform, @"
-                GiveSCButton: Button Image
-                DevButtons: ModalDevButton DeliveryDevButton ToggleInputBlockerButton StopMinigamesButton ComingSoonButton ModalDialogueButton
-                Tests: GoalTests HelpshiftTests ItemGiftingTests SharingTests ShopTests");
+            // The dev menu's parts, off unless the dev menu is on; the build and analytics overlays.
+            DevMenuParts(installer.DevMenuPanel.transform);
             Object<BuildInfo>(canvas, "BuildInfo");
             Object<AnalyticInfo>(canvas, "AnalyticInfo");
             List<GameObject> all = new List<GameObject>(EngineHost.Roots());
@@ -315,6 +337,7 @@ namespace Host
             // The drag hint's hand, as its prefab's art.
             installer.GameEntitiesRoot.transform.Find("HintsRoot/DragHint/Hand").GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/Hints/DragHand");
             Minigames(installer);
+            ShopDeliveryAndGoalJoins(installer, rewards);
             // The menu buttons' taps, as the inspector wires them.
             // What the prefabs set in the inspector: the kitten's name renderer, the customer's tag, a floaty text's lifespan
             // (the one its factory gives by default).
@@ -346,7 +369,7 @@ namespace Host
             catInfo.Find("CloseButton").GetComponent<CustomButton>().RegisterEvent(catInfo.GetComponentInChildren<CatInfoCloseButton>(true).CloseCatInfo);
             catInfo.Find("NextCatButton").GetComponent<CustomButton>().RegisterEvent(installer.CatInfoContainer.GoToNextCat);
             catInfo.Find("PreviousCatButton").GetComponent<CustomButton>().RegisterEvent(installer.CatInfoContainer.GoToPreviousCat);
-            canvas.Find("KittenEventButton").GetComponent<CustomButton>().RegisterEvent(canvas.GetComponentInChildren<KittenEventActivateButton>().ActivateKittenEvent);
+            canvas.Find("KittenEventContainer/KittenEventHUD/KittenEventButton").GetComponent<CustomButton>().RegisterEvent(canvas.GetComponentInChildren<KittenEventActivateButton>().ActivateKittenEvent);
             SharingVolumesAndLockSign(installer);
             Content(installer.CatInfoContainer.transform.Find("Window/InfoBG"), "Mask/Container");
             Content(installer.ShopUI.transform, "Viewport/Content");
@@ -407,6 +430,138 @@ namespace Host
             Transform extra = installer.MinigameContainer.transform.Find("VideoMinigameExtraUI");
             extra.Find("VideoButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.VideoButtonClicked);
             extra.Find("ContinueButtonHolder").GetComponent<CustomButton>().RegisterEvent(installer.MinigameContainer.CloseButtonClicked);
+        }
+
+        /// <summary>The buttons that the dev menu joins to its commands by name.</summary>
+        static readonly string[] DevMenuButtons =
+        {
+            "ResetGameButton", "GiveXPButton", "GiveSCButton", "GiveHCButton", "GiveFCButton", "GiveFurnitureButton", "GiveHearts",
+            "LevelUpAllCats", "CheatTimeButton", "StopMinigames", "GiveAllCatsButton", "CustomerViewer", "GiveItems",
+            "IntroduceVIPCustomer", "TriggerBrushMinigame", "TriggerDrinkMinigame", "TriggerPawprintsMinigame", "TriggerSaladMinigame",
+            "TriggerSundaeMinigame", "TriggerSmoothieMinigame", "TriggerAdMinigame", "TriggerWaffleMinigame", "GiveCatHearts",
+            "Free Delivery", "IntroduceCherry", "IntroduceSarah", "IntroduceRiley", "IntroduceJunSeo", "IntroduceJordan", "IntroduceSuzy",
+            "ToggleShareIncentive", "IntroduceUniqueCustomer", "IntroduceShelby"
+        };
+
+        /// <summary>The values that the inspector gives the dev buttons' methods that take one.</summary>
+        static readonly Dictionary<string, object> DevButtonValues = new Dictionary<string, object>
+        {
+            ["MakeMultipleModalDialogues"] = 3,
+            ["CloseModal"] = false,
+            ["GetError"] = true
+        };
+
+        /// <summary>
+        /// The dev menu (it hides itself unless the dev menu is on): a button that opens its menu, and in the menu a button
+        /// that closes it, the buttons that it joins by name, and the dev buttons and test hooks, each public method of
+        /// theirs with a button named after it that calls it (the input blocker does not stop them, so the blocker's
+        /// button lifts it again and the dialog's closes a dialog). Where the dev menu joins a command to that name too,
+        /// the button is the game's CustomButton, which the dev menu does not join.
+        /// </summary>
+        static void DevMenuParts(Transform panel)
+        {
+            GameObject menu = Object(panel, "Menu", typeof(RectTransform));
+            Object<Button>(panel, "OpenButton", typeof(Image)).onClick.AddListener(() => menu.SetActive(true));
+            Object<Button>(menu.transform, "CloseButton", typeof(Image)).onClick.AddListener(() => menu.SetActive(false));
+            foreach (string name in DevMenuButtons)
+            {
+                Object(menu.transform, name, typeof(Button), typeof(Image));
+            }
+            Children(menu.transform, @"
+                DevButtons: ModalDevButton DeliveryDevButton ToggleInputBlockerButton StopMinigamesButton ComingSoonButton ModalDialogueButton
+                Tests: GoalTests HelpshiftTests ItemGiftingTests SharingTests ShopTests");
+            foreach (string holder in new[] { "DevButtons", "Tests" })
+            {
+                Transform hooks = menu.transform.Find(holder);
+                foreach (MonoBehaviour hook in hooks.GetComponents<MonoBehaviour>())
+                {
+                    foreach (System.Reflection.MethodInfo method in hook.GetType().GetMethods(System.Reflection.BindingFlags.Instance
+                        | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
+                    {
+                        CustomButton.HandleButton tapped = method.GetParameters().Length == 0
+                            ? (CustomButton.HandleButton)System.Delegate.CreateDelegate(typeof(CustomButton.HandleButton), hook, method)
+                            : () => method.Invoke(hook, new[] { DevButtonValues[method.Name] });
+                        GameObject button = Object(hooks, method.Name, typeof(Image));
+                        if (System.Array.IndexOf(DevMenuButtons, method.Name) >= 0)
+                        {
+                            button.AddComponent<CustomButton>().RegisterEvent(tapped);
+                        }
+                        else
+                        {
+                            button.AddComponent<Button>().onClick.AddListener(tapped.Invoke);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The taps and values that the editor gives the shop, the status panel, the deliveries and the goals: the shop
+        /// cards' backgrounds (a basket's card shows only its wide one); a tooltip target on each currency's icon (the
+        /// icon the status panel pulses for it) and the full-screen backing that closes the tooltips; the delivery slot's
+        /// card (its basket), start and hurry buttons, an info button on the card (on both its sides) and a collect button
+        /// on the arrived basket, below the slot where they look for it; the reward screen's fast-forward area and close
+        /// button; the goal cards' collect and help buttons, the all-goals-complete button and the tutorial card's help.
+        /// </summary>
+        static void ShopDeliveryAndGoalJoins(MainInstaller installer, Transform rewards)
+        {
+            foreach (ShopCard card in new ShopCard[] { installer.ShopCardPrefab, installer.ShopCardComplexPrefab })
+            {
+                foreach (string background in new[] { "NormalBackground", "SpecialBackground", "WideBackground" })
+                {
+                    OnTap(card, background, "OnTap");
+                }
+            }
+            Transform status = installer.StatusViewCanvasInstance.transform.Find("ResizableCanvas/StatusPanelRoot/StatusPanel");
+            Dictionary<string, Currency> icons = new Dictionary<string, Currency>
+            {
+                ["SC/SCImage"] = Currency.SC, ["Hearts/HeartsImage"] = Currency.Hearts, ["Tokens/TokensImage"] = Currency.Tokens, ["LevelIcon"] = Currency.XP
+            };
+            foreach (KeyValuePair<string, Currency> icon in icons)
+            {
+                Children(status, icon.Key + ": CatCafe.UI.ToolTip.CurrencyTooltipTarget BoxCollider2D");
+                status.Find(icon.Key).GetComponent<CatCafe.UI.ToolTip.CurrencyTooltipTarget>().Currency = icon.Value;
+            }
+            CatCafe.UI.ToolTip.CloseTooltipsButton closeTooltips = Object<CatCafe.UI.ToolTip.CloseTooltipsButton>(installer.CloseAllTooltipsContainer.transform,
+                "Backing", typeof(CustomButton), typeof(Image));
+            closeTooltips.GetComponent<CustomButton>().RegisterEvent(closeTooltips.CloseAllTooltips);
+
+            CatCafe.UI.Delivery.DeliverySlot slot = installer.DeliverySlot;
+            Children(slot.transform, @"
+                DeliveryAvailable/DeliveryRoot/InfoButton: DeliveryInfoButton Image
+                DeliveryAvailable/BasketArrived: DeliveryCollectButton");
+            Transform slotCard = slot.transform.Find("DeliveryAvailable/DeliveryRoot");
+            OnTap(slot, "DeliveryAvailable/DeliveryRoot", "HandleInput");
+            OnTap(slotCard.GetComponentInChildren<CatCafe.UI.Delivery.DeliveryStartButton>(true), ".", "OnTap");
+            OnTap(slotCard.GetComponentInChildren<CatCafe.UI.Delivery.DeliverySlotButton>(true), ".", "TapDeliveryButton");
+            OnTap(slotCard.GetComponentInChildren<CatCafe.UI.Delivery.DeliveryInfoButton>(true), ".", "TapDeliveryInfoButton");
+            OnTap(slot.GetComponentInChildren<CatCafe.UI.Delivery.DeliveryCollectButton>(true), ".", "TapDeliveryCollectButton");
+            CatCafe.UI.Delivery.DeliveryRewardFastForwardButtron fastForward = Object<CatCafe.UI.Delivery.DeliveryRewardFastForwardButtron>(rewards,
+                "FastForwardButton", typeof(CustomButton), typeof(Image));
+            fastForward.GetComponent<CustomButton>().RegisterEvent(fastForward.FastForwardRewardCard);
+            GameObject close = rewards.Find("Close").gameObject;
+            close.AddComponent<CustomButton>().RegisterEvent(close.AddComponent<RewardCloseButton>().CloseDeliveryRewardWindow);
+
+            CatCafe.UI.Goal.GoalCardBase goalCard = installer.GoalCardBase;
+            OnTap(goalCard.GetComponentInChildren<GoalCollectButton>(true), ".", "CollectReward");
+            OnTap(goalCard.GetComponentInChildren<GoalHelpButton>(true), ".", "CreateHelpModal");
+            CatCafe.UI.Goal.GoalView goals = installer.HubContainer.GetComponentInChildren<CatCafe.UI.Goal.GoalView>(true);
+            goals.transform.Find("AllGoalsCompleteHolder/GoalCollectButtonHolder/CollectButton").gameObject.AddComponent<CustomButton>()
+                .RegisterEvent(goals.CollectAllGoalsComplete);
+            GoalHelpButton tutorialHelp = installer.TutorialContainer.transform.Find("Card/HelpIcon").GetComponent<GoalHelpButton>();
+            tutorialHelp.gameObject.AddComponent<CustomButton>().RegisterEvent(tutorialHelp.CreateHelpModal);
+        }
+
+        /// <summary>
+        /// A tap on the object at a path below the target (".": the target's own) calls the target's method, as the
+        /// inspector sets a prefab's button: a persistent listener, so each copy calls its own copy.
+        /// </summary>
+        static void OnTap(Component target, string path, string method)
+        {
+            GameObject button = Path(target.transform, path);
+            Children(button.transform, ".: CustomButton");
+            Deserialize(button);
+            button.GetComponent<CustomButton>()._event.AddPersistentListener(target, method);
         }
 
         /// <summary>

@@ -23,16 +23,22 @@ namespace Game.Tests
     /// The running game, started by the start's own code: a new guest has logged in on the backend stand-in,
     /// accepted the privacy terms and is in the café. A test class takes it as a class fixture.
     /// </summary>
-    public sealed class Cafe : IDisposable
+    public class Cafe : IDisposable
     {
         public readonly List<string> Errors = new List<string>();
         public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         /// <summary>Each currency change made since the game started; a test class clears it as it begins.</summary>
         public readonly List<TransactionInstance> Made = new List<TransactionInstance>();
 
-        public Cafe()
+        public Cafe() : this(false)
+        {
+        }
+
+        /// <summary>A development start (GAME_DEVELOPMENT_BUILD=1) when asked, else a release start.</summary>
+        protected Cafe(bool development)
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+            Environment.SetEnvironmentVariable("GAME_DEVELOPMENT_BUILD", development ? "1" : null);
             Application.logMessageReceived += OnLog;
             Host.Program.Start();
             Run("frames 60",
@@ -204,6 +210,23 @@ namespace Game.Tests
             Assert.True(done());
         }
 
+        /// <summary>A tap on the object, through the start's command.</summary>
+        public void Tap(Component target)
+        {
+            Assert.Equal("", Run("tap " + PathOf(target)));
+        }
+
+        /// <summary>A drag from the object onto another, or to a point or offset (see the start's drag command).</summary>
+        public void Drag(Component from, string to)
+        {
+            Assert.Equal("", Run("drag " + PathOf(from) + " " + to));
+        }
+
+        public void Drag(Component from, Component to)
+        {
+            Drag(from, PathOf(to));
+        }
+
         /// <summary>The hierarchy path of an object, as the start's commands name it (Name[N] where siblings share a name).</summary>
         public static string PathOf(Component component)
         {
@@ -250,6 +273,7 @@ namespace Game.Tests
             Application.logMessageReceived -= OnLog;
             Host.Program.Stop();
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+            Environment.SetEnvironmentVariable("GAME_DEVELOPMENT_BUILD", null);
             if (Directory.Exists(DataDir))
             {
                 Directory.Delete(DataDir, true);
