@@ -129,11 +129,8 @@ namespace Host
         /// </summary>
         static Vector2 ScreenPoint(GameObject target)
         {
-            Canvas root = null;
-            for (Transform t = target.transform; t != null; t = t.parent)
-            {
-                root = t.GetComponent<Canvas>() ?? root;
-            }
+            Canvas root = target.GetComponentInParent<Canvas>();
+            root = root != null ? root.rootCanvas : null;
             Camera camera = root != null ? root.worldCamera : Camera.main;
             if (camera != null)
             {
@@ -160,8 +157,8 @@ namespace Host
             {
                 ExecuteEvents.ExecuteHierarchy(target, finger.Data, ExecuteEvents.pointerEnterHandler);
                 finger.Data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, finger.Data, ExecuteEvents.pointerDownHandler)
-                    ?? Handler<IPointerClickHandler>(target);
-                finger.Data.pointerDrag = Handler<IDragHandler>(target);
+                    ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+                finger.Data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
             });
             return finger;
         }
@@ -207,7 +204,7 @@ namespace Host
             {
                 PointerEventData data = finger.Data;
                 ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-                if (finger.Clickable && data.pointerPress != null && data.pointerPress == Handler<IPointerClickHandler>(over))
+                if (finger.Clickable && data.pointerPress != null && data.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(over))
                 {
                     ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
                 }
@@ -233,23 +230,6 @@ namespace Host
             finger.Over = over;
             finger.Data.pointerEnter = over;
             ExecuteEvents.ExecuteHierarchy(over, finger.Data, ExecuteEvents.pointerEnterHandler);
-        }
-
-        /// <summary>The object, or its nearest parent, with an active handler of that kind (where the event system sends it).</summary>
-        static GameObject Handler<T>(GameObject target) where T : IEventSystemHandler
-        {
-            for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
-            {
-                foreach (T handler in t.GetComponents<T>())
-                {
-                    Behaviour behaviour = handler as Behaviour;
-                    if (behaviour == null || behaviour.isActiveAndEnabled)
-                    {
-                        return t.gameObject;
-                    }
-                }
-            }
-            return null;
         }
     }
 }

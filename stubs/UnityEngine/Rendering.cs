@@ -168,6 +168,20 @@ namespace UnityEngine
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
         public Camera worldCamera { get; set; }
+
+        /// <summary>The topmost canvas above this one (itself if none), whose camera its nested canvases share.</summary>
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                for (Transform t = transform.parent; t != null; t = t.parent)
+                {
+                    root = t.GetComponent<Canvas>() ?? root;
+                }
+                return root;
+            }
+        }
     }
 
     public class CanvasRenderer : Component

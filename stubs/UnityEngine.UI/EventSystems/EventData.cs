@@ -34,13 +34,9 @@ namespace UnityEngine.EventSystems
         {
             get
             {
-                Canvas root = null;
                 GameObject pressed = pointerPress ?? pointerEnter;
-                for (Transform t = pressed != null ? pressed.transform : null; t != null; t = t.parent)
-                {
-                    root = t.GetComponent<Canvas>() ?? root;
-                }
-                return root != null ? root.worldCamera : null;
+                Canvas canvas = pressed != null ? pressed.GetComponentInParent<Canvas>() : null;
+                return canvas != null ? canvas.rootCanvas.worldCamera : null;
             }
         }
     }

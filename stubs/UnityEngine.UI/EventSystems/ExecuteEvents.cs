@@ -71,19 +71,7 @@ namespace UnityEngine.EventSystems
         /// <summary>Sends the event to each active and enabled T on the object; true if there was one.</summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
-            if (target == null || !target.activeInHierarchy)
-            {
-                return false;
-            }
-            List<T> handlers = new List<T>();
-            foreach (T handler in target.GetComponents<T>())
-            {
-                Behaviour behaviour = handler as Behaviour;
-                if (behaviour == null || behaviour.isActiveAndEnabled)
-                {
-                    handlers.Add(handler);
-                }
-            }
+            List<T> handlers = ActiveHandlers<T>(target);
             foreach (T handler in handlers)
             {
                 try
@@ -96,6 +84,38 @@ namespace UnityEngine.EventSystems
                 }
             }
             return handlers.Count > 0;
+        }
+
+        /// <summary>The active and enabled T on an active object.</summary>
+        static List<T> ActiveHandlers<T>(GameObject target) where T : IEventSystemHandler
+        {
+            List<T> handlers = new List<T>();
+            if (target == null || !target.activeInHierarchy)
+            {
+                return handlers;
+            }
+            foreach (T handler in target.GetComponents<T>())
+            {
+                Behaviour behaviour = handler as Behaviour;
+                if (behaviour == null || behaviour.isActiveAndEnabled)
+                {
+                    handlers.Add(handler);
+                }
+            }
+            return handlers;
+        }
+
+        /// <summary>The object, or its nearest parent, that has an active T: where ExecuteHierarchy would send the event.</summary>
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
+            {
+                if (ActiveHandlers<T>(t.gameObject).Count > 0)
+                {
+                    return t.gameObject;
+                }
+            }
+            return null;
         }
 
         /// <summary>Sends the event to the object, or else to its nearest parent with a T; returns the object that took it.</summary>
