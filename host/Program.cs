@@ -57,9 +57,16 @@ namespace Host
             EngineHost.LoadSceneNow(Scenes.LoginScene);
         }
 
-        /// <summary>Stops the backend stand-in if this start began it.</summary>
+        /// <summary>
+        /// Stops the backend stand-in if this start began it. After a quit, frames go on (3 s at most) until the
+        /// requests the game sent are answered, as a real backend outlives the app and takes the save sent at quit.
+        /// </summary>
         public static void Stop()
         {
+            for (int i = 0; i < 90 && EngineHost.QuitRequested && EngineHost.Waiting; i++)
+            {
+                EngineHost.Frame();
+            }
             if (_server != null)
             {
                 _server.Stop();

@@ -618,7 +618,7 @@ namespace GameServer
             reply["serverVersion"] = Version;
             reply["user"] = UserJson(user);
             reply["userGame"] = user.UserGame.DeepClone();
-            if (user.Bucket != null)
+            if (user.Bucket != null && user.Bucket.Type != JTokenType.Null)
             {
                 reply["userGameBucket"] = user.Bucket.DeepClone();
             }

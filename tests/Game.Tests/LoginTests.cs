@@ -128,11 +128,15 @@ namespace Game.Tests
         [Fact]
         public void SecondStartResumesTheSavedAccountAndWorldWithoutAskingAgain()
         {
+            // A first start quit at the privacy terms leaves a user without a world; the next goes on from there.
+            Start("frames 60", "quit");
+            Host.Program.Stop();
             EnterCafe();
             string id = Get<PlayerAccountManager>().AccountID;
             long coins = Get<WorldManager>().GetInventory().SC + 25;
             Get<InventoryManager>().ModifyCurrency(Currency.SC, 25);
-            SaveInBackground();
+            // Quit before the first autosave: the save sent at quit lands.
+            Run("quit");
             Host.Program.Stop();
 
             // The second start begins its backend anew, from the records it kept in the save folder.

@@ -100,6 +100,12 @@ namespace UnityEngine
             });
         }
 
+        /// <summary>Whether a request is still out or its reply not yet handed to the main thread.</summary>
+        public static bool Waiting
+        {
+            get { return Volatile.Read(ref _inBackground) > 0 || !_posted.IsEmpty; }
+        }
+
         internal static AsyncOperation RequestScene(string name, int buildIndex)
         {
             SceneEntry entry = name != null
