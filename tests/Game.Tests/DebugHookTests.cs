@@ -272,7 +272,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShopTestsMoveTheIAPTierTheClubDaysAndTheClockAndRollNewShopItems()
+        public void ShopTestsMoveTheIAPTierTheClubDaysAndTheClockRollNewShopItemsAndLogTheirChecks()
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
             FCMManager club = cafe.Get<FCMManager>();
@@ -305,8 +305,23 @@ namespace Game.Tests
             Assert.NotEmpty(cafe.Get<ShopManager>().GetNonIAPInstances());
             Assert.Empty(cafe.Get<ShopManager>().GetNonIAPInstances().Intersect(items));
 
+            // The purchase checks and the sample of IAP packs are logged.
+            List<string> log = new List<string>();
+            Application.LogCallback onLog = (condition, stack, type) => log.Add(condition);
+            Application.logMessageReceived += onLog;
             Tap("Tests/CheckCanGiveBonChan", "Tests/CheckCanGiveOri", "Tests/CheckCanGiveBasicFloor", "Tests/CheckCanGiveLightFloor",
                 "Tests/GetSampleTieredIAPID", "Tests/RatePrompt");
+            Application.logMessageReceived -= onLog;
+            ShopManager shop = cafe.Get<ShopManager>();
+            foreach (string cat in new[] { "CAT_003", "CAT_032" })
+            {
+                Assert.Contains(cat + ": " + shop.PlayerCanPurchasePackContainingCatID(cat), log);
+            }
+            foreach (string floor in new[] { "FURN_018", "FURN_021" })
+            {
+                Assert.Contains(floor + ": " + shop.PlayerCanPurchasePackContainingFurnitureID(floor), log);
+            }
+            Assert.Contains(string.Join(",", shop.GetActiveAndAvailableIAPPacks(false)), log);
             cafe.RunUntil(() => Cafe.Shown(Dialogs + "RatePromptDialoguePanel"));
             Assert.True(Cafe.Shown(Dialogs + "RatePromptDialoguePanel"));
             Assert.Empty(cafe.Errors);

@@ -150,6 +150,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ReadingACustomersProfileCountsOnceTowardTheFirstDaysProfileGoal()
+        {
+            GoalInstance goal = goals._goalInstances.Single(g => g.Type == GoalType.CheckBio);
+            float before = goal.currentAmount;
+            string info = "tap " + Cafe.PathOf(cafe.WaitForCustomer()) + "/NameRenderer/InfoIcon";
+
+            cafe.Run(info, "frames 20", "key Escape", "frames 20", info, "frames 20", "key Escape", "frames 20");
+
+            Assert.Equal(before + 1, goal.currentAmount);
+            cafe.NoErrors();
+        }
+
+        [Fact]
         public void AGoalsHelpIconOpensTheHelpForItsType()
         {
             GoalCardBase[] cards = OpenGoals();

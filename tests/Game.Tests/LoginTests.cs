@@ -129,6 +129,11 @@ namespace Game.Tests
         public void SecondStartResumesTheSavedAccountAndWorldWithoutAskingAgain()
         {
             EnterCafe();
+            InventoryManager inventory = Get<InventoryManager>();
+            while (inventory.GetPlayerLevel() < 4f)
+            {
+                inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel());
+            }
             string id = Get<PlayerAccountManager>().AccountID;
             long coins = Get<WorldManager>().GetInventory().SC + 25;
             Get<InventoryManager>().ModifyCurrency(Currency.SC, 25);
@@ -142,6 +147,11 @@ namespace Game.Tests
             Assert.Equal(id, Get<PlayerAccountManager>().AccountID);
             Assert.Equal(coins, Get<WorldManager>().GetInventory().SC);
             Assert.Equal(8, UnityEngine.Object.FindObjectsOfType<FurnitureBehaviour>().Length);
+            // At level 4 the cats knead and stretch, and the chest, long due, comes a few seconds on, with no XP first.
+            Assert.True(Get<MiniInteractionManager>().MiniInteractionsEnabled);
+            Get<TimeManager>().CheatTime(TimeSpan.FromSeconds(10));
+            Run("frames 10");
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<MinigameInitiator>(), i => i.ReferenceInstance == null);
             Assert.Empty(_errors);
         }
 

@@ -102,8 +102,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MakingTheSaladTheCustomerOrderedPays()
+        public void MakingTheSaladTheCustomerOrderedAfterACoffeeShowsItsTitleAndPays()
         {
+            // A served order hides the title; the next game shows its own and lets the finger in.
+            PlayForACustomer<MinigameMakeCoffee>(MinigameType.Coffee);
             PlayForACustomer<MinigameMakeSalad>(MinigameType.MakeSalad);
         }
 
@@ -187,31 +189,32 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheFirstCompartmentIsFreeAndWithNoVideoToWatchTheNextCostsHC()
+        public void TheFirstCompartmentIsFreeWithNoVideoToWatchTheNextCostsHCAndAnItemPaysNoHC()
         {
             MinigameOpenCompartments game = OpenChest();
             MGCompartment sc = Compartment(game, Currency.SC);
-            MGCompartment tokens = Compartment(game, Currency.Tokens);
+            MGCompartment item = game.GetComponentsInChildren<MGCompartment>().Single(c => c.RewardInstance.ItemType == ItemType.CatUpgradeItem);
+            string itemId = item.RewardInstance.ItemID;
             long scHeld = _inventory.GetCurrency(Currency.SC);
-            long tokensHeld = _inventory.GetCurrency(Currency.Tokens);
+            long itemsHeld = _inventory.GetCatUpgradeItemQuantityForID(itemId);
             long hc = _inventory.GetCurrency(Currency.HC);
 
             _cafe.Tap(sc);
             _cafe.ClockUntil(() => _inventory.GetCurrency(Currency.SC) == scHeld + sc.RewardInstance.Quantity && Button("VideoButtonHolder").activeSelf);
-            _cafe.Tap(tokens);
+            _cafe.Tap(item);
             _cafe.Run("frames 60");
-            Assert.Equal(tokensHeld, _inventory.GetCurrency(Currency.Tokens));
+            Assert.Equal(itemsHeld, _inventory.GetCatUpgradeItemQuantityForID(itemId));
             // The rewarded-video stand-in never has an ad, so the extra compartment is bought with HC.
             Assert.False(_cafe.Get<VideoPlayer>().IsVideoAvailable);
             int cost = _cafe.Get<DataManager>().CompartmentMinigameDataDB.Items[0].ButtonCost[0];
             Assert.Contains("\"" + cost + "\"", _cafe.Run("dump " + Container + "/VideoMinigameExtraUI/VideoButtonHolder"));
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/VideoButtonHolder");
-            _cafe.Tap(tokens);
-            _cafe.ClockUntil(() => _inventory.GetCurrency(Currency.Tokens) == tokensHeld + tokens.RewardInstance.Quantity && Button("ContinueButtonHolder").activeSelf);
+            _cafe.Tap(item);
+            _cafe.ClockUntil(() => _inventory.GetCatUpgradeItemQuantityForID(itemId) == itemsHeld + item.RewardInstance.Quantity && Button("ContinueButtonHolder").activeSelf);
             _cafe.Run("tap " + Container + "/VideoMinigameExtraUI/ContinueButtonHolder");
             _cafe.ClockUntil(() => !EngineHost.FindPath(Container).activeSelf);
 
-            // Continuing closes the chest without the minigame reward.
+            // Continuing closes the chest without the minigame reward; the item pays no HC.
             Assert.Equal(hc - cost, _inventory.GetCurrency(Currency.HC));
             Assert.False(_minigames.IsMinigameActive);
             Assert.Empty(_cafe.Errors);
@@ -347,6 +350,8 @@ namespace Game.Tests
             long hc = _inventory.GetCurrency(Currency.HC);
             _minigames.CreateMinigame(WaitingCustomer(), type);
             _cafe.Run("frames 20");
+            Assert.Equal(Game<T>().TitleText, Cafe.TextAt(Container + "/TitleText/Text"));
+            Assert.False(Cafe.Shown(Container + "/InputBlocker"));
             MakeTheOrder(Game<T>());
             Paid(hc);
         }

@@ -260,11 +260,11 @@ namespace CatCafe.AI
 			}
 			else
 			{
-				if (!_collectibleInstance.IsFake)
+				if (!_collectibleInstance.IsFake && _collectibleInstance.Reward == string.Empty)
 				{
 					long modifierForCurrency = _igEventManager.GetModifierForCurrency(_collectibleInstance.Currency);
-					// Fake collectibles still play the full effect, but they never change the
-					// inventory.
+					// Fake and item-reward collectibles still play the full effect, but they never
+					// change the inventory's currencies.
 					_transactionReceipt = _inventoryManager.ModifyCurrency(_collectibleInstance.Currency, _collectibleInstance.CurrencyAmount * modifierForCurrency, true);
 				}
 				DoCollectionEffect(behaviour);

@@ -29,6 +29,7 @@ namespace CatCafe.Managers
         private EnvironmentCustomisationManager _environmentCustomisationManager;
         private DeliveryManager _deliveryManager;
         private MinigameManager _minigameManager;
+        private MiniInteractionManager _miniInteractionManager;
         private ExpansionManager _expansionManager;
         private NavigationManager _navigationManager;
         private FurnitureManager _furnitureManager;
@@ -62,7 +63,8 @@ namespace CatCafe.Managers
             UIManager uiManager, MenuPanelController menuPanelController,
             ItemSelectionScrollViewManager itemSelectionScrollViewManager, ResourceManager resourceManager,
             EnvironmentCustomisationManager environmentCustomisationManager, DeliveryManager deliveryManager,
-            MinigameManager minigameManager, ExpansionManager expansionManager, NavigationManager navigationManager,
+            MinigameManager minigameManager, MiniInteractionManager miniInteractionManager,
+            ExpansionManager expansionManager, NavigationManager navigationManager,
             FurnitureManager furnitureManager, CatManager catManager, CustomerManager customerManager,
             InteractionManager interactionManager, CollectibleManager collectibleManager, GoalManager goalManager,
             WorldManager worldManager, AnalyticsManager analyticsManager, SupportManager supportManager,
@@ -83,6 +85,7 @@ namespace CatCafe.Managers
             _environmentCustomisationManager = environmentCustomisationManager;
             _deliveryManager = deliveryManager;
             _minigameManager = minigameManager;
+            _miniInteractionManager = miniInteractionManager;
             _expansionManager = expansionManager;
             _navigationManager = navigationManager;
             _furnitureManager = furnitureManager;
@@ -138,6 +141,8 @@ namespace CatCafe.Managers
             _environmentCustomisationManager.LoadCustomisations();
             _deliveryManager.DeliveryInitialization();
             _minigameManager.InitializeMinigameStates();
+            _minigameManager.CheckIfPlayerEligibleForMinigames();
+            _miniInteractionManager.CheckIfPlayerEligibleForMiniInteractions(_worldManager.GetInventory().Level);
 
             _expansionManager.UpdateBoundsFromUnlockedAreas();
             _navigationManager.RebuildNavigationGrid();

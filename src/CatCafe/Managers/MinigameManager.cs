@@ -277,7 +277,7 @@ namespace CatCafe.Managers
 			foreach (MinigameSettings minigameSetting in _minigameSettings)
 			{
 				// The result is cached on the shared settings objects; it is recalculated only
-				// here, on XP changes.
+				// here, at load and on XP changes.
 				minigameSetting.PlayerMeetsLevelRequirement = playerLevel >= (float)minigameSetting.MinPlayerLevel;
 			}
 		}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CatCafe.UI;
 using CatCafe.UI.CustomerBio;
 using CatCafe.UI.ModalDialogue;
@@ -23,24 +24,30 @@ namespace CatCafe.Managers
         ModalDialogueController _modalDialogueController;
         ItemSelectionScrollViewManager _scrollViewManager;
         MenuManager _menuManager;
+        StatisticsManager _statsManager;
+        CustomerManager _customerManager;
 
         /*
          * Setup
          */
 
         [Inject]
-        public void Initialise(ModalDialogueController modalDialogueController, ItemSelectionScrollViewManager scrollViewManager, MenuManager menuManager)
+        public void Initialise(ModalDialogueController modalDialogueController, ItemSelectionScrollViewManager scrollViewManager, MenuManager menuManager, StatisticsManager statsManager, CustomerManager customerManager)
         {
             _modalDialogueController = modalDialogueController;
             _scrollViewManager = scrollViewManager;
             _menuManager = menuManager;
+            _statsManager = statsManager;
+            _customerManager = customerManager;
 
             OnCustomerBioPanelOpened += HandleCustomerBioPanelOpened;
         }
 
         void HandleCustomerBioPanelOpened(CustomerBioPanel bioPanel)
         {
-
+            var parameters = new Dictionary<string, string>
+                {{"CustomerName", _customerManager.GetCustomerName(bioPanel.CustomerInstance)}};
+            _statsManager.SendEvent(TrackedEvent.BioOpened, parameters);
         }
 
         /* 

@@ -35,6 +35,7 @@ namespace CatCafe.Tests
 
         private void LogPurchaseCheckResult(bool result, string item)
         {
+            Debug.Log(item + ": " + result);
         }
 
         public void CheckCanGiveBonChan()
@@ -75,6 +76,7 @@ namespace CatCafe.Tests
             // the next line would then throw.
             List<string> sampleIAPs = _shopManager.GetActiveAndAvailableIAPPacks(false) as List<string>;
             string output = string.Join(",", sampleIAPs.ToArray());
+            Debug.Log(output);
         }
 
         public void IncrementIAPTier()

@@ -491,7 +491,7 @@ namespace CatCafe.UI.Minigame
 			_progressCircleFillGlowEdges.gameObject.SetActive(false);
 			_progressCircleFillGlow.gameObject.SetActive(false);
 
-			var titleText = _titleTextLabel.GetComponentInChildren<Text>();
+			var titleText = _titleTextLabel.GetComponentInChildren<Text>(true);
 			string floorFurnitureCustomID = _worldManager.GetCustomisationID(FurnitureType.WorldFloor);
 			_resourceManager.GetFurnitureSpriteIntoImage(floorFurnitureCustomID, _floorImage);
 			titleText.DOFade(0.0f, 0.0f);
