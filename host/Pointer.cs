@@ -155,6 +155,11 @@ namespace Host
             Input.Queue(KeyCode.Mouse0, true);
             InFrame(() =>
             {
+                // A press on other than the selected object first clears the selection, as the input module does.
+                if (ExecuteEvents.GetEventHandler<ISelectHandler>(target) != EventSystem.current.currentSelectedGameObject)
+                {
+                    EventSystem.current.SetSelectedGameObject(null, finger.Data);
+                }
                 ExecuteEvents.ExecuteHierarchy(target, finger.Data, ExecuteEvents.pointerEnterHandler);
                 finger.Data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, finger.Data, ExecuteEvents.pointerDownHandler)
                     ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);

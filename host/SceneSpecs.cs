@@ -147,6 +147,7 @@ namespace Host
                 CollectibleRenderer/BonusText: TextMesh
                 CollectibleRenderer/AmountTextOnImage: TextMesh
                 CollectibleRenderer/CollectableFG: SpriteRenderer
+                Shadow: SpriteRenderer
                 TappedParticles: ParticleSystem ParticleSystemRenderer",
             ["CurrencyTooltip"] = @"
                 BG: Image
@@ -514,7 +515,7 @@ namespace Host
             ["ImageEbbing"] = @"
                 .: Image",
             ["InputBlocker"] = @"
-                Panel
+                Panel: Image Button
                 Fade: Image
                 .: Canvas",
             ["InteractableBehaviour"] = @"

@@ -144,6 +144,7 @@ namespace Host
         /// </summary>
         static void LoginJoins(LoginInstaller installer, Transform ui)
         {
+            TapToClose(installer.InputBlockerPanelPrefab);
             DeviceAccountCard card = installer.DeviceAccountCardPrefab;
             card.transform.Find("Button").GetComponent<Button>().onClick.AddPersistentListener(card, "ButtonTapped");
             ui.Find("ModalLoginErrorDialoguePanel/AcceptButton/Text").GetComponent<Text>().text = "OK";
@@ -371,6 +372,7 @@ namespace Host
             catInfo.Find("PreviousCatButton").GetComponent<CustomButton>().RegisterEvent(installer.CatInfoContainer.GoToPreviousCat);
             canvas.Find("KittenEventContainer/KittenEventHUD/KittenEventButton").GetComponent<CustomButton>().RegisterEvent(canvas.GetComponentInChildren<KittenEventActivateButton>().ActivateKittenEvent);
             SharingVolumesAndLockSign(installer);
+            TapToClose(installer.InputBlockerPanelPrefab);
             Content(installer.CatInfoContainer.transform.Find("Window/InfoBG"), "Mask/Container");
             Content(installer.ShopUI.transform, "Viewport/Content");
             installer.CatInventory.transform.Find("BG/Viewport/Content").GetComponent<GridLayoutGroup>().constraint = GridLayoutGroup.Constraint.FixedColumnCount;
@@ -550,6 +552,12 @@ namespace Host
                 .RegisterEvent(goals.CollectAllGoalsComplete);
             GoalHelpButton tutorialHelp = installer.TutorialContainer.transform.Find("Card/HelpIcon").GetComponent<GoalHelpButton>();
             tutorialHelp.gameObject.AddComponent<CustomButton>().RegisterEvent(tutorialHelp.CreateHelpModal);
+        }
+
+        /// <summary>A tap on the input blocker's panel (on the prefab, so each blocker its own) asks it to close.</summary>
+        static void TapToClose(CatCafe.UI.InputBlocking.InputBlocker blocker)
+        {
+            blocker.transform.Find("Panel").GetComponent<Button>().onClick.AddPersistentListener(blocker, "ClosePanelWithTap");
         }
 
         /// <summary>

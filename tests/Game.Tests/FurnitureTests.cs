@@ -47,8 +47,13 @@ namespace Game.Tests
             string[] shown = { world.GetCustomisationID(FurnitureType.WorldWall), world.GetCustomisationID(FurnitureType.WorldFloor) };
             Assert.Equal(furniture.GetValidFurnitureForCustomisation().Select(s => s.ItemID).Except(shown).OrderBy(id => id),
                 Object.FindObjectsOfType<FurnitureCard>().Select(c => c.ItemInstance.ItemID).OrderBy(id => id));
-            // A placed piece tapped is picked and shows the floor's grid; leaving decorate mode hides it.
-            FurnitureInstance piece = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.IsPlaced && ((CatCafe.Data.FurnitureItemData)f.Data).FurnitureType == FurnitureType.Normal);
+            // The card row swiped far stops a short way past its start, with cards in view, and springs back.
+            const string row = "FurnitureCanvas/FurnitureScrollRectContainer/View/Contents";
+            cafe.Run("drag " + row + "/FurnitureCard[3] +700,+0", "frames 60");
+            Assert.Equal(0f, EngineHost.FindPath(row).transform.localPosition.x, 1);
+            Assert.True(cafe.Get<PersistenceManager>().DataValid);
+            // A placed painting tapped is picked and shows the wall's grid; leaving decorate mode hides it.
+            FurnitureInstance piece = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.IsPlaced && ((CatCafe.Data.FurnitureItemData)f.Data).FurnitureType == FurnitureType.Wall);
             cafe.Tap(piece.Behaviour);
             Assert.NotEmpty(Object.FindObjectsOfType<CellBehaviour>());
 

@@ -394,6 +394,8 @@ namespace Game.Tests
                 cafe.Run("tap " + StatusPanel + icon, "frames 30");
                 Assert.True(tooltip.gameObject.activeInHierarchy);
                 Assert.Equal(currency, tooltip.CurrentCurrency);
+                // XP's lists the next level's rewards: the fish and the tokens (or expansion) with their images, loaded a frame later.
+                Assert.True(currency != Currency.XP || tooltip.RewardImages.Take(2).All(image => image.sprite != null) && tooltip.RewardText2.text != "");
                 cafe.Run("tap Canvas/CloseAllTooltipsContainer/Backing", "frames 30");
                 Assert.False(tooltip.gameObject.activeInHierarchy);
                 Assert.False(Cafe.Shown("Canvas/CloseAllTooltipsContainer"));
@@ -437,7 +439,7 @@ namespace Game.Tests
             {
                 inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - cafe.Get<WorldManager>().GetInventory().XP);
             }
-            cafe.Run("frames 30");
+            cafe.Run("frames 60");
             cafe.DismissDialogs();
         }
 

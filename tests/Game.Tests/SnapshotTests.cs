@@ -74,6 +74,9 @@ namespace Game.Tests
             Assert.True(dialogs.SnapshotShareDialogue.gameObject.activeSelf);
             Assert.NotNull(dialogs.SnapshotShareDialogue.transform.Find("Container/Photo/PhotoImage").GetComponent<Image>().sprite);
             Assert.True(widget.transform.Find("Corners").gameObject.activeSelf);
+            // A tap outside the dialog, on the layer that blocks what is behind it, closes it.
+            cafe.Run("tap InputBlockerPanel/Panel", "frames 30");
+            Assert.False(dialogs.SnapshotShareDialogue.gameObject.activeSelf);
             Assert.Empty(cafe.Errors);
         }
     }

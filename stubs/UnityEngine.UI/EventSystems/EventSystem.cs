@@ -23,10 +23,14 @@ namespace UnityEngine.EventSystems
             get { return m_CurrentSelected; }
         }
 
-        /// <summary>Sends OnDeselect to the old selection and OnSelect to the new one.</summary>
         public void SetSelectedGameObject(GameObject selected)
         {
-            BaseEventData pointer = new BaseEventData(this);
+            SetSelectedGameObject(selected, new BaseEventData(this));
+        }
+
+        /// <summary>Sends OnDeselect to the old selection and OnSelect to the new one, with the event data given.</summary>
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
             if (m_SelectionGuard)
             {
                 Debug.LogError("Attempting to select " + selected + " while already selecting an object.");

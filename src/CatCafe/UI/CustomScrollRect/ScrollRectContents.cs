@@ -7,12 +7,15 @@ namespace CatCafe.UI.CustomScrollRect
 {
     /// <summary>
     /// The horizontally scrolling content of a ScrollRectContainer, holding its cards. It follows
-    /// the pointer, glides on after release and springs back to lie between MaxScrollWidth and 0.
+    /// the pointer to a short way past either end, glides on after release and springs back to lie
+    /// between MaxScrollWidth and 0.
     /// </summary>
     public class ScrollRectContents : MonoBehaviour, IDragHandler, IEndDragHandler
     {
         private const float Deceleration = 4f;
         private const float SpringSpeed = 10f;
+        /// <summary>How far past either end the content can be dragged, so that cards stay in view.</summary>
+        private const float MaxOverscroll = 100f;
 
         public event Action OnDragEvent;
 
@@ -27,7 +30,7 @@ namespace CatCafe.UI.CustomScrollRect
         public void OnDrag(PointerEventData eventData)
         {
             StopAllCoroutines();
-            SetX(transform.localPosition.x + eventData.delta.x);
+            SetX(Mathf.Clamp(transform.localPosition.x + eventData.delta.x, MaxScrollWidth - MaxOverscroll, MaxOverscroll));
             _velocity = eventData.delta.x / Time.deltaTime;
 
             if (OnDragEvent != null)

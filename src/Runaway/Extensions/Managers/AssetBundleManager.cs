@@ -14,6 +14,15 @@ namespace Runaway.Extensions.Managers
     public class AssetBundleManager
     {
         /// <summary>
+        /// Runs the asynchronous loads.
+        /// </summary>
+        private class Loader : MonoBehaviour
+        {
+        }
+
+        private Loader _loader;
+
+        /// <summary>
         /// Reads the bundle list from StreamingAssets; there is none here, so each bundle is
         /// looked up when asked for.
         /// </summary>
@@ -32,14 +41,21 @@ namespace Runaway.Extensions.Managers
             onComplete(LoadAsset<T>(bundleName, assetName));
         }
 
+        /// <summary>
+        /// Hands the asset to onComplete on a later frame, as a bundle load does.
+        /// </summary>
         public void GetAssetFromBundleAsync<T>(string bundleName, string assetName, Action<T> onComplete) where T : Object
         {
-            onComplete(LoadAsset<T>(bundleName, assetName));
+            if (_loader == null)
+            {
+                _loader = new GameObject("AssetBundleLoader").AddComponent<Loader>();
+            }
+            _loader.StartCoroutine(GetAssetFromBundleCoroutine(bundleName, assetName, onComplete));
         }
 
         public void GetSpriteFromAtlasAsync(string bundleName, string atlasName, string spriteName, Action<Sprite> onComplete)
         {
-            onComplete(LoadAsset<SpriteAtlas>(bundleName, atlasName).GetSprite(spriteName));
+            GetAssetFromBundleAsync<SpriteAtlas>(bundleName, atlasName, atlas => onComplete(atlas.GetSprite(spriteName)));
         }
 
         public void UnloadAssetBundle(string bundleName)
