@@ -382,26 +382,28 @@ namespace Host
         }
 
         /// <summary>
-        /// The café's world, in world units (the camera shows 10 high): the first area 12 x 8 round the origin with
-        /// a wall strip along its top and the later areas to each side; the waiting area in its lower part, above the
-        /// rows of cards at the bottom of the screen, and the door below it; a navigation grid over all of them; the floor
-        /// and the wall whose look the player chooses.
+        /// The café's world, in world units (the camera shows 10 high and 5.6 wide): the first area one screen and the
+        /// camera's margin wide round the origin (its lock sign stands at its right side), each later area to the right of
+        /// the one before, 8 high with a wall strip along their top; the waiting area in the first area's lower part, above
+        /// the rows of cards at the bottom of the screen, and the door below it; the camera's bounds round the first area,
+        /// and a navigation grid and the rules of the floor and the wall over all of them; the floor and the wall whose look
+        /// the player chooses.
         /// </summary>
         static void World(MainInstaller installer)
         {
-            Place(installer.WorldBounds, 0f, 0f, 12f, 8f);
-            Place(installer.CameraBounds, 0f, 0f, 12.8f, 10f);
+            Place(installer.WorldBounds, 0f, 0f, 6.4f, 8f);
+            Place(installer.CameraBounds, 0f, 0f, 7.2f, 10f);
             Place(installer.WaitingAreaBounds, 0.5f, -2.5f, 2f, 1f);
             installer.CafeDoor.transform.position = new Vector3(0f, -6.5f, 0f);
-            installer.NavigationGrid.transform.position = new Vector3(0f, -1f, 0f);
-            installer.NavigationGrid.GridWorldSize = new Vector2(24f, 14f);
+            installer.NavigationGrid.transform.position = new Vector3(6f, -1f, 0f);
+            installer.NavigationGrid.GridWorldSize = new Vector2(19f, 14f);
             Transform areas = installer.ExpansionDefinitions.transform;
-            Place(Object<ExpansionArea>(areas, "Expansion1"), 0f, 0f, 12f, 8f).ID = "EXPANSION_1";
-            Place(Object<ExpansionArea>(areas, "Expansion2"), 9f, 0f, 6f, 8f).ID = "EXPANSION_2";
-            Place(Object<ExpansionArea>(areas, "Expansion3"), -9f, 0f, 6f, 8f).ID = "EXPANSION_3";
-            FurnitureRuleArea floor = Place(Object<FurnitureRuleArea>(installer.FurnitureBoundsGroup.transform, "Floor"), 0f, -0.5f, 24f, 7f);
+            Place(Object<ExpansionArea>(areas, "Expansion1"), 0f, 0f, 6.4f, 8f).ID = "EXPANSION_1";
+            Place(Object<ExpansionArea>(areas, "Expansion2"), 6.2f, 0f, 6f, 8f).ID = "EXPANSION_2";
+            Place(Object<ExpansionArea>(areas, "Expansion3"), 12.2f, 0f, 6f, 8f).ID = "EXPANSION_3";
+            FurnitureRuleArea floor = Place(Object<FurnitureRuleArea>(installer.FurnitureBoundsGroup.transform, "Floor"), 6f, -0.5f, 19f, 7f);
             floor.Normal = floor.Rug = floor.FloorObject = true;
-            Place(Object<FurnitureRuleArea>(installer.FurnitureBoundsGroup.transform, "Wall"), 0f, 3.5f, 24f, 1f).Wall = true;
+            Place(Object<FurnitureRuleArea>(installer.FurnitureBoundsGroup.transform, "Wall"), 6f, 3.5f, 19f, 1f).Wall = true;
             Object<CustomisableEnvironmentObject>(installer.GameEntitiesRoot.transform, "CafeFloor", typeof(SpriteRenderer)).FurnitureType = FurnitureType.WorldFloor;
             Object<CustomisableEnvironmentObject>(installer.GameEntitiesRoot.transform, "CafeWall", typeof(SpriteRenderer)).FurnitureType = FurnitureType.WorldWall;
         }
@@ -606,15 +608,18 @@ namespace Host
         }
 
         /// <summary>
-        /// A canvas rendered by the main camera, scaled and placed as Unity places a Screen Space - Camera canvas: the
-        /// main canvas (the game places its texts half a unit above its buttons, and its minigames' pieces meet in world
-        /// units) and the furniture view's (its cards look up their place in the camera's view).
+        /// A Screen Space - Camera canvas of the main camera, in the plane of the café, placed as the scene holds it (the
+        /// engine keeps it in front of the camera as the camera moves): the main canvas (the game places its texts half a
+        /// unit above its buttons, and its minigames' pieces meet in world units) and the furniture view's (its cards
+        /// look up their place in the camera's view).
         /// </summary>
         static Transform CameraCanvas(string name)
         {
             Canvas canvas = Object<Canvas>(null, name, typeof(RectTransform));
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            canvas.planeDistance = -Camera.main.transform.position.z;
             canvas.worldCamera = Camera.main;
-            canvas.transform.localScale = Vector3.one * (2f * Camera.main.orthographicSize / Screen.height);
+            Canvas.FollowCameras();
             return canvas.transform;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's drawing components (renderers, particles, text mesh, canvas, audio source, gizmos): they hold their settings; nothing is drawn or played.
+// Stand-in for UnityEngine's drawing components (renderers, particles, text mesh, canvas, audio source, gizmos): they hold their settings; nothing is drawn or played, but a camera's canvas is kept in front of its camera.
 using System;
 
 namespace UnityEngine
@@ -167,7 +167,27 @@ namespace UnityEngine
         public float scaleFactor { get; set; } = 1f;
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
+        public RenderMode renderMode { get; set; }
+        public float planeDistance { get; set; } = 100f;
         public Camera worldCamera { get; set; }
+
+        /// <summary>
+        /// Where Unity keeps a root Screen Space - Camera canvas as it draws, each frame: planeDistance in front of its
+        /// camera, facing it, one unit to a pixel of the camera's view.
+        /// </summary>
+        internal static void FollowCameras()
+        {
+            foreach (Canvas canvas in FindObjectsOfType<Canvas>())
+            {
+                Camera camera = canvas.worldCamera;
+                if (canvas.enabled && canvas.renderMode == RenderMode.ScreenSpaceCamera && camera != null && canvas.rootCanvas == canvas)
+                {
+                    canvas.transform.position = camera.transform.position + camera.transform.forward * canvas.planeDistance;
+                    canvas.transform.rotation = camera.transform.rotation;
+                    canvas.transform.localScale = Vector3.one * (2f * camera.orthographicSize / camera.pixelHeight);
+                }
+            }
+        }
 
         /// <summary>The topmost canvas above this one (itself if none), whose camera its nested canvases share.</summary>
         public Canvas rootCanvas
@@ -182,6 +202,13 @@ namespace UnityEngine
                 return root;
             }
         }
+    }
+
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay = 0,
+        ScreenSpaceCamera = 1,
+        WorldSpace = 2
     }
 
     public class CanvasRenderer : Component

@@ -119,8 +119,8 @@ namespace Game.Tests
             EnterDecorateMode();
 
             // Selected with a tap, then dragged to a free spot.
-            Vector2 place = DragPlaced(plant, new Vector2(3.5f, -2.5f));
-            Assert.True(Vector2.Distance(place, new Vector2(3.5f, -2.5f)) < 0.6f);
+            Vector2 place = DragPlaced(plant, new Vector2(2.5f, -1.5f));
+            Assert.True(Vector2.Distance(place, new Vector2(2.5f, -1.5f)) < 0.6f);
             Assert.True(plant.IsPlaced);
 
             // Dropped on the bottom edge it goes back into storage.
@@ -176,19 +176,40 @@ namespace Game.Tests
         {
             const string lockSign = "GameEntitiesRoot/WorldBoundary/LockBehaviour/LockRenderer/Canvas/LevelText";
             ExpansionManager expansions = cafe.Get<ExpansionManager>();
+            ExpansionDefinitions areas = cafe.Get<ExpansionDefinitions>();
+            Transform edge = EngineHost.FindPath("GameEntitiesRoot/WorldBoundary").transform;
             Assert.True(cafe.Get<InventoryManager>().GetPlayerLevel() < 4);
             Assert.False(expansions.UnlockedAreaContains(new Vector2(9f, 0f)));
+            // The lock sign stands at the unlocked floor's right-hand edge, on the area that it names.
             Assert.Contains("\"Unlocks at level 4\"", cafe.Run("dump " + lockSign));
+            Assert.True(areas.GetExpansionAreaRectForID("EXPANSION_2").Contains(edge.position));
 
             cafe.ReachLevel(4);
 
             Assert.True(expansions.UnlockedAreaContains(new Vector2(9f, 0f)));
-            Assert.False(expansions.UnlockedAreaContains(new Vector2(-9f, 0f)));
-            Assert.Equal(18f, ((RectTransform)cafe.Get<WorldBounds>().transform).rect.width);
+            Assert.Equal(12.4f, ((RectTransform)cafe.Get<WorldBounds>().transform).rect.width, 3);
             Assert.Equal(8, expansions.GetNextUnlockLevel());
-            // The lock sign stands past the new right-hand edge and names the next level.
+            // The lock sign stands past the new right-hand edge, on the area of the next level.
             Assert.Contains("\"Unlocks at level 8\"", cafe.Run("dump " + lockSign));
-            Assert.Equal(12.8f, EngineHost.FindPath("GameEntitiesRoot/WorldBoundary").transform.position.x, 3);
+            Assert.False(expansions.UnlockedAreaContains(edge.position));
+            Assert.True(areas.GetExpansionAreaRectForID("EXPANSION_3").Contains(edge.position));
+
+            // The camera pans to the new area, where decorate mode opens with its cards in view and a card pulled up lands on
+            // the new floor where it is dropped.
+            cafe.Drag(Object.FindObjectOfType<CameraPanner>(), "+-3000,+0");
+            cafe.Run("frames 60");
+            Assert.True(Camera.main.transform.position.x > 6f);
+            WorldManager world = cafe.Get<WorldManager>();
+            world.GetFurnitureStorageForData(cafe.Get<DataManager>().FurnitureDB.GetByID("FURN_004")).Quantity = 1;
+            EnterDecorateMode();
+            Assert.InRange(Camera.main.WorldToViewportPoint(Card("FURN_004").transform.position).x, 0f, 1f);
+            cafe.Drag(Card("FURN_004"), Point(new Vector2(8f, 1.5f)));
+            FurnitureInstance placed = world.WorldInstance.FurnitureInstanceDB.Items.Last();
+            Assert.Equal("FURN_004", placed.ItemID);
+            Assert.True(Vector2.Distance(placed.Behaviour.transform.position, new Vector2(8f, 1.5f)) < 0.6f);
+            cafe.Run("tap " + FurnitureButton, "frames 30");
+            cafe.Drag(Object.FindObjectOfType<CameraPanner>(), "+3000,+0");
+            cafe.Run("frames 60");
             Assert.Empty(cafe.Errors);
         }
 
@@ -281,7 +302,7 @@ namespace Game.Tests
             made.Clear();
 
             // Recycling declined: the cat bed goes back where it was put.
-            Vector2 place = DragPlaced(bed, new Vector2(3.5f, 1.5f));
+            Vector2 place = DragPlaced(bed, new Vector2(-1f, 1.5f));
             cafe.Drag(bed.Behaviour, Object.FindObjectOfType<RecycleArea>());
             cafe.Run("frames 10", "tap " + NotificationDialogue + "/DenyButton", "frames 30");
             Assert.Contains(bed, world.WorldInstance.FurnitureInstanceDB.Items);

@@ -123,7 +123,7 @@ namespace UnityEngine
             LoadPendingScene();
         }
 
-        /// <summary>Runs one frame: posted actions, Start, trigger messages, Update, coroutines, LateUpdate, end of frame, destruction, scene load.</summary>
+        /// <summary>Runs one frame: posted actions, Start, trigger messages, Update, coroutines, LateUpdate, camera canvases placed, end of frame, destruction, scene load.</summary>
         public static void Frame()
         {
             DateTime giveUp = DateTime.UtcNow.AddSeconds(30);
@@ -155,6 +155,7 @@ namespace UnityEngine
             SendToStarted("Update");
             StepCoroutines(false);
             SendToStarted("LateUpdate");
+            Canvas.FollowCameras();
             StepCoroutines(true);
             ProcessDestroyQueue();
             if (_pendingScene != null)
