@@ -276,6 +276,13 @@ namespace Game.Tests
             EnterDecorateMode();
             made.Clear();
 
+            // The new café's table, never moved, dropped on a cat bed goes back to where it stood.
+            FurnitureInstance table = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.ItemID == "FURN_001");
+            Vector2 stood = table.Behaviour.transform.position;
+            DragPlaced(table, bed);
+            Assert.Equal(stood, (Vector2)table.Behaviour.transform.position);
+            Assert.True(table.IsPlaced && table.IsInWorld);
+
             // A chair moved once, then dropped on a cat bed, snaps back to where it was put.
             Vector2 place = DragPlaced(chair, new Vector2(2f, 1.5f));
             DragPlaced(chair, bed);

@@ -394,8 +394,10 @@ namespace Game.Tests
                 cafe.Run("tap " + StatusPanel + icon, "frames 30");
                 Assert.True(tooltip.gameObject.activeInHierarchy);
                 Assert.Equal(currency, tooltip.CurrentCurrency);
-                // XP's lists the next level's rewards: the fish and the tokens (or expansion) with their images, loaded a frame later.
-                Assert.True(currency != Currency.XP || tooltip.RewardImages.Take(2).All(image => image.sprite != null) && tooltip.RewardText2.text != "");
+                // XP's lists the next level's rewards: the fish and the tokens (or expansion) with their images, loaded a frame
+                // later, and the new cat, whose image is there at once.
+                Assert.True(currency != Currency.XP || tooltip.RewardImages.All(image => image.sprite != null) && tooltip.RewardText2.text != ""
+                    && tooltip.RewardText3.text == cafe.Get<LocalizationManager>().GetString("GENERIC_CAT_UNLOCKED"));
                 cafe.Run("tap Canvas/CloseAllTooltipsContainer/Backing", "frames 30");
                 Assert.False(tooltip.gameObject.activeInHierarchy);
                 Assert.False(Cafe.Shown("Canvas/CloseAllTooltipsContainer"));

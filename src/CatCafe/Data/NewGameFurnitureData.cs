@@ -19,7 +19,7 @@ namespace CatCafe.Data
 
 		/// <summary>
 		/// The instance is always created as not a purchase preview, and IsInWorld is copied from
-		/// IsPlaced.
+		/// IsPlaced; a placed piece has its place to go back to when a drop is refused.
 		/// </summary>
 		public FurnitureInstance ToFurnitureInstance(FurnitureItemData furnitureItemData)
         {
@@ -27,6 +27,7 @@ namespace CatCafe.Data
 			{
 				IsInWorld = IsPlaced,
 				IsPlaced = IsPlaced,
+				HasPreDragPosition = IsPlaced,
 				IsPurchasePreview = false,
 				InstanceID = InstanceID,
 				PositionX = PositionX,

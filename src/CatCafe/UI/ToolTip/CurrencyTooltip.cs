@@ -251,9 +251,12 @@ namespace CatCafe.UI.ToolTip {
                     // Displayables are appended on every XP show and never removed from this list,
                     // so it grows with each opening.
                     _displayableRewards.Add (playerLevelUpReward);
-                    // Handlers are added after SetRewardString, so a displayable that reports
-                    // loading synchronously inside that call would not update its slot.
+                    // Handlers are added after SetRewardString, so a displayable that already
+                    // loaded its image inside that call fills its slot here; one still loading
+                    // (or with no sprite yet) fills it when it reports.
                     playerLevelUpReward.OnImageFinishedLoading += RewardFinishedLoadingImage;
+                    if (playerLevelUpReward.HasLoadedImage && playerLevelUpReward.itemSprite != null)
+                        RewardFinishedLoadingImage (playerLevelUpReward);
 
                 }
             }
