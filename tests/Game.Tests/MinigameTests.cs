@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using CatCafe;
 using CatCafe.AI;
+using CatCafe.Animators;
 using CatCafe.Behaviours;
 using CatCafe.Enums;
 using CatCafe.Instances;
 using CatCafe.Managers;
+using CatCafe.UI.CustomScrollRect;
 using CatCafe.UI.Minigame;
 using UnityEngine;
 using Xunit;
@@ -408,5 +410,53 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectOfType<T>();
         }
 
+    }
+
+    /// <summary>
+    /// E8 in a café of its own with a box to play in: the mess is offered while the cat plays in the box.
+    /// </summary>
+    public class PawPrintsWhileTheCatPlaysTests : IClassFixture<Cafe>
+    {
+        const string FurnitureButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/FurnitureInventoryButton";
+        const string CardRow = "FurnitureCanvas/FurnitureScrollRectContainer/View/Contents";
+        readonly Cafe _cafe;
+
+        public PawPrintsWhileTheCatPlaysTests(Cafe cafe)
+        {
+            _cafe = cafe;
+        }
+
+        [Fact]
+        public void TheMessOfferedWhileTheCatPlaysInABoxEndsThePlayAndTheCatGoesOn()
+        {
+            CatInstance mochi = CatTests.Adopted(_cafe);
+            // A box from storage, pulled up from its card (the row swiped until it shows) onto the floor.
+            _cafe.Get<FurnitureManager>().GiveFurniture("FURN_123");
+            _cafe.CloseDialogs();
+            _cafe.Run("tap " + FurnitureButton, "frames 30");
+            FurnitureCard card = UnityEngine.Object.FindObjectsOfType<FurnitureCard>()
+                .First(c => c._referencedFurnitureData.ID == "FURN_123");
+            for (int i = 0; i < 5 && card.transform.position.x > 2f; i++)
+            {
+                _cafe.Run("drag " + CardRow + "/FurnitureCard[3] +-300,+0", "frames 60");
+            }
+            _cafe.Drag(card, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},2", card.transform.position.x));
+            _cafe.Run("tap " + FurnitureButton, "frames 30");
+            InteractiveFurnitureAnimatorBase box = UnityEngine.Object.FindObjectOfType<InteractiveFurnitureBehaviour>().InteractiveFurnitureAnimator;
+
+            // The cat goes to play in the box now and then; what the minigame timer does comes while it plays.
+            for (int i = 0; i < 200 && !box.IsInteractingWithCat; i++)
+            {
+                _cafe.Run("frames 150");
+            }
+            Assert.True(box.IsInteractingWithCat);
+            _cafe.Get<MinigameManager>().StartMinigame(mochi, MinigameType.CleanPawPrints);
+            _cafe.Run("frames 30");
+
+            Assert.False(box.IsInteractingWithCat);
+            Assert.NotEqual(CatAction.InteractWithFurniture, ((CatAI)mochi.Behaviour.AI).CurrentAction);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<MinigameInitiator>(), i => i.ReferenceInstance == mochi);
+            Assert.Empty(_cafe.Errors);
+        }
     }
 }

@@ -830,7 +830,7 @@ namespace CatCafe.AI
                 float timer = 0f;
                 // The interaction ends early once the cat's position differs from the node at all,
                 // since the limit is float.Epsilon; any nudge stops it.
-                while (timer < interactForSeconds && (TargetFurnitureInteraction.transform.position - Behaviour.transform.position).magnitude <= float.Epsilon)
+                while (timer < interactForSeconds && TargetFurnitureInteraction != null && (TargetFurnitureInteraction.transform.position - Behaviour.transform.position).magnitude <= float.Epsilon)
                 {
                     timer += Time.deltaTime;
                     yield return null;
