@@ -301,6 +301,9 @@ namespace CatCafe.AI
                 case CustomerAction.WaitForService:
                     Behaviour.StartCoroutine(RunWaitForService());
                     break;
+                case CustomerAction.MoveToWaitingArea:
+                    Behaviour.StartCoroutine(RunReturnToWaitingArea());
+                    break;
                 case CustomerAction.Wait:
                     // RunWait ends by setting CurrentAction to Wait, not Unsure, so this guest
                     // stays in Wait until something else changes the action.
