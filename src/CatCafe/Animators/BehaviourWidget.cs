@@ -38,6 +38,9 @@ namespace CatCafe.Animators
 
         private Coroutine _peekCoroutine;
         private Coroutine _followBoneCoroutine;
+        private BehaviourBase _followTarget;
+        private Bone _followTargetBone;
+        private Vector2 _followTargetOffset;
 
         #region Setup + Teardown
 
@@ -166,10 +169,21 @@ namespace CatCafe.Animators
             if (_followBoneCoroutine != null)
                 StopCoroutine(_followBoneCoroutine);
 
-            // Coroutines cannot start from an inactive object, so an inactive behaviour gets no
-            // follow, and any earlier follow has already been stopped.
-            if (behaviour.gameObject.activeInHierarchy)
+            _followTarget = behaviour;
+            _followTargetBone = bone;
+            _followTargetOffset = followerOffset;
+
+            // Coroutines cannot start from an inactive object, so while this widget is inactive the
+            // follow is stored and begins in OnEnable; any earlier follow has already been stopped.
+            if (gameObject.activeInHierarchy)
                 _followBoneCoroutine = StartCoroutine(FollowBehaviour(behaviour, bone, followerOffset));
+        }
+
+        private void OnEnable()
+        {
+            if (_followTarget != null)
+                _followBoneCoroutine =
+                    StartCoroutine(FollowBehaviour(_followTarget, _followTargetBone, _followTargetOffset));
         }
 
         /// <summary>
