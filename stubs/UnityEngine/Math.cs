@@ -57,6 +57,12 @@ namespace UnityEngine
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
         }
 
+        // Counter-clockwise from 'from' to 'to' is positive.
+        public static float SignedAngle(Vector2 from, Vector2 to)
+        {
+            return from.x * to.y - from.y * to.x < 0f ? -Angle(from, to) : Angle(from, to);
+        }
+
         // Critically damped spring, the same closed form Unity uses.
         public static Vector2 SmoothDamp(Vector2 current, Vector2 target, ref Vector2 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {

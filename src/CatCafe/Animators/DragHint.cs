@@ -105,16 +105,16 @@ namespace CatCafe.Animators
 
                         // p2 is the sprite's top-left and p1 its bottom-right, so the arrow's axis
                         // is a diagonal. The angle from that axis to the target sets the rotation.
-                        // Vector2.Angle is unsigned (0–180), so the rotation is always clockwise.
+                        // Vector2.SignedAngle is signed (-180–180), so the rotation follows the target's side.
                         Vector2 p2 = (Vector2)bounds.max - new Vector2(bounds.size.x, 0);
                         Vector2 p1 = (Vector2)bounds.min + new Vector2(bounds.size.x, 0);
 
                         Vector2 vec10 = p2 - p1;
                         Vector2 tagetDire = _target.position - transform.position;
 
-                        float angle = Vector2.Angle(vec10, tagetDire);
+                        float angle = Vector2.SignedAngle(vec10, tagetDire);
 
-                        _renderer.transform.rotation = Quaternion.Euler(0, 0, -angle);
+                        _renderer.transform.rotation = Quaternion.Euler(0, 0, angle);
                     }
                 }
             }
