@@ -265,6 +265,7 @@ namespace CatCafe.Behaviours
             customerAnimator.ApplyCustomerInstanceToAnimator(customerInstance, instant);
             BioButton.SetCustomerInstance(customerInstance);
 
+            if (AI != null) AI.Unsubscribe();
             AI = _customerAIFactory.Create();
             (AI as CustomerAI).Setup(this, customerAnimator);
 
