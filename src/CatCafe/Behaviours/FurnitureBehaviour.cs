@@ -389,7 +389,7 @@ namespace CatCafe.Behaviours
 						var formattedDescription = string.Format(description, name, recycleCostForFurniture);
 						_modalDialogueManager.CreateNotificationDialogue(title, formattedDescription, true, RecycleFurnitureDismissHandler);
 					}
-					else if (IsInRemoveArea(data))
+					else if (!isInPlacablePosition && IsInRemoveArea(data))
 					{
 						RemoveFurniture(false);
 					}
