@@ -200,8 +200,8 @@ namespace CatCafe.Behaviours
             if (transitionIn)
             {
                 _traitMatchIcon.enabled = transitionIn;
-                Vector3 iconScale = _traitMatchIcon.transform.localScale;
-                Color iconColor = _traitMatchIcon.color;
+                Vector3 iconScale = _defaultTraitMatchScale;
+                Color iconColor = _defaultTraitMatchColor;
                 Color clearColor = iconColor;
                 clearColor.a = 0f;
                 _traitMatchIcon.transform.localScale = new Vector3(iconScale.x, 0, iconScale.z);
