@@ -377,6 +377,7 @@ namespace CatCafe.CustomerGenerator
                 Debug.Log(partChoicesLimitedThisSession.ToString());
                 Debug.Log(CustomerRandomizerHelper.DoesContain(CustomerRandomizerHelper.EthnicityBasedPartTypes, validPartChoices[0].Type));
                 Debug.Log(weightedChoices.ToString());
+                return null;
             }
 
             // Adds the chosen part's own clashes, so later part types avoid combinations it rules
