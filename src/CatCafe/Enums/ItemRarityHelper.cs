@@ -26,14 +26,14 @@ namespace CatCafe.Enums
             int rarityNumber = (int)rarity;
             rarityNumber++;
 
-            // The clamp lets rarityNumber equal the name count, one past the last value when
-            // numbering starts at 0, so for three rarities Upgrade can return 3.
+            // The clamp keeps rarityNumber below the name count, so with numbering starting
+            // at 0 the last value is the highest that Upgrade can return.
             int rarityAmount = Enum.GetNames(typeof(ItemRarity)).Length;
 
             // Prevents it from going over max
-            if (rarityNumber > rarityAmount)
+            if (rarityNumber >= rarityAmount)
             {
-                rarityNumber = rarityAmount;
+                rarityNumber = rarityAmount - 1;
             }
 
             return (ItemRarity)rarityNumber;
