@@ -150,6 +150,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelUpGoalShowsTheCatsName()
+        {
+            for (int day = 0; day < 30 && !goals._goalInstances.Any(g => g.Type == GoalType.LevelUpCats); day++)
+            {
+                cafe.Get<TimeManager>().CheatTime(TimeSpan.FromDays(1));
+                goals.Setup();      // as the game does when it starts
+            }
+            GoalInstance goal = goals._goalInstances.Single(g => g.Type == GoalType.LevelUpCats);
+
+            GoalCardBase[] cards = OpenGoals();
+
+            Assert.Equal("Level up Mochi", goal.Description);        // Mochi, the first cat, is the only one past level 0
+            Assert.Contains(goal.Description, cards.Select(c => c.transform.Find("DescriptionText").GetComponent<Text>().text));
+            cafe.NoErrors();
+        }
+
+        [Fact]
         public void ReadingACustomersProfileCountsOnceTowardTheFirstDaysProfileGoal()
         {
             GoalInstance goal = goals._goalInstances.Single(g => g.Type == GoalType.CheckBio);

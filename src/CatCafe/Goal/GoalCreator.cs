@@ -125,10 +125,10 @@ namespace CatCafe.Goal
             GoalCreationItemData goalCreationData = _dataManager.GoalCreationItemsDB.Items[Random.Range(0, _dataManager.GoalCreationItemsDB.Items.Count)];
             while (!typeToIgnore)
             {
-                // Redraws until the type is not in typesToIgnore. The index is drawn below the
-                // count of non-AllComplete entries but is applied to the full Items list. If every
-                // reachable entry's type is ignored, this loop never exits.
-                goalCreationData = _dataManager.GoalCreationItemsDB.Items[Random.Range(0, _dataManager.GoalCreationItemsDB.Items.Where(i => (i.GoalType != GoalType.AllComplete)).ToList().Count)];
+                // Redraws until the type is not in typesToIgnore. Only non-AllComplete entries
+                // are drawn from. If every one of their types is ignored, this loop never exits.
+                List<GoalCreationItemData> regularItems = _dataManager.GoalCreationItemsDB.Items.Where(i => (i.GoalType != GoalType.AllComplete)).ToList();
+                goalCreationData = regularItems[Random.Range(0, regularItems.Count)];
                 typeToIgnore = true;
                 for (int i = 0; i < typesToIgnore.Length; i++)
                 {
@@ -197,18 +197,17 @@ namespace CatCafe.Goal
                         break;
                     }
 
-                // StartBasket is built by CreateEarnGoal, so the goal's Type becomes Earn and it
-                // uses the Earn description and events.
+                // StartBasket is built by its own builder, which uses the StartBasket event.
                 case (GoalType.StartBasket):
                     {
-                        goalItem = CreateEarnGoal(goalCreationData);
+                        goalItem = CreateStartBasketGoal(goalCreationData);
                         break;
                     }
 
-                // TapCollectable likewise becomes an Earn goal.
+                // TapCollectable likewise uses its own builder.
                 case (GoalType.TapCollectable):
                     {
-                        goalItem = CreateEarnGoal(goalCreationData);
+                        goalItem = CreateTapCollectableBasketGoal(goalCreationData);
                         break;
                     }
 
@@ -219,7 +218,7 @@ namespace CatCafe.Goal
                     }
             }
 
-            // If the drawn type has no case above, such as AllComplete, goalItem is still null
+            // If the drawn type has no case above, such as AdoptCat, goalItem is still null
             // when it reaches the GoalInstance constructor.
             GoalInstance newGoal = new GoalInstance(goalItem, _timeManager.GetLocalisedTime());
 
@@ -454,8 +453,8 @@ namespace CatCafe.Goal
             string rewardType = $"{goalCreationData.RewardType + ":"}{DoSmartRoundingOnInt(Random.Range(goalCreationData.MinReward, goalCreationData.MaxReward))}";
             goalItem.CatID = _worldManager.GetAllCats().Where(i => i.Level > 0).ToArray().RandomItem().ItemID;
             string description = _localizationManager.GetString("GOAL_CAT_LEVEL_UP");
-            // The name is passed as stored on the cat data, without a GetString lookup.
-            goalItem.Description = string.Format(description, (_worldManager.GetCatForItemID(goalItem.CatID).Data as CatItemData).Name);
+            // The cat's localised name fills placeholder {0}.
+            goalItem.Description = string.Format(description, _localizationManager.GetString((_worldManager.GetCatForItemID(goalItem.CatID).Data as CatItemData).Name));
             goalItem.RewardType = rewardType;
             goalItem.GoalIcon = IconSpriteType.Tokens;
             goalItem.EventType = TrackedEvent.CustomerInteraction;
@@ -523,9 +522,7 @@ namespace CatCafe.Goal
         {
             GoalItemData goalItem = new GoalItemData();
             goalItem.ID = goalCreationData.ID;
-            // This builds a goal of type EarnBasket, although it uses its own key and the
-            // StartBasket event.
-            goalItem.Type = GoalType.EarnBasket;
+            goalItem.Type = GoalType.StartBasket;
             goalItem.Amount = DoSmartRoundingOnInt(Random.Range(goalCreationData.MinTarget, goalCreationData.MaxTarget));
 
             string rewardType = $"{goalCreationData.RewardType + ":"}{DoSmartRoundingOnInt(Random.Range(goalCreationData.MinReward, goalCreationData.MaxReward))}";
@@ -544,8 +541,9 @@ namespace CatCafe.Goal
         {
             GoalItemData goalItem = new GoalItemData();
             goalItem.ID = goalCreationData.ID;
-            // This is also typed EarnBasket, with the TapCollectable event.
-            goalItem.Type = GoalType.EarnBasket;
+            // Only collectables of the template's currency count toward this goal.
+            goalItem.Type = GoalType.TapCollectable;
+            goalItem.CollectType = goalCreationData.CollectType;
             goalItem.Amount = DoSmartRoundingOnInt(Random.Range(goalCreationData.MinTarget, goalCreationData.MaxTarget));
 
             string rewardType = $"{goalCreationData.RewardType + ":"}{DoSmartRoundingOnInt(Random.Range(goalCreationData.MinReward, goalCreationData.MaxReward))}";
