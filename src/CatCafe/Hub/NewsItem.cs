@@ -142,7 +142,12 @@ namespace CatCafe.Hub
 
         public void StartLoadingStoryImage(string url)
         {
-            StartCoroutine(LoadStoryImage(url));
+            // A hidden item cannot run the load; a failed or skipped load is retried when the news
+            // is shown again.
+            if (gameObject.activeInHierarchy)
+            {
+                StartCoroutine(LoadStoryImage(url));
+            }
         }
 
         private System.Collections.IEnumerator LoadStoryImage(string url)
@@ -155,6 +160,11 @@ namespace CatCafe.Hub
             using (WWW loadedWWW = new WWW(url))
             {
                 yield return loadedWWW;
+
+                if (!string.IsNullOrEmpty(loadedWWW.error))
+                {
+                    yield break;
+                }
 
                 // The fade starts before the sprite is assigned; both happen in the same frame.
                 _storyImage.DOFade(1.0f, 0.5f);
