@@ -351,6 +351,7 @@ namespace CatCafe.Instances
         {
           if((_targetFurnitureInteraction.transform.position - _customerBehaviour.transform.position).magnitude > _navigationManager.GetCellSize())
           {
+            _targetFurnitureInteraction.Occupied = false;
             _targetFurnitureInteraction = null;
             AnimationPairFinishTime = _timeManager.GetTime();
             SetInteractionState(CatInteractionState.Standing_Hold);
