@@ -39,6 +39,10 @@ namespace CatCafe.Localization
             {
                 LocalizeLabel();
             }
+            else if (_localizationManager != null)
+            {
+                _localizationManager.OnLocalizedStringsLoaded += HandleLocalizedStringsLoaded;
+            }
         }
         
         /// <summary>
