@@ -58,9 +58,11 @@ namespace CatCafe.Managers
                 {
                         customerToRunCoroutine = coroutineToRun;
                         coroutinesToRun.Add(coroutineToRun);
-                        // This starts a runner even when one is already active, so two runners can
-                        // share the same list.
-                        StartCoroutine(LoadCoroutines());
+                        // Starts a runner only when none is active, so runners never share the list.
+                        if (!loadingPanels)
+                        {
+                                StartCoroutine(LoadCoroutines());
+                        }
                 }
         }
 
