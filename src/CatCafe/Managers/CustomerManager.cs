@@ -386,7 +386,7 @@ namespace CatCafe.Managers
             var traits = catsAvailableCurrently.RandomItem().Traits;
             // ElementAtOrDefault returns the enum's default instead of throwing when the index is
             // out of range.
-            return traits.ElementAtOrDefault (UnityEngine.Random.Range(0,traits.Length - 1));
+            return traits.ElementAtOrDefault (UnityEngine.Random.Range(0,traits.Length));
         }
 
         public CatTrait[] GetDesiredTraitsForCustomer(CustomerInstance customer)
