@@ -100,6 +100,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void UnreadableDownloadedStringTableLeavesTheShippedOne()
+        {
+            Directory.CreateDirectory(_dataDir);
+            string file = Path.Combine(_dataDir, "Served.json");
+            File.WriteAllText(file, "{}");
+
+            Start("server dlc English " + file, "frames 60");
+
+            Assert.Equal("Privacy terms", Cafe.TextAt(Privacy + "Title"));
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
         public void DlcFileIsFetchedAgainOnlyWhenTheManifestChecksumChanges()
         {
             Start("server dlc English " + EnglishFile("Privacy terms"), "frames 60");

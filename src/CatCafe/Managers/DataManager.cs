@@ -400,22 +400,28 @@ namespace CatCafe.Managers
 			{
 				// A file that is listed but fails to load returns null here.
 				var fallbackLanguageStrings = LoadDataBlobFromFile<LocalizationStringData>(languageString);
-				LocalisedStrings = new Dictionary<string, string>();
-				foreach(LocalizationStringData stringData in fallbackLanguageStrings)
+				if (fallbackLanguageStrings != null)
 				{
-					LocalisedStrings.Add(stringData.Key, stringData.String);
-				}				
+					LocalisedStrings = new Dictionary<string, string>();
+					foreach(LocalizationStringData stringData in fallbackLanguageStrings)
+					{
+						LocalisedStrings.Add(stringData.Key, stringData.String);
+					}
+				}
 			}
 
 			var fallbackLanguageString = SystemLanguage.English.ToString();
 			if (_globalSettings.DownloadDLC && ManifestContains(fallbackLanguageString))
 			{
 				var fallbackLanguageStrings = LoadDataBlobFromFile<LocalizationStringData>(fallbackLanguageString);
-				LocalisedStringsFallback = new Dictionary<string, string>();
-				foreach(LocalizationStringData stringData in fallbackLanguageStrings)
+				if (fallbackLanguageStrings != null)
 				{
-					LocalisedStringsFallback.Add(stringData.Key, stringData.String);
-				}				
+					LocalisedStringsFallback = new Dictionary<string, string>();
+					foreach(LocalizationStringData stringData in fallbackLanguageStrings)
+					{
+						LocalisedStringsFallback.Add(stringData.Key, stringData.String);
+					}
+				}
 			}
 		}
 	}
