@@ -412,12 +412,9 @@ namespace CatCafe.Managers
                             deliveryReward = new DeliveryRewardBase(itemInfo.Currency, itemInfo.Quantity);
                             if (itemInfo.Currency == Currency.SC)
                             {
-                                // The quantity has already been multiplied above, so the SC total
-                                // for the event bonus gets the modifier a second time. 10 SC at 2x
-                                // records 40 here.
-                                amountOfSC = itemInfo.Quantity *
-                                             (int)_igEventManager.GetModifierForCurrency(
-                                                 Currency.SC);
+                                // The quantity has already been multiplied above, so it is used
+                                // as is for the SC total of the event bonus.
+                                amountOfSC = itemInfo.Quantity;
                             }
                             break;
 
