@@ -195,8 +195,8 @@ namespace CatCafe.Managers
                     break;
 
                 case FurnitureType.WorldDoor:
-                    // Door updates are routed to the entrance floor list, not to the door list.
-                    updateList = _entranceFloors;
+                    // Door updates are routed to the door list.
+                    updateList = _doors;
                     break;
 
                 case FurnitureType.WorldWindow:
