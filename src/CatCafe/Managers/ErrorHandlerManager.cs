@@ -39,6 +39,9 @@ namespace CatCafe.Managers
         /// </summary>
         int errorToDisplayCount = -1;
 
+        private int _mainThreadId;
+        private readonly System.Collections.Concurrent.ConcurrentQueue<System.Action> _pendingLogs = new System.Collections.Concurrent.ConcurrentQueue<System.Action>();
+
         [Zenject.Inject]
         private void Initialise(ModalDialogueManager modalManager, GlobalSettings globalSettings, WorldManager worldManager, PersistenceManager persistenceManager, PlatformServer<WorldInstance, CatCafePublicData> platformServer, LogHandlerManager logHandlerManager, RemoteErrorHandler remoteErrorHandler, DeviceManager deviceManager, LocalizationManager localizationManager)
         {
@@ -153,10 +156,18 @@ namespace CatCafe.Managers
 
         void OnEnable()
         {
+            _mainThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
             // The threaded callback can be raised from non-main threads for messages logged there.
             Application.logMessageReceivedThreaded += HandleLogCallback;
             // This is reassigned on every enable, so any handler set from outside is replaced.
             OnErrorHasOccured = OnErrorHandle;
+        }
+
+        private void Update()
+        {
+            System.Action pending;
+            while (_pendingLogs.TryDequeue(out pending))
+                pending();
         }
 
         public void OnErrorHandle(bool accepted)
@@ -184,6 +195,11 @@ namespace CatCafe.Managers
 
         void HandleLogCallback(string condition, string stackTrace, LogType type)
         {
+            if (System.Threading.Thread.CurrentThread.ManagedThreadId != _mainThreadId)
+            {
+                _pendingLogs.Enqueue(() => HandleLogCallback(condition, stackTrace, type));
+                return;
+            }
 
             string errorDescription;
             if (_globalSettings.ShowDetailedErrors)
