@@ -119,6 +119,7 @@ namespace CatCafe.Managers
 					Debug.LogFormat("Detecting active event: {0}", _eventTracker.CurrentEventID);
 					EventIsActive = true;
 					MaximumTier = ActiveIGEvent.TierRewards.Count - 1;
+					TargetEventCurrencyQuantity = ActiveIGEvent.TargetEventCurrencyQuantity;
 					OnEventStatusUpdated(EventIsActive);
 					return;
 				}
