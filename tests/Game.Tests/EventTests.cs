@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using CatCafe.Behaviours;
 using CatCafe.Enums;
 using CatCafe.Instances;
 using CatCafe.Managers;
@@ -147,6 +148,37 @@ namespace Game.Tests
             cafe.Get<IGEventPanel>().GetComponentsInChildren<RewardItem>()[0].ClaimClick();      // a second claim gives nothing
             Assert.False(cafe.Get<DeliveryController>().RewardsShowing);
             Assert.Equal(sc + basketSC, inventory.GetCurrency(Currency.SC));
+            cafe.NoErrors();
+        }
+
+        [Fact]
+        public void TheTopMilestonesCatIsClaimedIntoTheCafe()
+        {
+            // The last tier's reward is a cat that a new player does not own.
+            const int top = 5;
+            Assert.Equal("CAT_020", events.ActiveIGEvent.TierRewards[top]);
+            WorldManager world = cafe.Get<WorldManager>();
+            Assert.Null(world.GetCatForItemID("CAT_020"));
+            int reach = events.SumOfTargets(top, events.NumCompletions) - events.CurrentEventCurrencyQuantity;
+            inventory.ModifyCurrency(Currency.EventCurrency, reach);
+            try
+            {
+                cafe.Run("frames 30");
+                OpenPanel();
+                cafe.Run("tap " + Panel + "Content/RewardsSection/RewardList/RewardItem[" + top + "]/ClaimButton/ButtonBacking", "frames 10");
+
+                // The cat comes into the café, once.
+                CatInstance cat = world.GetCatForItemID("CAT_020");
+                Assert.NotNull(cat);
+                Assert.True(cat.IsInWorld);
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<CatBehaviour>(), c => c.ItemInstance == cat);
+                Assert.Single(world.GetAllCats(), c => c.ItemID == "CAT_020");
+            }
+            finally
+            {
+                events.AddEventCurrency(-reach);
+                cafe.CloseDialogs();
+            }
             cafe.NoErrors();
         }
 

@@ -552,6 +552,7 @@ namespace CatCafe.Managers {
 				var full = string.Format(info, name);
 
 				_modalDialogueManager.CreateNotificationDialogue(_localizationManager.GetString("CAT_CLAIMED_TITLE"), full, false, HandleCatDialogueDismissed);
+				// Places the cat in the café, reusing the instance added above.
 				GiveItem(rewardID);
 				_igEventManager.HandlePlayerClaimedReward();
 			}
@@ -572,7 +573,7 @@ namespace CatCafe.Managers {
 				// Runs to Count() - 1, so the last tier is never handed out here. Animations are
 				// off for these automatic grants.
 				for(int i = 0; i < eventData.TierRewards.Count() - 1; i++) {
-					GiveEventReward(i, _igEventManager.NumCompletions == 0, false);
+					GiveEventReward(i, _igEventManager.NumCompletions != 0, false);
 				}
 			}
 		}
