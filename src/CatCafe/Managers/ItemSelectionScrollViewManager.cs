@@ -158,6 +158,11 @@ namespace CatCafe.Managers
         {
             Debug.LogFormat("Open scroll view: {0}", itemType.ToString());
 
+            if (itemType == ItemType.FurnitureStorage)
+            {
+                HideAllWindows();
+            }
+
             _currentItemType = itemType;
 
             switch (itemType)
@@ -167,7 +172,6 @@ namespace CatCafe.Managers
                     break;
 
                 case ItemType.FurnitureStorage:
-                    HideAllWindows();
                     _furnitureManager.OnFurnitureModeSet(true);
                     _furnitureScrollViewController.ShowScrollView(itemType, null, furnitureType);
                     break;
