@@ -127,9 +127,13 @@ namespace CatCafe.Managers
             for (int index = 0; _cleanString.IndexOf('<') != -1 && _cleanString.IndexOf('>') != -1 && index < 5; index++)
             {
                 int openBracketPosition = _cleanString.IndexOf('<');
-                // Uses the first '>' anywhere in the string, so a '>' before the first '<' gives a
-                // negative length.
-                int substringLength     = _cleanString.IndexOf('>') - _cleanString.IndexOf('<') + 1;
+                // Uses the first '>' after the first '<'.
+                int closeBracketPosition = _cleanString.IndexOf('>', openBracketPosition);
+                if (closeBracketPosition == -1)
+                {
+                    break;
+                }
+                int substringLength     = closeBracketPosition - openBracketPosition + 1;
 
                 _subStringsToProcess.Add(_cleanString.Substring(openBracketPosition, substringLength));
 
