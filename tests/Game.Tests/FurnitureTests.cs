@@ -241,6 +241,13 @@ namespace Game.Tests
             cafe.Run("tap Canvas/CloseAllWindowsContainer/CloseAllWindowsButton", "frames 30");
             Assert.False(cafe.Get<CatScrollViewController>().IsShowing);
             Assert.False(EngineHost.FindPath("Canvas/CloseAllWindowsContainer").activeSelf);
+
+            // A menu that the customer's tap closed stays closed at the back key.
+            cafe.Run("tap MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/DeliveryButton", "frames 30");
+            Assert.True(cafe.Get<DeliveryController>().IsShowing);
+            cafe.Tap(WaitingCustomer());
+            cafe.Run("frames 30", "tap Canvas/CloseAllWindowsContainer/CloseAllWindowsButton", "frames 30", "key Escape", "frames 30");
+            Assert.False(cafe.Get<DeliveryController>().IsShowing);
             Assert.Empty(cafe.Errors);
         }
 

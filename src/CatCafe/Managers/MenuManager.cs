@@ -161,6 +161,7 @@ namespace CatCafe.Managers
             _tutorialController.HideWhileMenuUp(true);
             _settingsController.HideMenu();
             allMenusClosed = true;
+            _currentlyOpenMenuButton = null;
         }
 
         /*
