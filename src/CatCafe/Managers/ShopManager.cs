@@ -730,8 +730,8 @@ namespace CatCafe.Managers
             List<CatUpgradeItemData> randomRarityItems = new List<CatUpgradeItemData>();
             // Walks the index down one step per pass until some rarity group has items; index 3
             // with no Epic or Legendary items falls back to Uncommon and Rare, then to Common and
-            // Uncommon, then Common. If every group is empty the index goes negative and keeps
-            // asking for Common.
+            // Uncommon, then Common. If every group is empty the index goes negative and items of
+            // any rarity are used.
             while (randomRarityItems.Count() <= 0) // this loop guarantees that the selected rarity has an adequate number of items available
             {
                 if (index == 0)
@@ -760,6 +760,10 @@ namespace CatCafe.Managers
                         ItemRarity.Epic,
                         ItemRarity.Legendary
                     });
+                }
+                else if (index < 0) // no items in the requested bands, so take any rarity
+                {
+                    randomRarityItems = _itemManager.GetAvailableCatUpgradeItemsOfRarity(Enum.GetValues(typeof(ItemRarity)).Cast<ItemRarity>().ToList());
                 }
                 else // default to lowest possible rarity item if too many are asked for
                 {
