@@ -353,6 +353,10 @@ namespace CatCafe.Managers
             // After the loop the camera still sits at the last frame's x, which the merge needs to
             // locate the right edge of the final frame.
             MergeTexturesIntoOne(texture2Ds, camera, camHalfExtents.x);
+            foreach (Texture2D frame in texture2Ds)
+            {
+                GameObject.Destroy(frame);
+            }
 
             _lastSavePath = GetImageLocation() + "stitched.png";
 
