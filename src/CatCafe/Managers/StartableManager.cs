@@ -36,9 +36,11 @@ namespace CatCafe.Managers
 
         public void GameStarted()
         {
-            foreach (IGameStartable item in _startables)
+            // By index, as a startable may register another while starting; that one is started
+            // in turn.
+            for (int i = 0; i < _startables.Count; i++)
             {
-                item.GameStarted();
+                _startables[i].GameStarted();
             }
             _tickableManager.Resume();
             _isGameStarted = true;
@@ -78,7 +80,7 @@ namespace CatCafe.Managers
         /// </summary>
         public void RegisterForTickUpdates(IGameTickable tickable)
         {
-            if (!_tickables.Contains(tickable))
+            if (!_tickables.Contains(tickable) || _tickablesToRemove.Contains(tickable))
             {
                 _tickablesToAdd.Enqueue(tickable);
                 _hasChanges = true;
