@@ -30,9 +30,9 @@ namespace CatCafe.UI.Canvases
 			}
 			for (int i = 0; i < orderedNotes.Count; i++)
 			{
-				// Sibling index runs from Count down to 1 as notes get higher, so the lowest note
+				// Sibling index runs from Count-1 down to 0 as notes get higher, so the lowest note
 				// gets the largest index and renders in front.
-				orderedNotes[i].transform.SetSiblingIndex(orderedNotes.Count-i);
+				orderedNotes[i].transform.SetSiblingIndex(orderedNotes.Count-1-i);
 			}
 
 		}
