@@ -341,9 +341,9 @@ namespace CatCafe.UI.CatInventory
 
                     // Requirement index 1 maps onto the middle segment of one shared bar image,
                     // from a fill of 0.36 to 0.64. Example: 3 of 6 items gives 0.36 + 0.5 * 0.28 =
-                    // 0.50. More than the required amount pushes the fill past 0.64, and a
+                    // 0.50. Progress is clamped so more than the required amount stops at 0.64; a
                     // required amount of zero divides to infinity or NaN.
-                    var fillValue = (float) itemAmount / (float) requiredAmount;
+                    var fillValue = Mathf.Clamp01((float) itemAmount / (float) requiredAmount);
                     fillValue = 0.36f + fillValue * 0.28f;
                     _match2.fillAmount = fillValue;
                 }
@@ -358,7 +358,7 @@ namespace CatCafe.UI.CatInventory
                     // 0.31. Example: 2 of 4 items gives 0.155. With more than two requirements,
                     // the lower indices overwrite _match1 in turn, so index 0, handled last, sets
                     // the final value.
-                    var fillValue = (float) itemAmount / (float) requiredAmount;
+                    var fillValue = Mathf.Clamp01((float) itemAmount / (float) requiredAmount);
                     fillValue *= 0.31f;
 
                     _match1.fillAmount = fillValue;
