@@ -396,6 +396,11 @@ namespace CatCafe.UI.CustomScrollRect
                     // Cards whose centre is within the camera's horizontal viewport; the list must
                     // not be empty, since its first element is read.
                     List<RectTransform> rectList = _cardRectTransformList.Where(i => _mainCamera.WorldToViewportPoint(i.transform.position).x > 0 && _mainCamera.WorldToViewportPoint(i.transform.position).x < 1).ToList();
+                    if (rectList.Count == 0)
+                    {
+                        yield return new WaitForSeconds(0.1f);
+                        continue;
+                    }
                     RectTransform topLeftRect = rectList[0];
 
                     foreach (var rect in rectList)
