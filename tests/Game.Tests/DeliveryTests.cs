@@ -150,6 +150,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADeliveryThatArrivesWhileTheMenuIsOpenShowsTheReadyIconOnceTheMenuCloses()
+        {
+            DeliveryInstance delivery = EarnDelivery();
+            deliveries.BeginEarnedDeliveryCountdown(delivery);
+            OpenSlot();
+
+            cafe.Get<TimeManager>().CheatTime(TimeSpan.FromSeconds(delivery.DeliveryItemData.Time + 2));
+            cafe.Run("frames 30", "tap " + Menu + "DeliveryButton", "frames 30");
+
+            Assert.True(delivery.IsOpenable);
+            Assert.False(cafe.Get<DeliveryController>().IsShowing);
+            Assert.Equal(cafe.Get<ResourceManager>().GetSpriteFromEnum(IconSpriteType.DeliveryReady).name,
+                EngineHost.FindPath(Menu + "DeliveryButton/DeliveryImage").GetComponent<Image>().sprite.name);
+            cafe.NoErrors();
+        }
+
+        [Fact]
         public void HurryingACountdownSpendsHCHereAndOnTheServer()
         {
             cafe.ReachLevel(3);     // the level from which the card offers its hurry button

@@ -90,7 +90,8 @@ namespace CatCafe.UI
 
         /// <summary>
         /// Highlighted icons are drawn at 100x100 and normal ones at 60x60; each state maps to its
-        /// counterpart, and any running paw animation is cut short.
+        /// counterpart, and any running paw animation is cut short, except by un-highlighting the
+        /// ready icon.
         /// </summary>
         public override void SetButtonHighlightStatus(bool highlighted)
         {
@@ -152,6 +153,12 @@ namespace CatCafe.UI
                     _currentIcon = IconSpriteType.DeliveryStartOpening;
                     _deliveryImage.sprite = _resourceManager.GetSpriteFromEnum(_currentIcon);
                     StopFeedback();
+                }
+                else if (_currentIcon == IconSpriteType.DeliveryReady)
+                {
+                    // Only the sprite is set, so the wipe into the ready icon, which calls this
+                    // itself, plays to its end.
+                    _deliveryImage.sprite = _resourceManager.GetSpriteFromEnum(_currentIcon);
                 }
             }
         }
