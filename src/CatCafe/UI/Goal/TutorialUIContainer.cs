@@ -110,9 +110,10 @@ namespace CatCafe.UI.Goal
 			_rewardText = _cardHolder.SearchForNamedChild<Text>("RewardHolder/RewardNumber");
 			_rewardIcon = _cardHolder.SearchForNamedChild<Image>("RewardHolder/RewardIcon");
 			_goalHelpButton = _cardHolder.SearchForNamedChild<GoalHelpButton>("HelpIcon");
-			// _goalInstance must already be set through SetGoalInstance before Start or ShowMenu,
-			// or this throws.
-			_goalHelpButton.SetGoalType(_goalInstance.Type);
+			// The help button takes its goal type from _goalInstance when one has been set through
+			// SetGoalInstance.
+			if (_goalInstance != null)
+				_goalHelpButton.SetGoalType(_goalInstance.Type);
 			_tutorialCircleHint = _goalHelpButton.transform.SearchForNamedChild<SoftGuidanceHint>("TutorialHint");
 		}
 		#endregion
