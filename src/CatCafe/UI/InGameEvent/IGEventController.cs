@@ -60,8 +60,12 @@ public class IGEventController : UIMenuController
 				break;
 		}
 
-		// Switching the behaviour while the menu is open does not move the blocker or animations
-		// to the new panel.
+		// Switching the behaviour while the menu is open first closes the open panel and its
+		// blocker through the menu manager, as a tap on the blocker does.
+		if (IsShowing && uiBehaviour != UIBehaviour)
+		{
+			_menuManager.MenuButtonClicked(_igButton);
+		}
 		SetUIBehaviour(uiBehaviour);
 	}
 	
