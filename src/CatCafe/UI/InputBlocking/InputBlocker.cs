@@ -29,6 +29,7 @@ namespace CatCafe.UI.InputBlocking
 				inputBlocker._blockAllBehindLayer = blockAllBehindLayer;
 				inputBlocker._fadeStatus = fade;
 				inputBlocker._tapToClose = tapToClose;
+				inputBlocker._tapToCloseSetting = tapToClose;
 				inputBlocker.OnBlockerDismissed = handle;
 				inputBlocker.Visible = visible;
 
@@ -40,6 +41,7 @@ namespace CatCafe.UI.InputBlocking
 		private bool _blockAllBehindLayer;
 		private bool _fadeStatus;
 		private bool _tapToClose;
+		private bool _tapToCloseSetting;
 
 		public OnBlockerDismissedHandler OnBlockerDismissed;
 
@@ -107,7 +109,9 @@ namespace CatCafe.UI.InputBlocking
 				}
 				
 				DOTween.Kill(_fade);
-				FadePanel(true);
+				killing = false;
+				_tapToClose = _tapToCloseSetting;
+				FadePanel(_fadeStatus);
 				return true;
 			}
 
