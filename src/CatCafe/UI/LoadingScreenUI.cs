@@ -98,6 +98,14 @@ namespace CatCafe.UI
             }
             else
             {
+                if (_fading != null)
+                {
+                    StopCoroutine(_fading);
+                    _fading = null;
+                }
+
+                this.DOKill();
+
                 SetAlphas(1.0f);
 
                 if (showLoadingPaws)
@@ -147,8 +155,8 @@ namespace CatCafe.UI
         private IEnumerator DoFade(float start, float end, System.Action onCompleteCallback = null)
         {
             // The tweens run by themselves; StopCoroutine ends only the wait and callback, not a
-            // running fade.
-            Sequence sequence = DOTween.Sequence();
+            // running fade. The sequence is targeted at this screen so that DOKill can stop it.
+            Sequence sequence = DOTween.Sequence().SetTarget(this);
 
             foreach (var element in _fadableElements)
             {
