@@ -243,6 +243,8 @@ namespace CatCafe.UI
 			_gameLoadManager.OnLoggingIn -= _gameLoadManager_OnLoggingIn;
 			_gameLoadManager.OnGDPRAcceptanceRequired -= _gameLoadManager_OnGDPRAcceptanceRequired;
 			_gameLoadManager.OnAccountsFoundForDevice -= _gameLoadManager_OnAccountsFoundForDevice;
+			_gameLoadManager.OnGameVersionInvalid -= _gameLoadManager_OnGameVersionInvalid;
+			_gameLoadManager.OnGameVersionBehind -= _gameLoadManager_OnGameVersionBehind;
 			_gameLoadManager.OnDownloadingDLC -= _gameLoadManager_OnDownloadingDLC;
 			_gameLoadManager.OnDownloadingDLCComplete -= _gameLoadManager_OnDownloadingDLCComplete;
 			_gameLoadManager.OnGameSceneLoading -= _gameLoadManager_OnGameSceneLoading;
