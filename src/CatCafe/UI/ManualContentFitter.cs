@@ -32,7 +32,7 @@ namespace CatCafe.UI
         /// </summary>
         public void ExpandVertical(RectTransform item) {
             Bounds ownBounds = RectTransformUtility.CalculateRelativeRectTransformBounds(transform);
-            Bounds additionalElementBounds = RectTransformUtility.CalculateRelativeRectTransformBounds(item);
+            Bounds additionalElementBounds = RectTransformUtility.CalculateRelativeRectTransformBounds(transform, item);
 
             // Only expand upwards if necessary
             float topDifference = additionalElementBounds.max.y - ownBounds.max.y;
@@ -155,29 +155,32 @@ namespace CatCafe.UI
 
         public float CalculateChildrenTotalWidth() {
             float totalWidth = 0;
+            int count = 0;
             for (int i = 0; i < transform.childCount; i++) {
                 RectTransform child = transform.GetChild(i) as RectTransform;
                 if (child.gameObject.activeSelf) {
                     Bounds bounds = RectTransformUtility.CalculateRelativeRectTransformBounds(child);
                     totalWidth += bounds.size.x;
+                    count++;
                 }
             }
-            // Unlike the active-only sum above, padding here counts every child including inactive
-            // ones.
-            totalWidth += HorizontalPadding * (transform.childCount - 1);
+            // Like the active-only sum above, padding here goes only between active children.
+            totalWidth += HorizontalPadding * (count - 1);
             return totalWidth;
         }
 
         public float CalculateChildrenTotalHeight() {
             float totalHeight = 0;
+            int count = 0;
             for (int i = 0; i < transform.childCount; i++) {
                 RectTransform child = transform.GetChild(i) as RectTransform;
                 if (child.gameObject.activeSelf) {
                     Bounds bounds = RectTransformUtility.CalculateRelativeRectTransformBounds(child);
                     totalHeight += bounds.size.y;
+                    count++;
                 }
             }
-            totalHeight += VerticalPadding * (transform.childCount - 1);
+            totalHeight += VerticalPadding * (count - 1);
             return totalHeight;
         }
 
