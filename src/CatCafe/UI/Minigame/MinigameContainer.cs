@@ -333,6 +333,7 @@ namespace CatCafe.UI.Minigame
 				else
 				{
 					// Reward handling waits for the video's finish event, not the click.
+					_videoPlayer.OnFinish -= _videoPlayer_OnFinish;
 					_videoPlayer.OnFinish += _videoPlayer_OnFinish;
 				}
 			}
@@ -402,6 +403,7 @@ namespace CatCafe.UI.Minigame
 
         public void CloseButtonClicked()
 		{
+			_videoPlayer.OnFinish -= _videoPlayer_OnFinish;
 			OnCloseButtonPressed();
 		}
 

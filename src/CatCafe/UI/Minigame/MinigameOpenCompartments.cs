@@ -93,13 +93,19 @@ namespace CatCafe.UI.Minigame
                 i++;
             }
 
-            // These handlers are added but never removed here.
+            // These handlers are removed in OnDestroy, so a later chest round does not run them.
             MGContainer.OnVideoButtonPressed += OnVideoButtonPressedHandler;
             MGContainer.OnCloseButtonPressed += OnCloseButtonPressedHandler;
             MGContainer.SetupExtraUIRewards(_compartments);
             MGContainer.ShowExtraUI();
             // The lid waits one second before it first lifts, so the chest is seen closed.
             StartCoroutine(PopOffLidFirstTime());
+        }
+
+        private void OnDestroy()
+        {
+            MGContainer.OnVideoButtonPressed -= OnVideoButtonPressedHandler;
+            MGContainer.OnCloseButtonPressed -= OnCloseButtonPressedHandler;
         }
 
         IEnumerator PopOffLidFirstTime()
