@@ -100,9 +100,9 @@ namespace CatCafe.UI.Minigame
             base.MakeOrderDecision();
 
             ingredientsNeeded.Clear();
-            // The int overload excludes the upper bound, so only values 0 to 6 come out. With the
-            // current enum order WhiteTeaS (7) is never ordered.
-            var num = UnityEngine.Random.Range(0, 7);
+            // The int overload excludes the upper bound, so every drink below NUM_DRINKS can be
+            // ordered.
+            var num = UnityEngine.Random.Range(0, (int)DrinkType.NUM_DRINKS);
 
             drinkWanted = (DrinkType)num;
             SpecifyIngredientsNeeded();

@@ -122,7 +122,7 @@ namespace CatCafe.UI.Minigame
             // orders.
             IngredientsNeeded.Clear();
 
-            _saladWanted = (SaladType)UnityEngine.Random.Range((int)SaladType.VC, (int)SaladType.NUM_SALADS - 1);
+            _saladWanted = (SaladType)UnityEngine.Random.Range((int)SaladType.VC, (int)SaladType.NUM_SALADS);
 
             // This must run after _saladWanted is set, because the switch reads it.
             SpecifyIngredientsNeeded();

@@ -134,7 +134,7 @@ namespace CatCafe.UI.Minigame
             ingredientsNeeded.Clear();
             // This is UnityEngine.Random through the using directive. Its integer overload
             // excludes the upper bound.
-            drinkWanted = (SmoothieType)Random.Range(0, (int)SmoothieType.NUM_SMOOTHIES - 1);
+            drinkWanted = (SmoothieType)Random.Range(0, (int)SmoothieType.NUM_SMOOTHIES);
 
             // This must run after drinkWanted is set, because every check below reads it.
             SpecifyIngredientsNeeded();

@@ -120,7 +120,7 @@ namespace CatCafe.UI.Minigame
             // orders.
             IngredientsNeeded.Clear();
 
-            _sundaeWanted = (SundaeType)UnityEngine.Random.Range((int)SundaeType.CW, (int)SundaeType.NUM_SUNDAES - 1);
+            _sundaeWanted = (SundaeType)UnityEngine.Random.Range((int)SundaeType.CW, (int)SundaeType.NUM_SUNDAES);
 
             // This must run after _sundaeWanted is set, because the switch reads it.
             SpecifyIngredientsNeeded();

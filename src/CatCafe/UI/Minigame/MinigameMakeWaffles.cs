@@ -97,7 +97,7 @@ namespace CatCafe.UI.Minigame
             base.MakeOrderDecision();
             IngredientsNeeded.Clear();
             // Random.Range with int arguments never returns its upper bound.
-            var waffleTypeIntToMake = UnityEngine.Random.Range((int)WaffleType.SBa, (int)WaffleType.BeC);
+            var waffleTypeIntToMake = UnityEngine.Random.Range((int)WaffleType.SBa, (int)WaffleType.NUM_WAFFLES);
 
             // The enum value picks the case in SpecifyIngredientsNeeded, so renumbering WaffleType
             // changes which waffles can be ordered.
