@@ -79,25 +79,27 @@ namespace CatCafe.UI
 				// Hidden before the callback runs, so a callback that calls Show again leaves the
 				// new popup visible.
 				gameObject.SetActive(false);
-				if (_onAcceptAction!= null)
-				{
-					_onAcceptAction();
-				}
-				// Cleared after the call, so a Show made from inside the callback loses its new
-				// callbacks here.
+				// Cleared before the call, so a Show made from inside the callback keeps its new
+				// callbacks.
+				Action acceptAction = _onAcceptAction;
 				_onAcceptAction = null;
 				_onCancelAction = null;
+				if (acceptAction != null)
+				{
+					acceptAction();
+				}
 			}
 
 			public void CancelModalDialogue()
 			{
 				gameObject.SetActive(false);
-				if (_onCancelAction != null)
-				{
-					_onCancelAction();
-				}
+				Action cancelAction = _onCancelAction;
 				_onAcceptAction = null;
 				_onCancelAction = null;
+				if (cancelAction != null)
+				{
+					cancelAction();
+				}
 			}
 
 			void OnEnable()
@@ -109,6 +111,8 @@ namespace CatCafe.UI
 					_acceptButton = gameObject.transform.SearchForNamedChild<Button>("AcceptButton");
 					_cancelButton = gameObject.transform.SearchForNamedChild<Button>("CancelButton");
 				}
+				_acceptButton.onClick.RemoveListener(AcceptModalDialogue);
+				_cancelButton.onClick.RemoveListener(CancelModalDialogue);
 				_acceptButton.onClick.AddListener(AcceptModalDialogue);
 				_cancelButton.onClick.AddListener(CancelModalDialogue);
 			}
