@@ -68,9 +68,6 @@ namespace CatCafe.UI
                         itemSprite = sprite;
                         HandleFinishedLoadingDisplayableImage(itemSprite);
                     });
-                    // For SC this handler can fire twice: once here with a sprite that may still
-                    // be null, and again from the async callback.
-                    HandleFinishedLoadingDisplayableImage(itemSprite);
                     break;
                 case "CAT":
                     itemDescription = "GENERIC_CAT_UNLOCKED";
@@ -101,7 +98,7 @@ namespace CatCafe.UI
             {
                 string catName = _dataManager.CatsDB.GetByID(splitReward[1]).Name;
                 itemDescription = catName;
-                itemSprite = _resourceManager.GetSpriteFromEnum(IconSpriteType.CatNew);
+                HandleFinishedLoadingDisplayableImage(_resourceManager.GetSpriteFromEnum(IconSpriteType.CatNew));
             }
             
         }
