@@ -18,6 +18,13 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>Sets what DOKill and DOTween.Kill look for on this tween.</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
             t.delay = delay;

@@ -49,7 +49,7 @@ namespace CatCafe.UI
             {
                 // Kills running tweens so that a Show still in progress cannot move the icon back.
                 _recycleImage.transform.DOKill();
-                Sequence hideAnimationSq = DOTween.Sequence();
+                Sequence hideAnimationSq = DOTween.Sequence().SetTarget(_recycleImage.transform);
                 hideAnimationSq.Append(_recycleImage.transform.DOLocalMove(_hiddenOffset, _animationSpeed).SetEase(Ease.InOutSine));
                 hideAnimationSq.OnComplete(() => { _recycleImage.gameObject.SetActive(false); });
             }
@@ -65,7 +65,7 @@ namespace CatCafe.UI
             _recycleImage.transform.localScale = Vector3.one;
 
             _recycleImage.transform.DOKill();
-            Sequence showAnimationSq = DOTween.Sequence();
+            Sequence showAnimationSq = DOTween.Sequence().SetTarget(_recycleImage.transform);
             showAnimationSq.Append(_recycleImage.transform.DOLocalMove(Vector2.zero, _animationSpeed).SetEase(Ease.InOutSine));
             // The area accepts drops only after the slide-in completes.
             showAnimationSq.OnComplete(() => { _isHidden = false; });
