@@ -173,8 +173,9 @@ namespace CatCafe.UI.Settings
             // Setup runs from Start and again from every AnimateIn, so each open re-reads the
             // level, volumes and toggle states.
             _levelText.text = _worldManager.GetInventory().Level.ToString();
-            // Because Setup repeats, this and the AddListener calls below add one more handler per
-            // open; a second open means a logout tap or toggle change fires more than once.
+            // RegisterEvent replaces the button's event, so the logout handler stays single. Each
+            // toggle listener below is removed before it is added, so a toggle change fires once
+            // however often the panel opens.
             _logoutButton.RegisterEvent(HandleLogoutButton);
 
             // All three areas are hidden first so they stay off unless the flag is set, even if
@@ -190,15 +191,19 @@ namespace CatCafe.UI.Settings
 
             // The listener is added before isOn is assigned, so assigning the stored value also
             // calls the toggle method with that same value.
+            _FreeDeliveryReadyToggle.onValueChanged.RemoveListener(_pushNotificationManager.ToggleFreeBasketNotifications);
             _FreeDeliveryReadyToggle.onValueChanged.AddListener(_pushNotificationManager.ToggleFreeBasketNotifications);
             _FreeDeliveryReadyToggle.isOn = _pushNotificationManager.AllowFreeBasketNotifications;
 
+            _DeliveryReadyToggle.onValueChanged.RemoveListener(_pushNotificationManager.ToggleBasketNotifications);
             _DeliveryReadyToggle.onValueChanged.AddListener(_pushNotificationManager.ToggleBasketNotifications);
             _DeliveryReadyToggle.isOn = _pushNotificationManager.AllowBasketNotifications;
 
+            _customersDoneToggle.onValueChanged.RemoveListener(_pushNotificationManager.ToggleCustomerNotifications);
             _customersDoneToggle.onValueChanged.AddListener(_pushNotificationManager.ToggleCustomerNotifications);
             _customersDoneToggle.isOn = _pushNotificationManager.AllowCustomerNotifications;
 
+            _highGraphicsModeToggle.onValueChanged.RemoveListener(ToggleGraphicsSetting);
             _highGraphicsModeToggle.onValueChanged.AddListener(ToggleGraphicsSetting);
             // The key stores the inverse of the toggle: 0 or a missing key means high graphics is
             // on, 1 means low graphics.
