@@ -237,8 +237,8 @@ namespace CatCafe.UI.Shelf
         public IEnumerator AnimateIn()
         {
             _audioManager.PlaySFX(AudioEvent.SlideInLong);
-            // The x value is read from the world position but written as a local position.
-            this.transform.localPosition = new Vector2(this.transform.position.x, this.OffScreenPosition);
+            // The x value is read from and written as a local position.
+            this.transform.localPosition = new Vector2(this.transform.localPosition.x, this.OffScreenPosition);
             yield return this.transform.DOLocalMove(new Vector2(this.transform.localPosition.x, this.OnScreenPosition), 0.3f);
         }
     }
