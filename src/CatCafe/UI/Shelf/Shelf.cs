@@ -179,7 +179,7 @@ namespace CatCafe.UI.Shelf
 
         public IEnumerator AnimateIn()
         {
-            this.transform.localPosition = new Vector2(this.transform.position.x, OffScreenPosition);
+            this.transform.localPosition = new Vector2(this.transform.localPosition.x, OffScreenPosition);
             yield return this.transform.DOLocalMove(new Vector2(this.transform.localPosition.x, OnScreenPosition), 0.5f).SetEase(Ease.OutCirc);
         }
 
