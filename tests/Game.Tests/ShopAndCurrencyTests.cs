@@ -371,6 +371,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACardTappedAgainWhileItsDetailClosesOpensTheDetailInItsPlace()
+        {
+            ShopCard card = OpenShopCard(c => true);
+            ShopCardInformationCard detail = cafe.Get<ShopCardInformationUI>().ShopCardInformationCard;
+            Vector3 place = detail.transform.position;
+            string background = new[] { "NormalBackground", "SpecialBackground", "WideBackground" }.First(b => Cafe.Shown(Cafe.PathOf(card) + "/" + b));
+
+            // Closed, and the card tapped again while the detail still shrinks back onto it.
+            cafe.Run("tap Canvas/ShopCardInformationUI/ShopCardInformationCard/SizeAndScale/FauxCloseButton", "frames 3",
+                "tap " + Cafe.PathOf(card) + "/" + background, "frames 40");
+
+            Assert.Same(card, cafe.Get<ShopCardInformationUI>().StaticCard);
+            Assert.Equal(place, detail.transform.position);
+            Assert.Empty(cafe.Errors);
+            CloseShop();
+        }
+
+        [Fact]
         public void TappingACurrencyShowsItsTooltipAndTappingAgainOrTheBackingHidesIt()
         {
             CurrencyTooltip tooltip = cafe.Get<CurrencyTooltip>();

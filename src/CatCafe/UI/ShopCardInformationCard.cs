@@ -117,6 +117,7 @@ namespace CatCafe.UI
         private ModalDialogueManager _modalDialogueManager;
         private ItemManager _itemManager;
         private FCMManager _fcmManager;
+        private Sequence _animateOutSequence;
         private DeliveryContentsInfo.Factory _deliveryContentsInfoFactory;
         private DeliveryContentsInfo _deliveryContentsInfo;
 
@@ -292,11 +293,17 @@ namespace CatCafe.UI
         public void Show()
         {
             // StopAllCoroutines cancels a half-finished animate-out, so its trailing MatchOrigin
-            // and SetActive(false) cannot run after this card has reopened. DOTween sequences that
-            // are already running are not stopped here.
+            // and SetActive(false) cannot run after this card has reopened. A running animate-out
+            // sequence is killed and the origin layout restored before animating in again.
             gameObject.SetActive(true);
             ShowItemImage(true);
             StopAllCoroutines();
+            if (_animateOutSequence != null)
+            {
+                _animateOutSequence.Kill();
+                _animateOutSequence = null;
+                MatchOrigin();
+            }
             StartCoroutine(DoAnimateIn());
         }
 
@@ -545,7 +552,8 @@ namespace CatCafe.UI
             }
             else
             {
-                _price.text = _shopManager.GetLocalisedPriceStringForSKU(_shopPackInstance.ShopPackData.SKU);
+                bool playerFCM = _fcmManager.IsPlayerFCM() && _shopPackInstance.ShopPackData.DiscountPrice > 0;
+                _price.text = _shopManager.GetLocalisedPriceStringForSKU(_shopPackInstance.ShopPackData.GetSku(playerFCM));
                 _currency.gameObject.SetActive(false);
             }
 
@@ -971,6 +979,7 @@ namespace CatCafe.UI
             RectTransform staticCardParentTransform = staticCardTransform.parent as RectTransform;
 
             Sequence animation = DOTween.Sequence();
+            _animateOutSequence = animation;
             // The card shrinks to the static card's size and its parent's scale, so it lands
             // exactly on the card in the grid.
             animation.Append(_sizeAndScaleTransform.DOSizeDelta(staticCardTransform.sizeDelta, AnimateInTime));
@@ -998,6 +1007,7 @@ namespace CatCafe.UI
             // MatchActiveCard saves correct origin values.
             yield return new WaitForSeconds(AnimateInTime);
             MatchOrigin();
+            _animateOutSequence = null;
             gameObject.SetActive(false);
         }
 
