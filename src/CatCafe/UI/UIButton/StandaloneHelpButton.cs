@@ -18,7 +18,7 @@ namespace CatCafe.UI.UIButton
 
         public void SetHidden(bool hidden)
         {
-            gameObject.SetActive(hidden);
+            gameObject.SetActive(!hidden);
         }
     }
 }
