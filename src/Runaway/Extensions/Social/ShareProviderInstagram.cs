@@ -40,6 +40,10 @@ namespace Runaway.Extensions.Social
             _resultCallback = resultCallback;
             if (System.IO.File.Exists(filePath))
             {
+                if (_feedbackObject == null)
+                {
+                    EnsureShareObject();
+                }
                 RunawayInstagramPostImage(message, filePath);
                 return true;
             }
@@ -76,16 +80,21 @@ namespace Runaway.Extensions.Social
             {
                 _feedbackObject.Initialise(this);
                 _feedbackObject.OnResultReceived += HandleOnResultReceived;
-                RunawayInstagramSetUnityCallback(_feedbackObject.name, "OnResultCallback");
+                RunawayInstagramSetUnityCallback("OnResultCallback", _feedbackObject.name);
             }
         }
 
         /// <summary>
-        /// Forwards only the result and reason; the action name and data are dropped.
+        /// Forwards only the result and reason; the action name and data are dropped. The callback
+        /// object is shared by every share, so only the provider it was last initialised with
+        /// forwards.
         /// </summary>
         private void HandleOnResultReceived(ShareProviderInstagram originalObject, string ActionName, ShareResult result, string reason, string data)
         {
-            TriggerResultCallback(result, reason);
+            if (originalObject == this)
+            {
+                TriggerResultCallback(result, reason);
+            }
         }
     }
 }
