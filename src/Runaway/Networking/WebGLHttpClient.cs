@@ -171,9 +171,10 @@ namespace Runaway.Networking
                             break;
                         default:
                             Debug.LogFormat("Adding Header ({0})", header.Key);
-                            // The header name is the enum name, so ContentType is sent as
-                            // "ContentType" and not as "Content-Type".
-                            request.SetRequestHeader(header.Key.ToString(), header.Value);
+                            // WebHeaderCollection stores the header under its real name, so
+                            // ContentType is sent as "Content-Type".
+                            var named = new WebHeaderCollection { { header.Key, header.Value } };
+                            request.SetRequestHeader(named.GetKey(0), header.Value);
                             break;
                     }
                 }
