@@ -35,7 +35,7 @@ public class ShadowedTextMesh : MonoBehaviour {
         _shadowText.color = ShadowColor;
         // The offset is in the parent's local space, so it scales with the text.
         _shadowText.transform.localPosition = ShadowTextOffset;
-        _shadowText.transform.localScale = _baseText.transform.localScale;
+        _shadowText.transform.localScale = Vector3.one;
     }
 
     // Use this for initialization
