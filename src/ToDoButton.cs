@@ -139,8 +139,7 @@ public class ToDoButton : MenuButtonBase
 
     /// <summary>
     /// Only a change between the two unhighlighted icons plays the paw wipe, and only when not
-    /// forced. In every other case just _currentIcon changes and the sprite is left for the next
-    /// highlight or resize call to update.
+    /// forced. In every other case the sprite is swapped at once without the wipe.
     /// </summary>
     void ChangeIcon(IconSpriteType icon, bool forced = false)
     {
@@ -163,6 +162,11 @@ public class ToDoButton : MenuButtonBase
             StopAllCoroutines();
             Sprite i = _resourceManager.GetSpriteFromEnum(icon);
             StartCoroutine(eraseChalk(i));
+        }
+        else
+        {
+            _buttonImage.sprite = _resourceManager.GetSpriteFromEnum(icon);
+            ResizeToDoImage();
         }
         shouldErase = false;
     }
