@@ -51,8 +51,6 @@ public class VIPTraitUnlockFeedback : MonoBehaviour
         {
             feedbackSequence.Join(_feedbackTextOutline.DOFade(0f, 0.4f));
         }
-        // Called with no null check, unlike the guarded joins above.
-        feedbackSequence.Join(_feedbackText.GetComponent<Outline>().DOFade(0f, 0.4f));
         feedbackSequence.OnComplete(() =>
         {
             gameObject.SetActive(false);
