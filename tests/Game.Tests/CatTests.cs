@@ -38,7 +38,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C1_TheCollectionShowsEveryCatToAdoptOrOwnWithTheOwnedCount()
+        public void TheCollectionShowsEveryCatToAdoptOrOwnWithTheOwnedCount()
         {
             OpenCollection(cafe);
 
@@ -54,7 +54,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C2_ACatsCardOpensItsDetailsWhichPageThroughTheOwnedCatsAndClose()
+        public void ACatsCardOpensItsDetailsWhichPageThroughTheOwnedCatsAndClose()
         {
             cafe.ReachLevel(2);
             Adopted(cafe);
@@ -78,7 +78,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C3_AdoptingThenLevellingUpSpendsFishItemsAndHeartsAndGivesXP()
+        public void AdoptingThenLevellingUpSpendsFishItemsAndHeartsAndGivesXP()
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
             CatInstance mochi = Adopted(cafe);
@@ -103,7 +103,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C4_TopUpBuysTheMissingUpgradeItemsForFish()
+        public void TopUpBuysTheMissingUpgradeItemsForFish()
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
             cafe.ReachLevel(3);
@@ -125,7 +125,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C5_ReachingALevelBringsItsCatToAdoptIntoTheCollection()
+        public void ReachingALevelBringsItsCatToAdoptIntoTheCollection()
         {
             WorldManager world = cafe.Get<WorldManager>();
 
@@ -142,7 +142,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C7_TheKittenEventLetsKittensOutForCustomersToHoldUntilItEnds()
+        public void TheKittenEventLetsKittensOutForCustomersToHoldUntilItEnds()
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
             KittenEventManager kittens = cafe.Get<KittenEventManager>();
@@ -335,7 +335,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C6_TappingTheTokenAboveAKneadingCatCollectsIt()
+        public void TappingTheTokenAboveAKneadingCatCollectsIt()
         {
             cafe.ReachLevel(3);
             CatInstance mochi = CatTests.Adopted(cafe);

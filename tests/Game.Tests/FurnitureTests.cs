@@ -35,7 +35,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B1_FurnitureButtonTogglesDecorateModeWithACardPerStoredItem()
+        public void FurnitureButtonTogglesDecorateModeWithACardPerStoredItem()
         {
             FurnitureManager furniture = cafe.Get<FurnitureManager>();
             EnterDecorateMode();
@@ -65,7 +65,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B2_DraggingAStoredCardPlacesTheFurnitureWhereItIsDropped()
+        public void DraggingAStoredCardPlacesTheFurnitureWhereItIsDropped()
         {
             WorldManager world = cafe.Get<WorldManager>();
             FurnitureStorageInstance stored = world.GetFurnitureStorageForData(cafe.Get<DataManager>().FurnitureDB.GetByID("FURN_004"));
@@ -85,7 +85,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B3_BuyingFurnitureAsksToConfirmAndSpendsTokensOrOffersMoreTokens()
+        public void BuyingFurnitureAsksToConfirmAndSpendsTokensOrOffersMoreTokens()
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
             WorldManager world = cafe.Get<WorldManager>();
@@ -115,7 +115,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B4_PlacedFurnitureMovesAndGoesBackToStorageFromTheBottomOfTheScreen()
+        public void PlacedFurnitureMovesAndGoesBackToStorageFromTheBottomOfTheScreen()
         {
             WorldManager world = cafe.Get<WorldManager>();
             FurnitureInstance plant = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.ItemID == "FURN_010");
@@ -137,7 +137,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B5_FurnitureDroppedOnTheRecycleAreaIsSoldForHalfItsCost()
+        public void FurnitureDroppedOnTheRecycleAreaIsSoldForHalfItsCost()
         {
             WorldManager world = cafe.Get<WorldManager>();
             FurnitureInstance rug = world.WorldInstance.FurnitureInstanceDB.Items.First(f => f.ItemID == "FURN_008");
@@ -154,7 +154,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B6_ANewFloorIsPreviewedThenBoughtWithTokensAndLaid()
+        public void ANewFloorIsPreviewedThenBoughtWithTokensAndLaid()
         {
             InventoryManager inventory = cafe.Get<InventoryManager>();
             WorldManager world = cafe.Get<WorldManager>();
@@ -177,7 +177,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B7_ReachingLevel4UnlocksTheSecondAreaOfTheCafe()
+        public void ReachingLevel4UnlocksTheSecondAreaOfTheCafe()
         {
             const string lockSign = "GameEntitiesRoot/WorldBoundary/LockBehaviour/LockRenderer/Canvas/LevelText";
             ExpansionManager expansions = cafe.Get<ExpansionManager>();
@@ -219,7 +219,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B8_TheCameraPansTheBackKeyClosesTheMenuAndATapOutsideClosesTheWindows()
+        public void TheCameraPansTheBackKeyClosesTheMenuAndATapOutsideClosesTheWindows()
         {
             // A drag across the empty café moves the camera the other way.
             Transform camera = Camera.main.transform;
@@ -252,7 +252,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B8_InteractiveFurnitureShowsItsPlainSpriteWhileDragged()
+        public void InteractiveFurnitureShowsItsPlainSpriteWhileDragged()
         {
             cafe.Get<FurnitureManager>().GiveFurniture("FURN_123");
             EnterDecorateMode();
