@@ -18,8 +18,8 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>
-    /// Cats: C1 browse the collection, C2 a cat's details and paging, C3 adopt or level up a cat, C4 top up upgrade
-    /// items, C5 receive a new cat, C7 the kitten event (C6 is below).
+    /// Cats: browsing the collection, a cat's details and paging, adopting or levelling up a cat, topping up upgrade
+    /// items, receiving a new cat, the kitten event (a cat's mini-interaction reward: CatMiniInteractionTests, below).
     /// </summary>
     public class CatTests : IClassFixture<Cafe>
     {
@@ -322,7 +322,7 @@ namespace Game.Tests
     }
 
     /// <summary>
-    /// C6 a cat's mini-interaction reward, in a café of its own: a minigame left waiting (the paw prints that come after
+    /// A cat's mini-interaction reward, in a café of its own: a minigame left waiting (the paw prints that come after
     /// some minutes of play) holds mini-interactions back until it is played.
     /// </summary>
     public class CatMiniInteractionTests : IClassFixture<Cafe>

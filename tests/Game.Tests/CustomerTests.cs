@@ -13,8 +13,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// D1 customers arrive and leave, D2 serve a customer by dropping a cat on them, D3 collect the hearts they pay,
-    /// D4 read a customer's bio; the arrival rules (free cats, VIPs, unique customers) and the level a cat must have.
+    /// Customers arriving and leaving, serving a customer by dropping a cat on them, collecting the hearts they pay,
+    /// reading a customer's bio; the arrival rules (free cats, VIPs, unique customers) and the level a cat must have.
     /// </summary>
     public class CustomerTests : IClassFixture<Cafe>
     {

@@ -32,8 +32,8 @@ namespace Game.Tests
     }
 
     /// <summary>
-    /// L1 dev menu commands, L2 customer viewer, L3 GoalTests, L4 HelpshiftTests, L5 ItemGiftingTests, L6 SharingTests,
-    /// L7 ShopTests, L8 misc dev buttons, L9 the dev switches of GlobalSettings, L10 the test doubles; in a development
+    /// The dev menu's commands, the customer viewer, the GoalTests, HelpshiftTests, ItemGiftingTests, SharingTests and
+    /// ShopTests hooks, the other dev buttons, the dev switches of GlobalSettings and the test doubles; in a development
     /// start, whose dev menu has a button for each command and test hook.
     /// </summary>
     public class DebugHookTests : IClassFixture<DevelopmentCafe>

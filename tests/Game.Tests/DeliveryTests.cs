@@ -15,8 +15,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Deliveries: F1 earn one by filling the hearts bar, F2 start its countdown, F3 hurry it with HC,
-    /// F4 open it and reveal the reward cards, F5 free deliveries claimed from the shop button.
+    /// Deliveries: earning one by filling the hearts bar, starting its countdown, hurrying it with HC,
+    /// opening it and revealing the reward cards, free deliveries claimed from the shop button.
     /// </summary>
     public class DeliveryTests : IClassFixture<Cafe>
     {

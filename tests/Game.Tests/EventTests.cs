@@ -15,8 +15,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Timed events (the data runs EVENT_001, a regular event, now): H1 taking part and earning event currency from
-    /// baskets, H2 claiming a milestone's reward.
+    /// Timed events (the data runs EVENT_001, a regular event, now): taking part and earning event currency from
+    /// baskets, and claiming a milestone's reward.
     /// </summary>
     public class EventTests : IClassFixture<Cafe>
     {

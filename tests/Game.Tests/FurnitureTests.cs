@@ -15,9 +15,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// World and furniture: B1 decorate mode, B2 place owned furniture, B3 buy furniture with tokens, B4 move or store
-    /// furniture, B5 recycle furniture for tokens, B6 change the wall or floor, B7 expansion areas on level-up,
-    /// B8 camera pan, back button, close-all and interactive furniture.
+    /// World and furniture: decorate mode, placing owned furniture, buying furniture with tokens, moving or storing
+    /// furniture, recycling furniture for tokens, changing the wall or floor, expansion areas on level-up,
+    /// camera pan, back button, close-all and interactive furniture.
     /// </summary>
     public class FurnitureTests : IClassFixture<Cafe>
     {

@@ -14,8 +14,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Goals and news, once the tutorial is over: G1 today's goals with their daily refresh, G2 collecting a goal's
-    /// reward and the all-complete bonus, G4 a goal's help, G5 the news stories. (G3, the tutorial: TutorialTests.)
+    /// Goals and news, once the tutorial is over: today's goals with their daily refresh, collecting a goal's
+    /// reward and the all-complete bonus, a goal's help, the news stories. (The tutorial: TutorialTests.)
     /// </summary>
     public class GoalTests : IClassFixture<Cafe>
     {

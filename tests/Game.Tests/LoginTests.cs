@@ -17,8 +17,8 @@ using Zenject;
 namespace Game.Tests
 {
     /// <summary>
-    /// Start and login (A1 server gate, A2 DLC, A3 resume, A4 new guest, A5 Facebook, A6 recover, A7 privacy terms,
-    /// A8 café load, A9 save, A10 logout, A11 link to Facebook, A12 network errors, A13 runtime errors). Each test
+    /// Start and login (server gate, DLC, resume, new guest, Facebook, recover, privacy terms,
+    /// café load, save, logout, link to Facebook, network errors, runtime errors). Each test
     /// starts the game itself on a fresh folder, with the backend stand-in that the first start begins there.
     /// </summary>
     public class LoginTests : IDisposable
@@ -203,7 +203,7 @@ namespace Game.Tests
             Assert.False(Cafe.Shown(Login + "FacebookButton"));
             Assert.False(Get<LoginManager>().LoggedIn);
             Assert.False(File.Exists(AccountFile));
-            // The help that the choices offer opens the FAQ (K4).
+            // The help that the choices offer opens the FAQ.
             Run("tap " + Login + "HelpButton");
             Assert.Equal("https://support.example/a/faq", Application.OpenedUrls.Last());
             Assert.Empty(_errors);

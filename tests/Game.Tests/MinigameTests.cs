@@ -16,8 +16,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// E0 a minigame is offered and opened, E1-E5 make coffee, salad, sundae, smoothie and waffles for a customer,
-    /// E6 brush the cat, E7 give it a treat, E8 clean paw prints or a coffee spill (and the hairball game), E9 open the
+    /// A minigame is offered and opened; making coffee, salad, sundae, smoothie and waffles for a customer,
+    /// brushing the cat, giving it a treat, cleaning paw prints or a coffee spill (and the hairball game), opening the
     /// compartments; each won game pays its reward and closes. The rules: wrong ingredients, offers that run out, what
     /// the compartments cost.
     /// </summary>
@@ -413,7 +413,7 @@ namespace Game.Tests
     }
 
     /// <summary>
-    /// E8 in a café of its own with a box to play in: the mess is offered while the cat plays in the box.
+    /// Paw prints, in a café of its own with a box to play in: the mess is offered while the cat plays in the box.
     /// </summary>
     public class PawPrintsWhileTheCatPlaysTests : IClassFixture<Cafe>
     {

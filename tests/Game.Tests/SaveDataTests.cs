@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Saved records (job A9): what the game writes through JsonUtility comes back when it is read.</summary>
+    /// <summary>Saved records: what the game writes through JsonUtility comes back when it is read.</summary>
     public class SaveDataTests
     {
         [Fact]

@@ -12,9 +12,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Settings and support in the café of a new guest (K1 account info, K2 volumes, K3 notification toggles and
-    /// graphics mode, K4 help and the support badge, K5 community and legal links, K6 device language).
-    /// The login screen's help (K4) is tapped in LoginTests.
+    /// Settings and support in the café of a new guest (account info, volumes, notification toggles and
+    /// graphics mode, help and the support badge, community and legal links, device language).
+    /// The login screen's help is tapped in LoginTests.
     /// </summary>
     public class SettingsTests : IClassFixture<Cafe>
     {

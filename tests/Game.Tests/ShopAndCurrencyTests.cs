@@ -15,8 +15,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// I1 open the shop, I2 buy with in-game currency, I3 buy with real money, I4 timed and tiered offers, I5 club
-    /// membership, I6 daily club bonus, I7 hard currency kept on the backend, I8 XP and level-up, I9 currency tooltip.
+    /// Opening the shop, buying with in-game currency, buying with real money, timed and tiered offers, club
+    /// membership, the daily club bonus, hard currency kept on the backend, XP and level-up, the currency tooltip.
     /// </summary>
     public class ShopAndCurrencyTests : IClassFixture<Cafe>
     {
@@ -505,7 +505,7 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>I7 for a new player, in a café of its own: the backend's hard currency starts from the new save's wallet.</summary>
+    /// <summary>Hard currency kept on the backend, for a new player, in a café of its own: the backend's hard currency starts from the new save's wallet.</summary>
     public class NewPlayerHardCurrencyTests : IClassFixture<Cafe>
     {
         readonly Cafe cafe;

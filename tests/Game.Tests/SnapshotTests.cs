@@ -12,7 +12,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// J1 snapshot mode and a photo, on a game that has not yet asked for storage access (a class of its own: the
+    /// Snapshot mode and a photo, on a game that has not yet asked for storage access (a class of its own: the
     /// answer stays for the rest of a game).
     /// </summary>
     public class SnapshotTests : IClassFixture<Cafe>

@@ -18,8 +18,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Social and sharing: J2 sharing a snapshot, J3 the cross-promotion shelf's visit reward, J4 the newsletter, J5 a
-    /// mailbox gift, J6 the rate-the-game prompt. (J1, snapshot mode: SnapshotTests.)
+    /// Social and sharing: sharing a snapshot, the cross-promotion shelf's visit reward, the newsletter, a
+    /// mailbox gift, the rate-the-game prompt. (Snapshot mode: SnapshotTests.)
     /// </summary>
     public class SocialTests : IClassFixture<Cafe>
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The start (job A1 to the café): a new guest logs in, accepts the privacy terms, adopts the first cat, customers come, the game is saved.</summary>
+    /// <summary>The start, from the server gate to the café: a new guest logs in, accepts the privacy terms, adopts the first cat, customers come, the game is saved.</summary>
     public class StartTests
     {
         static readonly string[] Commands =

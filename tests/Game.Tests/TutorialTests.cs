@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>G3 the tutorial of a first game: the gift at the start, then one goal at a time on the tutorial card.</summary>
+    /// <summary>The tutorial of a first game: the gift at the start, then one goal at a time on the tutorial card.</summary>
     public class TutorialTests : IClassFixture<Cafe>
     {
         readonly Cafe cafe;
@@ -48,7 +48,7 @@ namespace Game.Tests
             Assert.True(next.SoloGoal);
             Assert.Equal(text.GetString(next.Description), description.text);
 
-            // The card's help icon opens the help for its goal's type (G4).
+            // The card's help icon opens the help for its goal's type.
             cafe.Run("tap Canvas/TutorialContainer/Card/HelpIcon", "frames 30");
             Transform help = cafe.Get<CatCafe.UI.ModalDialogue.ModalDialogueContainer>().ModalGoalHelperDialoguePanel.transform;
             Assert.True(help.gameObject.activeSelf);
