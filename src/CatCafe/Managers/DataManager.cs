@@ -399,11 +399,11 @@ namespace CatCafe.Managers
 			if (_globalSettings.DownloadDLC && ManifestContains(languageString))
 			{
 				// A file that is listed but fails to load returns null here.
-				var fallbackLanguageStrings = LoadDataBlobFromFile<LocalizationStringData>(languageString);
-				if (fallbackLanguageStrings != null)
+				var languageStrings = LoadDataBlobFromFile<LocalizationStringData>(languageString);
+				if (languageStrings != null)
 				{
 					LocalisedStrings = new Dictionary<string, string>();
-					foreach(LocalizationStringData stringData in fallbackLanguageStrings)
+					foreach(LocalizationStringData stringData in languageStrings)
 					{
 						LocalisedStrings.Add(stringData.Key, stringData.String);
 					}
