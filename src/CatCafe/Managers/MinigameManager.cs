@@ -96,10 +96,10 @@ namespace CatCafe.Managers
 					// OpenCompartments counts from the last video play rather than a random
 					// offset: timer = (last play − now, whole seconds) + cadence. A play 50 s ago
 					// with cadence 300 leaves 250 s.
-					TimeSpan timeSpan2 = _worldManager.GetLastVideoMinigamePlayTime().Subtract(_timeManager.GetTime());
-					int num = (int)timeSpan2.TotalSeconds;
-					TimeSpan value = TimeSpan.FromSeconds(num) + TimeSpan.FromSeconds(_dataManager.MinigameSettingsDB.Items.FirstOrDefault((MinigameSettings i) => i.Type == MinigameType.OpenCompartments).Cadence);
-					_minigameTimers.Add(minigameSetting.Type, value);
+					TimeSpan lastPlayFromNow = _worldManager.GetLastVideoMinigamePlayTime().Subtract(_timeManager.GetTime());
+					int lastPlayFromNowSeconds = (int)lastPlayFromNow.TotalSeconds;
+					TimeSpan timer = TimeSpan.FromSeconds(lastPlayFromNowSeconds) + TimeSpan.FromSeconds(_dataManager.MinigameSettingsDB.Items.FirstOrDefault((MinigameSettings i) => i.Type == MinigameType.OpenCompartments).Cadence);
+					_minigameTimers.Add(minigameSetting.Type, timer);
 				}
 				else
 				{
@@ -118,10 +118,10 @@ namespace CatCafe.Managers
 				_minigameTimers[minigameSetting.Type] = TimeSpan.FromSeconds(minigameSetting.Cadence) - timeSpan;
 				if (minigameSetting.Type == MinigameType.OpenCompartments)
 				{
-					TimeSpan timeSpan2 = _worldManager.GetLastVideoMinigamePlayTime().Subtract(_timeManager.GetTime());
-					int num = (int)timeSpan2.TotalSeconds;
-					TimeSpan timeSpan3 = TimeSpan.FromSeconds(num) + TimeSpan.FromSeconds(_dataManager.MinigameSettingsDB.Items.FirstOrDefault((MinigameSettings i) => i.Type == MinigameType.OpenCompartments).Cadence);
-					_minigameTimers[minigameSetting.Type] = timeSpan3;
+					TimeSpan lastPlayFromNow = _worldManager.GetLastVideoMinigamePlayTime().Subtract(_timeManager.GetTime());
+					int lastPlayFromNowSeconds = (int)lastPlayFromNow.TotalSeconds;
+					TimeSpan timer = TimeSpan.FromSeconds(lastPlayFromNowSeconds) + TimeSpan.FromSeconds(_dataManager.MinigameSettingsDB.Items.FirstOrDefault((MinigameSettings i) => i.Type == MinigameType.OpenCompartments).Cadence);
+					_minigameTimers[minigameSetting.Type] = timer;
 				}
 			}
 		}
@@ -132,12 +132,12 @@ namespace CatCafe.Managers
 		/// </summary>
 		private TimeSpan GetRandomReduceTime(float minigameCadence)
 		{
-			float num = minigameCadence - minResetCooldown;
-			if (num < 0f)
+			float maxReduceSeconds = minigameCadence - minResetCooldown;
+			if (maxReduceSeconds < 0f)
 			{
-				num = 0f;
+				maxReduceSeconds = 0f;
 			}
-			return TimeSpan.FromSeconds(UnityEngine.Random.Range(0f, num));
+			return TimeSpan.FromSeconds(UnityEngine.Random.Range(0f, maxReduceSeconds));
 		}
 
 		/// <summary>
@@ -314,14 +314,14 @@ namespace CatCafe.Managers
 		/// </summary>
 		public bool CheckIfMinigameCanBePlayed(MinigameType minigameType)
 		{
-			bool flag = !IsMinigameActive;
-			bool flag2 = !IsMinigameWaitingToStart;
-			bool flag3 = _minigameAvailableInstances[minigameType].Count > 0;
+			bool noMinigameActive = !IsMinigameActive;
+			bool noneWaitingToStart = !IsMinigameWaitingToStart;
+			bool hasCandidate = _minigameAvailableInstances[minigameType].Count > 0;
 			if (minigameType == MinigameType.OpenCompartments)
 			{
-				flag3 = true;
+				hasCandidate = true;
 			}
-			return flag && flag2 && flag3;
+			return noMinigameActive && noneWaitingToStart && hasCandidate;
 		}
 
 		private TimeSpan GetCadenceForMinigameType(MinigameType minigameType)
@@ -333,29 +333,29 @@ namespace CatCafe.Managers
 		private TimeSpan GetDelayForMinigameType(MinigameType minigameType)
 		{
 			// Start delays in seconds by type; types not listed start at once.
-			float num = 0f;
+			float delaySeconds = 0f;
 			switch (minigameType)
 			{
 			case MinigameType.Brush:
-				num = UnityEngine.Random.Range(1f, 4f);
+				delaySeconds = UnityEngine.Random.Range(1f, 4f);
 				break;
 			default:
-				num = 0f;
+				delaySeconds = 0f;
 				break;
 			case MinigameType.Coffee:
 			case MinigameType.MakeSalad:
 			case MinigameType.MakeSmoothie:
 			case MinigameType.MakeWaffles:
-				num = UnityEngine.Random.Range(1f, 4f);
+				delaySeconds = UnityEngine.Random.Range(1f, 4f);
 				break;
 			case MinigameType.OpenCompartments:
-				num = UnityEngine.Random.Range(5f, 10f);
+				delaySeconds = UnityEngine.Random.Range(5f, 10f);
 				break;
 			case MinigameType.MakeSundae:
-				num = UnityEngine.Random.Range(5f, 10f);
+				delaySeconds = UnityEngine.Random.Range(5f, 10f);
 				break;
 			}
-			return TimeSpan.FromSeconds(num);
+			return TimeSpan.FromSeconds(delaySeconds);
 		}
 
 		private void HandleCurrencyModified(TransactionReceiptInstance receipt)
@@ -384,10 +384,10 @@ namespace CatCafe.Managers
 				{
 					if (minigameSetting.Type == MinigameType.OpenCompartments)
 					{
-						TimeSpan timeSpan = _worldManager.GetLastVideoMinigamePlayTime().Subtract(_timeManager.GetTime());
-						int num = (int)timeSpan.TotalSeconds;
-						TimeSpan value = TimeSpan.FromSeconds(num) + TimeSpan.FromSeconds(_dataManager.MinigameSettingsDB.Items.FirstOrDefault((MinigameSettings i) => i.Type == MinigameType.OpenCompartments).Cadence);
-						_minigameTimers[minigameSetting.Type] = value;
+						TimeSpan lastPlayFromNow = _worldManager.GetLastVideoMinigamePlayTime().Subtract(_timeManager.GetTime());
+						int lastPlayFromNowSeconds = (int)lastPlayFromNow.TotalSeconds;
+						TimeSpan timer = TimeSpan.FromSeconds(lastPlayFromNowSeconds) + TimeSpan.FromSeconds(_dataManager.MinigameSettingsDB.Items.FirstOrDefault((MinigameSettings i) => i.Type == MinigameType.OpenCompartments).Cadence);
+						_minigameTimers[minigameSetting.Type] = timer;
 					}
 					else
 					{
@@ -396,8 +396,8 @@ namespace CatCafe.Managers
 						_minigameTimers[minigameSetting.Type] -= TimeSpan.FromSeconds(Time.deltaTime);
 					}
 				}
-				bool flag = _pendingMinigames.Contains(minigameSetting.Type);
-				if (!flag && _minigameTimers[minigameSetting.Type] < TimeSpan.Zero)
+				bool isPending = _pendingMinigames.Contains(minigameSetting.Type);
+				if (!isPending && _minigameTimers[minigameSetting.Type] < TimeSpan.Zero)
 				{
 					_pendingMinigames.Add(minigameSetting.Type);
 				}
