@@ -184,17 +184,17 @@ namespace CatCafe.UI.InGameEvent
                 if (_tappedThisSession)
                 {
                     // A value above -1 means a reward index is available.
-                    var indexior = _igEventManager.IsAnyRewardAvailable();
+                    var availableRewardIndex = _igEventManager.IsAnyRewardAvailable();
                     if (_igEventManager.ActiveIGEvent.EventType == IGEventType.RegularEvent && _igEventManager.IsAnyRewardAvailable() > -1)
                     {
                         _badge.SetActive(true);
                         // Each reward index opens the panel automatically only once, so a reward
                         // left unclaimed does not reopen the panel every tick.
-                        if (indexior != lastOpenedForIndex)
+                        if (availableRewardIndex != lastOpenedForIndex)
                         {
                             if (_inventoryManager.GetPlayerLevel() >= 6) {
                                 _wantsToOpen = true;
-                                lastOpenedForIndex = indexior;
+                                lastOpenedForIndex = availableRewardIndex;
                             }
                         }
                     }
