@@ -322,8 +322,8 @@ namespace CatCafe.Managers
 			var currentEventCurrencyRelatedToCurrentTier = GetCurrentEventCurrencyRelatedToCurrentTier();
 			// Fraction of the current tier's target already earned; once capped at MaximumTier it
 			// can go above 1.
-			var percentack = (float) currentEventCurrencyRelatedToCurrentTier / tierTarget;
-			return percentack;
+			var tierProgress = (float) currentEventCurrencyRelatedToCurrentTier / tierTarget;
+			return tierProgress;
 		}
 		public bool HasPlayerUnlockedReward(int rewardIndex)
 		{
