@@ -455,9 +455,9 @@ namespace CatCafe.UI.CatInfo
                 _heartMeter.SetupHeartMeterWithCatInstance(catInstance);
                 
                 _xpRewardForLevelUp.text = $"+{_catManager.GetXPRewardForUpgradeForRarityToLevel(catData.Rarity, (_catInstance.Level + 1)).ToString()}";
-                long a = _catManager.GetMaxHeartsEarnedForCatLevelAndRarity(_catInstance.Level + 1, catData.Rarity);
-                long b = _catManager.GetMaxHeartsEarnedForCatLevelAndRarity(catInstance.Level, catData.Rarity);
-                _heartIncreaseForLevelUp.text = (a - b).ToString();
+                long nextLevelHearts = _catManager.GetMaxHeartsEarnedForCatLevelAndRarity(_catInstance.Level + 1, catData.Rarity);
+                long currentLevelHearts = _catManager.GetMaxHeartsEarnedForCatLevelAndRarity(catInstance.Level, catData.Rarity);
+                _heartIncreaseForLevelUp.text = (nextLevelHearts - currentLevelHearts).ToString();
             }
             
             _trait.gameObject.SetActive(true);
