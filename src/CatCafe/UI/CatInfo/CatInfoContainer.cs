@@ -754,17 +754,17 @@ namespace CatCafe.UI.CatInfo
         /// </summary>
         private void DisplayTopUpButtonIfShouldDisplayTopUpButton()
         {
-            bool cond1 = _catInstance.Level > 0;
-            bool cond2 = _catInstance.Level < 10;
+            bool isOwned = _catInstance.Level > 0;
+            bool belowMaxLevel = _catInstance.Level < 10;
 
-            bool cond3 = false;
+            bool playerLevelReached = false;
 
             if (_inventoryManager.GetPlayerLevel() >= 3f)
             {
-                cond3 = true;
+                playerLevelReached = true;
             }
 
-            bool displayButton = cond1 && cond2 && cond3;
+            bool displayButton = isOwned && belowMaxLevel && playerLevelReached;
 
             if (!displayButton)
             {
