@@ -320,8 +320,8 @@ namespace CatCafe.AI
 			Transform destination = GameObject.Find(icon).transform;
 			// The popup shows the base amount times the event modifier, the same product credited
 			// in Collect. For example, 50 with a modifier of 2 shows "100".
-			long num = _collectibleBehaviour.CollectibleInstance.CurrencyAmount * _igEventManager.GetModifierForCurrency(_collectibleBehaviour.CollectibleInstance.Currency);
-			_collectibleBehaviour.SetAmountText(num.ToString());
+			long shownAmount = _collectibleBehaviour.CollectibleInstance.CurrencyAmount * _igEventManager.GetModifierForCurrency(_collectibleBehaviour.CollectibleInstance.Currency);
+			_collectibleBehaviour.SetAmountText(shownAmount.ToString());
 			_collectibleBehaviour.SetParticleSystemColor(particleColor);
 			// The steps run in this order: tap effect and sound, a 0.25 s pause, a 0.75-unit hop
 			// over 0.5 s, the amount popup for 1 s, then a 0.5 s flight to the counter while
@@ -412,8 +412,8 @@ namespace CatCafe.AI
 				vector.y += _collectibleInstance.offsetOnTableY;
 				return vector;
 			}
-			float num = -2.5f;
-			vector.y += num;
+			float noTableOffsetY = -2.5f;
+			vector.y += noTableOffsetY;
 			return vector;
 		}
 
