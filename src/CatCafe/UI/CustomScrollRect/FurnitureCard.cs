@@ -84,10 +84,10 @@ namespace CatCafe.UI.CustomScrollRect
       float x = this._mainCamera.WorldToViewportPoint(this.transform.position).x;
       // Converts the card's pixel size into viewport units so it can be compared with the viewport
       // x, which runs from 0 to 1.
-      float num = this._mainCamera.ScreenToViewportPoint((Vector3) this._rectTransform.sizeDelta).x;
-      // With x = 1.05 and num = 0.1 the card still overlaps the right edge (1.05 - 0.1 = 0.95) and
+      float cardWidth = this._mainCamera.ScreenToViewportPoint((Vector3) this._rectTransform.sizeDelta).x;
+      // With x = 1.05 and cardWidth = 0.1 the card still overlaps the right edge (1.05 - 0.1 = 0.95) and
       // stays visible.
-      this._imageRoot.gameObject.SetActive(!((double) x + (double) num < 0.0 || (double) x - (double) num > 1.0));
+      this._imageRoot.gameObject.SetActive(!((double) x + (double) cardWidth < 0.0 || (double) x - (double) cardWidth > 1.0));
     }
 
     public override void OnEndDrag(PointerEventData eventData)
