@@ -84,7 +84,7 @@ namespace CatCafe.UI.CustomScrollRect
       float x = this._mainCamera.WorldToViewportPoint(this.transform.position).x;
       // Converts the card's pixel size into viewport units so it can be compared with the viewport
       // x, which runs from 0 to 1.
-      float cardWidth = this._mainCamera.ScreenToViewportPoint((Vector3) this._rectTransform.sizeDelta).x;
+      float cardWidth = this._mainCamera.ScreenToViewportPoint(this._rectTransform.sizeDelta).x;
       // With x = 1.05 and cardWidth = 0.1 the card still overlaps the right edge (1.05 - 0.1 = 0.95) and
       // stays visible.
       this._imageRoot.gameObject.SetActive(!((double) x + (double) cardWidth < 0.0 || (double) x - (double) cardWidth > 1.0));
@@ -106,7 +106,7 @@ namespace CatCafe.UI.CustomScrollRect
       base.OnPointerDown(eventData);
       if (!this.LevelLocked)
         return;
-      this._container._currentSelected = (ScrollRectCard) null;
+      this._container._currentSelected = null;
     }
 
     public override void OnPointerUp(PointerEventData eventData)
@@ -174,7 +174,7 @@ namespace CatCafe.UI.CustomScrollRect
       if (this._inventoryManager.GetPlayerLevel() < (double) this._referencedFurnitureData.LevelUnlocked && !this.LevelLocked && (((FurnitureStorageInstance) this.ItemInstance).Quantity <= 0 || ((FurnitureStorageInstance) this.ItemInstance).IsInWorld))
       {
         // Below player level 3, locked items are hidden completely instead of shown with a lock.
-        if ((double) this._inventoryManager.GetPlayerLevel() < 3.0)
+        if (this._inventoryManager.GetPlayerLevel() < 3f)
         {
           this.gameObject.SetActive(false);
           return;
@@ -184,7 +184,7 @@ namespace CatCafe.UI.CustomScrollRect
       base.RefreshCardFields();
       // Common rarity uses the brown text colour as its border rather than the rarity colour.
       Color color = ColourReference.GetColourFromItemRarity(this._referencedFurnitureData.Rarity);
-      if ((Color) ColourReference.GetColourFromItemRarity(ItemRarity.Common) == color)
+      if (ColourReference.GetColourFromItemRarity(ItemRarity.Common) == color)
         color = ColourReference.GetColour(ColourEnum.BrownColourText);
       this._border.color = color;
       // "-" means no separate preview path, so the sprite is looked up by the item ID.
