@@ -102,9 +102,9 @@ namespace CatCafe.UI.Minigame
             ingredientsNeeded.Clear();
             // The int overload excludes the upper bound, so every drink below NUM_DRINKS can be
             // ordered.
-            var num = UnityEngine.Random.Range(0, (int)DrinkType.NUM_DRINKS);
+            var drinkIndex = UnityEngine.Random.Range(0, (int)DrinkType.NUM_DRINKS);
 
-            drinkWanted = (DrinkType)num;
+            drinkWanted = (DrinkType)drinkIndex;
             SpecifyIngredientsNeeded();
 
             // One or two ingredients fit the 2x1 card layout, and three need 2x2.
