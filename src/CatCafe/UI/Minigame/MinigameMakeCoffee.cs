@@ -128,7 +128,7 @@ namespace CatCafe.UI.Minigame
             _timeSinceLastProgress = _timeManager.GetTime();
             // One is added to the denominator so that the serving step counts too. For example, 2
             // of 3 ingredients gives 2/4 = 0.5, and progress is never 1 before serving.
-            CurrentProgress = (float)completedCount / ((float)ingredientsNeeded.Count + 1);
+            CurrentProgress = completedCount / ((float)ingredientsNeeded.Count + 1);
             // When every ingredient is in, the hint switches to the serving step.
             if (completedCount == ingredientsNeeded.Count)
             {
