@@ -292,7 +292,7 @@ namespace CatCafe.Managers
         {
 			// A null response, a non-200 status or an empty body all count as failure. Settings
 			// data is cleared so stale values are not used.
-			if(jsonData == null || (int)jsonData.StatusCode != 200 || string.IsNullOrEmpty(jsonData.jsonString))
+			if(jsonData == null || jsonData.StatusCode != HttpStatusCode.OK || string.IsNullOrEmpty(jsonData.jsonString))
             {
                 _platformSettingsManager.Data = null;
 
