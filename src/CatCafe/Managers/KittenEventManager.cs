@@ -171,8 +171,7 @@ namespace CatCafe.Managers
             }
 
 
-            KittenBoxInstance kittenBoxInstance = KittenBox.ItemInstance as KittenBoxInstance;
-            kittenBoxInstance.Behaviour.StartCoroutine(WaitToPlayEndKittenEventSequence());
+            KittenBox.StartCoroutine(WaitToPlayEndKittenEventSequence());
         }
 
         public IEnumerator WaitToPlayEndKittenEventSequence()
