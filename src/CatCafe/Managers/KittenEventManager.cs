@@ -190,9 +190,8 @@ namespace CatCafe.Managers
                 yield return 0;
             }
 
-            KittenBoxInstance kittenBoxInstance = KittenBox.ItemInstance as KittenBoxInstance;
-            (kittenBoxInstance.Behaviour as KittenBoxBehaviour).PlayEndKittenEventSequence();
-            kittenBoxInstance.IsInWorld = false;
+            KittenBox.PlayEndKittenEventSequence();
+            KittenBox.ItemInstance.IsInWorld = false;
 
             TimedEventInstance kittenEventInstance = _worldManager.GetTimedEventInstanceForEventType(TimedEventType.KittenEvent);
 
