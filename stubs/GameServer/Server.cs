@@ -20,16 +20,16 @@ namespace GameServer
         public const int Version = 1;
 
         // Error codes of Constants.errors that this server answers with.
-        const int ErrorOAuthToken = 2;
-        const int ErrorMailItemNotFound = 5;
-        const int ErrorSocialAccountExists = 9;
-        const int ErrorAccountTypeNotSpecified = 10;
-        const int ErrorAccountNotFoundToClaim = 12;
-        const int ErrorBankTransNotFound = 14;
-        const int ErrorParamsIncorrect = 16;
-        const int ErrorFacebookLoginFailed = 33;
-        const int ErrorBankTransConfirmFailed = 35;
-        const int FacebookAccountType = 2;
+        const int ErrorOAuthToken = (int)Constants.errors.ERROR_OAUTH_TOKEN_CLIENT_ERROR;
+        const int ErrorMailItemNotFound = (int)Constants.errors.ERROR_MAILITEM_NOT_FOUND;
+        const int ErrorSocialAccountExists = (int)Constants.errors.ERROR_SOCIAL_ACCOUNT_EXISTS;
+        const int ErrorAccountTypeNotSpecified = (int)Constants.errors.ERROR_ACCOUNT_TYPE_NOT_SPECIFIED;
+        const int ErrorAccountNotFoundToClaim = (int)Constants.errors.ERROR_ACCOUNT_NOT_FOUND_TO_CLAIM;
+        const int ErrorBankTransNotFound = (int)Constants.errors.ERROR_BANK_TRANS_NOT_FOUND;
+        const int ErrorParamsIncorrect = (int)Constants.errors.ERROR_PARAMS_INCORRECT;
+        const int ErrorFacebookLoginFailed = (int)Constants.errors.ERROR_FACEBOOK_LOGIN_FAILED;
+        const int ErrorBankTransConfirmFailed = (int)Constants.errors.ERROR_BANK_TRANS_CONFIRM_FAILED;
+        const int FacebookAccountType = (int)Constants.AccountTypes.FACEBOOK;
 
         class Account
         {
