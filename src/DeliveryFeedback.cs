@@ -156,7 +156,7 @@ public class DeliveryFeedback : MonoBehaviour
 		{
 			// Reads LastEarnedDelivery when the tween reaches this step, not when PlayFeedback was
 			// called, and dereferences it without the null check used above.
-			_collectibleManager.CreateCollectible(Currency.XP,(long)_deliveryManager.LastEarnedDelivery.DeliveryItemData.XP,_basketImage.transform.position,true);
+			_collectibleManager.CreateCollectible(Currency.XP,_deliveryManager.LastEarnedDelivery.DeliveryItemData.XP,_basketImage.transform.position,true);
 		});
 		
 	}
