@@ -152,7 +152,7 @@ namespace CatCafe.Managers
 				// Error 9 means the Facebook account is already assigned. That case undoes the
 				// Facebook session and calls the failure callback. The error event fires for every
 				// error, so error 9 triggers both.
-				if (data.IsSuccessStatusCode && data.errors.Contains(9)) {
+				if (data.IsSuccessStatusCode && data.errors.Contains((int)Constants.errors.ERROR_SOCIAL_ACCOUNT_EXISTS)) {
 					LogOutFacebook();
 					onAccountAddFailed();
 				}
