@@ -212,7 +212,7 @@ public class RemoteErrorHandler
 		{
 			retries = 0;
 			ShowFirstErrorWithAction(e.LoginData, _gameLoadManager.Logout);
-		} else if (e.LoginData.errors.Contains(33))
+		} else if (e.LoginData.errors.Contains((int)Constants.errors.ERROR_FACEBOOK_LOGIN_FAILED))
 		{
 			retries = 0;
 			ShowLocalizedErrorWithAction(Constants.errors.ERROR_FACEBOOK_LOGIN_FAILED, _loginManager.Logout);
