@@ -160,7 +160,18 @@ public class RemoteErrorHandler
 	/// <summary>
 	/// Server error codes that count as restart-worthy when they come back inside a 200 response.
 	/// </summary>
-	static readonly int[] RestartableErrors = new int[] { 1, 3, 23, 24, 25, 30, 26, 27, 33 };
+	static readonly int[] RestartableErrors = new int[]
+	{
+		(int)Constants.errors.ERROR_SESSION_REGAINED,
+		(int)Constants.errors.ERROR_GAME_SETTINGS_NOT_FOUND,
+		(int)Constants.errors.ERROR_GAME_IN_MAINTENANCE,
+		(int)Constants.errors.ERROR_USER_MAINTENANCE,
+		(int)Constants.errors.ERROR_RELOAD,
+		(int)Constants.errors.ERROR_USERGAME_MAINTENANCE,
+		(int)Constants.errors.ERROR_SAVING_CERT,
+		(int)Constants.errors.ERROR_LOADING_CERT,
+		(int)Constants.errors.ERROR_FACEBOOK_LOGIN_FAILED
+	};
 
 	void _gameLoadManager_OnGetPlatformSettingsError(object sender, PlatformSettingsErrorEventArgs e)
 	{
