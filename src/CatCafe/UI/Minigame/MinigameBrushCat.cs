@@ -137,8 +137,7 @@ namespace CatCafe.UI.Minigame
 
 
         /// <summary>
-        /// This can run more than once, because addCleanliness does not check GameOver and keeps
-        /// calling CheckForWin while the slider is full.
+        /// Runs once: MinigameBrushCatMGCat stops calling addCleanliness when GameOver is set.
         /// </summary>
         public void CompletedTask()
         {
