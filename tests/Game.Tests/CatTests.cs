@@ -128,6 +128,7 @@ namespace Game.Tests
         public void ReachingALevelBringsItsCatToAdoptIntoTheCollection()
         {
             WorldManager world = cafe.Get<WorldManager>();
+            cafe.ClearScreen();     // the collection opens afresh below, whatever ran before
 
             // The Bengal comes at level 3, to be adopted; the Siamese waits for level 4.
             cafe.ReachLevel(3);
