@@ -15,11 +15,11 @@ public class UIUncoverMask : MonoBehaviour
     private void Awake()
     {
         this._mask = this.GetComponent<Mask>();
-        Debug.Log((object)this._mask);
+        Debug.Log(this._mask);
     }
 
     private void OnMouseDown()
     {
-        Debug.Log((object)"Mouse down");
+        Debug.Log("Mouse down");
     }
 }

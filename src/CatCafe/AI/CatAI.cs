@@ -134,7 +134,7 @@ namespace CatCafe.AI
             BehaviourThoughtBubble.SetTarget(Behaviour.transform);
             HideThoughtBubble();
 
-            _catHead = ((SkeletonRenderer)(Animator as CatAnimator).SkeletonAnimation).Skeleton.Bones.Where(i => i.Data.Name == _catHeadName).FirstOrDefault();
+            _catHead = (Animator as CatAnimator).SkeletonAnimation.Skeleton.Bones.Where(i => i.Data.Name == _catHeadName).FirstOrDefault();
             _catBehaviour.RewardHeartsRenderer.StartFollowBehaviour(_catBehaviour, _catHead, new Vector2(0, 1));
 
             SetMinigamesEnabled(true);

@@ -85,12 +85,12 @@ namespace CatCafe.Animators {
 		private void SkeletonSetup() {
 			//Setup skeleton
 			SkeletonAnimation = this.transform.SearchForNamedChild<SkeletonAnimation>("FurnitureRenderer/FurnitureSkeleton");
-			(SkeletonAnimation as SkeletonRenderer).skeletonDataAsset = _resourceManager.GetInteractiveFurnitureSkeletonDataAsset(Instance.ItemID);
-			var skeleton = (SkeletonAnimation as SkeletonRenderer).skeletonDataAsset.GetSkeletonData(false);
+			SkeletonAnimation.skeletonDataAsset = _resourceManager.GetInteractiveFurnitureSkeletonDataAsset(Instance.ItemID);
+			var skeleton = SkeletonAnimation.skeletonDataAsset.GetSkeletonData(false);
 			
-			(SkeletonAnimation as SkeletonRenderer).initialSkinName = FindInitialSkinName();
+			SkeletonAnimation.initialSkinName = FindInitialSkinName();
 
-			(SkeletonAnimation as SkeletonRenderer).Initialize(true);
+			SkeletonAnimation.Initialize(true);
 			
 			_animationState = SkeletonAnimation.AnimationState;
 			

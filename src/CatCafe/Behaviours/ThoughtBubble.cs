@@ -97,7 +97,7 @@ namespace CatCafe.Behaviours
         {
             // If no bone has this name, targetBone is null and the loop below throws on its first
             // pass while the target exists.
-            Spine.Bone targetBone = ((SkeletonRenderer)TargetAnimator.SkeletonAnimation).Skeleton.Bones.Where(i => i.Data.Name == bone).FirstOrDefault();
+            Spine.Bone targetBone = TargetAnimator.SkeletonAnimation.Skeleton.Bones.Where(i => i.Data.Name == bone).FirstOrDefault();
 
             while (_targetTransform != null)
             {

@@ -182,7 +182,7 @@ namespace CatCafe.Behaviours
             /// <param name="behaviour">Behaviour.</param>
             public VIPThoughtBubble Create(BehaviourBase behaviour)
             {
-                VIPThoughtBubble vipThoughtBubbleInstance = (VIPThoughtBubble)base.Create();
+                VIPThoughtBubble vipThoughtBubbleInstance = base.Create();
                 vipThoughtBubbleInstance._behaviour = behaviour;
                 vipThoughtBubbleInstance.Initialize(_resourceManager, _furnitureManager, _snapshotModeManager, _hintsManager);
                 // Movement parameters are set after Initialize so they apply to the configured

@@ -165,7 +165,7 @@ namespace CatCafe.Instances {
             kittenAI.FullInterrupt();
             // The token reward is spawned at the kitten's position before the kitten jumps to the
             // customer.
-            _collectibleManager.CreateCollectible(Currency.Tokens, (long)REWARD_PER_INTERACTION, kittenBehaviour.transform.position, true);
+            _collectibleManager.CreateCollectible(Currency.Tokens, REWARD_PER_INTERACTION, kittenBehaviour.transform.position, true);
             kittenBehaviour.JumpToPoint(_customerBehaviour.transform.position);
             kittenAI.SetCurrentAction(CatAction.InteractWithCustomer);
 

@@ -232,7 +232,7 @@ namespace CatCafe.Managers
             SnapshotCameraSize takenWithSize = _snapshotWidget.CurrentSize;
 
             camera.Render();
-            RectTransform widgetRectTransform = _snapshotWidget.RootRect as RectTransform;
+            RectTransform widgetRectTransform = _snapshotWidget.RootRect;
             Rect widgetRect = widgetRectTransform.rect;
             Vector2 widgetLocation = widgetRectTransform.anchoredPosition;
             float xExtent = widgetRect.width / 2f;
@@ -331,7 +331,7 @@ namespace CatCafe.Managers
                 camera.transform.position = pos;
                 
                 camera.Render();
-                RectTransform widgetRectTransform = _snapshotWidget.RootRect as RectTransform;
+                RectTransform widgetRectTransform = _snapshotWidget.RootRect;
                 Rect widgetRect = widgetRectTransform.rect;
                 Vector2 widgetLocation = widgetRectTransform.anchoredPosition;
                 float xExtent = widgetRect.width / 2f;

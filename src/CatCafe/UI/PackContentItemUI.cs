@@ -65,7 +65,7 @@ namespace CatCafe.UI
             public PackContentItemUI Create(ItemInfoInstance itemInfoInstance)
             {
                 // Awake has run by this point, so the references Refresh needs are already set.
-                PackContentItemUI packContentItem = base.Create() as PackContentItemUI;
+                PackContentItemUI packContentItem = base.Create();
                 packContentItem.ItemInfoInstance = itemInfoInstance;
                 packContentItem.Refresh();
                 return packContentItem;

@@ -46,7 +46,7 @@ namespace CatCafe.UI
                     itemDescription = "TOKEN_PLURAL";
                     Currency = Currency.Tokens;
                     CurrencyReward = true;
-                    _resourceManager.GetSpriteFromCurrencyAsync((Currency)Currency, delegate (Sprite sprite) {
+                    _resourceManager.GetSpriteFromCurrencyAsync(Currency, delegate (Sprite sprite) {
                         itemSprite = sprite;
                         HandleFinishedLoadingDisplayableImage(itemSprite);
                     });
@@ -55,7 +55,7 @@ namespace CatCafe.UI
                     itemDescription = "REWARD_HC";
                     Currency = Currency.HC;
                     CurrencyReward = true;
-                    _resourceManager.GetSpriteFromCurrencyAsync((Currency)Currency, delegate (Sprite sprite) {
+                    _resourceManager.GetSpriteFromCurrencyAsync(Currency, delegate (Sprite sprite) {
                         itemSprite = sprite;
                         HandleFinishedLoadingDisplayableImage(itemSprite);
                     });
@@ -64,7 +64,7 @@ namespace CatCafe.UI
                     itemDescription = "REWARD_FISH";
                     Currency = Currency.SC;
                     CurrencyReward = true;
-                    _resourceManager.GetSpriteFromCurrencyAsync((Currency)Currency, delegate (Sprite sprite) {
+                    _resourceManager.GetSpriteFromCurrencyAsync(Currency, delegate (Sprite sprite) {
                         itemSprite = sprite;
                         HandleFinishedLoadingDisplayableImage(itemSprite);
                     });

@@ -53,7 +53,7 @@ namespace CatCafe.UI.CatInfo
             CatItemData catItemData = cat.Data as CatItemData;
 
             _currentHearts = cat.HeartsForLevel;
-            _heartsRequiredToNextLevel = _catManager.GetHeartRequirementsToUpgradeForRarityAndLevel(catItemData.Rarity, (int) cat.Level);
+            _heartsRequiredToNextLevel = _catManager.GetHeartRequirementsToUpgradeForRarityAndLevel(catItemData.Rarity, cat.Level);
 
             // set fill
             float fillAmount = (float)_currentHearts / (float)_heartsRequiredToNextLevel;

@@ -637,7 +637,7 @@ namespace CatCafe.UI.CatInventory
 
             animationState.SetAnimation(0, chosenAnimation, true);
             animationState.TimeScale = UnityEngine.Random.Range(0.7f, 1.3f);
-            ((SkeletonRenderer)_skeletonAnimation).skeleton.SetBonesToSetupPose();
+            _skeletonAnimation.skeleton.SetBonesToSetupPose();
 
             // A random start time, along with the random speed above, keeps cards side by side
             // from animating in step.

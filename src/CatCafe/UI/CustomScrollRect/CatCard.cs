@@ -153,7 +153,7 @@ namespace CatCafe.UI.CustomScrollRect
                         _match2.color = ColourReference.GetColour(ColourEnum.IncompleteBar);
                     }
                     // A zero requirement makes this divide by zero.
-                    float fill = Mathf.Clamp01(((float)inventoryAmt) / ((float)amountReq)); // amount of item in inventory / amount needed
+                    float fill = Mathf.Clamp01((float)inventoryAmt / amountReq); // amount of item in inventory / amount needed
                     // Maps progress 0..1 onto the 0.36–0.64 slice of a shared radial fill; half
                     // done gives 0.5. Progress is clamped so it stays within the slice.
                     fill = fill * 0.28f + 0.36f; // sets fill bounds for second bar
@@ -171,7 +171,7 @@ namespace CatCafe.UI.CustomScrollRect
                     {
                         _match1.color = ColourReference.GetColour(ColourEnum.IncompleteBar);
                     }
-                    float fill = Mathf.Clamp01(((float)inventoryAmt) / ((float)amountReq)); // amount of item in inventory / amount needed
+                    float fill = Mathf.Clamp01((float)inventoryAmt / amountReq); // amount of item in inventory / amount needed
                     // First bar spans 0–0.31; half done gives 0.155.
                     fill *= 0.31f; // sets fill bounds for first bar
                     _match1.fillAmount = fill;

@@ -616,17 +616,17 @@ namespace CatCafe.UI.Delivery
                 // gives the pre-delivery balance to count up from. Example: SC 1,250 with a 50
                 // reward starts the counter at 1,200.
                 _initialItemAmount = (int)_worldManager.GetInventory().SC - amount;
-                newItemAmount = Mathf.CeilToInt((float)_worldManager.GetInventory().SC);
+                newItemAmount = Mathf.CeilToInt(_worldManager.GetInventory().SC);
             }
             else if (currency == Currency.Tokens)
             {
                 _initialItemAmount = (int)_worldManager.GetInventory().Tokens - amount;
-                newItemAmount = Mathf.CeilToInt((float)_worldManager.GetInventory().Tokens);
+                newItemAmount = Mathf.CeilToInt(_worldManager.GetInventory().Tokens);
             }
             else if (currency == Currency.HC)
             {
                 _initialItemAmount = (int)_inventoryManager.GetCurrency(Currency.HC) - amount;
-                newItemAmount  = Mathf.CeilToInt((float)_inventoryManager.GetCurrency(Currency.HC));
+                newItemAmount  = Mathf.CeilToInt(_inventoryManager.GetCurrency(Currency.HC));
             }
             else if (currency == Currency.EventCurrency && _igEventManager.EventIsActive)
             {
@@ -726,7 +726,7 @@ namespace CatCafe.UI.Delivery
             // Same pre-reward baseline as currencies. Example: holding 7 after a 3 reward counts 4
             // to 7.
             _initialItemAmount = (int)_worldManager.GetInventory().GetItemAmount(item.ID) - amount;
-            int newItemAmount = Mathf.CeilToInt((float)_worldManager.GetInventory().GetItemAmount(item.ID));
+            int newItemAmount = Mathf.CeilToInt(_worldManager.GetInventory().GetItemAmount(item.ID));
             _currencyText.text = _initialItemAmount.ToString("n0");
 
             // Started without waiting, so the "new" or rarity banner plays while the card rises.

@@ -269,7 +269,7 @@ namespace CatCafe.UI.Goal
                     case ItemType.FC:
                         // The final argument is passed as true to both CreateCollectible and
                         // GiveItem, on both branches.
-                        _collectibleManager.CreateCollectible((Currency)item.Currency, item.Quantity, _allGoalsCompleteRewardIcon.transform.position, true);
+                        _collectibleManager.CreateCollectible(item.Currency, item.Quantity, _allGoalsCompleteRewardIcon.transform.position, true);
                         break;
                     default:
                         _itemManager.GiveItem(item, true);

@@ -14,7 +14,7 @@ namespace CatCafe.UI.InGameEvent
         {
             public HighlightedReward Create(Transform parentTransform)
             {
-                HighlightedReward highlightedReward = base.Create() as HighlightedReward;
+                HighlightedReward highlightedReward = base.Create();
                 highlightedReward.transform.SetParent(parentTransform, false);
                 return highlightedReward;
             }

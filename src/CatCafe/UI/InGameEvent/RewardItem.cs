@@ -35,7 +35,7 @@ namespace CatCafe.UI.InGameEvent
             public RewardItem Create(Transform parentTransform)
             {
 
-                RewardItem reward = base.Create() as RewardItem;
+                RewardItem reward = base.Create();
                 reward.transform.SetParent(parentTransform, false);
 
                 CustomButton claimButton = reward.GetComponentInChildren<CustomButton>();

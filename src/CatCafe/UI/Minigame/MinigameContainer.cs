@@ -611,9 +611,9 @@ namespace CatCafe.UI.Minigame
 
 						// The first MiscConfigDB row decides the reward currency: KittenCurrency when
 						// KittenModeEnabled is 1, HC otherwise.
-						Currency currencyToUse = (Currency)(_dataManager.MiscConfigDB.Items[0].KittenModeEnabled == 1
+						Currency currencyToUse = _dataManager.MiscConfigDB.Items[0].KittenModeEnabled == 1
 							? Currency.KittenCurrency
-							: Currency.HC);
+							: Currency.HC;
 
 						CollectibleBehaviour collectible = _collectibleManager.CreateCollectible(currencyToUse,
 							_activeMinigame.MinigameReward, pos, true);

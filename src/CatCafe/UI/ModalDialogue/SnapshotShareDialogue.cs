@@ -101,18 +101,18 @@ namespace CatCafe.UI.ModalDialogue
             }
             else if (_base.CameraSize == SnapshotCameraSize.Large)
             {
-                float width = (float)texture.width;
-                float height = (float)texture.height;
+                float width = texture.width;
+                float height = texture.height;
                 float multiplier = 0f;
                 // Scales the longer side to 400 units and keeps the aspect ratio, e.g. 800x418
                 // becomes 400x209.
                 if (width > height)
                 {
-                    multiplier = 400f / (float)texture.width;
+                    multiplier = 400f / texture.width;
                 }
                 else
                 {
-                    multiplier = 400f / (float)texture.height;
+                    multiplier = 400f / texture.height;
                 }
 
                 width *= multiplier;
