@@ -269,7 +269,6 @@ namespace CatCafe
                     // relies on the managers and objects being set.
                     interaction.SetManagersAndObjects(customer, this, _nagivationManager, _timeManager, _furnitureManager, _dataManager, _worldBounds);
                     interaction.SetManagersAndObjects(customer, cat, _scrollView, _customerManager);
-                    CustomerAI customerAI = (CustomerAI)customer.Behaviour.AI;
                     CatAI catAI = (CatAI)cat.Behaviour.AI;
                     // A concluded interaction is still restarted so it can finish its own wrap-up,
                     // but it is not handed back to the cat AI. That keeps the cat free.

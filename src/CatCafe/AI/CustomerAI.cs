@@ -1086,7 +1086,6 @@ namespace CatCafe.AI
                 string feedbackString = string.Format(template, traitString);
                 _vipTraitUnlockFeedback.PlayFeedback(feedbackString, _customerBehaviour.transform.position);
                 
-                CustomerBehaviour customerBehaviour = (CustomerBehaviour)Behaviour;
                 _customerBehaviour.StartCoroutine(WaitToOpenBioPanel());
             }
         }
@@ -1302,7 +1301,7 @@ namespace CatCafe.AI
             _customerInstance.Paid = true;
             // Requires a cat interaction; the cast gives null otherwise and this line throws.
             CatInstance ci = (InteractionInstance as CatInteractionInstance)._catInstance;
-            CollectibleBehaviour collectible = _collectibleManager.CreateCollectible(Currency.Hearts, InteractionBaseReward, Behaviour.transform.position, false, _customerManager.GetCustomerParts(_customerInstance), ci.ItemID, _customerManager.GetCustomerName(_customerInstance), (InteractionInstance as CatInteractionInstance).SessionTime, doParticles);
+            _collectibleManager.CreateCollectible(Currency.Hearts, InteractionBaseReward, Behaviour.transform.position, false, _customerManager.GetCustomerParts(_customerInstance), ci.ItemID, _customerManager.GetCustomerName(_customerInstance), (InteractionInstance as CatInteractionInstance).SessionTime, doParticles);
             (Behaviour as CustomerBehaviour).CustomerTimer.SetWidgetActive(false);
         }
 
@@ -1316,12 +1315,9 @@ namespace CatCafe.AI
         {
             if(ShouldPayBonus())
             {
-                // Unused; the collectible is created at the orange heart's world position.
-                Vector2 origin = cat.RewardHeartsRenderer.transform.localPosition + cat.RewardHeartsRenderer.OrangeHeart.transform.localPosition;
                 Vector2 target = cat.RewardHeartsRenderer.OrangeHeart.transform.position;
 
                 CollectibleBehaviour cd = _collectibleManager.CreateCollectible(Currency.Hearts, InteractionBonusReward, target, true);
-                CollectibleAI dna = cd.AI as CollectibleAI;
                 cd.CollectibleInstance.CatID = (cat.ItemInstance as CatInstance).ItemID;
                 cd.SetAmountTextForBonusHearts();
                 cd._itemIcon.sprite = _resourceManager.GetSpriteFromCurrency("HeartOrange");

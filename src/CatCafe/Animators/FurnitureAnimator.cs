@@ -65,7 +65,6 @@ namespace CatCafe.Animators
 
             if (_foregroundRenderer != null)
             {
-                Vector3 extents = _foregroundRenderer.bounds.extents;
                 Vector2 result = new Vector2(transform.position.x, transform.position.y - _foregroundRenderer.bounds.extents.y);
 
                 // Sorts by the bottom edge of the foreground sprite: lower on screen draws in

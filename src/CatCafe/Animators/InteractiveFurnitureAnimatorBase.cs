@@ -86,7 +86,7 @@ namespace CatCafe.Animators {
 			//Setup skeleton
 			SkeletonAnimation = this.transform.SearchForNamedChild<SkeletonAnimation>("FurnitureRenderer/FurnitureSkeleton");
 			SkeletonAnimation.skeletonDataAsset = _resourceManager.GetInteractiveFurnitureSkeletonDataAsset(Instance.ItemID);
-			var skeleton = SkeletonAnimation.skeletonDataAsset.GetSkeletonData(false);
+			SkeletonAnimation.skeletonDataAsset.GetSkeletonData(false);
 			
 			SkeletonAnimation.initialSkinName = FindInitialSkinName();
 

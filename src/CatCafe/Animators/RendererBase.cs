@@ -26,7 +26,6 @@ namespace CatCafe.Animators
         {
                 if(_renderer != null)
                 {
-                        Vector3 extents = _renderer.bounds.extents;
                         // Sorting is based on the sprite's bottom edge rather than its centre.
                         Vector2 renderPoint = new Vector2(transform.position.x, transform.position.y - _renderer.bounds.extents.y);
 

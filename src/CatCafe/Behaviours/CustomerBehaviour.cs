@@ -228,8 +228,6 @@ namespace CatCafe.Behaviours
 
             if (!customer.HasRandomInstanceGenerated) return;
 
-            RandomCustomerInstance randomCustomerInstance = customer.RandomCustomerInstance;
-
             //Set level renderer
             LevelRenderer.SetLevel(customer.DesiredLevel);
             // VIP customers never show the level widget.

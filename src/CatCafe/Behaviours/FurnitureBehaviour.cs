@@ -204,7 +204,6 @@ namespace CatCafe.Behaviours
 					//First time the player is trying to place this but it is not locked
 					if (_firstDragPreviewCheck && _priceTag == null && furnitureInstance.IsPurchasePreview)
 					{
-						var collider = GetComponent<BoxCollider2D>();
 						Vector2 renderSize = AI.Animator.GetRendererSize();
 						
 						//Create Furniture Price Tag
@@ -657,7 +656,6 @@ namespace CatCafe.Behaviours
 		public void ResizeSelectionBox()
 		{
 			var collider = GetComponent<BoxCollider2D>();
-			var cellSize = _navigationManager.GetCellSize();
 			// Example: a 2 x 1 collider with the 0.2 margin gives a 2.2 x 1.2 selection box.
 			_selectionSprite.size = collider.size + SelectionBoxMargin;
 		}
@@ -675,9 +673,6 @@ namespace CatCafe.Behaviours
 			int gridX = furnitureData.GridSizeX;
 			int gridY = furnitureData.GridSizeY;
 			
-			//Center of animator object
-			var offset = new Vector2(0, -renderSize.y / 2);
-
 			//Setup hitbox information
 			NavigationObstacle.SetupHitboxInfo(gridX, gridY);
 			
@@ -732,9 +727,6 @@ namespace CatCafe.Behaviours
 		
 		public void Update()
 		{
-			FurnitureInstance ins = this.ItemInstance as FurnitureInstance;
-			
-			FurnitureItemData data = ins.Data as FurnitureItemData;
 		}
 		
 		/// <summary>

@@ -45,9 +45,6 @@ namespace CatCafe.Behaviours {
 			int gridX = furnitureData.GridSizeX;
 			int gridY = furnitureData.GridSizeY;
 			
-			//Center of animator object
-			var offset = new Vector2(0, -renderSize.y / 2);
-
 			//Setup hitbox information
 			NavigationObstacle.SetupHitboxInfo(gridX, gridY);
 			

@@ -33,8 +33,6 @@ namespace CatCafe.Behaviours
         /// </summary>
         public virtual void SetInstance(KittenInstance catInstance)
         {
-            var catData = _dataManager.CatsDB.GetByID(catInstance.ItemID);
-
             ItemInstance = catInstance;
 
             catInstance.SetBehaviour(this, false);

@@ -161,7 +161,6 @@ namespace CatCafe.Behaviours {
 
             targetPoint += BubbleOffset;
             var hasReachedTarget = false;
-            var currentVelocity = Vector2.zero;
             
             while(!hasReachedTarget) {
                 // Linear at MaxSpeed units per second; MoveToPointSmoothTime is not used here.

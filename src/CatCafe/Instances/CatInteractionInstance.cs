@@ -1000,7 +1000,6 @@ namespace CatCafe.Instances
       // before the bone attaches.
       _attachmentDelay = 0f;
 
-      string customerAnimation = animationPair[0];
       string catAnimation = animationPair[1];
       AnimationMode customerWaitMode = AnimationMode.Idle;
       bool needsToReposition = false;
@@ -1008,9 +1007,7 @@ namespace CatCafe.Instances
       bool shouldFaceRightAfterReposition = !_customerFacesRight;
       Bone catBone = _catBehaviour.GetBodyBone();
       Vector2 catBonePosition = _catBehaviour.transform.TransformPoint(catBone.WorldX, catBone.WorldY, 0);
-      Vector2 customerBonePosition = _customerBehaviour.transform.TransformPoint(_attachingBone.WorldX, 0, 0);
       Vector2 repositionLocation = Vector2.zero;
-      Vector2 translation = catBonePosition - (Vector2)_catBehaviour.transform.position;
       // Exceptions
       switch (catAnimation)
       {

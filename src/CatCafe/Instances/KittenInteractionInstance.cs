@@ -221,7 +221,6 @@ namespace CatCafe.Instances {
         private void UpdateKittenAnimation(KittenInstance kitten)
         {
             int kittenIndex = _kittenInstances.IndexOf(kitten);
-            KittenAnimator kittenAnimator = _kittenAnimators[kittenIndex];
 
             switch (kittenIndex)
             {

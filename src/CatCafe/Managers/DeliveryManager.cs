@@ -569,9 +569,6 @@ namespace CatCafe.Managers
 
         public bool EarnedDeliveryLimitReached()
         {
-            int earnedDeliveryAmount = EarnedDeliveries.Count;
-            int currentMaxNumEarned = CURRENT_MAX_NUM_EARNED_DELIVERIES;
-
             return EarnedDeliveries.Count >= CURRENT_MAX_NUM_EARNED_DELIVERIES;
         }
 

@@ -392,7 +392,7 @@ namespace CatCafe.Managers
 				{
 					// The call runs only for its side effect of adding storage for newly unlocked
 					// Standard items; the returned value is not used.
-					var storageInstance = _worldManager.GetFurnitureStorageForData(data);
+					_worldManager.GetFurnitureStorageForData(data);
 				}
 			}
 		}

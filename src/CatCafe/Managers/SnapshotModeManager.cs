@@ -331,12 +331,6 @@ namespace CatCafe.Managers
                 camera.transform.position = pos;
                 
                 camera.Render();
-                RectTransform widgetRectTransform = _snapshotWidget.RootRect;
-                Rect widgetRect = widgetRectTransform.rect;
-                Vector2 widgetLocation = widgetRectTransform.anchoredPosition;
-                float xExtent = widgetRect.width / 2f;
-                float yExtent = widgetRect.height / 2f;
-                Vector2 widgetMinPoint = new Vector2(widgetLocation.x - xExtent, widgetLocation.y - yExtent) * _snapshotWidget.ParentCanvas.scaleFactor;
 
                 Vector2 pixelDimensions = GetPixelDimensionsForCameraSize(takenWithSize);
                 //Create a new texture to copy the image over

@@ -99,8 +99,7 @@ namespace CatCafe.Tests
             _shopManager.ForceReloadShop();
             // Reloads first so that the list passed true reflects the freshly rolled shop rather
             // than the previous one.
-            List<string> sampleIAPs = _shopManager.GetActiveAndAvailableIAPPacks(true) as List<string>;
-            string output = string.Join(",", sampleIAPs.ToArray());
+            _shopManager.GetActiveAndAvailableIAPPacks(true);
         }
 
         public void GiveFCMDays()

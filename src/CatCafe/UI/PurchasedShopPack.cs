@@ -133,7 +133,6 @@ namespace CatCafe.UI
             }
             else
             {
-                ItemInfoInstance item = ShopPack.ContentList[0];
                 _resourceManager.GetSpriteForShopPackDataIntoImage(ShopPack, _image);
             }
         }
@@ -402,14 +401,10 @@ namespace CatCafe.UI
             }
 
             /// <summary>
-            /// startScale and spawnPosition are read but not used; size, scale and position come
-            /// from the info card.
+            /// Size, scale and position come from the info card.
             /// </summary>
             public PurchasedShopPack Create(ShopCard activeCard, Transform parent, IList<TransactionReceiptInstance> acquiredItemsReceipts)
             {
-                Vector3 startScale = activeCard.transform.localScale;
-                Vector3 spawnPosition = activeCard.ImagePosition;
-
                 PurchasedShopPack purchasedShopPack = Create();
                 RectTransform rectTransform = purchasedShopPack.transform as RectTransform;
                 purchasedShopPack.transform.SetParent(parent, false);

@@ -848,8 +848,8 @@ namespace CatCafe.UI.Delivery
             // Tall screens use a separate target position so the card stays clear of the screen
             // edges.
             Vector2 targetPosition = _deviceManager.IsTallScreen ? TargetAnimationCardPositionIPhoneX : TargetAnimationCardPosition;
-            Tween positionTween = _animationCardHolder.transform.DOLocalMove(targetPosition, timeToTake).SetEase(Ease.OutCirc);
-            Tween scaleTween = _animationCardHolder.transform.DOScale(Vector3.one * 1f, timeToTake).SetEase(Ease.OutCirc);
+            _animationCardHolder.transform.DOLocalMove(targetPosition, timeToTake).SetEase(Ease.OutCirc);
+            _animationCardHolder.transform.DOScale(Vector3.one * 1f, timeToTake).SetEase(Ease.OutCirc);
             // Waits on elapsed frame time, not on the tweens, which are left running by
             // themselves.
             while (timeToTake > 0)
@@ -862,7 +862,7 @@ namespace CatCafe.UI.Delivery
         private IEnumerator AnimateRewardCardShrinkAndDissapear()
         {
             float timeToTake = 0.25f;
-            Tween scaleTween = _animationCardHolder.transform.DOScale(new Vector3(0, 0,0), timeToTake).SetEase(Ease.InBack);
+            _animationCardHolder.transform.DOScale(new Vector3(0, 0,0), timeToTake).SetEase(Ease.InBack);
             while (timeToTake > 0)
             {
                 timeToTake -= Time.deltaTime;

@@ -129,8 +129,6 @@
 
 			public void AnimateIn()
 			{
-				var cam = Camera.main;
-				
 				// Starts tilted 15 degrees and settles with a -10, +5, 0 wobble after sliding to x
 				// 0.
 				transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 15f));

@@ -297,7 +297,6 @@ namespace CatCafe.UI.ToolTip {
             // factor.
             var widthCanvasProportion = rectSize.width * canvas.scaleFactor;
 
-            Vector2 width = new Vector2(widthCanvasProportion, 0f);
             // Halved because the tooltip is treated as centred, for example 400 px on an 800 px
             // wide screen gives 0.25 of the viewport.
             var widthInViewport = cam.ScreenToViewportPoint(new Vector2(widthCanvasProportion, 0f))/2f;
@@ -305,7 +304,6 @@ namespace CatCafe.UI.ToolTip {
 
             Vector2 viewportPosition = cam.WorldToViewportPoint (rect.position);
             Debug.LogFormat ("Viewport position: {0}", viewportPosition);
-            Vector2 screenPosition = cam.WorldToScreenPoint (rect.position);
 
             // Right overflow: shift the centre so the right edge sits at viewport x = 1, keeping
             // the vertical position.
