@@ -68,7 +68,7 @@ namespace Runaway.Extensions.Social
             if (_feedbackObject == null)
             {
                 // Create a new GameObject
-                GameObject goFeedback = new GameObject ("TwitterFeedbackObject");
+                GameObject goFeedback = new GameObject ("InstagramFeedbackObject");
                 _feedbackObject = goFeedback.AddComponent<ShareCallbackObject<ShareProviderInstagram>>();
             }
 
