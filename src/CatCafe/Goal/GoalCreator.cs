@@ -123,11 +123,11 @@ namespace CatCafe.Goal
             // This first pick is always overwritten inside the loop, because typeToIgnore starts
             // false. It still throws if the creation DB is empty.
             GoalCreationItemData goalCreationData = _dataManager.GoalCreationItemsDB.Items[Random.Range(0, _dataManager.GoalCreationItemsDB.Items.Count)];
+            List<GoalCreationItemData> regularItems = _dataManager.GoalCreationItemsDB.Items.Where(i => (i.GoalType != GoalType.AllComplete)).ToList();
             while (!typeToIgnore)
             {
                 // Redraws until the type is not in typesToIgnore. Only non-AllComplete entries
                 // are drawn from. If every one of their types is ignored, this loop never exits.
-                List<GoalCreationItemData> regularItems = _dataManager.GoalCreationItemsDB.Items.Where(i => (i.GoalType != GoalType.AllComplete)).ToList();
                 goalCreationData = regularItems[Random.Range(0, regularItems.Count)];
                 typeToIgnore = true;
                 for (int i = 0; i < typesToIgnore.Length; i++)
