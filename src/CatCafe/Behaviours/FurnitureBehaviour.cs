@@ -725,10 +725,6 @@ namespace CatCafe.Behaviours
 		}
 		#endregion
 		
-		public void Update()
-		{
-		}
-		
 		/// <summary>
 		/// Creates the behaviour and binds it to its instance before Start runs.
 		/// </summary>
