@@ -21,7 +21,7 @@ namespace Game.Tests
     /// </summary>
     public class FurnitureTests : IClassFixture<Cafe>
     {
-        const string FurnitureButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/FurnitureInventoryButton";
+        internal const string FurnitureButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/FurnitureInventoryButton";
         const string NotificationDialogue = "Canvas/ModalDialogueContainer/ModalNotificationDialoguePanel";
 
         readonly Cafe cafe;
@@ -368,19 +368,19 @@ namespace Game.Tests
             return cafe.WaitForCustomer();
         }
 
-        static FurnitureCard Card(string furnitureId)
+        internal static FurnitureCard Card(string furnitureId)
         {
             return Object.FindObjectsOfType<FurnitureCard>().First(c => c._referencedFurnitureData.ID == furnitureId);
         }
 
         /// <summary>The floor spot straight above a card of the row at the bottom of the screen, where a card pulled up goes.</summary>
-        static Vector2 Above(FurnitureCard card, float y)
+        internal static Vector2 Above(FurnitureCard card, float y)
         {
             return new Vector2(card.transform.position.x, y);
         }
 
         /// <summary>A world point as the drag command takes it.</summary>
-        static string Point(Vector2 point)
+        internal static string Point(Vector2 point)
         {
             return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1}", point.x, point.y);
         }

@@ -417,7 +417,6 @@ namespace Game.Tests
     /// </summary>
     public class PawPrintsWhileTheCatPlaysTests : IClassFixture<Cafe>
     {
-        const string FurnitureButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/FurnitureInventoryButton";
         const string CardRow = "FurnitureCanvas/FurnitureScrollRectContainer/View/Contents";
         readonly Cafe _cafe;
 
@@ -433,15 +432,14 @@ namespace Game.Tests
             // A box from storage, pulled up from its card (the row swiped until it shows) onto the floor.
             _cafe.Get<FurnitureManager>().GiveFurniture("FURN_123");
             _cafe.CloseDialogs();
-            _cafe.Run("tap " + FurnitureButton, "frames 30");
-            FurnitureCard card = UnityEngine.Object.FindObjectsOfType<FurnitureCard>()
-                .First(c => c._referencedFurnitureData.ID == "FURN_123");
+            _cafe.Run("tap " + FurnitureTests.FurnitureButton, "frames 30");
+            FurnitureCard card = FurnitureTests.Card("FURN_123");
             for (int i = 0; i < 5 && card.transform.position.x > 2f; i++)
             {
                 _cafe.Run("drag " + CardRow + "/FurnitureCard[3] +-300,+0", "frames 60");
             }
-            _cafe.Drag(card, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},2", card.transform.position.x));
-            _cafe.Run("tap " + FurnitureButton, "frames 30");
+            _cafe.Drag(card, FurnitureTests.Point(FurnitureTests.Above(card, 2f)));
+            _cafe.Run("tap " + FurnitureTests.FurnitureButton, "frames 30");
             InteractiveFurnitureAnimatorBase box = UnityEngine.Object.FindObjectOfType<InteractiveFurnitureBehaviour>().InteractiveFurnitureAnimator;
 
             // The cat goes to play in the box now and then; what the minigame timer does comes while it plays.
