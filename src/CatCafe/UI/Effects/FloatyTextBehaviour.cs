@@ -99,14 +99,13 @@ namespace CatCafe.UI.Effects
         protected void Awake() {
             text = GetComponentInChildren<Text>();
             transform = GetComponent<RectTransform>();
-
-            // Awake runs inside base.Create, before the factory sets DeathTimer, so the destroy
-            // delay uses the prefab's value, not the deathTimer argument.
-            Destroy(gameObject, DeathTimer);
         }
 
         protected void Start()
         {
+            // Awake runs inside base.Create, before the factory sets DeathTimer, so the destroy
+            // delay is set here, where it is the deathTimer argument.
+            Destroy(gameObject, DeathTimer);
             targetPosition = transform.anchoredPosition + Vector2.up * FloatDistance;
             velocity = Vector2.zero;
         }
