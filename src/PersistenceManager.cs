@@ -406,6 +406,7 @@ public class PersistenceManager
                         .Add(new PooledEarnedDeliveryInstance(burntInDeliveryID, 1));
                 }
             }
+            earnedDeliveryTracker.BurntInDeliveryPool = newBurntEarnedDeliveries;
             // Old ID lists are nulled after conversion so they are not migrated again. Each loop
             // iterates its list, so a save whose list was already null would throw here.
             oldDeliveryData.BurntInDeliveryIDs = null;
@@ -425,6 +426,7 @@ public class PersistenceManager
                         .Add(new PooledEarnedDeliveryInstance(earnedDeliveryID, 1));
                 }
             }
+            earnedDeliveryTracker.EarnedDeliveryPool = newNormalEarnedDeliveries;
             oldDeliveryData.NormalDeliveryIDs = null;
 
             // Data change, increment save data version

@@ -281,6 +281,10 @@ namespace Game.Tests
             WorldInstance old = World(saved);
             old.SaveVersion = 21;
             old.InventoryInstance.XP = 150;
+            // The delivery pools of then: a list of IDs each, a repeated ID once a draw more.
+            old.InventoryInstance.firstTimeDeliverySetup = false;
+            old.InventoryInstance.BurntInDeliveryIDs = new List<string> { "B02" };
+            old.InventoryInstance.NormalDeliveryIDs = new List<string> { "D02", "D04", "D02" };
             Cafe.Await<UserData<WorldInstance, CatCafePublicData>>(done => backend.SaveUser(null, saved.userGame, old.ToJson(), true, d => done(d)));
 
             Start("frames 150");
@@ -288,6 +292,8 @@ namespace Game.Tests
             WorldInstance world = Get<WorldManager>().WorldInstance;
             Assert.Equal(27, world.SaveVersion);
             Assert.Equal(600, world.InventoryInstance.XP);
+            Assert.Equal(new[] { "D02:2", "D04:1" }, world.EarnedDeliveryTrackerInstance.EarnedDeliveryPool.Select(p => p.DeliveryID + ":" + p.PoolQuantity));
+            Assert.Equal("B02", world.EarnedDeliveryTrackerInstance.BurntInDeliveryPool.Single().DeliveryID);
             // Saves from before wall customisations get the new-game wall piece once more.
             Assert.Equal(9, UnityEngine.Object.FindObjectsOfType<FurnitureBehaviour>().Length);
             Assert.False(world.ShouldGiveWallCustomisations);
