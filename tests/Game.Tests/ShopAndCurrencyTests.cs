@@ -23,7 +23,7 @@ namespace Game.Tests
         const string ShopButton = "MenuPanelCanvasInstance/ResizableCanvas/MenuPanelRoot/MenuPanel/ShopButton";
         internal const string StatusPanel = "StatusViewCanvasInstance/ResizableCanvas/StatusPanelRoot/StatusPanel";
         const string BuyButton = "Canvas/ShopCardInformationUI/ShopCardInformationCard/BuyButton";
-        const string Dialogs = "Canvas/ModalDialogueContainer/";
+        internal const string Dialogs = "Canvas/ModalDialogueContainer/";
 
         readonly Cafe cafe;
 
@@ -527,6 +527,35 @@ namespace Game.Tests
             cafe.Run("frames 120");
             Assert.Equal(inventory.GetCurrency(Currency.HC), cafe.BackendHC());
             Assert.Equal(cafe.BackendHC().ToString("n0"), Cafe.Text(ShopAndCurrencyTests.StatusPanel + "/HC/HCText"));
+            cafe.NoErrors();
+        }
+    }
+
+    /// <summary>The last level of the table, in a café of its own, as the rest of the XP tests need a level above theirs.</summary>
+    public class LastLevelTests : IClassFixture<Cafe>
+    {
+        readonly Cafe cafe;
+
+        public LastLevelTests(Cafe cafe)
+        {
+            this.cafe = cafe;
+        }
+
+        [Fact]
+        public void XPPastTheLastLevelLevelsThePlayerUpToItAndTheRestAddsNoLevel()
+        {
+            InventoryManager inventory = cafe.Get<InventoryManager>();
+            int last = cafe.Get<DataManager>().PlayerLevelDB.Items.Count();
+            cafe.ReachLevel(last - 1);
+            cafe.Run("frames 300");
+            cafe.DismissDialogs();
+
+            inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - cafe.Get<WorldManager>().GetInventory().XP + 5);
+            cafe.RunUntil(() => Cafe.Shown(ShopAndCurrencyTests.Dialogs + "ModalLevelUpDialoguePanel"));
+
+            Assert.EndsWith(" " + last, Cafe.Text(ShopAndCurrencyTests.Dialogs + "ModalLevelUpDialoguePanel/Container/Level"));
+            Assert.Equal(last, inventory.GetPlayerLevel());
+            cafe.DismissDialogs();
             cafe.NoErrors();
         }
     }

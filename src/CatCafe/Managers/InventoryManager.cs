@@ -224,10 +224,11 @@ namespace CatCafe.Managers
         public float GetPlayerLevel()
         {
             // Fractional level: whole level plus progress toward the next one, for example level 4
-            // with 50 of 200 XP gives 4.25. Abs keeps the -1 end-of-table sentinel from producing
-            // a negative fraction.
+            // with 50 of 200 XP gives 4.25. At the last level (the -1 end-of-table sentinel) there
+            // is no next one, so XP left over adds nothing.
+            long xpRequired = GetXPRequiredForNextLevel();
             return _worldManager.GetInventory().Level +
-                   _worldManager.GetInventory().XP / Mathf.Abs(GetXPRequiredForNextLevel());
+                   (xpRequired < 0 ? 0 : _worldManager.GetInventory().XP / (float)xpRequired);
         }
 
         /// <summary>
@@ -508,16 +509,15 @@ namespace CatCafe.Managers
 
                         nextValue = GetXPRequiredForNextLevel();
 
-                        // A negative requirement marks the last configured level. The loop stops
-                        // here, after the level has already been incremented, and no level-up
-                        // events are raised for that level.
-                        if (nextValue < 0)
-                            break;
-
                         OnPlayerLevelUp(inventory.Level);
                         OnLatePlayerLevelUp(inventory.Level);
 
                         levelUpIterations++;
+
+                        // A negative requirement marks the last configured level. The loop stops
+                        // here, once that level's level-up events have been raised.
+                        if (nextValue < 0)
+                            break;
                     }
 
                     inventory.XP = nextRawValueAdjusted;
