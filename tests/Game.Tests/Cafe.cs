@@ -135,6 +135,7 @@ namespace Game.Tests
             while (inventory.GetPlayerLevel() < level)
             {
                 inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - Get<WorldManager>().GetInventory().XP);
+                RunUntil(() => Shown("Canvas/ModalDialogueContainer/ModalLevelUpDialoguePanel"));
                 Run("frames 60", "tap Canvas/ModalDialogueContainer/ModalLevelUpDialoguePanel/DismissButton", "frames 30");
             }
         }

@@ -547,8 +547,6 @@ namespace Game.Tests
             InventoryManager inventory = cafe.Get<InventoryManager>();
             int last = cafe.Get<DataManager>().PlayerLevelDB.Items.Count();
             cafe.ReachLevel(last - 1);
-            cafe.Run("frames 300");
-            cafe.DismissDialogs();
 
             inventory.ModifyCurrency(Currency.XP, inventory.GetXPRequiredForNextLevel() - cafe.Get<WorldManager>().GetInventory().XP + 5);
             cafe.RunUntil(() => Cafe.Shown(ShopAndCurrencyTests.Dialogs + "ModalLevelUpDialoguePanel"));
